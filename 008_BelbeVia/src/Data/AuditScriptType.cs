@@ -1,0 +1,20 @@
+using System.Xml.XPath;
+using System.Xml.Schema;
+
+using log4net;
+using ElleRia.Utils;
+using ElleRia.CustomExceptions;
+
+namespace BelbeVia.Data
+{
+    /// <summary>
+    /// Preset scopes for a collection script, from empty to complete.
+    /// </summary>
+    public enum AuditScriptType
+    {
+        EmptyScript,
+        StandardScript,
+        QuickScript,
+        CompleteScript
+    }
+}

@@ -1,0 +1,53 @@
+using ElleRia.Utils;
+
+namespace BelbeVia.Data
+{
+    /// <summary>
+    /// Trust level of an item; each StringValue supplies the display text.
+    /// </summary>
+    public enum TrustStatus
+    { 
+        /// <summary>
+        /// Values are implicitly numbered in order, so adding a member in the middle renumbers the
+        /// ones after it.
+        /// </summary>
+        [StringValue("Unknown")]
+        Unknown,
+        
+        [StringValue("Ignored")]
+        Ignored,
+        
+        [StringValue("No Digital Signature Available")]
+        NoDigSigAvailable,
+        
+        [StringValue("Digitally Signed and Verified")]
+        DigitallySignedAndVerified,
+        
+        [StringValue("Implicitly Trusted")]
+        ImplicitlyTrusted,
+        
+        [StringValue("User Trusted")]
+        UserTrusted,
+        
+        [StringValue("Positive Factor")]
+        PositiveFactor,
+        
+        [StringValue("Trusted")]
+        Trusted,
+        
+        [StringValue("Untrusted")]
+        Untrusted,
+        
+        /// <summary>
+        /// Keep these labels distinct; they are the text users read.
+        /// </summary>
+        [StringValue("User Untrusted")]
+        UserUnTrusted,
+        
+        [StringValue("Injected")]
+        Injected,
+        
+        [StringValue("Negative Factor")]
+        NegativeFactor
+    }
+}

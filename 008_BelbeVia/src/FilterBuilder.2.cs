@@ -1,0 +1,102 @@
+using System.ComponentModel;
+using System.Text.RegularExpressions;
+
+using ElleRia.Utils;
+using ElleRia.EventArgsC;
+
+namespace BelbeVia
+{
+    public interface IFilterBuilder
+    {
+        IFilterSpec Filter { get; set; }
+        event FilterChangeEventHandler FilterChanged;
+    }
+
+    public interface IFilterSpec {
+        string FilterName { get; set; }
+    }
+
+    public delegate void FilterChangeEventHandler(object obj, FilterChangeEventArgs args);
+
+    /// <summary>
+    /// Each StringValue is a clause template where {value} is replaced by the operand. Like
+    /// patterns use SQL wildcards: StartsWith "like {value}_%" also needs at least one more
+    /// character, so "abc" alone does not match start "abc".
+    /// </summary>
+    public enum FilterOperator
+    {
+        [StringValue("= {value}")]
+        [Description("equals")]
+        Equal,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        NotEqual,  
+        [StringValue("< {value}")]
+        LessThan,
+        [StringValue("> {value}")]
+        GreaterThan,
+        [StringValue("<= {value}")]
+        LessThanOrEqual,
+        [StringValue(">= {value}")]
+        GreaterThanOrEqual,
+        [StringValue("like {value}_%")]
+        [Description("starts with")]
+        StartsWith,
+        [StringValue("not like {value}_%")]
+        [Description("does not start with")]
+        DoesNotStartWith,
+        [StringValue("like %_{value}")]
+        [Description("ends with")]
+        EndsWith,
+        [StringValue("not like %_{value}")]
+        [Description("does not end with")]
+        DoesNotEndWith,
+        [StringValue("like %{value}%")]
+        [Description("contains")]
+        Like,
+        [StringValue("not like %{value}%")]
+        [Description("does not contain")]
+        NotLike,
+        [StringValue("between {value}")]
+        Between,
+        [StringValue("not between {value}")]
+        NotBetween,
+        [StringValue("in {value}")]
+        In,
+        [StringValue("not in {value}")]
+        NotIn,
+        /// <summary>
+        /// Templates without {value} take no operand.
+        /// </summary>
+        [StringValue("is null")]
+        [Description("empty")]
+        IsNull,
+        [StringValue("is not null")]
+        [Description("not empty")]
+        NotNull,
+        /// <summary>
+        /// Wraps the pattern in percent signs like Like, which a regex engine reads literally.
+        /// </summary>
+        [StringValue("REGEXP %{value}%")]
+        [Description("regex")]
+        Regex,
+        /// <summary>
+        /// The C# literal is "like {value}\\%", matching the value followed by a backslash and any
+        /// rest.
+        /// </summary>
+        [StringValue("like {value}\\\\%")]
+        PathStartsWith
+    }
+
+    /// <summary>
+    /// Text used to join clauses; either must match or all must match.
+    /// </summary>
+    public enum FilterCondition
+    {
+        [StringValue("OR")]
+        OR,
+        [StringValue("AND")]
+        AND
+    }
+
+}

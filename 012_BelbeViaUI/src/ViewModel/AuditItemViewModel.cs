@@ -1,0 +1,236 @@
+using System;
+using System.Data;
+using System.Linq;
+using System.Windows.Threading;
+
+using BelbeVia.Core;
+using BelbeVia.Core.Util;
+using BelbeVia.Core.Engine;
+using BelbeVia.Data;
+using BelbeVia.Data.FentaLio;
+
+using log4net;
+using System.Windows;
+using Xceed.Wpf.DataGrid.Converters;
+using BelbeVia.Data.FentaLio.Util;
+using System.Data.SqlClient;
+
+namespace BelbeVia.UI.ViewModel
+{
+    /// <summary>
+    /// Audit item whose details row is loaded from the current session database by running
+    /// UpdateQuery with the item's RowID.
+    /// </summary>
+    public class AuditItemViewModel : AuditItemViewModelBase
+    {
+        #region Constructors
+
+        public AuditItemViewModel() 
+            : base()
+        { 
+        }
+
+        /// <summary>
+        /// Subscribes before the base setup; Manager and its MriEngine must already exist when the
+        /// item is constructed, or this throws.
+        /// </summary>
+        protected override void InitializeViewModel()
+        {
+            this.Manager.MriEngine.CalculatingFinished += new EventHandler(Engine_CalculatingFinished);
+            base.InitializeViewModel();
+        }
+        #endregion
+
+        #region RowInfo DependencyProperty
+
+        private DataRow rowInfo;
+        public DataRow RowInfo
+        {
+            get { return rowInfo; }
+            set
+            {
+                if (value != rowInfo)
+                {
+                    OnPropertyChanging("RowInfo");
+                    rowInfo = value;
+                    OnPropertyChanged("RowInfo");
+                }
+            }
+        }
+
+        protected virtual void OnRowInfoChanged()
+        {
+        }
+
+        /// <summary>
+        /// Each new RowID starts a reload. The load runs asynchronously, so RowInfo read here may
+        /// still be the previous row and Hash can come from it.
+        /// </summary>
+        protected override void OnRowIDChanged()
+        {            
+            this.UpdateContent();
+            if (this.RowInfo != null && this.RowInfo.Table.Columns.Contains("Hash"))
+            {
+                this.Hash = this.RowInfo["Hash"].ToString();
+            }
+        }
+        #endregion
+        
+        public void UpdateContentSynchronously()
+        {
+            if (this.PopulateDetailsRowCommand.CanExecute(null))
+            {
+                this.PopulateDetailsRowCommand.ExecuteSynchronously(null);
+            }
+        }
+
+        public void UpdateContent()
+        {
+            if (this.PopulateDetailsRowCommand.CanExecute(null))
+            {
+                this.PopulateDetailsRowCommand.Execute(null);
+            }
+        }
+
+        protected override void OnPropertyChanged(string property)
+        {
+            switch (property)
+            {
+                case "RowInfo":
+                    this.OnRowInfoChanged();
+                    break;
+            }
+            base.OnPropertyChanged(property);
+        }
+
+        #region Populate Content
+
+        #region UpdateQuery DependencyProperty
+
+        private string updateQuery;
+        public string UpdateQuery
+        {
+            get { return updateQuery; }
+            set
+            {
+                if (value != updateQuery)
+                {
+                    OnPropertyChanging("UpdateQuery");
+                    updateQuery = value;
+                    OnPropertyChanged("UpdateQuery");
+                }
+            }
+        }
+
+        #endregion
+
+        private PopulateDetailsRowViewModelCommand populateDetailsRowCommand;
+        public PopulateDetailsRowViewModelCommand PopulateDetailsRowCommand
+        {
+            get
+            {
+                if (this.populateDetailsRowCommand == null)
+                {
+                    this.populateDetailsRowCommand = new PopulateDetailsRowViewModelCommand(this);
+                }
+                return populateDetailsRowCommand;
+            }
+        }
+
+        /// <summary>
+        /// Only step items reload when the engine finishes a calculation.
+        /// </summary>
+        void Engine_CalculatingFinished(object sender, EventArgs e)
+        {
+            if (this.AuditType == AuditType.StepItem)
+            {
+                UpdateContent();
+            }
+        }
+
+        public class PopulateDetailsRowViewModelCommand : UserViewModelCommand
+        {
+            public PopulateDetailsRowViewModelCommand(UserViewModel viewModel) : base(viewModel)
+            {
+                this.IsManaged = false;
+                this.RunAsynchronously = true;
+                this.IsSilent = true;
+            }
+
+            public override bool CanExecute(object parameter)
+            {
+                return base.CanExecute(parameter);
+            }
+
+            /// <summary>
+            /// Runs off the UI thread, so every property set on the model goes through Invoke.
+            /// Missing session, closed database or empty query throw before the query, leaving
+            /// LoadInProgress true.
+            /// </summary>
+            protected override void ExecuteCommand(object parameter)
+            {
+                AuditItemViewModel model = this.ViewModel as AuditItemViewModel;
+
+                this.Invoke(DispatcherPriority.Normal,
+                    new Action(() =>
+                        {
+                            model.LoadInProgress = true;
+                        }));
+
+                if (model.Manager == null || model.Manager.CurrentSession == null)
+                {
+                    throw new ApplicationException("Database not available");
+                }
+
+                IDatabaseInterface database = model.Manager.CurrentSession.Database;
+                if (database == null || !database.IsOpen)
+                {
+                    throw new ApplicationException("Can not update, database not yet opened.");
+                }
+
+                if (string.IsNullOrEmpty(model.UpdateQuery))
+                {
+                    throw new ApplicationException("Can not update, query is empty.");
+                }
+
+                try
+                {
+                    // Only the first row is used; RowID is passed as the @RowID parameter, which
+                    // UpdateQuery is expected to reference.
+                    DataRow tempresult = database.ExecuteQueryFirstRowOnly(model.UpdateQuery, new QueryParameter("@RowID", model.RowID));
+
+                    this.Invoke(DispatcherPriority.Normal,
+                        new Action(() =>
+                        {
+                            model.RowInfo = tempresult;
+                        }));
+                }
+                catch (Exception e)
+                {
+                    // On failure RowInfo is cleared so the view does not keep the previous item's
+                    // row, then the exception is thrown again.
+                    this.Invoke(DispatcherPriority.Normal,
+                        new Action(() =>
+                            {
+                                model.RowInfo = null;
+                            }));
+                    throw e;
+                }
+                finally
+                {
+                    // LoadInProgress is reset whether the query succeeds or fails.
+                    this.Invoke(DispatcherPriority.Normal,
+                        new Action(() =>
+                            {
+                                model.LoadInProgress = false;
+                            }));
+                }
+            }
+
+            protected override void ExecuteCommandCompleted()
+            {
+            }
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using System.Collections.ObjectModel;
+
+using log4net;
+
+using BelbeVia.Core.Logging;
+
+namespace BelbeVia.UI.ViewModel
+{
+    /// <summary>
+    /// This is an observable collection, so a chart bound to it sees slices added after it is
+    /// assigned.
+    /// </summary>
+    public class DataPoints : ObservableCollection<DataPoint>
+    {
+    }
+}

@@ -1,0 +1,108 @@
+namespace BelbeVia.UI.ViewModel
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Data;
+    using System.Windows;
+    using Xceed.Wpf.DataGrid;
+
+    /// <summary>
+    /// Shows a per-row summary that depends on the audit type. It is virtual and cannot be sorted.
+    /// </summary>
+    public class HeterogeneousColumnProfile : ColumnProfile
+    {
+        private delegate void GetResourceDict(FrameworkTemplate ft, ref int returnval);
+        private delegate Dictionary<string,string> triggercollector(Column c);
+
+        /// <summary>
+        /// Maps each data trigger's value to its first setter's text. Each Add is marshalled to the
+        /// main window's dispatcher. A duplicate trigger value makes Dictionary.Add throw.
+        /// </summary>
+        public Dictionary<string,string> GetTriggers(Column c)
+        {
+            Dictionary<string, string> templatemap = new Dictionary<string,string>();
+
+            foreach (DataTrigger t in c.CellContentTemplate.Triggers)
+            {
+                Application.Current.MainWindow.Dispatcher.Invoke(
+                    (System.Threading.ThreadStart)(() =>
+                        {
+                            templatemap.Add(t.Value.ToString(), t.Setters[0].ToString());
+                        }
+                        ), System.Windows.Threading.DispatcherPriority.Normal);
+            }
+            return templatemap;
+        }
+
+
+        public HeterogeneousColumnProfile()
+        {
+        }
+
+        public HeterogeneousColumnProfile(string column)
+            : this(column, column)
+        {
+        }
+
+        public HeterogeneousColumnProfile(string column, string displayname)
+            : base(column, displayname)
+        {
+            this.LogicalType = Data.LogicalType.HeterogeneousColumn;
+            this.DataType = typeof(string);
+            this.AllowSort = false;
+            this.IsVirtual = true;
+            this.Width = 150;
+        }
+
+        /// <summary>
+        /// Searching this column matches text in any of the summary, user, process-id or path
+        /// fields, joined with Or.
+        /// </summary>
+        public override Data.IFilterSpec GetFindFilter()
+        {
+            var filterComplex = new Data.ComplexFilterSpec { FilterCondition = Data.FilterCondition.Or };
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary1", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary2", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary3", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary4", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary5", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary6", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary7", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary8", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniqueUsername", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniquePID1", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniquePID2", FilterOperator = Data.FilterOperator.Contains });
+            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "NormalizedPath", FilterOperator = Data.FilterOperator.Contains });
+            return filterComplex;
+        }
+
+        public static void GetResourceInDictionary(FrameworkTemplate template, ResourceDictionary returnval)
+        {
+            returnval = template.Resources as ResourceDictionary;
+        }
+
+        /// <summary>
+        /// For data-row items the AuditType column is parsed into the enum. A missing or unknown
+        /// name makes Enum.Parse throw.
+        /// </summary>
+        public override object ConvertValueToExportString(object value, object item)
+        {
+            object returnval = null;
+
+            var dataRow = item as DataRowView;
+            if (dataRow != null)
+            {
+                var auditType = (AuditType)Enum.Parse(typeof(AuditType), dataRow["AuditType"] as string);
+                returnval = ValueConverters.TemplateBoundConverter.GetItemSummaryExportString(item, auditType);
+            }
+
+            // Falls back to the raw cell value when no summary export text is produced.
+            if (returnval == null)
+            {
+                returnval = value;
+            }
+
+            return returnval;
+        }
+    }
+}
