@@ -152,6 +152,8 @@ namespace Quarizo
             FentaLioReader r = new FentaLioReader();            
             using (XmlReader xr = XmlTextReader.Create(input))
             {
+                // DetectSchema reads the node it is on, so the reader is moved to the container first.
+                xr.MoveToContent();
                 r.DetectSchema(xr);
                 return r.DetectedSchema;
             }
@@ -195,6 +197,8 @@ namespace Quarizo
                 {
                     DetectedSchema = new ItemSchema((string)null);
                     DetectedSchema.ContainerName = ContainerName;
+                    // Its items are issues, as for an IssueList that names its schema below.
+                    DetectedItemTypes = new Type[] { typeof(Quarizo.Model.Issue) };
                 }
                 else
                 {

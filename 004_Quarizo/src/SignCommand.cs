@@ -222,12 +222,16 @@ namespace Quarizo
             
             var targets = new List<string>();
 
-            // Only the directory option adds targets here.
             if (!String.IsNullOrEmpty(IocDir))
             {
                 var files = Directory.GetFiles(IocDir, IocPattern, this.RecurseSubDirectories ? SearchOption.AllDirectories : SearchOption.TopDirectoryOnly);
 
                 targets.AddRange(files);
+            }
+            else
+            {
+                // A single file is signed to OutPath (or beside it with SignedIocExtension).
+                SignIocFile(IocPath, OutPath);
             }
 
             foreach (var target in targets)

@@ -15,7 +15,7 @@ namespace Quarizo
     /// All output goes to OutputStream. Result ends as true on success or as the exception that
     /// stopped the run.
     /// </summary>
-    public class XsltIndicatorOfCompromiseExportCommand : IIocListExportCommand, ICommand, IRunnable, INotifyPropertyChanged
+    public class XsltIndicatorOfCompromiseExportCommand : IIocListExportCommand, ICommand, ElleRia.Utils.IRunnableCommand, INotifyPropertyChanged
     {
         private static string _SettingsMemberName;
         private NameValueCollection _Settings;

@@ -428,6 +428,12 @@ namespace BelbeVia.Data.SQLite
                 {
                     GC.Collect();
                 }
+                catch (NotImplementedException)
+                {
+                    // Mono has no MemoryFailPoint (its constructor throws NotImplementedException);
+                    // there the memory cannot be checked ahead, so it is taken as available.
+                    return true;
+                }
                 try
                 {
 

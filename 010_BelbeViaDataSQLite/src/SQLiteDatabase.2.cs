@@ -103,7 +103,7 @@ namespace BelbeVia.Data.SQLite
             // what it gets to compare. The summary row is written through InsertItemSummary and
             // its ID comes back in currsummaryid, which the timeline entry uses below.
             CurrentProcessID = StrategyLookup["InsertProcessStrat"].InsertWithBloomFilter(CurrentProcessID, 
-                InsertProcessCommand, InsertItemSummary, summary, out currsummaryid, rawDBptr_:this); 
+                InsertProcessCommand, InsertItemSummary, summary, out currsummaryid, db:this); 
 
             // Only processes with a known start time get a timeline entry. A null starttime still
             // inserts the process but leaves the timeline untouched.

@@ -1150,8 +1150,9 @@ namespace BelbeVia.Data.SQLite
 
         #region "PropertyChanged and PropertyChanging"
 
-        public event PropertyChangingEventHandler PropertyChanging;
-        public event PropertyChangedEventHandler PropertyChanged;
+        // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.9.cs.
+        private PropertyChangingEventHandler j;
+        private PropertyChangedEventHandler k;
 
         #endregion
     }

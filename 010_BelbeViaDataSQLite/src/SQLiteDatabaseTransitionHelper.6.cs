@@ -7,9 +7,8 @@ namespace BelbeVia.Data.SQLite
 	/// Prefetch, ServiceItems and their *Strings tables, TagRelations, TimeRelations) to exist, and
 	/// drops them once their rows are copied, so each method can run only once per database.
 	/// </summary>
-	public class SQLiteDatabaseTransitionHelper
+	public partial class SQLiteDatabaseTransitionHelper
 	{
-		public SQLiteDatabase Database { get; set; }
 
 		/// <summary>
 		/// Order matters here. Summaries are inserted first because both the timeline rows and the

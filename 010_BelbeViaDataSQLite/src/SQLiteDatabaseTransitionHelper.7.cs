@@ -9,16 +9,8 @@ namespace BelbeVia.Data.SQLite
 	/// copies the old rows with renamed columns, and drops the old tables, so each method can run
 	/// only once on a given database.
 	/// </summary>
-	public class SQLiteDatabaseTransitionHelper
+	public partial class SQLiteDatabaseTransitionHelper
 	{
-
-
-
-
-        /// <summary>
-        /// Must be set before any Transition method is called. Every step runs through it.
-        /// </summary>
-        public SQLiteDatabase Database { get; set; }
 
         #region SQLiteDatabaseTransitionHelper
 

@@ -7,7 +7,7 @@ namespace BelbeVia.Data.SQLite
     /// at a time. Each method runs a fixed sequence of statements through Database, and the steps
     /// depend on each other's order.
     /// </summary>
-    public class SQLiteDatabaseTransitionHelper
+    public partial class SQLiteDatabaseTransitionHelper
     {
         public SQLiteDatabase Database { get; set; }
 

@@ -22,5 +22,14 @@ namespace BelbeVia.Data.SQLite
 		{
 			return new SQLiteAnalysisEngine();
 		}
+
+		/// <summary>
+		/// Returns a new SQLiteQueryBuilder on every call, so callers never share builder state;
+		/// pair it with an interface from this same factory.
+		/// </summary>
+		public IQueryBuilder GetQueryBuilder()
+		{
+			return new SQLiteQueryBuilder();
+		}
 	}
 }

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Quarizo.Interop;
+using System.Linq;
 
 namespace Quarizo.Apollo
 {
@@ -62,8 +62,25 @@ namespace Quarizo.Apollo
             });
         }
 
+        /// <summary>
+        /// The schema bases the item classes and ItemBase name; a list written under any of them
+        /// finds its item type through the aliases made below.
+        /// </summary>
+        private static readonly string[] SchemaHosts =
+        {
+            "http://schemas.quarizo.com/", "http://schemas.vendor.example/", "http://schemas.quarizo.example/"
+        };
+
 		private static void InitDataFormatRegistry()
 		{
+            List<DataFormat> loaded = LoadXsdDataFormats(0, typeof(FentaLioFormat).Assembly.Location).ToList();
+            foreach (string current in SchemaHosts)
+            {
+                foreach (string legacy in SchemaHosts.Where(h => h != current))
+                {
+                    AliasByURI(loaded, -1, current, legacy);
+                }
+            }
 		}	
 		[Publish]
 		public static DataFormatList ResultDataOnly

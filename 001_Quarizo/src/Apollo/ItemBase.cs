@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Text;
 using System.Xml.Schema;
-using Quarizo.Common;
 using System.Xml.Serialization;
 
 namespace Quarizo.Apollo

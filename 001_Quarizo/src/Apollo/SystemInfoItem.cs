@@ -2,7 +2,6 @@ using System;
 using System.Xml.Serialization;
 using System.Collections.Generic;
 using Quarizo;
-using Quarizo.Interop;
 
 namespace Quarizo.Apollo
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Xml.Serialization;
-using Quarizo.Strings;
 
 namespace Quarizo.Apollo
 {

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Quarizo.Utilities;
 
 #endregion
 

@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.IO;
-using Quarizo.Utils;
 using System.Collections;
-using Quarizo.Services.Ioc;
-using Common.Collections;
 using ElleRia.Utils;
 using Quarizo.Model;
 using System.Xml;
@@ -254,7 +251,7 @@ namespace Quarizo.Commands
                 }
             }
 
-            WriteLine("{0} checked, {1} have unrecognized terms, {2} failed", readCount-1, readHasUnkown, readErrors);
+            WriteLine("{0} checked, {1} have unrecognized terms, {2} failed", readCount, readHasUnkown, readErrors);
             if (allUnknownTerms.Count > 0)
             {
                 WriteError("WARNING: {0} Unrecognized Terms:", allUnknownTerms.Count);

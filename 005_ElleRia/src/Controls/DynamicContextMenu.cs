@@ -8,7 +8,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using ElleRia.Utils;
-using ElleRia.Utils.Extensions;
 
 #endregion
 

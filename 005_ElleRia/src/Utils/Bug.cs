@@ -22,6 +22,7 @@ namespace ElleRia.Utils
                 {
                    OnPropertyChanging("Build");
                    build = value;
+                   OnBuildChanged();
                    OnPropertyChanged("Build");
                 }
             }

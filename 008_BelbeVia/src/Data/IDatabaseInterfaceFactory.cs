@@ -11,5 +11,7 @@ namespace BelbeVia.Data
         IAnalysisEngine GetAnalysisEngine();
 
         IQueryUtil GetQueryUtil();
+
+        IQueryBuilder GetQueryBuilder();
     }
 }

@@ -6,8 +6,6 @@ using Xceed.Wpf.DataGrid;
 using BelbeVia.Core;
 using BelbeVia.Data;
 using BelbeVia.Data.FentaLio;
-using BelbeVia.Data.GenericProxies;
-using BelbeVia.UI.Interfaces;
 using BelbeVia.UI.ViewModel;
 using System.Data.SqlClient;
 using log4net;

@@ -2,7 +2,6 @@ using System.Reflection;
 
 using Xceed.Wpf.DataGrid;
 using log4net;
-using ElleRia.IO.Serialization;
 
 namespace BelbeVia.UI.Commands
 {

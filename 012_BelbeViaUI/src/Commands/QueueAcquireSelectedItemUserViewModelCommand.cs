@@ -7,15 +7,12 @@ using Xceed.Wpf.DataGrid;
 using BelbeVia.Core;
 using BelbeVia.Data;
 using BelbeVia.Data.FentaLio;
-using BelbeVia.Data.GenericProxies;
-using BelbeVia.UI.Interfaces;
 using BelbeVia.UI.ViewModel;
 using System.Data.SqlClient;
 using System.IO;
 using log4net;
 using System.Linq;
 using System.Collections.Generic;
-using BelbeVia.Core.Task;
 
 namespace BelbeVia.UI.Commands
 {

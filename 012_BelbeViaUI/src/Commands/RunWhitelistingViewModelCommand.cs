@@ -1,10 +1,8 @@
 using System;
 using System.Windows;
 using log4net;
-using BelbeVia.CoreWrapper;
 using BelbeVia.Data;
 using BelbeVia.Data.AuditData;
-using BelbeVia.Data.ExportingCalculating;
 using BelbeVia.UI.ViewModel;
 
 namespace BelbeVia.UI.Commands

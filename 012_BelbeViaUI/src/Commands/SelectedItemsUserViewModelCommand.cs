@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Xceed.Wpf.DataGrid;
 using log4net;
-using ElleRia.IO.Serialization;
 
 namespace BelbeVia.UI.Commands
 {

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Data;
-using BelbeVia.Core.Diagnostics;
 using BelbeVia.Data;
 using System;
 

@@ -5,7 +5,6 @@ using BelbeVia.Data;
 using BelbeVia.UI.Commands;
 using BelbeVia.UI.ViewModel.Properties;
 
-using ElleRia.Text;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Controls;
 using BelbeVia.Data;
 using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.DataGrid.Core;
 
 namespace BelbeVia.UI.ViewModel
 {
@@ -173,7 +172,7 @@ namespace BelbeVia.UI.ViewModel
 
             }
 
-            DataRow row = Database.ExecuteQueryFirstRowOnly(sqlQry, new QueryParameter("@type", lookup));
+            System.Data.DataRow row = Database.ExecuteQueryFirstRowOnly(sqlQry, new QueryParameter("@type", lookup));
 
             if (row == null)
                 return;

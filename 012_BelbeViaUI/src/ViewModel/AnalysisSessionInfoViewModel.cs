@@ -1,6 +1,5 @@
 using System;
 using BelbeVia.Data;
-using BelbeVia.Data.Model;
 using BelbeVia.Core;
 using System.IO;
 using BelbeVia.UI.ViewModel.Properties;

@@ -3,14 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using BelbeVia.Data;
 using BelbeVia.Data.AuditData;
-using BelbeVia.Data.Reporting;
-using BelbeVia.Data.Reporting.Entity;
 using System.ComponentModel;
 using BelbeVia.Core;
 using ElleRia.Utils;
-using BelbeVia.Data.Analysis;
 using System.Collections.ObjectModel;
-using BelbeVia.Data.Review;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -4,15 +4,11 @@ using System.Linq;
 using System.Windows.Threading;
 
 using BelbeVia.Core;
-using BelbeVia.Core.Util;
-using BelbeVia.Core.Engine;
 using BelbeVia.Data;
 using BelbeVia.Data.FentaLio;
 
 using log4net;
 using System.Windows;
-using Xceed.Wpf.DataGrid.Converters;
-using BelbeVia.Data.FentaLio.Util;
 using System.Data.SqlClient;
 
 namespace BelbeVia.UI.ViewModel

@@ -1,7 +1,6 @@
 namespace BelbeVia.UI.ViewModel
 {
     using System;
-    using Extensions;
     using ElleRia.Converters;
 
     /// <summary>
@@ -22,7 +21,7 @@ namespace BelbeVia.UI.ViewModel
         public ByteSizeColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            this.LogicalType = Data.LogicalType.ByteSize;
+            this.LogicalType = LogicalType.ByteSize;
             this.DataType = typeof(long);
             this.Width = 125;
         }

@@ -3,13 +3,9 @@ using System.Data;
 using System.Text;
 using Xceed.Wpf.DataGrid;
 using System.Xml.Serialization;
-using BelbeVia.UI.Services;
 using BelbeVia.Core;
 using ElleRia.Converters;
 using System.Windows;
-using Xceed.Wpf.DataGrid.Views;
-using BelbeVia.UI.Helpers;
-using ElleRia.Helpers;
 
 namespace BelbeVia.UI.ViewModel
 {
@@ -210,21 +206,21 @@ namespace BelbeVia.UI.ViewModel
         /// Find matches either the hash field or this column's own field, joined by OR, so a search
         /// term hits on whichever holds it.
         /// </summary>
-        public override BelbeVia.Data.IFilterSpec GetFindFilter()
+        public override BelbeVia.IFilterSpec GetFindFilter()
         {
-            var findFilter = new BelbeVia.Data.ComplexFilterSpec
+            var findFilter = new BelbeVia.ComplexFilterSpec
                                  {
-                                     FilterCondition = Data.FilterCondition.Or
+                                     FilterCondition = FilterCondition.Or
                                  };
-            findFilter.Filters.Add(new Data.SimpleFilterSpec
+            findFilter.Filters.Add(new SimpleFilterSpec
             {
                 FilterField = m_MD5ColumnAlias,
-                FilterOperator = Data.FilterOperator.Like
+                FilterOperator = FilterOperator.Like
             });
-            findFilter.Filters.Add(new Data.SimpleFilterSpec
+            findFilter.Filters.Add(new SimpleFilterSpec
             {
                 FilterField = ColumnAlias,
-                FilterOperator = Data.FilterOperator.Like
+                FilterOperator = FilterOperator.Like
             });
             
             return findFilter;

@@ -3,8 +3,6 @@ using System.ComponentModel;
 using System.Windows;
 using Xceed.Wpf.DataGrid;
 using System.Xml.Serialization;
-using Xceed;
-using Xceed.Wpf;
 using Xceed.Wpf.DataGrid.Settings;
 
 namespace BelbeVia.UI.ViewModel

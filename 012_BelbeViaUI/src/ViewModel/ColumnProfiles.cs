@@ -4,7 +4,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using Xceed.Wpf.DataGrid.Settings;
-using Quarizo.UIFramework;
 using Xceed.Wpf.DataGrid;
 using System.Xml.Serialization;
 using BelbeVia.UI.ViewModel.AuditTypeFramework;

@@ -17,7 +17,7 @@ namespace BelbeVia.UI.ViewModel
         public CommentColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            this.LogicalType = Data.LogicalType.Note;
+            this.LogicalType = LogicalType.Note;
             this.DataType = typeof(string);
             this.Width = 200;
         }

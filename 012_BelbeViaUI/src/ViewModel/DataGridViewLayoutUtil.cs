@@ -7,7 +7,6 @@ using System.ComponentModel;
 
 using log4net;
 
-using ElleRia.Application;
 using ElleRia.Utils;
 
 using BelbeVia.Data;

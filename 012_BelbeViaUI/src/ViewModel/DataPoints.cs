@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 
 using log4net;
 
-using BelbeVia.Core.Logging;
 
 namespace BelbeVia.UI.ViewModel
 {

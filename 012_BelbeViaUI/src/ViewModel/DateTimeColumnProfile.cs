@@ -38,7 +38,7 @@ namespace BelbeVia.UI.ViewModel
         public DateTimeColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            this.LogicalType = Data.LogicalType.DateTime;
+            this.LogicalType = LogicalType.DateTime;
             this.DataType = typeof(DateTime);
             this.Width = 125;
         }

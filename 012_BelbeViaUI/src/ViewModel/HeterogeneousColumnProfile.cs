@@ -47,7 +47,7 @@ namespace BelbeVia.UI.ViewModel
         public HeterogeneousColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            this.LogicalType = Data.LogicalType.HeterogeneousColumn;
+            this.LogicalType = LogicalType.HeterogeneousColumn;
             this.DataType = typeof(string);
             this.AllowSort = false;
             this.IsVirtual = true;
@@ -58,21 +58,21 @@ namespace BelbeVia.UI.ViewModel
         /// Searching this column matches text in any of the summary, user, process-id or path
         /// fields, joined with Or.
         /// </summary>
-        public override Data.IFilterSpec GetFindFilter()
+        public override IFilterSpec GetFindFilter()
         {
-            var filterComplex = new Data.ComplexFilterSpec { FilterCondition = Data.FilterCondition.Or };
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary1", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary2", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary3", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary4", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary5", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary6", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary7", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "Summary8", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniqueUsername", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniquePID1", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "UniquePID2", FilterOperator = Data.FilterOperator.Contains });
-            filterComplex.Filters.Add(new Data.SimpleFilterSpec { FilterField = "NormalizedPath", FilterOperator = Data.FilterOperator.Contains });
+            var filterComplex = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary1", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary2", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary3", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary4", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary5", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary6", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary7", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary8", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniqueUsername", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID1", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID2", FilterOperator = FilterOperator.Contains });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "NormalizedPath", FilterOperator = FilterOperator.Contains });
             return filterComplex;
         }
 

@@ -1,9 +1,7 @@
 using System.Windows;
-using ComponentFreeway.Runtime;
 using log4net;
 using Microsoft.Win32;
 using BelbeVia.UI.ViewModel.Commands;
-using BelbeVia.UI.ViewModel.Configuration;
 
 namespace BelbeVia.UI.ViewModel {
 	/// <summary>

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using ComponentFreeway.Runtime.Data;
 using BelbeVia.Data;
 
 namespace BelbeVia.UI.ViewModel {

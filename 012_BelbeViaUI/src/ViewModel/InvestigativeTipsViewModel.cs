@@ -2,8 +2,6 @@ using System;
 using System.Windows.Threading;
 
 using log4net;
-using Quarizo.Collections.Specialized;
-using Quarizo.Windows.Utilities;
 using BelbeVia.Data;
 
 namespace BelbeVia.UI.ViewModel

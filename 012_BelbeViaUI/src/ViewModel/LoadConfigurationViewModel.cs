@@ -652,9 +652,9 @@ namespace BelbeVia.UI.ViewModel
         /// Initialized from the saved setting, so no change is raised and nothing is written back
         /// at construction.
         /// </summary>
-        private AuditData.SourceAuditHandlingMethod auditHandling = Settings.Default.AuditHandling;
+        private BelbeVia.Data.AuditData.SourceAuditHandlingMethod auditHandling = Settings.Default.AuditHandling;
 
-        public AuditData.SourceAuditHandlingMethod AuditHandling
+        public BelbeVia.Data.AuditData.SourceAuditHandlingMethod AuditHandling
         {
             get
             {

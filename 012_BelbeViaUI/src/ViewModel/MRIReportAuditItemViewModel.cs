@@ -2,8 +2,6 @@ using System;
 using System.Data.SQLite;
 using System.Windows;
 using BelbeVia.Data;
-using BelbeVia.UI.AI;
-using BelbeVia.UI.IO;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -1,5 +1,4 @@
 using log4net;
-using BelbeVia.CorelibC;
 using BelbeVia.Data;
 using System;
 using System.Reflection;

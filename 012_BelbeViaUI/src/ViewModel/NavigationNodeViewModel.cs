@@ -4,10 +4,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Windows;
-using ComponentFreeway.Runtime.Data;
 using BelbeVia.Data.AuditData;
 using System;
-using BelbeVia.Data.Interfaces;
 
 namespace BelbeVia.UI.ViewModel {
 	/// <summary>

@@ -3,8 +3,6 @@ using System.Reflection;
 using log4net;
 using BelbeVia.Core;
 using BelbeVia.UI.ViewModel.Properties;
-using WPF.Contracts;
-using WPF.Contracts.UIComponents;
 
 
 namespace BelbeVia.UI.ViewModel

@@ -6,7 +6,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using log4net;
-using Quarizo.Windows.Utilities;
 using BelbeVia.Data;
 
 namespace BelbeVia.UI.ViewModel

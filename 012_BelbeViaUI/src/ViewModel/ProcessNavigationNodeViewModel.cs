@@ -1,5 +1,4 @@
 using System;
-using BelbeVia.CorelibC;
 using System.IO;
 
 namespace BelbeVia.UI.ViewModel

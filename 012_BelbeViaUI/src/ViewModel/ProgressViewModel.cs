@@ -1,5 +1,4 @@
 using System;
-using BelbeVia.Core.Util;
 using System.Reflection;
 using log4net;
 using System.Windows.Threading;

@@ -4,13 +4,9 @@ using System.Linq;
 using System.Windows.Input;
 using System.Windows;
 using BelbeVia.Data;
-using BelbeVia.UI.ViewModel.Common;
 using System.ComponentModel;
-using BelbeVia.Core.Misc;
 using System.Runtime.CompilerServices;
-using BelbeVia.Data.Entities;
 using BelbeVia.Core;
-using BelbeVia.UI.ViewModel.BaseClasses;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -24,7 +24,7 @@ namespace BelbeVia.UI.ViewModel
             : base(column, displayname)
         {
             this.IsSearchable = false;
-            this.LogicalType = Data.LogicalType.Tag;
+            this.LogicalType = LogicalType.Tag;
             this.DataType = typeof(long);
             this.Width = 40;
             this.CanHide = false;

@@ -8,9 +8,6 @@ using System.Globalization;
 using System.Windows.Threading;
 using System.Windows;
 using Xceed.Wpf.DataGrid;
-using BelbeVia.Core.Util;
-using BelbeVia.Core.Timeline;
-using BelbeVia.Core.Configuration;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using BelbeVia.UI.ViewModel.Commands;
-using BelbeVia.UI.ViewModel.Wrappers;
 
 namespace BelbeVia.UI.ViewModel
 {

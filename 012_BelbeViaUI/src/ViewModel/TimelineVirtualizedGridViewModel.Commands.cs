@@ -4,10 +4,8 @@ namespace BelbeVia.UI.ViewModel
     using System.Collections;
     using System.Collections.Generic;
     using System.Data;
-    using Commands;
+    using BelbeVia.UI.Commands;
     using Data;
-    using ApplicationCore.Data;
-    using Core.Data;
     using log4net;
     using System.Reflection;
     using System.Windows;

@@ -14,10 +14,8 @@ using System.Collections;
 using Dispatcher = System.Windows.Threading.Dispatcher;
 using System.Collections.Specialized;
 using BelbeVia.UI.Commands;
-using BelbeVia.UI.Commands.Resources;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.UI.ViewModel.Resources;
 using BelbeVia.Data.FentaLio;
 namespace BelbeVia.UI.ViewModel {
 	public class TimelineVirtualizedGridViewModel : CachedVirtualizedGridViewModel {
@@ -382,7 +380,7 @@ namespace BelbeVia.UI.ViewModel {
 			}
 			ObservableCollection<UniqueFieldFilterViewModel> uniqueUsernames = new ObservableCollection<UniqueFieldFilterViewModel>();
 			string usernameQuery = "SELECT * FROM UniqueUsers ORDER BY Username COLLATE NOCASE ASC;";
-			foreach (DataRow row in this.Database.ExecuteQueryEnumerable(usernameQuery)) {
+			foreach (System.Data.DataRow row in this.Database.ExecuteQueryEnumerable(usernameQuery)) {
 				string username = row["Username"] as string;
 				string sid = row["SID"] as string;
 				string sidType = row["SidType"] as string;
@@ -397,7 +395,7 @@ namespace BelbeVia.UI.ViewModel {
 			// The left joins keep processes that have no Processes row or no MRI score; for those,
 			// Score is null.
 			string processesQuery = "SELECT master.*, mri.Score " + System.Environment.NewLine + "\t\t\t\t\tFROM UniqueProcesses master " + System.Environment.NewLine + "\t\t\t\t\tLEFT OUTER JOIN Processes proc ON proc.PID = master.PID " + System.Environment.NewLine + "\t\t\t\t\tLEFT OUTER JOIN MRIScores mri on proc.ID = mri.ProcessID ORDER BY master.PID COLLATE NOCASE ASC;";
-			foreach (DataRow processRow in this.Database.ExecuteQueryEnumerable(processesQuery)) {
+			foreach (System.Data.DataRow processRow in this.Database.ExecuteQueryEnumerable(processesQuery)) {
 				long? pid = processRow["PID"] as long?;
 				string path = processRow["Path"] as string;
 				string processName = processRow["ProcessName"] as string;
@@ -1530,9 +1528,9 @@ namespace BelbeVia.UI.ViewModel {
 		public bool NavigateToAlertItem(string alertId)
 		{
 			bool result = false;
-			IEnumerable<DataRow> results = this.GetAlertDataRow(alertId);
+			IEnumerable<System.Data.DataRow> results = this.GetAlertDataRow(alertId);
 			if (Enumerable.LongCount(results) > 0) {
-				DataRow rowValue = Enumerable.First(results);
+				System.Data.DataRow rowValue = Enumerable.First(results);
 				if (rowValue != null) {
 					// cachID is the row's position column in the cache table, and it is read as a
 					// long.
@@ -1557,7 +1555,7 @@ namespace BelbeVia.UI.ViewModel {
 		/// Finds the page row for an alert inside the currently filtered cache table. An ExD alert
 		/// is looked up by its item summary ID. Any other ID is treated as an IOC RawId.
 		/// </summary>
-		private IEnumerable<DataRow> GetAlertDataRow(string alertId)
+		private IEnumerable<System.Data.DataRow> GetAlertDataRow(string alertId)
 		{
 			IFilterSpec filter = this.GetFilters();
 			QueryParameter[] filterParameters;
@@ -1601,9 +1599,9 @@ namespace BelbeVia.UI.ViewModel {
 			} else {
 				query = "SELECT DISTINCT a.RawId as ID FROM " + cacheTableName + " c " + "INNER JOIN TimelineItems master ON master.ID = c.MasterID " + "INNER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID " + "INNER JOIN IOCAlerts h ON h.EventId = summary.RowGUID " + "INNER JOIN Alerts a ON a.ID = h.Id";
 			}
-			IEnumerable<DataRow> rows = this.Database.ExecuteQueryEnumerable(query, null);
+			IEnumerable<System.Data.DataRow> rows = this.Database.ExecuteQueryEnumerable(query, null);
 			HashSet<string> ids = new HashSet<string>();
-			foreach (DataRow row in rows) {
+			foreach (System.Data.DataRow row in rows) {
 				if (!(DBNull.Value.Equals(row["ID"])) && (row["ID"] != null)) {
 					ids.Add(row["ID"].ToString());
 				}

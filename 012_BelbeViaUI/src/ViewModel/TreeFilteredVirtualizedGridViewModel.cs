@@ -7,13 +7,11 @@ using System.Windows;
 using System.Windows.Threading;
 using Xceed.Wpf.DataGrid;
 using System.Reflection;
-using Xceed.Wpf.DataGrid.VirtualizingCollectionView;
 using log4net;
 using BelbeVia.Data;
 using BelbeVia.Core;
 using BelbeVia.UI.ViewModel.Properties;
 using Xceed.Wpf.DataGrid.Settings;
-using Xceed.Wpf.DataGrid.Filtering;
 
 namespace BelbeVia.UI.ViewModel
 {
@@ -193,7 +191,7 @@ namespace BelbeVia.UI.ViewModel
 
                 // First we load all of the nodes but don't establish the tree structure
                 string sqlQry = String.Format("SELECT * FROM {0} WHERE ( {1} == @hasChildren );", TreeTableName, HasChildrenField);
-                foreach (DataRow row in Database.ExecuteQueryEnumerable(sqlQry, new QueryParameter("@hasChildren", true)))
+                foreach (System.Data.DataRow row in Database.ExecuteQueryEnumerable(sqlQry, new QueryParameter("@hasChildren", true)))
                 {
                     Int64 nodeID = (Int64)row["ID"];
                     // A null parent marks a top-level folder. The "as" casts turn DBNull into

@@ -20,7 +20,7 @@ namespace BelbeVia.UI.ViewModel
         public TrustStatusColumnProfile(string column, string displayname, bool compact)
             : base(column, displayname)
         {
-            this.LogicalType = Data.LogicalType.TrustStatus;
+            this.LogicalType = LogicalType.TrustStatus;
             this.DataType = typeof(string);
             this.IsCompact = compact;
 

@@ -1,11 +1,7 @@
 using System;
 using System.ComponentModel;
-using BelbeVia.Data.Indicators;
-using BelbeVia.Data.Processes;
-using Xceed.Wpf.DataGrid.Converters;
 using BelbeVia.UI.ViewModel;
 using System.Windows;
-using BelbeVia.UI.ViewModel.Indicators;
 
 namespace BelbeVia.UI.ViewModel
 {

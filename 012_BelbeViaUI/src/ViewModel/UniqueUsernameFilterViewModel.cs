@@ -1,5 +1,4 @@
 using System.ComponentModel;
-using BelbeVia.Data.Tasks;
 
 namespace BelbeVia.UI.ViewModel
 {

@@ -1,4 +1,3 @@
-using BelbeVia.UI.IO;
 
 namespace BelbeVia.UI.ViewModel
 {

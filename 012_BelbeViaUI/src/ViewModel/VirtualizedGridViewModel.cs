@@ -5,7 +5,6 @@ using System.Data;
 using System.Windows.Data;
 using Xceed.Wpf.DataGrid;
 using BelbeVia.UI.Commands;
-using BelbeVia.UI.Events;
 using BelbeVia.Data;
 using BelbeVia.UI.ViewModel.Properties;
 using System.Linq;

@@ -7,9 +7,9 @@ namespace ElleRia.Utils.Commands {
     /// </summary>
     [CommandLineCommand("fullhistory", Usage = "")]
     public class BuildFullHistoryCommand : CommandLineCommandBase {       
-        [CommandLineFileParameter("historylocation")]
+        [CommandLineFileParameter("historylocation", IsRequired = true)]
         public string HistoryFile { get; set; }
-        [CommandLineParameter("resultlocation")]
+        [CommandLineParameter("resultlocation", IsRequired = true)]
         public string ResultsFile { get; set; }
         [CommandLineParameter("showfeatures", IsRequired = false)]
         public bool ShowFeatures { get; set; }

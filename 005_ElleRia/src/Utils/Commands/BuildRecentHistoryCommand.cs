@@ -9,9 +9,9 @@ namespace ElleRia.Utils.Commands {
     /// </summary>
     [CommandLineCommand("recenthistory", Usage = "")]
     public class BuildRecentHistoryCommand : CommandLineCommandBase {
-        [CommandLineFileParameter("historylocation")]
+        [CommandLineFileParameter("historylocation", IsRequired = true)]
         public string HistoryFile { get; set; }
-        [CommandLineParameter("resultlocation")]
+        [CommandLineParameter("resultlocation", IsRequired = true)]
         public string ResultsFile { get; set; }
         [CommandLineParameter("resolvelinks", IsRequired = false)]
         public bool ResolveLinks { get; set; }

@@ -8,13 +8,13 @@ namespace ElleRia.Utils.Commands
     [CommandLineCommand("buildentity", Usage = "")]
     public class CreateBuildEntityCommand : CommandLineCommandBase
     {
-        [CommandLineFileParameter("historylocation")]
+        [CommandLineFileParameter("historylocation", IsRequired = true)]
         public string HistoryFile { get; set; }
         [CommandLineFileParameter("buildnotes")]
         public string BuildNotesFile { get; set; }
         [CommandLineParameter("resultlocation")]
         public string ResultsFile { get; set; }
-        [CommandLineParameter("buildsfile")]
+        [CommandLineParameter("buildsfile", IsRequired = true)]
         public string TargetProcessBuildsFile { get; set; }
 
         protected override void InnerExecute() {

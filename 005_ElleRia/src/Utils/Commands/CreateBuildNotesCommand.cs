@@ -9,9 +9,9 @@ namespace ElleRia.Utils.Commands {
     /// </summary>
     [CommandLineCommand("buildnotes", Usage = "")]
     public class CreateBuildNotesCommand : CommandLineCommandBase {
-        [CommandLineFileParameter("historylocation")]
+        [CommandLineFileParameter("historylocation", IsRequired = true)]
         public string HistoryFile { get; set; }
-        [CommandLineParameter("resultlocation")]
+        [CommandLineParameter("resultlocation", IsRequired = true)]
         public string ResultsFile { get; set; }
 
         protected override void InnerExecute() {

@@ -25,7 +25,7 @@ namespace ElleRia.Utils.Commands
     /// </summary>
     private Regex InfoVersionRegex = new Regex(@"(?:\[assembly: AssemblyInformationalVersion\(\s*\"")(?<version>\d\.\d\.\d+)\""\s*\)\]");
 
-    [CommandLineFileParameter("filename")]
+    [CommandLineFileParameter("filename", IsRequired = true)]
     public string Filename { get; set; }
 
     [CommandLineParameter("version")]

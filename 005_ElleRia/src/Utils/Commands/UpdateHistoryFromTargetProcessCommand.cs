@@ -8,22 +8,22 @@ namespace ElleRia.Utils.Commands
     [CommandLineCommand("autoupdate", Usage = "")]
     public class UpdateHistoryFromTargetProcessCommand : CommandLineCommandBase
     {
-        [CommandLineFileParameter("filename")]
+        [CommandLineFileParameter("filename", IsRequired = true)]
         public string HistoryFile { get; set; }
 
         [CommandLineParameter("version")]
         public string Version { get; set; }
 
-        [CommandLineParameter("bugsfile")]
+        [CommandLineParameter("bugsfile", IsRequired = true)]
         public string TargetProcessBugsFile { get; set; }
 
-        [CommandLineParameter("storiesfile")]
+        [CommandLineParameter("storiesfile", IsRequired = true)]
         public string TargetProcessStoriesFile { get; set; }
 
-        [CommandLineParameter("tasksfile")]
+        [CommandLineParameter("tasksfile", IsRequired = true)]
         public string TargetProcessTasksFile { get; set; }
 
-        [CommandLineParameter("buildsfile")]
+        [CommandLineParameter("buildsfile", IsRequired = true)]
         public string TargetProcessBuildsFile { get; set; }
 
         [CommandLineParameter("subtag")]

@@ -22,7 +22,7 @@ namespace ElleRia.Utils.Commands
 
 
 
-    [CommandLineFileParameter("filename")]
+    [CommandLineFileParameter("filename", IsRequired = true)]
     public string Filename { get; set; }
 
     [CommandLineParameter("version")]

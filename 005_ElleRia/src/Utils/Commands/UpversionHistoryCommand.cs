@@ -7,7 +7,7 @@ namespace ElleRia.Utils.Commands {
     /// </summary>
     [CommandLineCommand("updatehistory", Usage = "")]
     public class UpversionHistoryCommand : CommandLineCommandBase {
-        [CommandLineFileParameter("filename")]
+        [CommandLineFileParameter("filename", IsRequired = true)]
         public string HistoryFile { get; set; }
         [CommandLineParameter("version")]
         public string Version { get; set; }

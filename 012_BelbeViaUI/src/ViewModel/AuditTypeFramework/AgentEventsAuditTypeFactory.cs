@@ -12,7 +12,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public AgentEventsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.Event;
+      this.AuditType = BelbeVia.AuditType.Event;
       MasterTableName = "AgentEvents";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/AgentEventAuditTypeTemplates.xaml";
     }

@@ -42,7 +42,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 		}
 
 
-		public override IO.IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
+		public override IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
 		{
 			// This constituent filter is replaced further down, and the merge branch returns a
 			// different grid before it is used.
@@ -127,7 +127,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 		/// Duplicate-driver grid: joins Drivers on MasterItemID, so every driver row merged under
 		/// this DeviceTree row's driver is listed.
 		/// </summary>
-		protected IO.IVirtualizedGridViewModel GetDriversMergeVirtualizedGridViewModel(AuditType _at)
+		protected IVirtualizedGridViewModel GetDriversMergeVirtualizedGridViewModel(AuditType _at)
 		{
 			CachedVirtualizedGridViewModel vm = new CachedVirtualizedGridViewModel();
 

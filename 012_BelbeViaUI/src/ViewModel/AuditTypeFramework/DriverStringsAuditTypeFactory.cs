@@ -32,7 +32,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			return profiles;
 		}
 
-		public override IO.IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
+		public override IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
 		{
 			var vm = new CachedVirtualizedGridViewModel();
 			vm.ConstituentsFiltered = false;

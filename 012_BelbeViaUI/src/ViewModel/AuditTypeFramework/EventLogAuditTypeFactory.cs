@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using BelbeVia.Data;
 using System.ComponentModel;
-using BelbeVia.UI.ViewModel.MenuSpecializations;
 using System.Data;
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework
@@ -16,7 +15,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public EventLogAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.EventLog;
+      this.AuditType = BelbeVia.AuditType.EventLog;
       MasterTableName = "EventLogs";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/EventLogAuditTypeTemplates.xaml";
     }
@@ -104,7 +103,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
       VirtualizedGridAuditItemViewModel messageViewModel = new VirtualizedGridAuditItemViewModel()
       {
         Name = "Unformatted Messages",
-        AuditType = Data.AuditType.EventLogMessage
+        AuditType = AuditType.EventLogMessage
       };
 
       messageViewModel.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(messageViewModel.AuditType, AuditTypeContext.DataGrid);

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.QueryParameters;
-using BelbeVia.UI.UserModel;
 
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework

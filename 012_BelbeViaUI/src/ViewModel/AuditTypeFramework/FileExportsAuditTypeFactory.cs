@@ -1,8 +1,5 @@
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.QueryParameters;
-using BelbeVia.Net.Util;
-using BelbeVia.UI.AuditTypeFramework;
 using BelbeVia.UI.Commands;
 
 

@@ -10,7 +10,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public FileImportsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.FileImports;
+      this.AuditType = BelbeVia.AuditType.FileImports;
       MasterTableName = "FileImports";
     }
 

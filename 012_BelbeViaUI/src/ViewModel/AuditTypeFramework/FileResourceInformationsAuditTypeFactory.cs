@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public FileResourceInformationsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.FileResourceInformations;
+      this.AuditType = BelbeVia.AuditType.FileResourceInformations;
       MasterTableName = "FileResourceInformations";
     }
 

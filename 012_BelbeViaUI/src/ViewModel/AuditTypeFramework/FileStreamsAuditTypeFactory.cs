@@ -11,7 +11,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public FileStreamsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.FileStreams;
+      this.AuditType = BelbeVia.AuditType.FileStreams;
       MasterTableName = "FileStreams";
     }
 

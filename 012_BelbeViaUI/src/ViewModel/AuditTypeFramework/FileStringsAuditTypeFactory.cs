@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public FileStringsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.FileStrings;
+      this.AuditType = BelbeVia.AuditType.FileStrings;
       MasterTableName = "FileStrings";
     }
 

@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public FileVersionInformationsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.FileVersionInformations;
+      this.AuditType = BelbeVia.AuditType.FileVersionInformations;
       MasterTableName = "FileVersionInformations";
     }
 

@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using BelbeVia.Data;
-using BelbeVia.Data.AnalysisData;
 using System.Data;
 using System;
 
-using SlimCore.Data;
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 {

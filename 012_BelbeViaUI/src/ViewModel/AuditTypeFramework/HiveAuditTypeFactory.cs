@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public HiveAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.Data.AuditType.Hive;
+      this.AuditType = BelbeVia.AuditType.Hive;
       MasterTableName = "Hives";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/HiveAuditTypeTemplates.xaml";
     }

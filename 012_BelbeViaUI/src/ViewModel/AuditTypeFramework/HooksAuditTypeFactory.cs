@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using BelbeVia.Data;
-using BelbeVia.UI.ViewModel.AdditionalDetails;
 using Xceed.Wpf.DataGrid;
 using BelbeVia.UI.Commands;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Audit;
 using BelbeVia.UI.Commands;
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework

@@ -13,7 +13,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         public PersistenceAuditTypeFactory()
         {
             //Initialize
-            this.AuditType = BelbeVia.Data.AuditType.Persistence;
+            this.AuditType = BelbeVia.AuditType.Persistence;
             // Table that the generic base and page queries read the grid rows from.
             this.MasterTableName = "PersistenceItems";
             // Pack URI of the resource dictionary with this audit type's templates; it must match
@@ -152,7 +152,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 Name = "Registry",
                 UpdateQuery = string.Format("SELECT registry.* FROM RegistryKeys registry INNER JOIN PersistenceRelations persist ON persist.RegistryID = registry.ID WHERE persist.PersistenceID = @RowID;"), 
-                AuditType = Data.AuditType.Registry
+                AuditType = AuditType.Registry
             });
 
             //File
@@ -160,7 +160,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 Name = "File",
                 UpdateQuery = string.Format("SELECT file.* FROM Files file INNER JOIN PersistenceRelations persist ON persist.FileID = file.ID WHERE persist.PersistenceID = @RowID;"),
-                AuditType = Data.AuditType.File
+                AuditType = AuditType.File
             });
 
             //Service
@@ -168,7 +168,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 Name = "Service",
                 UpdateQuery = string.Format("SELECT service.* FROM Services service INNER JOIN PersistenceRelations persist ON persist.ServiceID = service.ID WHERE persist.PersistenceID = @RowID;"), 
-                AuditType = Data.AuditType.Services
+                AuditType = AuditType.Services
             });
             
             // Each tab query joins through PersistenceRelations on @RowID, the selected

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.UI.ViewModel.DataFramework;
-using BelbeVia.UI.ViewModel.TimelinerFramework;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Controls;
 using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.DataGrid.Converters;
 using System.Data;
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework
@@ -209,7 +206,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         /// Timeline text uses Name and falls back to the device path when Name is null, empty or
         /// not a string; a null row yields null.
         /// </summary>
-        public override string GetTimeWrinkleDescription(DataRow row)
+        public override string GetTimeWrinkleDescription(System.Data.DataRow row)
         {
             if (row == null) return null;
 

@@ -4,7 +4,6 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     using System.ComponentModel;
     using BelbeVia.Core;
     using BelbeVia.Data;
-    using BelbeVia.UI.ViewModel.ProcessUIViewModels;
     using Xceed.Wpf.DataGrid;
 
     /// <summary>

@@ -31,7 +31,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 		/// ParentID is the section ID, so a parent filter on ParentID matches processes by one of
 		/// their sections.
 		/// </summary>
-		public override IO.IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
+		public override IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
 		{
 			var vm = new CachedVirtualizedGridViewModel()
 			{

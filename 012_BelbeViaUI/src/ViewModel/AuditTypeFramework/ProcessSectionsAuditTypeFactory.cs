@@ -6,8 +6,6 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     using BelbeVia.Core;
     using BelbeVia.Data;
     using BelbeVia.UI.Commands;
-    using BelbeVia.UI.Interfaces;
-    using BelbeVia.UI.ViewModel.ProcessUIViewModels;
     using Xceed.Wpf.DataGrid;
 
     /// <summary>
@@ -104,15 +102,15 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // This calls the base overload that takes one argument, unlike the Processes factory,
             // which passes true.
             List<IAuditItemViewModel> viewModels = base.GetAdditionalDetailsViewModels(auditContext);
-            VirtualizedGridAuditItemViewModel exports = new VirtualizedGridAuditItemViewModel() { Name = "Exports", AuditType = BelbeVia.Data.AuditType.ProcessSectionExports };
+            VirtualizedGridAuditItemViewModel exports = new VirtualizedGridAuditItemViewModel() { Name = "Exports", AuditType = BelbeVia.AuditType.ProcessSectionExports };
             exports.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(exports.AuditType, AuditTypeContext.Processes);
             viewModels.Add(exports);
 
-            VirtualizedGridAuditItemViewModel imports = new VirtualizedGridAuditItemViewModel() { Name = "Imports", AuditType = BelbeVia.Data.AuditType.ProcessSectionImports };
+            VirtualizedGridAuditItemViewModel imports = new VirtualizedGridAuditItemViewModel() { Name = "Imports", AuditType = BelbeVia.AuditType.ProcessSectionImports };
             imports.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(imports.AuditType, AuditTypeContext.Processes);
             viewModels.Add(imports);
 
-            SectionFoundInAuditItemViewModel foundin = new SectionFoundInAuditItemViewModel() { Name = "Found In", AuditType = BelbeVia.Data.AuditType.ProcessSectionFoundIn };
+            SectionFoundInAuditItemViewModel foundin = new SectionFoundInAuditItemViewModel() { Name = "Found In", AuditType = BelbeVia.AuditType.ProcessSectionFoundIn };
             // SectionFoundInAuditItemViewModel holds the Found In page, which uses its own view
             // model type unlike the other sub-grids.
             foundin.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(foundin.AuditType, AuditTypeContext.Processes);

@@ -36,7 +36,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 		/// LEFT OUTER JOIN keeps strings whose ProcessID has no matching process; their ProcessName
 		/// and PID come back null.
 		/// </summary>
-		public override IO.IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
+		public override IVirtualizedGridViewModel GetVirtualizedGridViewModel(AuditTypeContext auditContext)
 		{
 			var vm = new CachedVirtualizedGridViewModel();
 

@@ -5,8 +5,6 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     using BelbeVia.Core;
     using BelbeVia.Data;
     using BelbeVia.UI.Commands;
-    using BelbeVia.UI.Interfaces;
-    using BelbeVia.UI.ViewModel.ProcessUIViewModels;
     using Xceed.Wpf.DataGrid;
 
     /// <summary>

@@ -8,8 +8,6 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     using BelbeVia.Core;
     using BelbeVia.Data;
     using BelbeVia.UI.Commands;
-    using BelbeVia.UI.Interfaces;
-    using BelbeVia.UI.ViewModel.ProcessUIViewModels;
     using Xceed.Wpf.DataGrid;
 
     /// <summary>
@@ -93,7 +91,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         /// </summary>
         /// <param name="row"></param>
         /// <returns></returns>
-        public override string GetTimeWrinkleDescription(DataRow row)
+        public override string GetTimeWrinkleDescription(System.Data.DataRow row)
         {
             // A null row yields a null description rather than an exception, so callers must allow
             // for a missing label.
@@ -161,25 +159,25 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // The base list is always extended here, so it must not be null.
             List<IAuditItemViewModel> viewModels = base.GetAdditionalDetailsViewModels(auditContext, true);
 
-            MRIReportAuditItemViewModel mrivm = new MRIReportAuditItemViewModel() { Name = "MRI Report", AuditType = BelbeVia.Data.AuditType.Processes, Context = AuditTypeContext.Processes };
+            MRIReportAuditItemViewModel mrivm = new MRIReportAuditItemViewModel() { Name = "MRI Report", AuditType = BelbeVia.AuditType.Processes, Context = AuditTypeContext.Processes };
             viewModels.Add(mrivm);
 
-            VirtualizedGridAuditItemViewModel sections = new VirtualizedGridAuditItemViewModel() { Name = "Sections", AuditType = BelbeVia.Data.AuditType.ProcessSections };
+            VirtualizedGridAuditItemViewModel sections = new VirtualizedGridAuditItemViewModel() { Name = "Sections", AuditType = BelbeVia.AuditType.ProcessSections };
             // The sub-grids are built with the Processes context, which their factories use to
             // hide their own ProcessName and PID columns because the parent process is already
             // known.
             sections.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(sections.AuditType, AuditTypeContext.Processes);
             viewModels.Add(sections);
 
-            VirtualizedGridAuditItemViewModel handles = new VirtualizedGridAuditItemViewModel() { Name = "Handles", AuditType = BelbeVia.Data.AuditType.ProcessHandles };
+            VirtualizedGridAuditItemViewModel handles = new VirtualizedGridAuditItemViewModel() { Name = "Handles", AuditType = BelbeVia.AuditType.ProcessHandles };
             handles.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(handles.AuditType, AuditTypeContext.Processes);
             viewModels.Add(handles);
 
-            VirtualizedGridAuditItemViewModel ports = new VirtualizedGridAuditItemViewModel() { Name = "Ports", AuditType = BelbeVia.Data.AuditType.ProcessPorts };
+            VirtualizedGridAuditItemViewModel ports = new VirtualizedGridAuditItemViewModel() { Name = "Ports", AuditType = BelbeVia.AuditType.ProcessPorts };
             ports.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(ports.AuditType, AuditTypeContext.Processes);
             viewModels.Add(ports);
 
-            VirtualizedGridAuditItemViewModel strings = new VirtualizedGridAuditItemViewModel() { Name = "Strings", AuditType = BelbeVia.Data.AuditType.ProcessStrings, };
+            VirtualizedGridAuditItemViewModel strings = new VirtualizedGridAuditItemViewModel() { Name = "Strings", AuditType = BelbeVia.AuditType.ProcessStrings, };
             strings.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(strings.AuditType, AuditTypeContext.Processes);
             viewModels.Add(strings);
 
@@ -192,7 +190,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             INNER JOIN Processes parent ON processsummary.ID = parent.ItemSummaryID 
             LEFT OUTER JOIN PEInfos peinfo on file.ID = peinfo.FileID
             WHERE parent.ID = @RowID";
-            viewModels.Add(new AuditItemViewModel() { Name = "File", UpdateQuery = fileQuery, AuditType = BelbeVia.Data.AuditType.Files });
+            viewModels.Add(new AuditItemViewModel() { Name = "File", UpdateQuery = fileQuery, AuditType = BelbeVia.AuditType.Files });
 
             // Each step of this chain is null-checked because no session or audit information may
             // be loaded yet; the audit event pages are added only when all of them exist.
@@ -200,40 +198,40 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 // The audit event pages are added only for network collections, so other
                 // collection types never show them.
-                if (UserViewModel.ApplicationManager.CurrentSession.AuditInformation.CollectionType == BelbeVia.Data.CollectionType.Network)
+                if (UserViewModel.ApplicationManager.CurrentSession.AuditInformation.CollectionType == BelbeVia.CollectionType.Network)
                 {
-                    VirtualizedGridAuditItemViewModel netLoad = new VirtualizedGridAuditItemViewModel() { Name = "Image Load Events", AuditType = BelbeVia.Data.AuditType.ImageLoadAuditEvents };
+                    VirtualizedGridAuditItemViewModel netLoad = new VirtualizedGridAuditItemViewModel() { Name = "Image Load Events", AuditType = BelbeVia.AuditType.ImageLoadAuditEvents };
                     // These event grids use the Processes_AuditEvents context, not Processes, so
                     // their factories can use a different filter or query for events tied to a
                     // process.
                     netLoad.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netLoad.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netLoad);
 
-                    VirtualizedGridAuditItemViewModel netDNS = new VirtualizedGridAuditItemViewModel() { Name = "DNS Lookup Events", AuditType = BelbeVia.Data.AuditType.DNSLookupAuditEvents };
+                    VirtualizedGridAuditItemViewModel netDNS = new VirtualizedGridAuditItemViewModel() { Name = "DNS Lookup Events", AuditType = BelbeVia.AuditType.DNSLookupAuditEvents };
                     netDNS.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netDNS.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netDNS);
 
-                    VirtualizedGridAuditItemViewModel netEvents = new VirtualizedGridAuditItemViewModel() { Name = "Network Events", AuditType = BelbeVia.Data.AuditType.NetEventAuditEvents };
+                    VirtualizedGridAuditItemViewModel netEvents = new VirtualizedGridAuditItemViewModel() { Name = "Network Events", AuditType = BelbeVia.AuditType.NetEventAuditEvents };
                     netEvents.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netEvents.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netEvents);
 
-                    VirtualizedGridAuditItemViewModel writes = new VirtualizedGridAuditItemViewModel() { Name = "File Write Events", AuditType = BelbeVia.Data.AuditType.FileWriteAuditEvents };
+                    VirtualizedGridAuditItemViewModel writes = new VirtualizedGridAuditItemViewModel() { Name = "File Write Events", AuditType = BelbeVia.AuditType.FileWriteAuditEvents };
                     writes.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(writes.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(writes);
 
-                    VirtualizedGridAuditItemViewModel registry = new VirtualizedGridAuditItemViewModel() { Name = "Registry Key Events", AuditType = BelbeVia.Data.AuditType.RegistryKeyAuditEvents };
+                    VirtualizedGridAuditItemViewModel registry = new VirtualizedGridAuditItemViewModel() { Name = "Registry Key Events", AuditType = BelbeVia.AuditType.RegistryKeyAuditEvents };
                     registry.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(registry.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(registry);
 
-                    VirtualizedGridAuditItemViewModel processes = new VirtualizedGridAuditItemViewModel() { Name = "Process Events", AuditType = BelbeVia.Data.AuditType.ProcessEventsWithProcess };
+                    VirtualizedGridAuditItemViewModel processes = new VirtualizedGridAuditItemViewModel() { Name = "Process Events", AuditType = BelbeVia.AuditType.ProcessEventsWithProcess };
                     processes.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(processes.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(processes);
 
-                    VirtualizedGridAuditItemViewModel exploit = new VirtualizedGridAuditItemViewModel() { Name = "Exploit Events", AuditType = BelbeVia.Data.AuditType.ProcessExploitAuditEvents };
+                    VirtualizedGridAuditItemViewModel exploit = new VirtualizedGridAuditItemViewModel() { Name = "Exploit Events", AuditType = BelbeVia.AuditType.ProcessExploitAuditEvents };
                     exploit.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(exploit.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(exploit);
 
-                    VirtualizedGridAuditItemViewModel networkMonitor = new VirtualizedGridAuditItemViewModel() { Name = "URL Monitor Events", AuditType = BelbeVia.Data.AuditType.NetworkMonitorAuditEvents };
+                    VirtualizedGridAuditItemViewModel networkMonitor = new VirtualizedGridAuditItemViewModel() { Name = "URL Monitor Events", AuditType = BelbeVia.AuditType.NetworkMonitorAuditEvents };
                     networkMonitor.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(networkMonitor.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(networkMonitor);
                 }

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 
 using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.DataGrid.Views;
 
 using BelbeVia.Data;
 using BelbeVia.UI.Commands;

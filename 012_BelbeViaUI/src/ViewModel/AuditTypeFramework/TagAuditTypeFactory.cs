@@ -1,12 +1,9 @@
 using System;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.UI.ViewModel.DataFramework;
-using BelbeVia.UI.ViewModel.TimelinerFramework;
 using System.Windows;
 using System.Windows.Controls;
 using Xceed.Wpf.DataGrid;
-using Xceed.Wpf.DataGrid.Converters;
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 {

@@ -11,7 +11,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         public TimelineAuditTypeFactory()
         {
             //Initialize
-            this.AuditType = BelbeVia.Data.AuditType.Timeline;
+            this.AuditType = BelbeVia.AuditType.Timeline;
             // Table the timeline grid's generic queries read from.
             this.MasterTableName = "TimelineItems";
             this.DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/TimelineAuditTypeTemplates.xaml";
@@ -27,16 +27,16 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         /// </summary>
         /// <param name="auditContext"></param>
         /// <returns></returns>
-        public override Visualization.Grid.ColumnProfiles GetColumnProfiles(AuditTypeContext auditContext)
+        public override ColumnProfiles GetColumnProfiles(AuditTypeContext auditContext)
         {
             //Build default column profiles
-            Visualization.Grid.ColumnProfiles profiles = new Visualization.Grid.ColumnProfiles(AuditType, auditContext);
+            ColumnProfiles profiles = new ColumnProfiles(AuditType, auditContext);
             // Columns in display order; Summary is very wide because it holds text that differs by
             // event type.
             profiles.AddColumn(new AlertColumnProfile("AlertType", "Alert"));
-            profiles.AddColumn(new Visualization.Grid.TagColumnProfile("Tag"));
-            profiles.AddColumn(new Visualization.Grid.DateTimeColumnProfile("EventTimestamp", "Timestamp"));
-            profiles.AddColumn(new Visualization.Grid.ColumnProfile("EventType", "Field"));
+            profiles.AddColumn(new TagColumnProfile("Tag"));
+            profiles.AddColumn(new DateTimeColumnProfile("EventTimestamp", "Timestamp"));
+            profiles.AddColumn(new ColumnProfile("EventType", "Field"));
             profiles.AddColumn(new HeterogeneousColumnProfile("Summary", "Summary") { Width = 1500 });
             // Default sort is oldest event first.
             profiles.SortField = "EventTimestamp";

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Collections.Generic;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Audit;
 
 
 namespace BelbeVia.UI.ViewModel.AuditTypeFramework

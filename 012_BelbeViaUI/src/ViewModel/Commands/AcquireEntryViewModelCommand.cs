@@ -1,4 +1,3 @@
-using Apollo.AE;
 using log4net;
 using BelbeVia.Core;
 using BelbeVia.Data;

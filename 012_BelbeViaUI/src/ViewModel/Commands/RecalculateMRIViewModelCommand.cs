@@ -2,7 +2,6 @@ using System;
 
 using ElleRia.Utils;
 
-using SlimCore;
 
 namespace BelbeVia.UI.ViewModel.Commands
 {
