@@ -11,6 +11,22 @@ namespace BelbeVia.Data.SQLite
     /// </summary>
     public partial class SQLiteDatabase : IDatabaseInterface, INotifyPropertyChanging, INotifyPropertyChanged, IDisposable
     {
+        /// <summary>
+        /// Registers the SQL functions of MyCustomFunctions.cs (REGEXP, TOBYTES, TOHEX, ...). System.Data.SQLite's own
+        /// attribute scan sees only the assemblies loaded before the process's first connection, so they are registered
+        /// here, before any connection of this class is made.
+        /// </summary>
+        static SQLiteDatabase()
+        {
+            foreach (var type in typeof(SQLiteDatabase).Assembly.GetTypes())
+            {
+                if (type.IsDefined(typeof(SQLiteFunctionAttribute), false))
+                {
+                    SQLiteFunction.RegisterFunction(type);
+                }
+            }
+        }
+
         #region INSERT commands and strategies (loader)
 
         #region TimelineItems insertion

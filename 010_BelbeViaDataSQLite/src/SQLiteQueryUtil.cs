@@ -29,7 +29,7 @@ namespace BelbeVia.Data.SQLite
         private static FilterOpInfoList InitializeSupportedFilterOperators()
         {
             FilterOpInfoList filterOps = new FilterOpInfoList();
-            filterOps.Add(new FilterOpInfo("equals", FilterOperator.Equals));
+            filterOps.Add(new FilterOpInfo("equals", FilterOperator.Equal));
             filterOps.Add(new FilterOpInfo("does not equal", FilterOperator.DoesNotEqual));
             filterOps.Add(new FilterOpInfo("less than", FilterOperator.LessThan));
             filterOps.Add(new FilterOpInfo("greater than", FilterOperator.GreaterThan));
@@ -603,7 +603,7 @@ namespace BelbeVia.Data.SQLite
             {
                 //if the filter value is null set to is null, if set to not equal, set it to is null
 
-                if (simpleFilter.FilterValue == null && simpleFilter.FilterOperator == FilterOperator.Equals)
+                if (simpleFilter.FilterValue == null && simpleFilter.FilterOperator == FilterOperator.Equal)
                 {
                     simpleFilter.FilterOperator = FilterOperator.IsNull;
                 }

@@ -59,7 +59,16 @@ namespace ElleRia.Utils
 		{
 			SYSTEM_INFO systemInfo = new SYSTEM_INFO();
 			
-        	GetNativeSystemInfo(ref systemInfo);
+			try
+			{
+				GetNativeSystemInfo(ref systemInfo);
+			}
+			catch (TypeLoadException)
+			{
+				// Mono off Windows has no kernel32 (DllNotFound/EntryPointNotFound, both TypeLoadException):
+				// the OS bitness stands in for the architecture.
+				return Environment.Is64BitOperatingSystem ? Platform.X64 : Platform.X86;
+			}
 
 			Platform platform;
 			switch (systemInfo.wProcessorArchitecture)

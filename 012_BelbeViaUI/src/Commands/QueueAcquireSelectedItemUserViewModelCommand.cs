@@ -6,7 +6,6 @@ using System.Windows;
 using Xceed.Wpf.DataGrid;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 using BelbeVia.UI.ViewModel;
 using System.Data.SqlClient;
 using System.IO;

@@ -4,7 +4,6 @@ using System.Windows.Threading;
 
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 
 using log4net;
 using System.Windows;

@@ -10,7 +10,6 @@ using log4net;
 using ElleRia.Utils;
 
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 using BelbeVia.UI.ViewModel.Properties;
 using BelbeVia.Core;
 

@@ -6,7 +6,6 @@ using System.Data;
 using BelbeVia.Data;
 using System.Collections.ObjectModel;
 using System.Globalization;
-using BelbeVia.Data.FentaLio;
 
 namespace BelbeVia.UI.ViewModel
 {

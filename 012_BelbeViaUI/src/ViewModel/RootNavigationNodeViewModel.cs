@@ -1,7 +1,6 @@
 using log4net;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 using System;
 using System.Collections.Generic;
 using System.Linq;

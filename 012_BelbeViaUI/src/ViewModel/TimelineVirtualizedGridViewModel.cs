@@ -16,7 +16,6 @@ using System.Collections.Specialized;
 using BelbeVia.UI.Commands;
 using BelbeVia.Core;
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 namespace BelbeVia.UI.ViewModel {
 	public class TimelineVirtualizedGridViewModel : CachedVirtualizedGridViewModel {
 		// The tab indexes for the virtualized view

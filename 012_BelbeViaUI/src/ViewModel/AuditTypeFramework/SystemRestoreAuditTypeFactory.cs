@@ -4,7 +4,6 @@ using System.Diagnostics;
 using System.Windows;
 
 using BelbeVia.Data;
-using BelbeVia.Data.FentaLio;
 
 using BelbeVia.UI.ViewModel;
 

@@ -1,0 +1,184 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.IO.Pipes;
+using System.Threading;
+using ElleRia.Utils;
+using ElleRia.Utils.Uac;
+using Xunit;
+
+namespace Security.Tests.ElleRia
+{
+    /// <summary>U1-U9: ElleRia's commands run as `ElleRia.Utils.Uac.exe command -switch:value`.</summary>
+    public class UacCommandTests
+    {
+        private const string History =
+            "<ReleaseHistory ProductName='Tool' ProductTitle='The Tool'>" +
+            "<Release Version='1.0.1'><NewFeatures><NewFeature ID='11'><Description>Exports grids</Description><Note>CSV only</Note></NewFeature></NewFeatures>" +
+            "<FixedIssues><FixedIssue ID='12'><Description>Crash on open</Description></FixedIssue></FixedIssues>" +
+            "<KnownIssues><KnownIssue ID='13'><Description>Slow start</Description></KnownIssue></KnownIssues>" +
+            "<Links><Link LinkType='Uses' Name='Comp' Location='comp.xml' Version='2.0.2' /></Links></Release>" +
+            "<Release Version='1.0.0'><KnownIssues /><Links><Link LinkType='Uses' Name='Comp' Location='comp.xml' Version='2.0.0' /></Links></Release>" +
+            "</ReleaseHistory>";
+
+        private readonly string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+
+        public UacCommandTests()
+        {
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(InDir("history.xml"), History);
+        }
+
+        private string InDir(string name)
+        {
+            return Path.Combine(dir, name);
+        }
+
+        private static int Run(params string[] args)
+        {
+            return Program.Main(args);
+        }
+
+        [Fact]
+        public void U2_FullHistory_WritesEveryReleaseAsWikiText()
+        {
+            Assert.Equal(0, Run("fullhistory", "-historylocation:" + InDir("history.xml"), "-resultlocation:" + InDir("out.txt")));
+            string text = File.ReadAllText(InDir("out.txt"));
+            Assert.Contains("===Tool-1.0.1===", text);
+            Assert.Contains("* Crash on open", text);
+            Assert.Contains("===Tool-1.0.0===", text);
+        }
+
+        [Fact]
+        public void U3_RecentHistory_AddsTheLinkedComponentReleasesSinceThePreviousRelease()
+        {
+            File.WriteAllText(InDir("comp.xml"), "<ReleaseHistory ProductName='Comp' ProductTitle='The Component'>" +
+                "<Release Version='2.0.2' /><Release Version='2.0.1'><FixedIssues><FixedIssue ID='21'><Description>Comp fix</Description></FixedIssue></FixedIssues></Release>" +
+                "<Release Version='2.0.0'><FixedIssues><FixedIssue ID='20'><Description>Old fix</Description></FixedIssue></FixedIssues></Release></ReleaseHistory>");
+            Assert.Equal(0, Run("recenthistory", "-historylocation:" + InDir("history.xml"), "-resultlocation:" + InDir("out.txt"), "-resolvelinks"));
+            string text = File.ReadAllText(InDir("out.txt"));
+            Assert.Contains("* #12 Crash on open", text);
+            Assert.Contains("* #21 Comp fix", text);
+            Assert.DoesNotContain("Old fix", text);
+            Assert.DoesNotContain("Tool-1.0.0", text);
+            Assert.Contains("[[Category:Comp]]", text);
+        }
+
+        [Fact]
+        public void U4_BuildNotes_AppliesTheShippedXsltToTheNewestRelease()
+        {
+            Assert.Equal(0, Run("buildnotes", "-historylocation:" + InDir("history.xml"), "-resultlocation:" + InDir("notes.txt")));
+            string text = File.ReadAllText(InDir("notes.txt"));
+            Assert.Contains("Tool-1.0.1", text);
+            Assert.Contains("Fixed\n* Crash on open", text);
+            Assert.Contains("  - CSV only", text);
+        }
+
+        [Fact]
+        public void U5_BuildEntity_FindsTheBuildOfTheNewestRelease()
+        {
+            File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.1' Id='800' /></Builds>");
+            File.WriteAllText(InDir("other.xml"), "<Builds><Build Name='Tool-1.0.0' Id='700' /></Builds>");
+            Assert.Equal(0, Run("buildentity", "-historylocation:" + InDir("history.xml"), "-buildsfile:" + InDir("builds.xml")));
+            Assert.Equal(1, Run("buildentity", "-historylocation:" + InDir("history.xml"), "-buildsfile:" + InDir("other.xml")));
+        }
+
+        [Fact]
+        public void U6_AutoUpdate_FillsTheReleaseFromTaggedExports()
+        {
+            File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.2' Id='900' /></Builds>");
+            File.WriteAllText(InDir("bugs.xml"), "<Bugs>" +
+                "<Bug Name='Grid loses sort' Id='31'><Tags>BuildNotes</Tags><EntityState Name='Fixed' />" +
+                "<CustomFields><Field><Name>Fixed in Build</Name><Value Name='Tool-1.0.2' /></Field></CustomFields>" +
+                "<Comments><Comment><Description>&amp;#91;BuildNotes&amp;#93;&lt;div&gt;Sort kept&lt;/div&gt;</Description></Comment></Comments></Bug>" +
+                "<Bug Name='Font too small' Id='32'><Tags>BuildNotes</Tags><EntityState Name='Open' /><Build Name='Tool-1.0.2' /></Bug>" +
+                "<Bug Name='Untagged' Id='33'><Tags>x</Tags><EntityState Name='Open' /><Build Name='Tool-1.0.2' /></Bug></Bugs>");
+            File.WriteAllText(InDir("stories.xml"), "<UserStories><UserStory Name='Timeline' Id='41'><Tags>BuildNotes</Tags>" +
+                "<CustomFields><Field><Name>Completed in Build</Name><Value Name='Tool-1.0.2' /></Field></CustomFields></UserStory></UserStories>");
+            File.WriteAllText(InDir("tasks.xml"), "<Tasks />");
+
+            Assert.Equal(0, Run("autoupdate", "-filename:" + InDir("history.xml"), "-version:1.0.2", "-bugsfile:" + InDir("bugs.xml"),
+                "-storiesfile:" + InDir("stories.xml"), "-tasksfile:" + InDir("tasks.xml"), "-buildsfile:" + InDir("builds.xml")));
+
+            HistoryFileEntry release = XmlUtils.Deserialize<HistoryFile>(InDir("history.xml"), HistoryUtils.GetExtraTypes()).History[0];
+            Assert.Equal("1.0.2", release.Version);
+            Assert.Equal("900", release.ID);
+            Assert.Equal("Sort kept", Assert.Single(release.FixedIssues).Notes[0]);
+            Assert.Equal("32", Assert.Single(release.KnownIssues).ID);
+            Assert.Equal("UserStory", Assert.Single(release.NewFeatures).EntryType);
+        }
+
+        [Fact]
+        public void U7_UpdateHistory_AddsTheNextReleaseWithTheKnownIssues()
+        {
+            Assert.Equal(0, Run("updatehistory", "-filename:" + InDir("history.xml")));
+            HistoryFileEntry release = XmlUtils.Deserialize<HistoryFile>(InDir("history.xml"), HistoryUtils.GetExtraTypes()).History[0];
+            Assert.Equal("1.0.2", release.Version);
+            Assert.Equal("13", Assert.Single(release.KnownIssues).ID);
+        }
+
+        [Fact]
+        public void U8_UpdateAssembly_StepsTheBuildOfBothVersions()
+        {
+            File.WriteAllText(InDir("AssemblyInfo.cs"), "[assembly: AssemblyVersion(\"1.2.3.4\")]\n[assembly: AssemblyFileVersion(\"1.2.3.4\")]\n");
+            Assert.Equal(0, Run("updateassembly", "-filename:" + InDir("AssemblyInfo.cs")));
+            string text = File.ReadAllText(InDir("AssemblyInfo.cs"));
+            Assert.Contains("AssemblyVersion( \"1.2.4.0\" )", text);
+            Assert.Contains("AssemblyFileVersion( \"1.2.4.0\" )", text);
+        }
+
+        [Fact]
+        public void U9_UpdateSetup_GivesNewCodesAndTheNextVersion()
+        {
+            const string setup = "\"ProductCode\" = \"8:{11111111-2222-3333-4444-555555555555}\"\n" +
+                "\"PackageCode\" = \"8:{66666666-7777-8888-9999-000000000000}\"\n\"ProductVersion\" = \"8:1.2.3\"\n";
+            File.WriteAllText(InDir("Setup.vdproj"), setup);
+            Assert.Equal(0, Run("updatesetup", "-filename:" + InDir("Setup.vdproj")));
+            string text = File.ReadAllText(InDir("Setup.vdproj"));
+            Assert.Contains("\"ProductVersion\" = \"8:1.2.4\"", text);
+            Assert.DoesNotContain("11111111", text);
+            Assert.DoesNotContain("66666666", text);
+        }
+
+        [Fact]
+        public void WrongOrMissingSwitch_ShowsTheCommandUsageAndExitsWithOne()
+        {
+            TextWriter saved = CommandLineApplication.Application.Out;
+            StringWriter output = new StringWriter();
+            CommandLineApplication.Application.Out = output;
+            try
+            {
+                Assert.Equal(1, Run("updatesetup", "-file:" + InDir("Setup.vdproj")));
+                Assert.Equal(1, Run("updateassembly", "-nobanner"));
+            }
+            finally
+            {
+                CommandLineApplication.Application.Out = saved;
+            }
+            Assert.Contains("updatesetup", output.ToString());
+            Assert.Contains("-filename:<String>", output.ToString());
+            Assert.Contains("Usage:" + Environment.NewLine + "updateassembly", output.ToString());
+        }
+
+        [Fact]
+        public void U1_ProxyExecutable_RelaysThePidAndTheProgramOutputThroughThePipe()
+        {
+            string script = InDir("hello.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            string name = "elleria-" + Guid.NewGuid().ToString("N");
+            using (NamedPipeServerStream server = new NamedPipeServerStream(name, PipeDirection.In))
+            {
+                int rc = -1;
+                Thread run = new Thread(() => rc = Run("proxyexecutable", "-filename:" + script, "-arguments:world", "-streamname:" + name));
+                run.Start();
+                server.WaitForConnection();
+                StreamReader reader = new StreamReader(server);
+                Assert.StartsWith("[ProxyExecutableCommand] PID=", reader.ReadLine());
+                Assert.Equal("hello world", reader.ReadLine());
+                Assert.True(run.Join(TimeSpan.FromSeconds(30)));
+                Assert.Equal(0, rc);
+            }
+        }
+    }
+}
