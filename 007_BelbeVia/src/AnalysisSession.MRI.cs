@@ -2,7 +2,6 @@ using System;
 
 using BelbeVia.Data;
 
-using ProgressInfo = BelbeVia.Data.ProgressInfo;
 
 namespace BelbeVia
 {

@@ -1,7 +1,6 @@
 using System.IO;
 using System.Linq;
 using ElleRia.Utils;
-using Xceed.Zip;
 using System;
 using BelbeVia.Data;
 

@@ -9,7 +9,11 @@ namespace BelbeVia
     {
         Message,
         Error,
-        DetailedError
+        DetailedError,
+
+        // The names the interface's callers use.
+        Exception = Error,
+        Details = DetailedError
     }
 
     public delegate void DisplayDialogRequestEventHandler(Object sender, DisplayDialogRequestEventArgs e);

@@ -1,3 +1,5 @@
+using BelbeVia.UI.ViewModel;
+
 namespace BelbeVia
 {
     public class OpenOptionsRequestEventArgs : RequestorEventArgs

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using BelbeVia.Data.ComponentData;
 
 namespace BelbeVia
 {

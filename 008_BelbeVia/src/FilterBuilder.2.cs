@@ -2,16 +2,9 @@ using System.ComponentModel;
 using System.Text.RegularExpressions;
 
 using ElleRia.Utils;
-using ElleRia.EventArgsC;
 
 namespace BelbeVia
 {
-    public interface IFilterBuilder
-    {
-        IFilterSpec Filter { get; set; }
-        event FilterChangeEventHandler FilterChanged;
-    }
-
     public interface IFilterSpec {
         string FilterName { get; set; }
     }

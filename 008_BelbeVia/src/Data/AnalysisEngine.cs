@@ -1,8 +1,4 @@
 using log4net;
-using ElleRia.CustomExceptions;
-using ElleRia.Data;
-using ElleRia.EventArgsC;
-using ElleRia.Tools;
 using ElleRia.Utils;
 
 

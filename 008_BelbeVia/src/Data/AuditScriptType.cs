@@ -3,7 +3,6 @@ using System.Xml.Schema;
 
 using log4net;
 using ElleRia.Utils;
-using ElleRia.CustomExceptions;
 
 namespace BelbeVia.Data
 {

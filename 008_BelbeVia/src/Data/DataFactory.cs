@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using log4net;
-using ElleRia.Data;
 using ElleRia.Utils;
 
 

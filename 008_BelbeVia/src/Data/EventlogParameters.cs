@@ -1,6 +1,4 @@
 using System;
-using BelbeVia.Data.Validation;
-using BelbeVia.Data.Validation.Rules;
 using log4net;
 
 namespace BelbeVia.Data

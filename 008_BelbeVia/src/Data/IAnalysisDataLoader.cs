@@ -2,10 +2,7 @@ using System;
 using System.ComponentModel;
 
 using log4net;
-using ElleRia.Data;
 using ElleRia.Utils;
-using ElleRia.Tools;
-using ElleRia.EventArgsC;
 
 
 namespace BelbeVia.Data

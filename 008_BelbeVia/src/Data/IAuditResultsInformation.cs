@@ -4,8 +4,6 @@ using System.Xml.XPath;
 
 using log4net;
 using ElleRia.Utils;
-using ElleRia.CustomExceptions;
-using ElleRia.Tools;
 
 
 namespace BelbeVia.Data

@@ -1,7 +1,6 @@
 using System.ComponentModel;
 using System.Xml;
 using System.Xml.XPath;
-using Quarizo.Ioc;
 
 namespace BelbeVia.Data {
     /// <summary>

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
-using BelbeVia.Data.Validation;
 using System.ComponentModel;
-using BelbeVia.Data.Validation.Rules;
 using System.Reflection;
 using log4net;
 

@@ -4,8 +4,6 @@ using System.Windows;
 using System.ComponentModel;
 using System.Xml.Serialization;
 using System.Reflection;
-using Quarizo.IndicatorManager;
-using Quarizo.IndicatorManager.Xml;
 using log4net;
 using ElleRia.Utils;
 

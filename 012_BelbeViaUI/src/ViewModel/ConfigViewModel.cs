@@ -12,48 +12,6 @@ using System.IO;
 
 namespace BelbeVia.UI.ViewModel
 {
-    /// <summary>
-    /// The Description text is the label shown for each page. FileLocations has no label, and
-    /// SetPage treats it like FileLocationsPage.
-    /// </summary>
-    public enum OptionsPage
-    {
-        [Description("File Locations")]
-        FileLocationsPage,
-
-        [Description("Acquisition")]
-        ScriptPage,
-
-        [Description("Whitelist")]
-        WhitelistPage,
-
-        [Description("Timeline")]
-        TimelinePage,
-
-        [Description("Tags")]
-        TagPage,
-
-        [Description("General")]
-        GeneralPage,
-
-        [Description("Expected Arguments")]
-        ExpectedArgsPage,
-
-        [Description("Expected Users")]
-        ExpectedUsersPage,
-
-        [Description("Expected Paths")]
-        ExpectedPathsPage,
-
-        [Description("Suspicious Imports")]
-        SuspiciousImportsPage,
-
-        [Description("Suspicious Handles")]
-        SuspiciousHandlesPage,
-
-        FileLocations,
-    }
-
     public class RedlineConfigViewModel : UserViewModel
     {
         #region Fields
@@ -111,6 +69,27 @@ namespace BelbeVia.UI.ViewModel
                 //set title and description
                 ProgressData.Title = "Apply Changes";
                 ProgressData.Description = "Applying changes to current configuration";
+            }
+
+            /// <summary>
+            /// Applies (saves) or abandons (reverts) the changes made in the options.
+            /// </summary>
+            protected override void ExecuteCommand(object parameter)
+            {
+                var viewModel = ViewModel as RedlineConfigViewModel;
+                if (viewModel == null)
+                {
+                    return;
+                }
+
+                if (ApplyChanges)
+                {
+                    viewModel.SaveConfiguration();
+                }
+                else
+                {
+                    viewModel.RevertConfiguration();
+                }
             }
 
             /// <summary>

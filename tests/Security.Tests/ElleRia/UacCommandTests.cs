@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.IO.Pipes;
@@ -9,7 +10,14 @@ using Xunit;
 
 namespace Security.Tests.ElleRia
 {
+    /// <summary>proxyexecutable changes the working directory while it runs, so these tests run apart from the others.</summary>
+    [CollectionDefinition("ElleRia commands", DisableParallelization = true)]
+    public class ElleRiaCommandsCollection
+    {
+    }
+
     /// <summary>U1-U9: ElleRia's commands run as `ElleRia.Utils.Uac.exe command -switch:value`.</summary>
+    [Collection("ElleRia commands")]
     public class UacCommandTests
     {
         private const string History =
@@ -160,8 +168,17 @@ namespace Security.Tests.ElleRia
             Assert.Contains("Usage:" + Environment.NewLine + "updateassembly", output.ToString());
         }
 
+        /// <summary>The reading side of ProxyExecutableUtil, fed with the lines of the pipe.</summary>
+        private class PipeReader : ProxyExecutableUtil
+        {
+            public void Receive(string line)
+            {
+                OnInputReceived(line);
+            }
+        }
+
         [Fact]
-        public void U1_ProxyExecutable_RelaysThePidAndTheProgramOutputThroughThePipe()
+        public void U1_ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
             File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
@@ -174,10 +191,15 @@ namespace Security.Tests.ElleRia
                 run.Start();
                 server.WaitForConnection();
                 StreamReader reader = new StreamReader(server);
-                Assert.StartsWith("[ProxyExecutableCommand] PID=", reader.ReadLine());
-                Assert.Equal("hello world", reader.ReadLine());
+                PipeReader util = new PipeReader();
+                List<object> relayed = new List<object>();
+                util.InputReceived += (s, e) => relayed.Add(((ValueEventArgs)e).Value);
+                util.Receive(reader.ReadLine());
+                util.Receive(reader.ReadLine());
                 Assert.True(run.Join(TimeSpan.FromSeconds(30)));
                 Assert.Equal(0, rc);
+                Assert.True(util.Pid > 0);
+                Assert.Equal(new object[] { "hello world" }, relayed);
             }
         }
     }
