@@ -161,6 +161,27 @@ namespace BelbeVia
             return ProgressState.None;
         }
 
+        /// <summary>
+        /// The stored spelling of a progress state, as ConvertStringToProgressState reads it. ProgressState
+        /// has several names for some values, so ToString alone may return another of them.
+        /// </summary>
+        /// <param name="state">The progress state to store.</param>
+        /// <returns>The stored name</returns>
+        private static string ConvertProgressStateToString(ProgressState state)
+        {
+            switch (state)
+            {
+                case ProgressState.Cancelled: return "Cancelled";
+                case ProgressState.Completed: return "Completed";
+                case ProgressState.Running: return "Running";
+                case ProgressState.Queued: return "Queued";
+                case ProgressState.Failed: return "Failed";
+                case ProgressState.Initialized: return "Initialized";
+                case ProgressState.Paused: return "Paused";
+                default: return state.ToString();
+            }
+        }
+
         public AcquisitionManager(IDataUtility dataUtility)
         {
             DataUtility = dataUtility;
@@ -270,6 +291,17 @@ namespace BelbeVia
                     Directory.CreateDirectory(DownloadLocation);
                 }
 
+                // The names 012 queues are acquired as the kinds they stand for, and stored under those names,
+                // which the history readers know.
+                if (entry.Type == AcquisitionType.File)
+                {
+                    entry.Type = AcquisitionType.Driver;
+                }
+                else if (entry.Type == AcquisitionType.Process)
+                {
+                    entry.Type = AcquisitionType.ProcessMemory;
+                }
+
                 // depending on the acquisition type, create the appropriate script
                 // and set the appropriate settings on the acquisition object
                 if (entry.Type == AcquisitionType.Driver)
@@ -338,7 +370,9 @@ namespace BelbeVia
                     {
                         // extrapolate the end portion of the staging folder path and use that in the download preservation path
                         string endPortion = this.MemoryzeDelegator.OutputDirectory.Replace(StagingLocation, String.Empty);
-                        string preservationPath = System.IO.Path.Combine(DownloadLocation, endPortion.TrimStart('\\'));
+                        // Off Windows (Mono) the separator is '/', which must go too, or Combine takes the end
+                        // portion as a rooted path; on Windows DirectorySeparatorChar is '\\' and nothing changes.
+                        string preservationPath = System.IO.Path.Combine(DownloadLocation, endPortion.TrimStart('\\', System.IO.Path.DirectorySeparatorChar));
                         string preservationFilePath = System.IO.Path.Combine(preservationPath, "AcquiredFiles.zip");
 
                         // create an output directory
@@ -461,7 +495,7 @@ namespace BelbeVia
             this.Database.ExecuteNonQuery(query,
                 new QueryParameter("@name", entry.Name),
                 new QueryParameter("@acquirevalue", entry.AcquireValue),
-                new QueryParameter("@state", entry.State.ToString()),
+                new QueryParameter("@state", ConvertProgressStateToString(entry.State)),
                 new QueryParameter("@location", entry.OutputDirectory),
                 new QueryParameter("@type", entry.Type.ToString()),
                 new QueryParameter("@acquisitiondate", entry.AcquireDate),
@@ -494,7 +528,7 @@ namespace BelbeVia
                 new QueryParameter("@id", (newId = (newId.HasValue ? (long?)(newId.Value + 1) : null))),
                 new QueryParameter("@name", entry.Name),
                 new QueryParameter("@acquirevalue", entry.AcquireValue),
-                new QueryParameter("@state", entry.State.ToString()),
+                new QueryParameter("@state", ConvertProgressStateToString(entry.State)),
                 new QueryParameter("@location", entry.OutputDirectory),
                 new QueryParameter("@type", entry.Type.ToString()),
                 new QueryParameter("@acquisitiondate", entry.AcquireDate),

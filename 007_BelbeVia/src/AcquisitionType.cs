@@ -7,6 +7,22 @@ namespace BelbeVia
     {
         Unknown,
         Driver,
-        ProcessMemory
+        ProcessMemory,
+        /// <summary>
+        /// A driver module's file, as 012 queues it from the modules grid; acquired and stored as Driver.
+        /// </summary>
+        File,
+        /// <summary>
+        /// A process's address space, as 012 queues it from a PID column; acquired and stored as ProcessMemory.
+        /// </summary>
+        Process,
+        /// <summary>
+        /// What 012's history shows for a stored type other than Driver or ProcessMemory; not acquired.
+        /// </summary>
+        Physical,
+        /// <summary>
+        /// 012's name for a type not set: the same value as Unknown.
+        /// </summary>
+        None = Unknown
     }
 }

@@ -5,7 +5,7 @@ using ElleRia.Utils;
 
 namespace BelbeVia
 {
-    public class DateTimeUtil
+    public static class DateTimeUtil
     {
 
         /// <summary>
@@ -50,14 +50,14 @@ namespace BelbeVia
         /// </summary>
         /// <param name="date"></param>
         /// <returns></returns>
-        public static string ConvertDateTimeToTimeZoneFormat(DateTime date)
+        public static string ConvertDateTimeToTimeZoneFormat(this DateTime date)
         {
             // The Z is a literal and the value is not converted to UTC, so a local time comes out
             // labelled as UTC.
             return date.ToString("yyyy'-'MM'-'dd HH':'mm':'ss'Z'");
         }
 
-        public static DateTime RoundUp(DateTime dt, TimeSpan d)
+        public static DateTime RoundUp(this DateTime dt, TimeSpan d)
         {
             // Rounds the ticks up to the next multiple of d, keeping exact multiples as they are.
             // For example, 10:07 with a 5-minute span gives 10:10. A zero span divides by zero,

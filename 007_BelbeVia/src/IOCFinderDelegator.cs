@@ -942,7 +942,9 @@ body {
 			// in the list.
 			foreach (string ioc in iocs)
 			{
-				File.Copy(Path.GetFullPath(ioc), Path.GetFullPath(value + "\\" + Path.GetFileName(ioc)), true);
+				// Combine joins with the platform's separator: "\\" on Windows, as before, and "/" under Mono,
+				// where a "\\" would become part of the file name beside the folder.
+				File.Copy(Path.GetFullPath(ioc), Path.GetFullPath(Path.Combine(value, Path.GetFileName(ioc))), true);
 			}
 			return value;
 		}

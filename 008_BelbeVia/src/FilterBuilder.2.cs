@@ -78,7 +78,95 @@ namespace BelbeVia
         /// rest.
         /// </summary>
         [StringValue("like {value}\\\\%")]
-        PathStartsWith
+        PathStartsWith,
+        /// <summary>
+        /// Exact match of a path; its value is bound without an escape clause.
+        /// </summary>
+        [StringValue("= {value}")]
+        PathEquals,
+
+        // The names the callers use. Each copies the attributes of the member it stands for, because
+        // ToString may return either name.
+        [StringValue("= {value}")]
+        [Description("equals")]
+        Equals = Equal,
+        [StringValue("= {value}")]
+        [Description("equals")]
+        Eq = Equal,
+        [StringValue("= {value}")]
+        [Description("equals")]
+        EqualTo = Equal,
+        [StringValue("= {value}")]
+        [Description("equals")]
+        IsEqual = Equal,
+        [StringValue("= {value}")]
+        [Description("equals")]
+        CustomFilter = Equal,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        DoesNotEqual = NotEqual,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        NotEquals = NotEqual,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        NotEqualTo = NotEqual,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        IsNotEqual = NotEqual,
+        [StringValue("!= {value}")]
+        [Description("does not equal")]
+        IsNotEqualTo = NotEqual,
+        [StringValue("> {value}")]
+        Greater = GreaterThan,
+        [StringValue(">= {value}")]
+        GreaterEqual = GreaterThanOrEqual,
+        [StringValue(">= {value}")]
+        GreaterThanEqualTo = GreaterThanOrEqual,
+        [StringValue(">= {value}")]
+        GreatherThanOrEqual = GreaterThanOrEqual,
+        [StringValue("<= {value}")]
+        LessEqual = LessThanOrEqual,
+        [StringValue("<= {value}")]
+        LessThanEqualTo = LessThanOrEqual,
+        [StringValue("like {value}_%")]
+        [Description("starts with")]
+        BeginsWith = StartsWith,
+        [StringValue("not like {value}_%")]
+        [Description("does not start with")]
+        NotStartsWith = DoesNotStartWith,
+        [StringValue("not like %_{value}")]
+        [Description("does not end with")]
+        NotEndsWith = DoesNotEndWith,
+        [StringValue("like %{value}%")]
+        [Description("contains")]
+        Contains = Like,
+        [StringValue("like %{value}%")]
+        [Description("contains")]
+        IsLike = Like,
+        [StringValue("not like %{value}%")]
+        [Description("does not contain")]
+        NotContains = NotLike,
+        [StringValue("between {value}")]
+        GreaterThanOrEqualToOrLessThanOrEqualTo = Between,
+        [StringValue("is null")]
+        [Description("empty")]
+        IsEmpty = IsNull,
+        [StringValue("is null")]
+        [Description("empty")]
+        NullOrBlank = IsNull,
+        [StringValue("is not null")]
+        [Description("not empty")]
+        IsNotNull = NotNull,
+        [StringValue("is not null")]
+        [Description("not empty")]
+        NotIsNull = NotNull,
+        [StringValue("is not null")]
+        [Description("not empty")]
+        NotEmpty = NotNull,
+        [StringValue("is not null")]
+        [Description("not empty")]
+        IsNotBlank = NotNull
     }
 
     /// <summary>
@@ -89,7 +177,36 @@ namespace BelbeVia
         [StringValue("OR")]
         OR,
         [StringValue("AND")]
-        AND
+        AND,
+
+        // The names the callers use, with the same text.
+        [StringValue("OR")]
+        Or = OR,
+        [StringValue("OR")]
+        OrCondition = OR,
+        [StringValue("AND")]
+        And = AND,
+        [StringValue("AND")]
+        AndCondition = AND
     }
 
+    public partial class FilterBuilderList
+    {
+        /// <summary>
+        /// Sets Filter to an AND of the filters the items hold (items without one are skipped), or to null
+        /// when no item holds a filter.
+        /// </summary>
+        private void RebuildFilters()
+        {
+            ComplexFilterSpec spec = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
+            foreach (IFilterBuilder builder in this)
+            {
+                if (builder != null && builder.Filter != null)
+                {
+                    spec.Filters.Add(builder.Filter);
+                }
+            }
+            Filter = spec.Filters.Count > 0 ? spec : null;
+        }
+    }
 }

@@ -2,14 +2,16 @@ using System;
 
 namespace BelbeVia
 {
-    public class StringValueAttribute : Attribute
+    /// <summary>
+    /// Derives from ElleRia's attribute, so that ElleRia.Utils.EnumUtils.GetEnumStringValue finds the text
+    /// on this library's enums too.
+    /// </summary>
+    public class StringValueAttribute : ElleRia.Utils.StringValueAttribute
     {
         public StringValueAttribute(string value)
+            : base(value)
         {
-            StringValue = value;
         }
-
-        public string StringValue { get; protected set; }
     }
 
     public static class EnumStringValue

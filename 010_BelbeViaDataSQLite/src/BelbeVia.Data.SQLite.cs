@@ -203,7 +203,7 @@ namespace BelbeVia.Data.SQLite
             InsertServiceCommand.Parameters["@pathcertificateissuer"].Value = pathcertificateissuer;
             InsertServiceCommand.Parameters["@pathcertificatesubject"].Value = pathcertificatesubject;
             InsertServiceCommand.Parameters["@pathmd5"].Value = pathmd5sum;
-            InsertServiceCommand.Parameters["@pathSha1"].Value = pathSha1Sum;
+            InsertServiceCommand.Parameters["@pathsha1"].Value = pathSha1Sum;
             InsertServiceCommand.Parameters["@pathsha256"].Value = pathsha256sum;
             // Both whitelist flags are always written as false here, whatever the caller supplies.
             InsertServiceCommand.Parameters["@pathismd5inwhitelist"].Value = false;

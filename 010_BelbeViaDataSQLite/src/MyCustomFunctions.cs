@@ -41,7 +41,15 @@ namespace BelbeVia.Data.SQLite
         /// A single shared converter instance serves every registered function object and every
         /// query.
         /// </summary>
-        public static FormattedByteSizeConverter ByteConverter = new FormattedByteSizeConverter();
+        // Mono has no PresentationFramework, where the converter's IValueConverter lives; a static field of the
+        // converter's type keeps this class from loading there, and so every connection (System.Data.SQLite binds all
+        // registered functions when it opens one). The converter is made on first use instead.
+        public static FormattedByteSizeConverter ByteConverter { get { return SharedConverter.Instance; } }
+
+        private static class SharedConverter
+        {
+            public static readonly FormattedByteSizeConverter Instance = new FormattedByteSizeConverter();
+        }
 
         /// <summary>
         /// <see cref="T:System.Data.SQLite.SQLiteFunction"/>
@@ -211,7 +219,13 @@ namespace BelbeVia.Data.SQLite
     [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly", Justification = "Inherited from SQLiteFunction - no point in reimplementing something that was not correct in the first place. See http://msdn.microsoft.com/en-us/library/system.idisposable(v=vs.80).aspx", Scope = "type")]
     public class MyHexConvert : SQLiteFunction
     {
-        public static HexConverter HexConverter = new HexConverter();
+        // Made on first use, for the reason given at MyByteConvert.ByteConverter.
+        public static HexConverter HexConverter { get { return SharedConverter.Instance; } }
+
+        private static class SharedConverter
+        {
+            public static readonly HexConverter Instance = new HexConverter();
+        }
 
         /// <summary>
         /// <see cref="T:System.Data.SQLite.SQLiteFunction"/>

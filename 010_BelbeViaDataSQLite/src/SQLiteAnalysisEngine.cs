@@ -5,10 +5,8 @@ using System.IO;
 using System.Security.Cryptography;
 using System.ComponentModel;
 using BelbeVia;
-using BelbeVia.API.Windows;
 using System.Data;
 using log4net;
-using BelbeVia.Service;
 
 namespace BelbeVia.Data.SQLite
 {
@@ -290,15 +288,15 @@ namespace BelbeVia.Data.SQLite
             // with rows. totalRecords is not the real total.
             foreach (var query in auditTablesCountQueries)
             {
-                totalRecords += Database.ExecuteScalar(query);
+                totalRecords += Convert.ToInt64(Database.ExecuteScalar(query));
                 if (totalRecords > 0)
                 {
                     break;
                 }
             }
 
-            var numUniqueProcesses = Database.ExecuteScalar("SELECT COUNT(*) FROM UniqueProcesses;");
-            var numUniqueUsers = Database.ExecuteScalar("SELECT COUNT(*) FROM UniqueUsers;");
+            var numUniqueProcesses = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM UniqueProcesses;"));
+            var numUniqueUsers = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM UniqueUsers;"));
 
             // Counted as done when either unique table has rows, or when there is no audit data to
             // derive them from. The same "output exists or input is empty" rule is used by every
@@ -546,7 +544,7 @@ namespace BelbeVia.Data.SQLite
                 DateTime? minTimestamp = null;
                 DateTime? maxTimestamp = null;
 
-                long count = Database.ExecuteScalar(getFilteredAgentEventsCountQuery, new QueryParameter("@type", eventType));
+                long count = Convert.ToInt64(Database.ExecuteScalar(getFilteredAgentEventsCountQuery, new QueryParameter("@type", eventType)));
                 if (count > 0)
                 {
                     containsEvents = true;
@@ -571,8 +569,8 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Calculate Agent Event Boundaries");
             }
 
-            long numEvents = Database.ExecuteScalar("SELECT COUNT(*) FROM AgentEvents;");
-            long numEventsMD = Database.ExecuteScalar("SELECT COUNT(*) FROM AgentEventsMetadata;");
+            long numEvents = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM AgentEvents;"));
+            long numEventsMD = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM AgentEventsMetadata;"));
 
             if (numEventsMD > 0 || numEvents <= 0)
             {
@@ -627,7 +625,7 @@ namespace BelbeVia.Data.SQLite
             // Past 1,000,000 keys the tree is not built. The analysis is marked complete and a
             // fatal audit module issue is recorded instead. CheckRegistryTree uses the same limit,
             // so this state counts as done.
-            long numRegistryKeys = Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys");
+            long numRegistryKeys = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys"));
             if (numRegistryKeys > 1000000)
             {
                 OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
@@ -664,13 +662,13 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Generate Registry Tree");
             }
 
-            long numRegistryKeys = Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys;");
+            long numRegistryKeys = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys;"));
             if (numRegistryKeys > 1000000)
             {
                 OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
             }
 
-            long numRgTree = Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryTree;");
+            long numRgTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryTree;"));
             if (numRgTree > 0 || numRegistryKeys <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
@@ -949,7 +947,7 @@ namespace BelbeVia.Data.SQLite
 
             var directoryTree = new Dictionary<string, TreeItem>();
 
-            long numFileRecords = Database.ExecuteScalar("SELECT COUNT(*) FROM Files");
+            long numFileRecords = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Files"));
 
             long currentOffset = 1;
             long lowerLimit = 1;
@@ -979,8 +977,8 @@ namespace BelbeVia.Data.SQLite
             {
                 throw new ApplicationException("Please open the database before attempting to Generate Registry Tree");
             }
-            long numFileRecords = Database.ExecuteScalar("SELECT COUNT(*) FROM Files;");
-            long numDirTree = Database.ExecuteScalar("SELECT COUNT(*) FROM DirectoryTree;");
+            long numFileRecords = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Files;"));
+            long numDirTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM DirectoryTree;"));
             if (numDirTree > 0 || numFileRecords <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.DirectoryTreeReconstruction);
@@ -1238,7 +1236,7 @@ namespace BelbeVia.Data.SQLite
                         trust = TrustStatus.SignatureVerified;
                     }
 
-                    long devCount = Database.ExecuteScalar("SELECT COUNT(*) FROM DriverDevices WHERE DriverID = @id;", new QueryParameter("@id", driverid));
+                    long devCount = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM DriverDevices WHERE DriverID = @id;", new QueryParameter("@id", driverid)));
 
                     bool hasChildren = devCount > 0;
                     // Device tree rows carry a depth and no parent ID, so they are written in
@@ -1281,8 +1279,8 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Generate Device Tree");
             }
 
-            long numDrivers = Database.ExecuteScalar("SELECT COUNT(*) FROM Drivers;");
-            long numDeviceTree = Database.ExecuteScalar("SELECT COUNT(*) FROM DeviceTree;");
+            long numDrivers = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Drivers;"));
+            long numDeviceTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM DeviceTree;"));
 
             if (numDeviceTree > 0 || numDrivers <= 0)
             {
@@ -1437,8 +1435,8 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Generate Process Tree");
             }
 
-            long numProcesses = Database.ExecuteScalar("SELECT COUNT(*) FROM Processes;");
-            long numProcessTree = Database.ExecuteScalar("SELECT COUNT(*) FROM ProcessTree;");
+            long numProcesses = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Processes;"));
+            long numProcessTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM ProcessTree;"));
             if (numProcessTree > 0 || numProcesses <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.ProcessTreeReconstruction);
@@ -1534,8 +1532,8 @@ namespace BelbeVia.Data.SQLite
             {
                 throw new ApplicationException("Please open the database before attempting to Generate Registry Tree");
             }
-            long numHooks = Database.ExecuteScalar("SELECT COUNT(*) FROM Hooks;");
-            long numHTS = Database.ExecuteScalar("SELECT COUNT(*) FROM HookTrustStatus;");
+            long numHooks = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Hooks;"));
+            long numHTS = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM HookTrustStatus;"));
             if (numHTS > 0 || numHooks <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.HookTrustAnalysis);
@@ -1553,7 +1551,7 @@ namespace BelbeVia.Data.SQLite
             }
 
             var sqlCountCommand = "SELECT Count(*) FROM Hooks WHERE HookDescription = 'Driver' AND HookedModule = @module;";
-            long count = Database.ExecuteScalar(sqlCountCommand, new QueryParameter("@module", hookedModule));
+            long count = Convert.ToInt64(Database.ExecuteScalar(sqlCountCommand, new QueryParameter("@module", hookedModule)));
 
             return count;
         }
@@ -1636,8 +1634,8 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Calculate MRI Scores");
             }
             
-            long numProcesses = Database.ExecuteScalar("SELECT COUNT(*) FROM Processes;");
-            long numMRIScores = Database.ExecuteScalar("SELECT COUNT(*) FROM MRIScores;");
+            long numProcesses = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM Processes;"));
+            long numMRIScores = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM MRIScores;"));
             if (numMRIScores > 0 || numProcesses <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.MalwareRatingIndexCalculation);
@@ -1651,8 +1649,8 @@ namespace BelbeVia.Data.SQLite
                 throw new ApplicationException("Please open the database before attempting to Generate Handle Trust Status");
             }
 
-            long numHandles = Database.ExecuteScalar("SELECT COUNT(*) FROM ProcessHandles;");
-            long numMRIH = Database.ExecuteScalar("SELECT COUNT(*) FROM MRIHandles;");
+            long numHandles = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM ProcessHandles;"));
+            long numMRIH = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM MRIHandles;"));
             if (numMRIH > 0 || numHandles <= 0)
             {
                 OnAnalysisCompleted(AnalysisType.MalwareRatingIndexHandleAnalysis);

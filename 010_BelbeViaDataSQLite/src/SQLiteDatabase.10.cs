@@ -12,12 +12,6 @@ using System.Runtime;
 using System.Security.Cryptography;
 
 using BelbeVia.Data;
-using BelbeVia.Data.Event_XML;
-using BelbeVia.Data.EventsDB1;
-using BelbeVia.Data.XChecked;
-using BelbeVia.Data.EventsDB1.UpgradeCode;
-using EventLogExpert;
-using Quarizo.EventLogParser;
 
 namespace BelbeVia.Data.SQLite
 {

@@ -147,7 +147,7 @@ namespace BelbeVia.Data.SQLite
             long? peinfoid = null)        {
             long currentId = ++CurrentPEInfoDetectedAnomalyID;
             InsertPEInfoDetectedAnomalyCommand.Parameters["@id"].Value = currentId;
-            InsertPEInfoDetectedAnomalyCommand.Parameters["@detectedAnomaly"].Value = detectedAnomaly;
+            InsertPEInfoDetectedAnomalyCommand.Parameters["@detectedanomaly"].Value = detectedAnomaly;
             InsertPEInfoDetectedAnomalyCommand.Parameters["@peinfoid"].Value = peinfoid;
             InsertPEInfoDetectedAnomalyCommand.ExecuteNonQuery();
             return currentId;

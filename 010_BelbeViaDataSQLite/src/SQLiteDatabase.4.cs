@@ -102,17 +102,17 @@ namespace BelbeVia.Data.SQLite
             // first argument.
             InsertUserItemCommand.Parameters["@description"].Value = description;
             InsertUserItemCommand.Parameters["@disabled"].Value = disabled;
-            InsertUserItemCommand.Parameters["@fullName"].Value = fullName;
+            InsertUserItemCommand.Parameters["@fullname"].Value = fullName;
             InsertUserItemCommand.Parameters["@groupnames"].Value = groupnames;
-            InsertUserItemCommand.Parameters["@homeDirectory"].Value = homeDirectory;
-            InsertUserItemCommand.Parameters["@lastLogin"].Value = lastLogin;
-            InsertUserItemCommand.Parameters["@lockedOut"].Value = lockedOut;
-            InsertUserItemCommand.Parameters["@passwordRequired"].Value = passwordRequired;
-            InsertUserItemCommand.Parameters["@scriptPath"].Value = scriptPath;
+            InsertUserItemCommand.Parameters["@homedirectory"].Value = homeDirectory;
+            InsertUserItemCommand.Parameters["@lastlogin"].Value = lastLogin;
+            InsertUserItemCommand.Parameters["@lockedout"].Value = lockedOut;
+            InsertUserItemCommand.Parameters["@passwordrequired"].Value = passwordRequired;
+            InsertUserItemCommand.Parameters["@scriptpath"].Value = scriptPath;
             InsertUserItemCommand.Parameters["@sid"].Value = sid;
-            InsertUserItemCommand.Parameters["@sidType"].Value = sidType;
+            InsertUserItemCommand.Parameters["@sidtype"].Value = sidType;
             InsertUserItemCommand.Parameters["@username"].Value = username;
-            InsertUserItemCommand.Parameters["@userPasswordAge"].Value = userPasswordAge;
+            InsertUserItemCommand.Parameters["@userpasswordage"].Value = userPasswordAge;
             InsertUserItemCommand.Parameters["@itemsummaryid"].Value = summaryid;
             // The strategy receives InsertItemSummary as a delegate together with the summary, so
             // the summary row is written inside this call. The returned ID becomes the new counter

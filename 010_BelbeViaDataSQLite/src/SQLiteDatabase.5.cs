@@ -4,8 +4,6 @@ using System.Data.Common;
 using System.Collections.Generic;
 using System.ComponentModel;
 using log4net;
-using Quarizo.ShimCache;
-using Quarizo.ShellBag;
 using System.ServiceProcess;
 using System.Security.Cryptography.X509Certificates;
 using System.Management;

@@ -7,7 +7,6 @@ using Microsoft.Win32;
 using log4net;
 using BelbeVia.Data;
 using BelbeVia;
-using BelbeVia.Logging;
 using System.Data.SQLite;
 using System.Security.Cryptography;
 

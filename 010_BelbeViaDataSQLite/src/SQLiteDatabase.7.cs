@@ -436,7 +436,7 @@ namespace BelbeVia.Data.SQLite
         private void InsertConditionThreatRelationItem(string conditionId, string threatId, string threatType)
         {
             InsertConditionThreatRelationItemCommand.Parameters["@conditionid"].Value = conditionId;
-            InsertConditionThreatRelationItemCommand.Parameters["@threatId"].Value = threatId;
+            InsertConditionThreatRelationItemCommand.Parameters["@threatid"].Value = threatId;
             InsertConditionThreatRelationItemCommand.Parameters["@threattype"].Value = threatType;
             InsertConditionThreatRelationItemCommand.ExecuteNonQuery();
         }

@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data.SQLite;
 using log4net;
-using Quarizo.IOCe;
-using BelbeVia.Data.Models;
 
 namespace BelbeVia.Data.SQLite
 {

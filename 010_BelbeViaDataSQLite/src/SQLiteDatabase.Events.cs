@@ -107,7 +107,7 @@ namespace BelbeVia.Data.SQLite {
             InsertFileWriteAgentEventItemCommand.Parameters["@size"].Value = size;
             InsertFileWriteAgentEventItemCommand.Parameters["@sizeasdisplayed"].Value = sizedisplay;
             InsertFileWriteAgentEventItemCommand.Parameters["@md5"].Value = md5;
-            InsertFileWriteAgentEventItemCommand.Parameters["@ismd5Inwhitelist"].Value = false;
+            InsertFileWriteAgentEventItemCommand.Parameters["@ismd5inwhitelist"].Value = false;
             InsertFileWriteAgentEventItemCommand.Parameters["@writescount"].Value = writes;
             InsertFileWriteAgentEventItemCommand.Parameters["@writescountasdisplayed"].Value = writesdisplay;
             InsertFileWriteAgentEventItemCommand.Parameters["@byteswritten"].Value = written;

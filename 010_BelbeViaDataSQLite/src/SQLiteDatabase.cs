@@ -164,7 +164,8 @@ namespace BelbeVia.Data.SQLite
                     Connection.Open();
 
                     // Execute the database file script
-                    using (var fs = new StreamReader(File.Open(initPath, FileMode.Open, FileAccess.Read)))
+                    // Shared read: two sessions may be created at the same time from the one shipped script.
+                    using (var fs = new StreamReader(File.Open(initPath, FileMode.Open, FileAccess.Read, FileShare.Read)))
                     {
                         var contents = fs.ReadToEnd();
                         using (var cmd = new SQLiteCommand(Connection))

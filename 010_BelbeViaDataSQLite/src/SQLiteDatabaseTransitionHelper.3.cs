@@ -1,6 +1,5 @@
 using System.IO;
 using System.Data.SqlClient;
-using Quarizo.Utilities;
 using System.Data.SQLite;
 using log4net;
 using BelbeVia.Core;

@@ -1,5 +1,4 @@
 using System.Data.SQLite;
-using Quarizo.Tools;
 using BelbeVia.Core;
 using BelbeVia.Data;
 

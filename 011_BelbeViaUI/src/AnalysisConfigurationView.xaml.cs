@@ -2,7 +2,6 @@ namespace BelbeVia.UI
 {
     using System.Windows.Controls;
     using System.Windows;
-    using BelbeVia.Plugin;
     using BelbeVia.UI.ViewModel;
     using System.Xml.Serialization;
     using BelbeVia.Core;

@@ -42,7 +42,7 @@ namespace BelbeVia.UI
         }
 
         public static readonly DependencyProperty IsMd5InWhitelistProperty =
-            DependencyProperty.Register("IsMd5InWhitelist", typeof(bool), typeof(Md5LabeledTextBlock), new UIPropertyMetadata(null));
+            DependencyProperty.Register("IsMd5InWhitelist", typeof(bool), typeof(Md5LabeledTextBlock), new UIPropertyMetadata(false));
 
         #endregion
 

@@ -27,7 +27,7 @@ namespace BelbeVia.UI
         }
 
         public static readonly DependencyProperty IsMd5InWhitelistProperty =
-            DependencyProperty.Register("IsMd5InWhitelist", typeof(bool), typeof(Md5TextBlock), new UIPropertyMetadata(null));
+            DependencyProperty.Register("IsMd5InWhitelist", typeof(bool), typeof(Md5TextBlock), new UIPropertyMetadata(false));
 
         #endregion
 

@@ -4,8 +4,6 @@ namespace BelbeVia.UI
     using System.Windows.Controls;
     using System.Windows.Markup;
     using BelbeVia.UI.ViewModel;
-    using ElleRia.Threading;
-    using ElleRia.Data;
 
     /// <summary>
     /// Interaction logic for NamedSectionView.xaml

@@ -63,6 +63,9 @@ namespace BelbeVia.UI
                     this.OnPropertyChanging("Model");
                     this.OnModelChanging();
                     this.model = value;
+
+                    // A model without its own message box and file dialog handlers gets the views' ones.
+                    RequestHandlers.RegisterDefaults(value);
                     this.OnModelChanged();
                     this.OnPropertyChanged("Model");
                 }

@@ -16,7 +16,6 @@ namespace BelbeVia.UI
     using Xceed.Wpf.DataGrid;
     using Xceed.Wpf.DataGrid.Export;
     using Xceed.Wpf.DataGrid.Settings;
-    using Xceed;
     using BelbeVia.UI.Commands;
     using ElleRia.Controls;
     using BelbeVia.UI.ViewModel;
@@ -618,6 +617,51 @@ namespace BelbeVia.UI
             }
 
             base.OnPropertyChanged(property);
+        }
+
+        /// <summary>
+        /// Unhooks the outgoing model from the collection view and from this view's handlers.
+        /// </summary>
+        private void OnVirtualizedGridViewModelChanging()
+        {
+            IVirtualizedGridViewModel oldModel = this.VirtualizedGridViewModel;
+            if (oldModel == null)
+            {
+                return;
+            }
+
+            this.VirtualizedDataView.QueryItems -= oldModel.QueryItems;
+            this.VirtualizedDataView.QueryItemCount -= oldModel.QueryItemCount;
+            oldModel.ShowHideDetails -= this.VirtualizedGridViewModel_ShowHideDetails;
+            oldModel.NavigateToIndex -= this.VirtualizedGridViewModel_NavigateToIndex;
+            oldModel.RefreshRequested -= this.VirtualizedGridViewModel_RefreshRequested;
+        }
+
+        /// <summary>
+        /// Hooks the new model to the collection view (it answers the grid's queries) and to this
+        /// view's handlers, then builds the columns and the context menu and reloads the rows.
+        /// </summary>
+        private void OnVirtualizedGridViewModelChanged()
+        {
+            IVirtualizedGridViewModel newModel = this.VirtualizedGridViewModel;
+            if (newModel == null)
+            {
+                return;
+            }
+
+            this.VirtualizedDataView.QueryItems += newModel.QueryItems;
+            this.VirtualizedDataView.QueryItemCount += newModel.QueryItemCount;
+            newModel.ShowHideDetails += this.VirtualizedGridViewModel_ShowHideDetails;
+            newModel.NavigateToIndex += this.VirtualizedGridViewModel_NavigateToIndex;
+            newModel.RefreshRequested += this.VirtualizedGridViewModel_RefreshRequested;
+
+            if (this.GetDataGrid() != null)
+            {
+                this.LoadViewLayoutFromAuditType();
+                this.CreateContextMenu();
+            }
+
+            this.VirtualizedDataView.Refresh();
         }
 
         private void virtualizedGridView_Loaded(object sender, RoutedEventArgs e)

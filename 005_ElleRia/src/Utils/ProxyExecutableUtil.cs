@@ -169,6 +169,13 @@ namespace ElleRia.Utils {
             NamedPipeServerStream pipeStream;
             IntPtr hNamedPipe = IntPtr.Zero;
 
+            // Mono off Windows has no kernel32 CreateNamedPipe; its own NamedPipeServerStream serves the same
+            // pipe name there (the proxy's NamedPipeClientStream reaches it). Windows keeps the pipe below.
+            if (Environment.OSVersion.Platform == PlatformID.Unix)
+            {
+                return new NamedPipeServerStream(pipeName, direction);
+            }
+
             string fullPipeName = @"\\.\pipe\" + pipeName;
 
             //DACL granting full control to Administrators, and read/write to Authenticated Users.

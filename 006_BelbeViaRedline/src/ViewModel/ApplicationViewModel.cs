@@ -11,7 +11,6 @@ using BelbeVia.Data.SQLite;
 using BelbeVia.Data.AuditData;
 using BelbeVia.Core;
 using ElleRia.Utils;
-using ExceptionReporting;
 using System.Timers;
 
 namespace BelbeVia.Redline.ViewModel
@@ -487,7 +486,7 @@ namespace BelbeVia.Redline.ViewModel
         /// </summary>
         public void OnSessionChanged()
         {
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(SetApplicationTitle));
+            Invoke(DispatcherPriority.Normal, new Action(SetApplicationTitle));
 
             // A null session only needs the title reset; there is nothing to subscribe.
             if (Session == null)
@@ -527,7 +526,7 @@ namespace BelbeVia.Redline.ViewModel
 
             // The manager may raise this off the UI thread; setting Session on the dispatcher
             // keeps the change chain and bindings on the UI thread.
-            Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
+            Invoke(DispatcherPriority.Normal, new Action(() =>
             {
                 this.Session = session;
             }));

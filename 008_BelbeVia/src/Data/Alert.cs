@@ -16,7 +16,14 @@ namespace BelbeVia.Data
         presence,
         execution,
         IOC,
-        XPL
+        XPL,
+
+        // The names the callers use for the members above; attributes are copied because ToString
+        // may return either name.
+        Exd = XPL,
+        ExDAlert = XPL,
+        Ioc = IOC,
+        IOCAlert = IOC
     }
 
     /// <summary>

@@ -14,6 +14,13 @@ namespace BelbeVia.Data
         EmptyScript,
         StandardScript,
         QuickScript,
-        CompleteScript
+        CompleteScript,
+        Compromise,
+
+        // The names the callers use for the members above; attributes are copied because ToString
+        // may return either name.
+        Blank = EmptyScript,
+        Standard = StandardScript,
+        Comprehensive = CompleteScript
     }
 }

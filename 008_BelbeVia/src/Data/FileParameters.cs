@@ -593,7 +593,11 @@ namespace BelbeVia.Data {
             public enum FileMode {
                   API,
                   Raw,
-                  Both
+                  Both,
+
+                  // The names the script builder uses.
+                  File = API,
+                  Memory = Raw
             }
       }
 }

@@ -11,7 +11,16 @@ namespace BelbeVia.Data
         Unknown = 0,
         Supported = 1,
         NotCollected = 2,
-        Unsupported = 3
+        Unsupported = 3,
+
+        // The names the callers use for the members above; attributes are copied because ToString
+        // may return either name.
+        Invalid = Unsupported,
+        UnsupportedTerm = Unsupported,
+        PartialMatch = NotCollected,
+        NoSearchResult = NotCollected,
+        FullMatch = Supported,
+        SupportedTerm = Supported
     }
 
     /// <summary>

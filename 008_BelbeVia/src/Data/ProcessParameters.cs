@@ -301,7 +301,12 @@ namespace BelbeVia.Data
             API = 0,
             Memory = 1,
             Handles = 2,
-            All = 3
+            All = 3,
+
+            // The names the script builder uses.
+            Api = API,
+            Handle = Handles,
+            Both = All
         }
 
         /// <summary>

@@ -48,6 +48,57 @@ namespace BelbeVia.Data
         Injected,
         
         [StringValue("Negative Factor")]
-        NegativeFactor
+        NegativeFactor,
+        [StringValue("Known Bad")]
+        KNOWN_BAD,
+        [StringValue("Known Good")]
+        KNOWN_GOOD,
+        [StringValue("Unknown Bad")]
+        UNKNOWN_BAD,
+        [StringValue("Unknown Good")]
+        UNKNOWN_GOOD,
+        [StringValue("Whitelist Bad")]
+        WHITELIST_BAD,
+        [StringValue("Whitelist Good")]
+        WHITELIST_GOOD,
+        [StringValue("Whitelist Unknown")]
+        WHITELIST_UNKNOWN,
+        [StringValue("Reputation")]
+        REPUTATION,
+        [StringValue("Suspicious")]
+        SUSPICIOUS,
+
+        // The names the callers use for the members above; attributes are copied because ToString
+        // may return either name.
+        [StringValue("Unknown")]
+        Indeterminate = Unknown,
+        [StringValue("Unknown")]
+        UNKNOWN = Unknown,
+        [StringValue("Implicitly Trusted")]
+        ImplicitTrust = ImplicitlyTrusted,
+        [StringValue("Implicitly Trusted")]
+        TrustedByPrevalence = ImplicitlyTrusted,
+        [StringValue("Digitally Signed and Verified")]
+        TrustedCertificate = DigitallySignedAndVerified,
+        [StringValue("Digitally Signed and Verified")]
+        SignatureVerified = DigitallySignedAndVerified,
+        [StringValue("Digitally Signed and Verified")]
+        TrustedByDetection = DigitallySignedAndVerified,
+        [StringValue("User Trusted")]
+        TrustedByUser = UserTrusted,
+        [StringValue("User Untrusted")]
+        UserUntrusted = UserUnTrusted,
+        [StringValue("User Untrusted")]
+        UntrustedByUser = UserUnTrusted,
+        [StringValue("Untrusted")]
+        UntrustedByDetection = Untrusted,
+        [StringValue("Ignored")]
+        UntrustedByConfiguration = Ignored,
+        [StringValue("No Digital Signature Available")]
+        UntrustedByNoDigitalSignature = NoDigSigAvailable,
+        [StringValue("Positive Factor")]
+        Positive = PositiveFactor,
+        [StringValue("Negative Factor")]
+        Negative = NegativeFactor
     }
 }

@@ -31,7 +31,7 @@ namespace BelbeVia.Data.SQLite.Properties {
         
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("Data Source={0};Version=3;")]
+        [global::System.Configuration.DefaultSettingValueAttribute("Data Source={0};Version=3;Foreign Keys=False;")]
         public string ConnectionStringFormat {
             get {
                 return ((string)(this["ConnectionStringFormat"]));

@@ -18,9 +18,9 @@ namespace BelbeVia.UI.ViewModel
         private int? visiblePosition = null;
         private bool canHide = true;
         private string displayName = null;        
-        private AuditType auditType = null;
-        private AuditTypeContext auditTypeContext = null;
-        private LogicalType logicalType = null;
+        private AuditType auditType;
+        private AuditTypeContext auditTypeContext;
+        private LogicalType logicalType;
         private bool isSearchable = true;
         private AdvancedColumnFilterViewModel advancedColumnFilter = null;
         private Type dataType = typeof(string);

@@ -12,8 +12,8 @@ namespace BelbeVia.UI.ViewModel
     {
         private DeviceFullDetailsViewModel deviceTreeDetailsViewModel;
 
-        public DeviceTreeNodeViewModel(NavigationContext context)
-            : base(VirtualizedGridViewModelType.Devices, context)
+        public DeviceTreeNodeViewModel(AuditTypeContext context)
+            : base(AuditType.Devices, context)
         { }
 
         /// <summary>

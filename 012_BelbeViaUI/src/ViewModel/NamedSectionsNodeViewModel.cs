@@ -15,8 +15,8 @@ namespace BelbeVia.UI.ViewModel
 
         private NamedSectionDetailsViewModel namedSectionDetailsViewModel;
 
-        public NamedSectionsNodeViewModel( NavigationContext context )
-            : base( VirtualizedGridViewModelType.DetailedMemorySections, context )
+        public NamedSectionsNodeViewModel( AuditTypeContext context )
+            : base( AuditType.ProcessSections, context )
         {
             NamedSectionDetailsViewModel = new NamedSectionDetailsViewModel();
         }

@@ -1,12 +1,16 @@
 namespace BelbeVia.UI.ViewModel
 {
     /// <summary>
-    /// Show and Hide toggle visibility; Navigate moves to the target.
+    /// Show and Hide toggle visibility; Navigate (the default) moves to the target, Detail focuses
+    /// the grid and Search the search box.
     /// </summary>
     public enum NavigationState
     {
         Navigate,
         Show,
         Hide,
+        Detail,
+        Search,
+        Default = Navigate,
     }
 }

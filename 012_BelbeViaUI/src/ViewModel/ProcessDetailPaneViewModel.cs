@@ -211,7 +211,7 @@ namespace BelbeVia.UI.ViewModel
 			var dataSet = Manager.CurrentSession.Database.ExecuteQuery
 				(
 				query,
-				new QueryParameter("@ID", DbType.String, ID.ToString())
+				new QueryParameter("@ID", ID.ToString())
 				);
 
 			if ((dataSet.Tables != null) &&
@@ -251,7 +251,7 @@ namespace BelbeVia.UI.ViewModel
 				var parentResult = Manager.CurrentSession.Database.ExecuteQuery
 					(
 					queryRelatedName,
-					new QueryParameter("@Pid", DbType.String, ParentProcessPid.ToString())
+					new QueryParameter("@Pid", ParentProcessPid.ToString())
 					);
 				// When no parent row matches, ParentProcessName keeps its previous value.
 				if ((parentResult.Tables != null) &&

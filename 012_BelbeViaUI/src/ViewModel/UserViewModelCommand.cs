@@ -53,6 +53,16 @@ namespace BelbeVia.UI.ViewModel
         {
             this.viewModel = viewModel;
             this.Dispatcher = Dispatcher.CurrentDispatcher;
+            this.Worker = new BackgroundWorker();
+            this.Worker.DoWork += (sender, e) => this.ExecuteStart(e.Argument);
+            this.Worker.RunWorkerCompleted += (sender, e) =>
+            {
+                this.ExecuteFinish();
+                if (this.ProgressData == null || this.ProgressData.State != ProgressState.Cancelled)
+                {
+                    this.ExecuteQueuedCommands();
+                }
+            };
         }
 
         #endregion
@@ -80,6 +90,45 @@ namespace BelbeVia.UI.ViewModel
         /// Dispatcher of the thread that created the command.
         /// </summary>
         public Dispatcher Dispatcher { get; private set; }
+
+        /// <summary>
+        /// The worker of unmanaged asynchronous runs.
+        /// </summary>
+        public BackgroundWorker Worker { get; private set; }
+
+        /// <summary>
+        /// A flag a command may set while it is busy outside ExecuteCommand.
+        /// </summary>
+        public bool IsBusy
+        {
+            get { return this.isBusy; }
+            set
+            {
+                if (value != this.isBusy)
+                {
+                    OnPropertyChanging("IsBusy");
+                    this.isBusy = value;
+                    OnPropertyChanged("IsBusy");
+                }
+            }
+        }
+        private bool isBusy;
+
+        /// <summary>
+        /// Runs a delegate on the UI thread through the owning view model (directly when there is
+        /// no WPF application).
+        /// </summary>
+        public void Invoke(DispatcherPriority priority, Delegate function)
+        {
+            if (this.ViewModel != null)
+            {
+                this.ViewModel.Invoke(priority, function);
+            }
+            else
+            {
+                function.DynamicInvoke(new object[] { });
+            }
+        }
 
         /// <summary>
         /// Progress of the current (or last) run; created by InitializeProgressData at each run.
@@ -237,7 +286,7 @@ namespace BelbeVia.UI.ViewModel
         /// </summary>
         public virtual bool CanExecute(object parameter)
         {
-            return this.ViewModel != null && !this.IsExecuting;
+            return this.ViewModel != null && !this.IsExecuting && !this.Worker.IsBusy;
         }
 
         /// <summary>
@@ -260,17 +309,7 @@ namespace BelbeVia.UI.ViewModel
             }
             else if (this.RunAsynchronously)
             {
-                BackgroundWorker worker = new BackgroundWorker();
-                worker.DoWork += (sender, e) => this.ExecuteStart(e.Argument);
-                worker.RunWorkerCompleted += (sender, e) =>
-                {
-                    this.ExecuteFinish();
-                    if (this.ProgressData == null || this.ProgressData.State != ProgressState.Cancelled)
-                    {
-                        this.ExecuteQueuedCommands();
-                    }
-                };
-                worker.RunWorkerAsync(parameter);
+                this.Worker.RunWorkerAsync(parameter);
             }
             else
             {

@@ -6,7 +6,7 @@
 // folder a "Path" parameter names, w32useraccounts), the process or driver file an acquisition script asks for
 // (w32processes-memoryacquire, w32driver-memoryacquire: taken from this machine, since a memory image is not
 // read), BatchResults.xml naming them, and BatchResults.Issues.xml for what it could not do. Every step is
-// written to standard output and appended to Logs/mAgent.log beside the exe, in the lines the delegator tails;
+// written to standard output and appended to mAgent.log beside the exe, in the lines the delegator tails;
 // the last one is "Saving batch result to '<result folder>'.".
 // Exit codes: 0 done, 1 bad arguments or script, 2 an acquisition found nothing to acquire.
 using System;
@@ -51,7 +51,7 @@ namespace CollectorAgent
                 return 1;
             }
 
-            using (AgentLog log = new AgentLog(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "Logs", "mAgent.log")))
+            using (AgentLog log = new AgentLog(Path.Combine(Path.GetDirectoryName(typeof(Program).Assembly.Location), "mAgent.log")))
             {
                 if (!string.Equals(encoding, "none", StringComparison.OrdinalIgnoreCase))
                 {

@@ -7,6 +7,14 @@ namespace BelbeVia.Data.AuditData
     {
         Move,
         Copy,
-        UseOriginalLocation
+        UseOriginalLocation,
+
+        // The names the callers use.
+        MoveAudit = Move,
+        MoveToSessionLocation = Move,
+        StandardProcess = Move,
+        CopyAudit = Copy,
+        CopyToSessionLocation = Copy,
+        NoHandling = UseOriginalLocation
     }
 }

@@ -161,14 +161,14 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			complexFilterSpec.Filters.Add(new SimpleFilterSpec()
 											{
 												FilterField = "ProcessID",
-												FilterOperator = BelbeVia.UI.ViewModel.FilterOperator.Equal
+												FilterOperator = FilterOperator.Equal
 											});
 			
 			// Port rows are matched to their owning process by ProcessID equality.
 			viewModel.PrimaryFilter  = new SimpleFilterSpec()
 			                           {
 			                           	FilterField    = "ProcessID",
-										FilterOperator = BelbeVia.UI.ViewModel.FilterOperator.Equal
+										FilterOperator = FilterOperator.Equal
 			                           };
 
 			viewModel.ScrollToolTipBindingPath = "[ProcessName]";

@@ -34,12 +34,12 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			// Determine the visibility of fields.
 			profiles.AddColumn(new TagColumnProfile("Tag"));
 			profiles.AddColumn(new ColumnProfile(
-				fieldName: "DiskName",
-				title: "Disk Name"
+				column: "DiskName",
+				displayname: "Disk Name"
 				));
 			profiles.AddColumn(new ByteSizeColumnProfile(
-				fieldName: "DiskSize",
-				title: "Disk Size"
+				column: "DiskSize",
+				displayname: "Disk Size"
 				));
 
 			return profiles;

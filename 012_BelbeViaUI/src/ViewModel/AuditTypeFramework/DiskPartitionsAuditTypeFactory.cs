@@ -30,20 +30,20 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
 			// Determine the visibility of fields.
 			profiles.AddColumn(new NumericColumnProfile(
-				fieldName: "PartitionNumber",
-				title: "Number"
+				column: "PartitionNumber",
+				displayname: "Number"
 				) { Width = 60d });
 			profiles.AddColumn(new ByteSizeColumnProfile(
-				fieldName: "PartitionLength",
-				title: "Length"
+				column: "PartitionLength",
+				displayname: "Length"
 				));
 			profiles.AddColumn(new HexColumnProfile(
-				fieldName: "PartitionOffset",
-				title: "Offset"
+				column: "PartitionOffset",
+				displayname: "Offset"
 				));
 			profiles.AddColumn(new ColumnProfile(
-				fieldName: "PartitionType",
-				title: "Type"
+				column: "PartitionType",
+				displayname: "Type"
 				));
 
 			// In the details overview the rows all belong to one disk, so the Disk column is only
@@ -51,8 +51,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			if (auditContext != AuditTypeContext.DetailsOverView)
 			{
 				profiles.AddColumn(new ColumnProfile(
-					fieldName: "DiskName",
-					title: "Disk"
+					column: "DiskName",
+					displayname: "Disk"
 					));
 			}
 

@@ -21,7 +21,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 		{
 			// The master table name and the resource dictionary path must match the data store and
 			// the XAML templates; this factory reuses the browser history template dictionary.
-			this.AuditType = BelbeVia.Data.AuditData.AuditType.BrowserForm;
+			this.AuditType = AuditType.BrowserForm;
 			this.MasterTableName = "FormHistory";
 			this.DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/BrowserHistoryAuditTypeTemplates.xaml";
 			

@@ -86,9 +86,9 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // Both commands queue a driver acquisition from the selected row, one from the hooked
             // module path and one from the hooking module path.
             viewModel.ContextCommands.Add(new QueueAcquireSelectedItemUserViewModelCommand(viewModel) { Field = "HookedModule",
-            FieldName = "Hooked Driver", AcquisitionType = Acquisition.AcquisitionType.Driver});
+            FieldName = "Hooked Driver", AcquisitionType = AcquisitionType.Driver});
             viewModel.ContextCommands.Add(new QueueAcquireSelectedItemUserViewModelCommand(viewModel) { Field = "HookingModule",
-            FieldName = "Hooking Driver", AcquisitionType = Acquisition.AcquisitionType.Driver});
+            FieldName = "Hooking Driver", AcquisitionType = AcquisitionType.Driver});
             viewModel.ScrollToolTipBindingPath = "[HookedModule]";
             // Trust status comes from the hook-trust analysis; the dependency is checked now and
             // the grid refreshes when analysis completes so that column fills in.

@@ -198,7 +198,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 // The audit event pages are added only for network collections, so other
                 // collection types never show them.
-                if (UserViewModel.ApplicationManager.CurrentSession.AuditInformation.CollectionType == BelbeVia.CollectionType.Network)
+                if (UserViewModel.ApplicationManager.CurrentSession.AuditInformation.CollectionType == BelbeVia.Data.CollectionType.Network)
                 {
                     VirtualizedGridAuditItemViewModel netLoad = new VirtualizedGridAuditItemViewModel() { Name = "Image Load Events", AuditType = BelbeVia.AuditType.ImageLoadAuditEvents };
                     // These event grids use the Processes_AuditEvents context, not Processes, so
