@@ -700,10 +700,10 @@ namespace BelbeVia
                     // check the return code and throw an exception if we get an error code.
                     memDelegator.CheckErrorCondition();
                     // load that audit
+                    // LoadFromAuditLocation sets IsLoaded from its own outcome, so a failed or
+                    // cancelled load is not reported as loaded.
                     LoadFromAuditLocation(memDelegator.OutputDirectory, script.ImageLocation, this.GetSessionAcquisitionLocation(), auditHandling);
                 }
-
-                this.IsLoaded = true;
             }
             catch (Exception ex)
             {

@@ -212,8 +212,10 @@ namespace BelbeVia
             {
                 string companyString = AssemblyUtils.GetAssemblyAttributePropertyValue(typeof(AssemblyCompanyAttribute), "Company");
                 string productString = AssemblyUtils.GetAssemblyAttributePropertyValue(typeof(AssemblyProductAttribute), "Product");
-                string configSubfolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\Configuration\", companyString, productString));
-                string configLocation = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\{2}", companyString, productString, Properties.BloomFilterSettings.Default.DefaultRawLocation));
+                // The separators are made the platform's (a no-op on Windows), so that under Mono the folder
+                // created here is the one the copy below writes into.
+                string configSubfolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\Configuration\", companyString, productString).Replace('\\', Path.DirectorySeparatorChar));
+                string configLocation = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\{2}", companyString, productString, Properties.BloomFilterSettings.Default.DefaultRawLocation).Replace('\\', Path.DirectorySeparatorChar));
 
                 // File.Copy does not create missing directories, so the configuration folder must
                 // exist before the copy.
@@ -305,8 +307,10 @@ namespace BelbeVia
             {
                 string companyString = AssemblyUtils.GetAssemblyAttributePropertyValue(typeof(AssemblyCompanyAttribute), "Company");
                 string productString = AssemblyUtils.GetAssemblyAttributePropertyValue(typeof(AssemblyProductAttribute), "Product");
-                string configSubfolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\Configuration\", companyString, productString));
-                string configLocation = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\{2}", companyString, productString, Properties.BloomFilterSettings.Default.DefaultLocation));
+                // The separators are made the platform's (a no-op on Windows), so that under Mono the folder
+                // created here is the one the copy below writes into.
+                string configSubfolder = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\Configuration\", companyString, productString).Replace('\\', Path.DirectorySeparatorChar));
+                string configLocation = Path.Combine(System.Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), string.Format(@"{0}\{1}\{2}", companyString, productString, Properties.BloomFilterSettings.Default.DefaultLocation).Replace('\\', Path.DirectorySeparatorChar));
 
                 if (!Directory.Exists(configSubfolder))
                 {

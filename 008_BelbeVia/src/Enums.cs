@@ -129,8 +129,7 @@ namespace BelbeVia
         formhistoryindexdatMetadata,
         registryAPIMetadata,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         AddressAgentEvents = AddressNotificationAgentEvents,
         AddressNotificationAgentEvent = AddressNotificationAgentEvents,
         AddressNotificationEvent = AddressNotificationAgentEvents,
@@ -233,8 +232,7 @@ namespace BelbeVia
         DebugApp,
         DebugComm,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Normal = Info
     }
 
@@ -320,8 +318,7 @@ namespace BelbeVia
         ViewFile,
         WithQuery,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         A_Records = DNS_A,
         AAAA_Records = DNS_AAAA,
         PTR_Records = DNS_PTR,
@@ -419,8 +416,7 @@ namespace BelbeVia
         Task,
         TaskEventTriggerCollection,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         AlertCheckboxes = Alert,
         Boolean = Bool,
         HashMD5 = MD5,
@@ -490,8 +486,7 @@ namespace BelbeVia.Data
         HostOnly,
         Network,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Undefined = Unknown,
         IMSuspectAudit = MemoryImage
     }

@@ -41,15 +41,7 @@ namespace BelbeVia.Data.SQLite
         /// A single shared converter instance serves every registered function object and every
         /// query.
         /// </summary>
-        // Mono has no PresentationFramework, where the converter's IValueConverter lives; a static field of the
-        // converter's type keeps this class from loading there, and so every connection (System.Data.SQLite binds all
-        // registered functions when it opens one). The converter is made on first use instead.
-        public static FormattedByteSizeConverter ByteConverter { get { return SharedConverter.Instance; } }
-
-        private static class SharedConverter
-        {
-            public static readonly FormattedByteSizeConverter Instance = new FormattedByteSizeConverter();
-        }
+        public static FormattedByteSizeConverter ByteConverter = new FormattedByteSizeConverter();
 
         /// <summary>
         /// <see cref="T:System.Data.SQLite.SQLiteFunction"/>
@@ -219,13 +211,7 @@ namespace BelbeVia.Data.SQLite
     [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly", Justification = "Inherited from SQLiteFunction - no point in reimplementing something that was not correct in the first place. See http://msdn.microsoft.com/en-us/library/system.idisposable(v=vs.80).aspx", Scope = "type")]
     public class MyHexConvert : SQLiteFunction
     {
-        // Made on first use, for the reason given at MyByteConvert.ByteConverter.
-        public static HexConverter HexConverter { get { return SharedConverter.Instance; } }
-
-        private static class SharedConverter
-        {
-            public static readonly HexConverter Instance = new HexConverter();
-        }
+        public static HexConverter HexConverter = new HexConverter();
 
         /// <summary>
         /// <see cref="T:System.Data.SQLite.SQLiteFunction"/>

@@ -952,7 +952,7 @@ namespace BelbeVia.Data.SQLite
             long currentOffset = 1;
             long lowerLimit = 1;
 
-            while (lowerLimit < numFileRecords)
+            while (lowerLimit <= numFileRecords)
             {
                 currentOffset = lowerLimit;
                 lowerLimit = currentOffset + Properties.Settings.Default.PageOffsetLimit;

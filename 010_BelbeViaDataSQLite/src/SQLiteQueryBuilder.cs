@@ -290,9 +290,10 @@ namespace BelbeVia.Data.SQLite
                         string sqlQuery = op.Replace("{value}", string.Format("@{0}{1}", filterSpec.FilterField.Replace(".", ""), queryParamSlot));
                         string field = op.Replace("{value}", string.Format("{0}", filterSpec.FilterValue));
 
-                        // Only like-style operators are written inside this branch; the % and _
-                        // wildcards are removed from the SQL text and kept in the bound value
-                        // instead, e.g. a pattern "like {value}%" with value "ab" binds "ab%".
+                        // For like-style operators the % and _ wildcards are removed from the SQL
+                        // text and kept in the bound value instead, e.g. a pattern "like {value}%"
+                        // with value "ab" binds "ab%". Comparisons such as "= {value}" bind the
+                        // value itself.
                         if (sqlQuery.Contains("like"))
                         {
                             sqlQuery = op.Replace("%", "");
@@ -307,6 +308,12 @@ namespace BelbeVia.Data.SQLite
                             whereclausebuilder.Append(sqlQuery);
                             queryparams[queryParamSlot] = new QueryParameter(string.Format("@{0}{1}", filterSpec.FilterField.Replace(".", ""), queryParamSlot), 
                                 field);
+                        }
+                        else
+                        {
+                            whereclausebuilder.Append(sqlQuery);
+                            queryparams[queryParamSlot] = new QueryParameter(string.Format("@{0}{1}", filterSpec.FilterField.Replace(".", ""), queryParamSlot),
+                                filterSpec.FilterValue);
                         }
                     }
                 }

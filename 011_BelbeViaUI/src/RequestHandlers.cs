@@ -1,22 +1,26 @@
 namespace BelbeVia.UI
 {
     using System;
+    using System.Linq;
+    using System.Reflection;
     using System.Windows;
     using BelbeVia;
+    using BelbeVia.UI.ViewModel;
     using Microsoft.Win32;
 
     /// <summary>
-    /// The answers to the requests a view model raises for a message box or a file or folder
-    /// location: each shows the dialog and writes the user's choice back into the request's
-    /// arguments (Cancel when the user declines).
+    /// The answers to the requests a view model raises (a message box, a file or folder location,
+    /// the load configuration wizard, collector instructions, session information, the options,
+    /// about, acquisition history): each shows its dialog and writes the user's choice back into
+    /// the request's arguments (Cancel when the user declines).
     /// </summary>
     public static class RequestHandlers
     {
         #region Public Methods
 
         /// <summary>
-        /// Registers the message box and file location handlers on a view model that raises those
-        /// requests and has no handler yet (a handler already there is kept).
+        /// Registers these handlers on a view model for each request it can raise that has no
+        /// handler yet (a handler already there is kept).
         /// </summary>
         public static void RegisterDefaults(object model)
         {
@@ -31,6 +35,140 @@ namespace BelbeVia.UI
             {
                 fileRequestor.RegisterFileLocationRequestHandler(ShowFileLocationDialog);
             }
+
+            var configurationRequestor = model as ILoadConfigurationRequestor;
+            if (configurationRequestor != null)
+            {
+                configurationRequestor.RegisterLoadConfigurationRequestHandler(ShowLoadConfigurationDialog);
+            }
+
+            var instructionsRequestor = model as ICollectorInstructionsRequestor;
+            if (instructionsRequestor != null)
+            {
+                instructionsRequestor.RegisterCollectorInstructionsRequestHandler(ShowCollectorInstructions);
+            }
+
+            var sessionInfoRequestor = model as ISessionInfoRequestor;
+            if (sessionInfoRequestor != null)
+            {
+                sessionInfoRequestor.RegisterSessionInfoRequestHandler(ShowSessionInfoDialog);
+            }
+
+            var optionsRequestor = model as IConfigurationRequestor;
+            if (optionsRequestor != null)
+            {
+                optionsRequestor.RegisterConfigurationRequestHandler(ShowOptionsDialog);
+            }
+
+            var aboutRequestor = model as IAboutRequestor;
+            if (aboutRequestor != null)
+            {
+                aboutRequestor.RegisterAboutRequestHandler(ShowAbout);
+            }
+
+            var historyRequestor = model as IAcquisitionHistoryRequestor;
+            if (historyRequestor != null)
+            {
+                historyRequestor.RegisterAcquisitionHistoryRequestHandler(ShowAcquisitionHistory);
+            }
+        }
+
+        /// <summary>
+        /// Tells where the new collector was saved and how it is used.
+        /// </summary>
+        public static void ShowCollectorInstructions(object sender, CollectorInstructionsRequestEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                ShowMessage(
+                    string.Format(
+                        "The collector was saved to:\n{0}\n\nCopy this folder to the computer to audit and run the collector there as an administrator. " +
+                        "Then open the folder of its results here with \"Open audit results\".",
+                        args.PathToCollector),
+                    "Collector Created");
+                args.Handled = true;
+            });
+        }
+
+        /// <summary>
+        /// Shows the open session's information (audit, memory image and acquisition locations).
+        /// </summary>
+        public static void ShowSessionInfoDialog(object sender, RequestorEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                var model = new AnalysisSessionInfoViewModel();
+                RegisterDefaults(model);
+                new AnalysisSessionInfoDialog(model) { Owner = GetOwner() }.ShowDialog();
+                args.Handled = true;
+            });
+        }
+
+        /// <summary>
+        /// Shows the options at the requested page.
+        /// </summary>
+        public static void ShowOptionsDialog(object sender, OpenOptionsRequestEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                new OptionsDialog(new RedlineConfigViewModel(), args.Page) { Owner = GetOwner() }.ShowDialog();
+                args.Handled = true;
+            });
+        }
+
+        /// <summary>
+        /// Shows the product name and the program's version.
+        /// </summary>
+        public static void ShowAbout(object sender, RequestorEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                Assembly assembly = Assembly.GetEntryAssembly() ?? typeof(RequestHandlers).Assembly;
+                string product = assembly.GetCustomAttributes(typeof(AssemblyProductAttribute), false)
+                    .OfType<AssemblyProductAttribute>().Select(a => a.Product).FirstOrDefault() ?? assembly.GetName().Name;
+                ShowMessage(string.Format("{0}\nVersion {1}", product, assembly.GetName().Version), "About");
+                args.Handled = true;
+            });
+        }
+
+        /// <summary>
+        /// Shows the acquisitions of the session.
+        /// </summary>
+        public static void ShowAcquisitionHistory(object sender, RequestorEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                new AcquisitionHistoryDialog(new AcquisitionHistoryViewModel()) { Owner = GetOwner() }.Show();
+                args.Handled = true;
+            });
+        }
+
+        /// <summary>
+        /// Shows the configuration wizard for the requested mode and hands its choices back (the
+        /// script, audit, collector, session and IOC locations), or cancels the request.
+        /// </summary>
+        public static void ShowLoadConfigurationDialog(object sender, LoadConfigurationRequestEventArgs args)
+        {
+            RunOnUiThread(() =>
+            {
+                var model = new LoadConfigurationViewModel(args.Mode);
+                var dialog = new LoadConfigurationDialog(model) { Owner = GetOwner() };
+                if (dialog.ShowDialog() != true)
+                {
+                    args.Cancel = true;
+                    return;
+                }
+
+                args.Script = model.ScriptViewModel == null ? null : model.ScriptViewModel.Script;
+                args.AuditLocation = model.AuditLocation;
+                args.PortableLocation = model.PortableLocation;
+                args.SessionLocation = model.AnalysisLocation;
+                args.UseIocs = model.UseIocs;
+                args.IOCLocations = model.IOCDirectoryLocations;
+                args.IOCLocation = model.IOCDirectoryLocation;
+                args.AuditHandling = model.AuditHandling;
+                args.Handled = true;
+            });
         }
 
         /// <summary>
@@ -146,6 +284,22 @@ namespace BelbeVia.UI
             }
 
             return Application.Current.MainWindow;
+        }
+
+        /// <summary>
+        /// Shows an information message over the owner window.
+        /// </summary>
+        internal static void ShowMessage(string message, string title)
+        {
+            Window owner = GetOwner();
+            if (owner != null)
+            {
+                MessageBox.Show(owner, message, title, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
+            else
+            {
+                MessageBox.Show(message, title, MessageBoxButton.OK, MessageBoxImage.Information);
+            }
         }
 
         /// <summary>

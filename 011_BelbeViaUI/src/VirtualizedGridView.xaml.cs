@@ -190,7 +190,58 @@ namespace BelbeVia.UI
                     window.Model = cachedModel;
                 }
             }
+
+            this.HookLayoutModel(this.Model as VirtualizedGridViewModel);
         }
+
+        protected override void OnModelChanging()
+        {
+            base.OnModelChanging();
+            this.UnhookLayoutModel();
+        }
+
+        /// <summary>
+        /// A plain grid model (one that is laid out by its layout manager rather than by column
+        /// profiles) answers the collection view's queries; its layout manager builds the item
+        /// properties and the columns.
+        /// </summary>
+        private void HookLayoutModel(VirtualizedGridViewModel model)
+        {
+            if (model == null || model is IVirtualizedGridViewModel)
+            {
+                return;
+            }
+
+            this.layoutModel = model;
+            this.VirtualizedDataView.QueryItems += model.QueryItems;
+            this.VirtualizedDataView.QueryItemCount += model.QueryItemCount;
+            model.RefreshRequested += this.VirtualizedGridViewModel_RefreshRequested;
+            if (model.LayoutManager != null && this.GetDataGrid() != null)
+            {
+                model.LayoutManager.BuildViewLayout(this.VirtualizedDataView);
+                model.LayoutManager.BuildColumnLayout(this.GetDataGrid());
+            }
+
+            this.VirtualizedDataView.Refresh();
+        }
+
+        private void UnhookLayoutModel()
+        {
+            if (this.layoutModel == null)
+            {
+                return;
+            }
+
+            this.VirtualizedDataView.QueryItems -= this.layoutModel.QueryItems;
+            this.VirtualizedDataView.QueryItemCount -= this.layoutModel.QueryItemCount;
+            this.layoutModel.RefreshRequested -= this.VirtualizedGridViewModel_RefreshRequested;
+            this.layoutModel = null;
+        }
+
+        /// <summary>
+        /// The plain grid model the view is hooked to, if any.
+        /// </summary>
+        private VirtualizedGridViewModel layoutModel;
 
         public IVirtualizedGridViewModel VirtualizedGridViewModel
         {
@@ -274,6 +325,18 @@ namespace BelbeVia.UI
                 this.GetDataGrid().CurrentItem = cachedObject;
                 this.GetDataGrid().SelectedItem = cachedObject;
                 this.GetDataGrid().BringItemIntoView(cachedObject);
+            }
+        }
+
+        /// <summary>
+        /// Enter in the find box moves to the next row matching its text.
+        /// </summary>
+        private void searchBox_Search(object sender, RoutedSearchEventArgs e)
+        {
+            var cachedModel = this.VirtualizedGridViewModel as CachedVirtualizedGridViewModel;
+            if (cachedModel != null && cachedModel.FindCommand.CanExecute(e.SearchText))
+            {
+                cachedModel.FindCommand.Execute(e.SearchText);
             }
         }
 

@@ -212,6 +212,9 @@ namespace BelbeVia
 
         #region Progress
 
+        /// <summary>
+        /// Passes on the IOC finder's progress while a report runs.
+        /// </summary>
         public event ProgressEventHandler Progress;
 
         private void Delegator_Progress(object sender, ProgressEventArgs args)

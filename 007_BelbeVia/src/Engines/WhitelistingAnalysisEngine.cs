@@ -250,6 +250,9 @@ namespace BelbeVia.Data
 
         #region Progress
 
+        /// <summary>
+        /// Reports the progress of an analysis.
+        /// </summary>
         public event ProgressEventHandler Progress;
 
         protected virtual void OnProgress()

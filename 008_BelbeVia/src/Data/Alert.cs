@@ -18,8 +18,7 @@ namespace BelbeVia.Data
         IOC,
         XPL,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Exd = XPL,
         ExDAlert = XPL,
         Ioc = IOC,

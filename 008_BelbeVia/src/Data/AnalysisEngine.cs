@@ -24,8 +24,7 @@ namespace BelbeVia.Data
         MD5Whitelisting,
         UniqueFilterFields,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         RegistryTreeReconstruction = RegistryTree,
         DirectoryTreeReconstruction = DirectoryTree,
         DeviceTreeReconstruction = DeviceTree,

@@ -17,8 +17,7 @@ namespace BelbeVia.Data
         CompleteScript,
         Compromise,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Blank = EmptyScript,
         Standard = StandardScript,
         Comprehensive = CompleteScript

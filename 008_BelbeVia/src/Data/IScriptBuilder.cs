@@ -13,8 +13,7 @@ namespace BelbeVia.Data
         NotCollected = 2,
         Unsupported = 3,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Invalid = Unsupported,
         UnsupportedTerm = Unsupported,
         PartialMatch = NotCollected,

@@ -20,8 +20,7 @@ namespace BelbeVia.Data
         Analysis,
         MemoryComparison,
 
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
+        // The names the callers use for the members above (same values).
         Unknown = Unitialized,
         LoadAuditFile = AnalyzeAuditDirectory,
         LoadAuditFileCmdLine = AnalyzeAuditDirectoryFromCmdLine,

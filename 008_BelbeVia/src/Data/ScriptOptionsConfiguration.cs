@@ -139,13 +139,15 @@ namespace BelbeVia.Data
             string baseAuditConfigurationDefaultPath = AssemblyUtils.GetPathRelativeToApplication( Properties.ScriptOptionsConfigurationSettings.Default.DefaultScriptOptionsConfigurationLocation );
             string company = AssemblyUtils.GetAssemblyAttributePropertyValue( typeof( AssemblyCompanyAttribute ), "Company" );
             string product = AssemblyUtils.GetAssemblyAttributePropertyValue( typeof( AssemblyProductAttribute ), "Product" );
-            string directory = System.IO.Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ), string.Format( "{0}\\{1}\\Configuration\\ScriptBuilder\\", company, product ) );
+            // The separators are made the platform's (a no-op on Windows), so that under Mono the folder
+            // created below is the one the copy writes into.
+            string directory = System.IO.Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ), string.Format( "{0}\\{1}\\Configuration\\ScriptBuilder\\", company, product ).Replace( '\\', System.IO.Path.DirectorySeparatorChar ) );
             // The setting is appended under company\product, so
             // "./Configuration/ScriptBuilder/DefaultBaseAuditConfiguration.xml" becomes
             // AppData\company\product\./Configuration/ScriptBuilder/DefaultBaseAuditConfiguration.xml.
             // The directory above must be this file's folder; if the setting names another folder,
             // it is not created and the copy fails.
-            string file = System.IO.Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ), string.Format( "{0}\\{1}\\{2}", company, product, Properties.ScriptOptionsConfigurationSettings.Default.DefaultScriptOptionsConfigurationLocation ) );
+            string file = System.IO.Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData ), string.Format( "{0}\\{1}\\{2}", company, product, Properties.ScriptOptionsConfigurationSettings.Default.DefaultScriptOptionsConfigurationLocation ).Replace( '\\', System.IO.Path.DirectorySeparatorChar ) );
 
             if ( !Directory.Exists( directory ) )
                 Directory.CreateDirectory( directory );

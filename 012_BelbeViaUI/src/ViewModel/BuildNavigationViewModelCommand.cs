@@ -121,12 +121,10 @@ namespace BelbeVia.UI.ViewModel
             NavigationNodeViewModel host = new NavigationNodeViewModel() { DisplayName = NavigationViewModel.HomeTab_Host, NavigationModel = navigation, Parent = root, IsExpanded = true };
             foreach (AuditType auditType in auditTypes)
             {
-                GridNodeViewModel node = new GridNodeViewModel(auditType, AuditTypeContext.Default)
-                {
-                    DisplayName = GetDisplayName(auditType),
-                    NavigationModel = navigation,
-                    Parent = host
-                };
+                NavigationNodeViewModel node = CreateNode(auditType);
+                node.DisplayName = GetDisplayName(auditType);
+                node.NavigationModel = navigation;
+                node.Parent = host;
                 host.Children.Add(node);
                 if (auditType == AuditType.Processes)
                 {
@@ -162,6 +160,25 @@ namespace BelbeVia.UI.ViewModel
 
             navigation.RootNode = root;
             return navigation;
+        }
+
+        /// <summary>
+        /// The node of an audit type: the system information, DNS and network adapter nodes have
+        /// their own details; every other audit type gets a grid node.
+        /// </summary>
+        private static NavigationNodeViewModel CreateNode(AuditType auditType)
+        {
+            switch (auditType)
+            {
+                case AuditType.SystemInformation:
+                    return new SystemInformationNodeViewModel(AuditTypeContext.Default);
+                case AuditType.DNSEntries:
+                    return new DnsRecordGridNodeViewModel(auditType, AuditTypeContext.Default);
+                case AuditType.SystemNetworkAdapters:
+                    return new NetwokAdaptersNodeViewModel(AuditTypeContext.Default);
+                default:
+                    return new GridNodeViewModel(auditType, AuditTypeContext.Default);
+            }
         }
 
         /// <summary>

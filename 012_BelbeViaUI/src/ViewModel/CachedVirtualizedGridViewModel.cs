@@ -73,11 +73,27 @@ namespace BelbeVia.UI.ViewModel
         private bool deferredCacheClearRequested;
 
         /// <summary>
-        /// Forgets the cache table and the count, so the rows are queried again.
+        /// Drops the session's cache tables of this grid's query (they hold the rows as they were
+        /// when cached) and refreshes, so the rows are selected again.
         /// </summary>
         public virtual void ClearCache()
         {
             this.DeferredCacheClearRequested = false;
+            IDatabaseInterface database = Database;
+            if (database != null && database.IsOpen && !string.IsNullOrEmpty(BaseQuery))
+            {
+                foreach (System.Data.DataRow row in database.ExecuteQueryEnumerable("SELECT Name FROM CacheLookup WHERE BaseQuery = @base;", new QueryParameter("@base", BaseQuery)).ToList())
+                {
+                    // The name is a table name made by the database (Cache_ and a GUID); anything
+                    // else is not spliced into the statement.
+                    string name = row["Name"] as string;
+                    if (name != null && System.Text.RegularExpressions.Regex.IsMatch(name, @"^\w+$"))
+                    {
+                        database.ExecuteNonQuery(string.Format("DROP TABLE IF EXISTS Cache.{0};", name));
+                    }
+                }
+                database.ExecuteNonQuery("DELETE FROM CacheLookup WHERE BaseQuery = @base;", new QueryParameter("@base", BaseQuery));
+            }
             this.Refresh();
         }
 
@@ -281,12 +297,25 @@ namespace BelbeVia.UI.ViewModel
         private bool constituentsFiltered = true;
 
         /// <summary>
-        /// The user's filter (column filters).
+        /// The filter the rows are counted and paged with: GetFilters() as it stood at the last
+        /// filter change (a column filter applied, a fixed filter set). Setting it refreshes the grid.
         /// </summary>
         public IFilterSpec Filter
         {
             get { return filter; }
-            set { SetFilterProperty(ref filter, value, "Filter"); }
+            set
+            {
+                if (value != filter)
+                {
+                    OnPropertyChanging("Filter");
+                    filter = value;
+                    OnPropertyChanged("Filter");
+                    if (!SupressRefresh)
+                    {
+                        this.Refresh();
+                    }
+                }
+            }
         }
 
         /// <summary>
@@ -417,13 +446,16 @@ namespace BelbeVia.UI.ViewModel
         public bool EnableApplyAsFilterOption { get; set; } = true;
 
         /// <summary>
-        /// All filters of the grid, ANDed: the user's filter, the fixed, secondary and constituent
-        /// filters, and the id and hash filters.
+        /// All filters of the grid, ANDed: the column filters of the column profiles, the fixed,
+        /// secondary and constituent filters, and the id and hash filters.
         /// </summary>
         public virtual IFilterSpec GetFilters()
         {
             ComplexFilterSpec filters = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
-            AddFilter(filters, Filter);
+            if (ColumnProfiles != null)
+            {
+                AddColumnFilters(filters);
+            }
             AddFilter(filters, PrimaryFilter);
             AddFilter(filters, SecondaryFilter);
             if (ConstituentsFiltered)
@@ -441,6 +473,24 @@ namespace BelbeVia.UI.ViewModel
             return filters;
         }
 
+        /// <summary>
+        /// Adds the filter each column has (its advanced column filter). A method of its own: the
+        /// column profiles hold WPF templates, which Mono cannot load, and it is compiled only when
+        /// the grid has columns.
+        /// </summary>
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private void AddColumnFilters(ComplexFilterSpec filters)
+        {
+            if (ColumnProfiles.Profiles == null)
+            {
+                return;
+            }
+            foreach (ColumnProfile profile in ColumnProfiles.Profiles)
+            {
+                AddFilter(filters, profile.GetAdvancedFindFilter());
+            }
+        }
+
         private static void AddFilter(ComplexFilterSpec filters, IFilterSpec spec)
         {
             if (spec == null)
@@ -456,13 +506,26 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// A filter changed: the rows are counted and paged again.
+        /// A filter changed: Filter is made again from all filters, and (unless refreshes are
+        /// suppressed) the rows are counted and paged again.
         /// </summary>
         public virtual void OnFiltersChanged()
         {
-            if (!SupressRefresh)
+            this.Filter = GetFilters();
+        }
+
+        /// <summary>
+        /// The filter of the current rows (Filter, or all filters before any filter change).
+        /// </summary>
+        private IFilterSpec CurrentFilter
+        {
+            get
             {
-                this.Refresh();
+                if (filter == null)
+                {
+                    filter = GetFilters();
+                }
+                return filter;
             }
         }
 
@@ -624,7 +687,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     return;
                 }
-                SetFilterValues(template, "%" + FindValue + "%");
+                SetFilterValues(template, FindValue);
 
                 ComplexFilterSpec findFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
                 findFilter.Filters.Add(template);
@@ -657,6 +720,60 @@ namespace BelbeVia.UI.ViewModel
             OnNavigateToIndex(cachID - 1);
         }
         private int findPosition = -1;
+
+        /// <summary>
+        /// Runs Find (bound to the grid's find box).
+        /// </summary>
+        public FindViewModelCommand FindCommand
+        {
+            get
+            {
+                if (findCommand == null)
+                {
+                    findCommand = new FindViewModelCommand(this);
+                }
+                return findCommand;
+            }
+        }
+        private FindViewModelCommand findCommand;
+
+        /// <summary>
+        /// Moves to the next row matching FindValue (or the text given as parameter).
+        /// </summary>
+        public class FindViewModelCommand : UserViewModelCommand
+        {
+            /// <summary>
+            /// Runs at once, unmanaged.
+            /// </summary>
+            public FindViewModelCommand(CachedVirtualizedGridViewModel model)
+                : base(model)
+            {
+                IsManaged = false;
+                RunAsynchronously = false;
+                IsSilent = true;
+            }
+
+            public override bool CanExecute(object parameter)
+            {
+                CachedVirtualizedGridViewModel model = ViewModel as CachedVirtualizedGridViewModel;
+                return model != null && model.FindEnabled && base.CanExecute(parameter);
+            }
+
+            protected override void ExecuteCommand(object parameter)
+            {
+                CachedVirtualizedGridViewModel model = ViewModel as CachedVirtualizedGridViewModel;
+                string value = parameter as string;
+                if (!string.IsNullOrEmpty(value))
+                {
+                    model.FindValue = value;
+                }
+                model.Find();
+            }
+
+            protected override void ExecuteCommandCompleted()
+            {
+            }
+        }
 
         private static void SetFilterValues(IFilterSpec spec, object value)
         {
@@ -744,7 +861,7 @@ namespace BelbeVia.UI.ViewModel
         /// </summary>
         public string GetCacheTableName()
         {
-            return GetCacheTableName(Sort, GetFilters());
+            return GetCacheTableName(Sort, CurrentFilter);
         }
 
         /// <summary>
@@ -827,7 +944,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 return;
             }
-            QueryItemCountCommand.Execute(new QueryInfo() { Sort = Sort, Filter = GetFilters() });
+            QueryItemCountCommand.Execute(new QueryInfo() { Sort = Sort, Filter = CurrentFilter });
         }
 
         /// <summary>
@@ -1377,7 +1494,7 @@ namespace BelbeVia.UI.ViewModel
                     query = new QueryInfo()
                     {
                         Sort = model.Sort,
-                        Filter = model.GetFilters(),
+                        Filter = model.CurrentFilter,
                         Offset = eventArgs.AsyncQueryInfo.StartIndex,
                         Limit = eventArgs.AsyncQueryInfo.RequestedItemCount
                     };

@@ -203,15 +203,16 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Combines the find filter of every column with AND. Columns that return null are left
-        /// out. If no column contributes, this returns an empty AND spec rather than null.
+        /// Combines the find filter of every column with OR, so a row matching in any one column
+        /// is found. Columns that return null are left out. If no column contributes, this returns
+        /// an empty spec rather than null.
         /// </summary>
         public virtual IFilterSpec GetFindFilter()
         {
-            //Initialize a complex filterspec of AND filters
+            //Initialize a complex filterspec of OR filters
             ComplexFilterSpec foundFilterSpec = new ComplexFilterSpec()
             {
-                FilterCondition = FilterCondition.AndCondition
+                FilterCondition = FilterCondition.OrCondition
             };
 
             IFilterSpec fs;

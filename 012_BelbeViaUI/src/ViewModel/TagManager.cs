@@ -180,6 +180,10 @@ namespace BelbeVia.UI.ViewModel
                 }
             }
 
+            // The tagged and commented items (the Tags grid) are selected by tag and comment, so
+            // their cached rows are stale now.
+            CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(this, AuditType.Tags);
+
             EventHandler handler = TagOverrideUpdated;
             if (handler != null)
             {

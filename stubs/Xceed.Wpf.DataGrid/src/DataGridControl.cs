@@ -43,6 +43,16 @@ namespace Xceed.Wpf.DataGrid
     }
 
     /// <summary>
+    /// The header cell of a column: shows the column's Title with its TitleTemplate, and tells the
+    /// template which column it belongs to.
+    /// </summary>
+    public class ColumnManagerCell : ContentControl
+    {
+        /// <summary>The column of this header.</summary>
+        public ColumnBase ParentColumn { get; internal set; }
+    }
+
+    /// <summary>
     /// The container of one item (row) of the grid; its DataContext is the item.
     /// </summary>
     public class DataRow : ListViewItem
@@ -285,8 +295,12 @@ namespace Xceed.Wpf.DataGrid
 
                 var shown = new GridViewColumn
                 {
-                    Header = column.Title ?? column.FieldName,
-                    HeaderTemplate = column.TitleTemplate,
+                    Header = new ColumnManagerCell
+                    {
+                        ParentColumn = column,
+                        Content = column.Title ?? column.FieldName,
+                        ContentTemplate = column.TitleTemplate,
+                    },
                     Width = column.Width,
                     CellTemplate = new DataTemplate { VisualTree = cell },
                 };

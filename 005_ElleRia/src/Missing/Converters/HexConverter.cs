@@ -2,7 +2,6 @@
 
 using System;
 using System.Globalization;
-using System.Windows.Data;
 
 #endregion
 
@@ -12,7 +11,9 @@ namespace ElleRia.Converters
     /// Formats an integer as hex text, e.g. 255 gives "0x000000ff"; a negative value is shown as
     /// its unsigned 64-bit form. Anything that is not an integer gives null.
     /// </summary>
-    public class HexConverter : IValueConverter
+    // Called directly (Convert(value, null, null, null)) by the audit loader and the SQL functions, never bound in XAML:
+    // no WPF interface, so the loader also runs under Mono, which has no PresentationFramework.
+    public class HexConverter
     {
         /// <summary>
         /// The hex text of value, or null.

@@ -12,7 +12,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public AgentEventsAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.AuditType.Event;
+      this.AuditType = BelbeVia.AuditType.AgentEvents;
       MasterTableName = "AgentEvents";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/AgentEventAuditTypeTemplates.xaml";
     }

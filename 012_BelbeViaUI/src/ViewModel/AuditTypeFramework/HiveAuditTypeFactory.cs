@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public HiveAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.AuditType.Hive;
+      this.AuditType = BelbeVia.AuditType.Hives;
       MasterTableName = "Hives";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/HiveAuditTypeTemplates.xaml";
     }

@@ -200,38 +200,38 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 // collection types never show them.
                 if (UserViewModel.ApplicationManager.CurrentSession.AuditInformation.CollectionType == BelbeVia.Data.CollectionType.Network)
                 {
-                    VirtualizedGridAuditItemViewModel netLoad = new VirtualizedGridAuditItemViewModel() { Name = "Image Load Events", AuditType = BelbeVia.AuditType.ImageLoadAuditEvents };
+                    VirtualizedGridAuditItemViewModel netLoad = new VirtualizedGridAuditItemViewModel() { Name = "Image Load Events", AuditType = BelbeVia.AuditType.ImageLoadAgentEvents };
                     // These event grids use the Processes_AuditEvents context, not Processes, so
                     // their factories can use a different filter or query for events tied to a
                     // process.
                     netLoad.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netLoad.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netLoad);
 
-                    VirtualizedGridAuditItemViewModel netDNS = new VirtualizedGridAuditItemViewModel() { Name = "DNS Lookup Events", AuditType = BelbeVia.AuditType.DNSLookupAuditEvents };
+                    VirtualizedGridAuditItemViewModel netDNS = new VirtualizedGridAuditItemViewModel() { Name = "DNS Lookup Events", AuditType = BelbeVia.AuditType.DNSLookupAgentEvents };
                     netDNS.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netDNS.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netDNS);
 
-                    VirtualizedGridAuditItemViewModel netEvents = new VirtualizedGridAuditItemViewModel() { Name = "Network Events", AuditType = BelbeVia.AuditType.NetEventAuditEvents };
+                    VirtualizedGridAuditItemViewModel netEvents = new VirtualizedGridAuditItemViewModel() { Name = "Network Events", AuditType = BelbeVia.AuditType.NetworkAgentEvents };
                     netEvents.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(netEvents.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(netEvents);
 
-                    VirtualizedGridAuditItemViewModel writes = new VirtualizedGridAuditItemViewModel() { Name = "File Write Events", AuditType = BelbeVia.AuditType.FileWriteAuditEvents };
+                    VirtualizedGridAuditItemViewModel writes = new VirtualizedGridAuditItemViewModel() { Name = "File Write Events", AuditType = BelbeVia.AuditType.FileWriteAgentEvents };
                     writes.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(writes.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(writes);
 
-                    VirtualizedGridAuditItemViewModel registry = new VirtualizedGridAuditItemViewModel() { Name = "Registry Key Events", AuditType = BelbeVia.AuditType.RegistryKeyAuditEvents };
+                    VirtualizedGridAuditItemViewModel registry = new VirtualizedGridAuditItemViewModel() { Name = "Registry Key Events", AuditType = BelbeVia.AuditType.RegistryKeyAgentEvents };
                     registry.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(registry.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(registry);
 
-                    VirtualizedGridAuditItemViewModel processes = new VirtualizedGridAuditItemViewModel() { Name = "Process Events", AuditType = BelbeVia.AuditType.ProcessEventsWithProcess };
+                    VirtualizedGridAuditItemViewModel processes = new VirtualizedGridAuditItemViewModel() { Name = "Process Events", AuditType = BelbeVia.AuditType.ProcessAgentEvents };
                     processes.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(processes.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(processes);
 
-                    VirtualizedGridAuditItemViewModel exploit = new VirtualizedGridAuditItemViewModel() { Name = "Exploit Events", AuditType = BelbeVia.AuditType.ProcessExploitAuditEvents };
+                    VirtualizedGridAuditItemViewModel exploit = new VirtualizedGridAuditItemViewModel() { Name = "Exploit Events", AuditType = BelbeVia.AuditType.ExploitAlertsAgentEvents };
                     exploit.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(exploit.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(exploit);
 
-                    VirtualizedGridAuditItemViewModel networkMonitor = new VirtualizedGridAuditItemViewModel() { Name = "URL Monitor Events", AuditType = BelbeVia.AuditType.NetworkMonitorAuditEvents };
+                    VirtualizedGridAuditItemViewModel networkMonitor = new VirtualizedGridAuditItemViewModel() { Name = "URL Monitor Events", AuditType = BelbeVia.AuditType.UrlMonitorAgentEvents };
                     networkMonitor.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(networkMonitor.AuditType, AuditTypeContext.Processes_AuditEvents);
                     viewModels.Add(networkMonitor);
                 }
