@@ -622,7 +622,8 @@ namespace BelbeVia.Data.SQLite
             string whereClause = whereValue;
 
             //Since the where values (path) could contain a single quote, we make sure to use escapt characters on this
-            if (!String.IsNullOrEmpty(filterValue) && filterOperator != FilterOperator.PathEquals)
+            // ESCAPE belongs to LIKE only; after a comparison such as "= @value" it is a syntax error.
+            if (!String.IsNullOrEmpty(filterValue) && filterOperator != FilterOperator.PathEquals && EnumUtils.GetEnumStringValue(filterOperator).Contains("like"))
             {
                 if (filterValue.Contains("%") || filterValue.Contains("_") || EnumUtils.GetEnumStringValue(filterOperator).Contains("%"))
                 {

@@ -1,9 +1,13 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml;
+using System.Xml.Serialization;
 using BelbeVia;
 using BelbeVia.Data;
 using BelbeVia.Data.AuditData;
+using BelbeVia.Data.FentaLio;
 using BelbeVia.Data.SQLite;
 using ElleRia.Utils;
 using Quarizo.Model;
@@ -12,8 +16,9 @@ using Xunit;
 namespace Security.Tests.Loader
 {
     /// <summary>
-    /// D2/D3/D5 below the screen: an audit results folder is imported into a new session database
-    /// through AnalysisSession with the real SQLite and audit data factories.
+    /// D2/D3 below the screen: an audit results folder is imported into a new session database through
+    /// AnalysisSession with the real SQLite and audit data factories, and read back. D5/D10: collector
+    /// scripts written from session modules and from IOCs, and indicator validation.
     /// </summary>
     public class AuditLoadTests : IDisposable
     {
@@ -163,6 +168,41 @@ namespace Security.Tests.Loader
             {
                 session.Database.Close();
             }
+        }
+
+        [Fact]
+        public void LoadFromAuditLocation_LoadsAnItemOfEveryGenerator()
+        {
+            string dir = Path.Combine(root, "all");
+            Directory.CreateDirectory(dir);
+            foreach (var generator in FentaLioConfiguration.AuditGeneratorMap.Where(g => g.Key != "batchresult"))
+            {
+                object item = Activator.CreateInstance(generator.Value);
+                foreach (PropertyInfo property in generator.Value.GetProperties().Where(p => p.CanWrite && p.GetIndexParameters().Length == 0))
+                {
+                    Type type = Nullable.GetUnderlyingType(property.PropertyType) ?? property.PropertyType;
+                    if (type == typeof(string) || type == typeof(DateTime))
+                    {
+                        property.SetValue(item, type == typeof(string) ? (object)("C:\\x\\" + property.Name) : new DateTime(2020, 1, 2, 3, 4, 5, DateTimeKind.Utc));
+                    }
+                }
+                var text = new StringWriter();
+                using (XmlWriter writer = XmlWriter.Create(text, new XmlWriterSettings { OmitXmlDeclaration = true }))
+                {
+                    new XmlSerializer(generator.Value).Serialize(writer, item);
+                }
+                string schema = global::Quarizo.DataFormat.Known.First(f => f.RuntimeType == generator.Value).Schema;
+                File.WriteAllText(Path.Combine(dir, generator.Key + ".xml"),
+                    "<itemList generator=\"" + generator.Key + "\" itemSchemaLocation=\"" + schema + "\">" + text + "</itemList>");
+            }
+
+            AnalysisSession session = Load(dir);
+            session.Database.Close();
+
+            // w32system2 has no item loader: its file is read but nothing is stored.
+            Assert.All(session.AuditInformation.AuditModules.Values.SelectMany(m => m).Where(m => m.Generator != "w32system2"),
+                m => Assert.True(m.AuditItemsCount == 1 && !m.HasIssues, m.Generator));
+            Assert.Equal(FentaLioConfiguration.AuditGeneratorMap.Count - 1, session.AuditInformation.AuditModules.Count);
         }
 
         [Fact]

@@ -44,7 +44,7 @@ namespace Security.Tests.SQLite
             db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process, Summary1 = "System" },
                 pid: 4, name: "System", path: @"C:\Windows\System32", starttime: new DateTime(2020, 1, 1, 8, 0, 0));
             db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process, Summary1 = "evil.exe" },
-                pid: 666, parentPid: 4, name: "evil.exe", path: @"C:\Temp", starttime: new DateTime(2020, 1, 1, 9, 0, 0));
+                pid: 666, parentPid: 4, name: "evil.exe", path: @"C:\Temp\my_tools", starttime: new DateTime(2020, 1, 1, 9, 0, 0));
             db.InsertURLHistoryItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.UrlHistory, Summary1 = "http://example.test/" },
                 browsername: "Firefox", url: "http://example.test/", lastvisitdate: new DateTime(2020, 1, 1, 10, 0, 0), visitcount: 3);
             db.CommitTransaction();
@@ -71,6 +71,11 @@ namespace Security.Tests.SQLite
                 var rows = db.ExecuteQuery("SELECT * FROM " + cacheTable).Tables[0].Rows;
                 Assert.Single(rows);
                 Assert.Equal(666L, Convert.ToInt64(rows[0]["PID"]));
+
+                // an equality filter on a value holding a LIKE wildcard character
+                filter = new SimpleFilterSpec { FilterField = "Path", FilterOperator = FilterOperator.Equal, FilterValue = @"C:\Temp\my_tools" };
+                query = new SQLiteQueryUtil().BuildCountQuery("SELECT COUNT(*) FROM Processes %WHERE CLAUSE%", filter, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(query, parameters));
 
                 // and through the query builder that VirtualizedGridViewModel takes from the factory
                 var builder = new SQLiteFactory().GetQueryBuilder();

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using BelbeVia;
+using BelbeVia.UI.ViewModel;
+using Xunit;
+
+namespace Security.Tests.ViewModel
+{
+    /// <summary>
+    /// D16 background tasks and progress: how UserViewModelCommand runs a command's work, its
+    /// completion and the commands it queued, and how the ViewModelCommandManager runs managed
+    /// background commands.
+    /// </summary>
+    public class CommandTests
+    {
+        /// <summary>A command that records what ran, optionally failing or cancelling itself.</summary>
+        private class RecordingCommand : UserViewModelCommand
+        {
+            private readonly List<string> log;
+            private readonly string name;
+
+            public RecordingCommand(List<string> log, string name, bool managed = false, bool asynchronous = false)
+                : base(new UserViewModel())
+            {
+                this.log = log;
+                this.name = name;
+                IsManaged = managed;
+                RunAsynchronously = asynchronous;
+            }
+
+            public Exception Failure { get; set; }
+            public bool CancelDuringWork { get; set; }
+            public List<RecordingCommand> Next { get; } = new List<RecordingCommand>();
+
+            protected override void ExecuteCommand(object parameter)
+            {
+                lock (log) { log.Add(name + ":" + parameter); }
+                foreach (RecordingCommand next in Next)
+                {
+                    EnqueueCommand(next, name);
+                }
+                if (CancelDuringWork)
+                {
+                    Cancel();
+                }
+                if (Failure != null)
+                {
+                    throw Failure;
+                }
+            }
+
+            protected override void ExecuteCommandCompleted()
+            {
+                lock (log) { log.Add(name + " completed"); }
+            }
+        }
+
+        [Fact]
+        public void UnmanagedCommand_RunsWorkCompletionThenQueuedCommandsInOrder()
+        {
+            var log = new List<string>();
+            var first = new RecordingCommand(log, "first");
+            first.Next.Add(new RecordingCommand(log, "second"));
+            first.Next.Add(new RecordingCommand(log, "third"));
+
+            first.Execute("p");
+
+            Assert.Equal(new[] { "first:p", "first completed", "second:first", "second completed", "third:first", "third completed" }, log);
+            Assert.Equal(ProgressState.Completed, first.ProgressData.State);
+        }
+
+        [Fact]
+        public void FailingWork_IsRecordedAndThrown_QueuedCommandsDoNotRun()
+        {
+            var log = new List<string>();
+            var command = new RecordingCommand(log, "load") { Failure = new InvalidOperationException("broken audit") };
+            command.Next.Add(new RecordingCommand(log, "navigation"));
+
+            var thrown = Assert.Throws<ApplicationException>(() => command.ExecuteSynchronously(null));
+
+            Assert.IsType<InvalidOperationException>(thrown.InnerException);
+            Assert.Equal(ProgressState.Failed, command.ProgressData.State);
+            Assert.DoesNotContain("navigation:load", log);
+        }
+
+        [Fact]
+        public void CancelledWork_EndsCancelled_QueuedCommandsDoNotRun()
+        {
+            var log = new List<string>();
+            var command = new RecordingCommand(log, "load") { CancelDuringWork = true };
+            command.Next.Add(new RecordingCommand(log, "navigation"));
+
+            command.ExecuteSynchronously(null);
+
+            Assert.True(command.Cancelled);
+            Assert.Equal(ProgressState.Cancelled, command.ProgressData.State);
+            Assert.DoesNotContain("navigation:load", log);
+        }
+
+        [Fact]
+        public void CommandManager_RunsBackgroundCommandsOneAtATimeInQueueOrder()
+        {
+            var log = new List<string>();
+            var manager = new ViewModelCommandManager();
+            var commands = new[] { new RecordingCommand(log, "a", true, true), new RecordingCommand(log, "b", true, true), new RecordingCommand(log, "c", true, true) };
+
+            foreach (RecordingCommand command in commands)
+            {
+                manager.RunInBackground(command, 1);
+            }
+
+            DateTime deadline = DateTime.Now.AddSeconds(20);
+            while (DateTime.Now < deadline && (manager.Worker.IsBusy || Array.Exists(commands, c => c.ProgressData == null || c.ProgressData.State != ProgressState.Completed)))
+            {
+                Thread.Sleep(20);
+            }
+
+            Assert.Equal(new[] { "a:1", "a completed", "b:1", "b completed", "c:1", "c completed" }, log);
+            Assert.Equal(3, manager.History.Count);
+        }
+    }
+}

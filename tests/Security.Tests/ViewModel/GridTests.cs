@@ -1,0 +1,125 @@
+using System;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using BelbeVia;
+using BelbeVia.Data;
+using BelbeVia.Data.AuditData;
+using BelbeVia.Data.SQLite;
+using BelbeVia.UI.ViewModel;
+using Xunit;
+
+namespace Security.Tests.ViewModel
+{
+    /// <summary>
+    /// D6 browse audit data: a cached grid view model counts and pages the rows of a filled
+    /// session database through the application's session (ApplicationManager).
+    /// </summary>
+    [Collection("ApplicationManager")]
+    public class GridTests : IDisposable
+    {
+        // The generic queries of the audit type factories, for the Files table.
+        private const string BaseQuery = "SELECT DISTINCT(master.ID) as MasterID, summary.Hash as Hash FROM Files master LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID %WHERE CLAUSE% %SORT CLAUSE%;";
+        private const string PageQuery = "SELECT DISTINCT(c.rowid) as cachID, master.*, summary.*, summary.ID as Summary FROM %CACHEDTABLENAME% c INNER JOIN Files master ON master.ID = c.MasterID LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID %PAGING CLAUSE%";
+
+        private readonly string path = Path.Combine(Path.GetTempPath(), "vm-grid-" + Guid.NewGuid().ToString("n") + ".mans");
+        private readonly IDatabaseInterface database;
+
+        public GridTests()
+        {
+            if (UserViewModel.ApplicationManager == null)
+            {
+                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
+            }
+            database = new SQLiteFactory().GetDatabaseInterface();
+            database.Open(path, true);
+            string[] names = { "a.exe", "b.dll", "c.exe", "d.exe", "e.sys", "f.exe" };
+            for (int i = 0; i < names.Length; i++)
+            {
+                database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType, Hash) VALUES (@id, @id, 'Files', @hash);",
+                    new QueryParameter("@id", i + 1), new QueryParameter("@hash", "h" + i));
+                database.ExecuteNonQuery("INSERT INTO Files (ID, FullPath, FileName, ItemSummaryID) VALUES (@id, @path, @name, @id);",
+                    new QueryParameter("@id", i + 1), new QueryParameter("@path", @"C:\w\" + names[i]), new QueryParameter("@name", names[i]));
+            }
+            UserViewModel.ApplicationManager.Database = database;
+        }
+
+        public void Dispose()
+        {
+            UserViewModel.ApplicationManager.Database = null;
+            database.Close();
+            File.Delete(path);
+            File.Delete(path + ".cache");
+        }
+
+        private static CachedVirtualizedGridViewModel NewGrid()
+        {
+            var sort = new SortDescriptionCollection { new SortDescription("FileName", ListSortDirection.Descending) };
+            return new CachedVirtualizedGridViewModel { BaseQuery = BaseQuery, PageQuery = PageQuery, Sort = sort, IDFilterEnabled = false };
+        }
+
+        [Fact]
+        public void Grid_CountsFilteredRows_AndPagesThemInSortOrder()
+        {
+            var grid = NewGrid();
+            grid.Filter = new SimpleFilterSpec { FilterField = "FileName", FilterOperator = FilterOperator.EndsWith, FilterValue = ".exe" };
+            var query = new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter };
+
+            grid.QueryItemCountCommand.ExecuteSynchronously(query);
+            var page = new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter, Offset = 1, Limit = 2 };
+            grid.QueryPage(page);
+
+            Assert.Equal(4, grid.Count);
+            Assert.True(grid.CountLoaded);
+            Assert.Equal(new[] { "d.exe", "c.exe" }, page.Rows.Select(r => (string)r["FileName"]).ToArray());
+            Assert.Equal(3L, grid.GetRowIDFromRow(page.Rows[1]));
+        }
+
+        [Fact]
+        public void ChangingAFilter_ForgetsTheCount_AndTheIdFilterLimitsToOneParent()
+        {
+            var grid = NewGrid();
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            Assert.Equal(6, grid.Count);
+
+            grid.IdFilterField = "MasterID";
+            grid.IDFilterEnabled = true;
+            grid.IdFilter = 5;
+
+            Assert.False(grid.CountLoaded);
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            Assert.Equal(1, grid.Count);
+        }
+        [Fact]
+        public void Find_MovesThroughTheMatchingRowsInGridOrder()
+        {
+            var grid = NewGrid();
+            grid.FindFilterTemplate = new SimpleFilterSpec { FilterField = "FileName", FilterOperator = FilterOperator.Contains };
+            var found = new System.Collections.Generic.List<long>();
+            grid.NavigateToIndex += (sender, args) => found.Add(args.Index);
+
+            grid.FindCommand.Execute("exe");
+            grid.FindCommand.Execute("exe");
+
+            // Descending by name the rows are f, e, d, c, b, a: the .exe files are rows 0, 2, 3 and 5.
+            Assert.Equal(new long[] { 0, 2, 3, 5 }, grid.FindResults.Select(id => id - 1).ToArray());
+            Assert.Equal(new long[] { 0, 2 }, found.ToArray());
+            Assert.Equal("2 of 4", grid.FindStatusText);
+        }
+        [Fact]
+        public void InvalidatedCache_IsDroppedSoNewRowsAreSelected()
+        {
+            var grid = NewGrid();
+            grid.AuditType = AuditType.Files;
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            database.ExecuteNonQuery("INSERT INTO Files (ID, FullPath, FileName) VALUES (7, 'C:\\w\\g.exe', 'g.exe');");
+
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            Assert.Equal(6, grid.Count);
+
+            CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(this, AuditType.Files);
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            Assert.Equal(7, grid.Count);
+        }
+    }
+}

@@ -1,0 +1,92 @@
+using System;
+using System.IO;
+using BelbeVia;
+using BelbeVia.Data;
+using BelbeVia.Data.AuditData;
+using BelbeVia.Data.SQLite;
+using BelbeVia.UI.ViewModel;
+using Xunit;
+
+namespace Security.Tests.ViewModel
+{
+    /// <summary>
+    /// D2 new session from an audit results folder: LoadSessionViewModel's load command creates the
+    /// session database from a made-up audit and makes it the application's current session.
+    /// </summary>
+    [Collection("ApplicationManager")]
+    public class LoadSessionTests : IDisposable
+    {
+        private readonly string root = Path.Combine(Path.GetTempPath(), "vm-load-" + Guid.NewGuid().ToString("n"));
+
+        public LoadSessionTests()
+        {
+            if (UserViewModel.ApplicationManager == null)
+            {
+                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
+            }
+        }
+
+        public void Dispose()
+        {
+            UserViewModel.ApplicationManager.CurrentSession = null;
+        }
+
+        /// <summary>An audit folder: the agent's batch result naming one process list.</summary>
+        private string WriteAudit()
+        {
+            string audit = Directory.CreateDirectory(Path.Combine(root, "audit")).FullName;
+            File.WriteAllText(Path.Combine(audit, "BatchResults.xml"),
+                "<batchresult xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance'>" +
+                "<processor xsi:type='AgentManagerInfo' name='agent' version='2.0' />" +
+                "<moduleresults><moduleresult xsi:type='AuditModuleResult'>" +
+                "<auditdata generator='w32processes-memory' generatorVersion='1.2' itemSchemaLocation='http://schemas.quarizo.com/2013/11/mir.w32processes' href='p.xml' />" +
+                "</moduleresult></moduleresults></batchresult>");
+            File.WriteAllText(Path.Combine(audit, "p.xml"),
+                "<itemList itemSchemaLocation='http://schemas.quarizo.com/2013/11/mir.w32processes' generator='w32processes-memory' generatorVersion='1.2'>" +
+                "<ProcessItem uid='1'><pid>4</pid><name>System</name></ProcessItem>" +
+                "<ProcessItem uid='2'><pid>312</pid><parentpid>4</parentpid><name>smss.exe</name></ProcessItem></itemList>");
+            return audit;
+        }
+
+        [Fact]
+        public void LoadingAnAuditFolder_MakesTheNewSessionCurrent_AndRemembersIt()
+        {
+            string sessionLocation = Path.Combine(root, "case.mans");
+            var model = new LoadSessionViewModel();
+            var load = new LoadSessionViewModel.ProcessLoadSessionViewModelCommand(model)
+            {
+                Mode = LoadConfigurationMode.LoadAuditFile,
+                Path = WriteAudit(),
+                SessionLocation = sessionLocation,
+                AuditHandling = SourceAuditHandlingMethod.UseOriginalLocation
+            };
+
+            load.ExecuteStart(null);
+
+            Assert.Null(load.ProgressData.Exception);
+            AnalysisSession session = UserViewModel.ApplicationManager.CurrentSession;
+            Assert.Equal(sessionLocation, session.SessionLocation);
+            Assert.Same(session.Database, UserViewModel.ApplicationManager.Database);
+            Assert.Equal(2L, Convert.ToInt64(session.Database.ExecuteScalar("SELECT COUNT(*) FROM Processes WHERE ProcessName IN ('System', 'smss.exe');")));
+            Assert.Contains(sessionLocation, UserViewModel.ApplicationManager.GetRecentSessions());
+        }
+
+        [Fact]
+        public void LoadingAFolderWithoutAudit_Fails_AndKeepsNoSession()
+        {
+            string empty = Directory.CreateDirectory(Path.Combine(root, "empty")).FullName;
+            var load = new LoadSessionViewModel.ProcessLoadSessionViewModelCommand(new LoadSessionViewModel())
+            {
+                Mode = LoadConfigurationMode.LoadAuditFile,
+                Path = empty,
+                SessionLocation = Path.Combine(root, "none.mans"),
+                AuditHandling = SourceAuditHandlingMethod.UseOriginalLocation
+            };
+
+            load.ExecuteStart(null);
+
+            Assert.Equal(ProgressState.Failed, load.ProgressData.State);
+            Assert.Null(UserViewModel.ApplicationManager.CurrentSession);
+        }
+    }
+}
