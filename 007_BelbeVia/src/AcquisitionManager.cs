@@ -313,8 +313,9 @@ namespace BelbeVia
 
                     // The script is written to Script.xml in the parent of DownloadLocation, for
                     // example D:\Acq → D:\Script.xml. Both types share this path, so each run
-                    // overwrites the last script.
-                    scriptFile = script.CreateScriptFile(this.DataUtility, System.IO.Path.Combine(DownloadLocation, @"..\Script.xml"));
+                    // overwrites the last script. ".." and the name are combined apart so that Mono's
+                    // '/' separator joins them too; on Windows the path is the same "D:\Acq\..\Script.xml".
+                    scriptFile = script.CreateScriptFile(this.DataUtility, System.IO.Path.Combine(DownloadLocation, "..", "Script.xml"));
                 }
                 else if (entry.Type == AcquisitionType.ProcessMemory)
                 {
@@ -326,7 +327,7 @@ namespace BelbeVia
                     script.ImageLocation = ImageLocation;
                     script.FromImage = true;
 
-                    scriptFile = script.CreateScriptFile(this.DataUtility, System.IO.Path.Combine(DownloadLocation, @"..\Script.xml"));
+                    scriptFile = script.CreateScriptFile(this.DataUtility, System.IO.Path.Combine(DownloadLocation, "..", "Script.xml"));
                 }
 
                 // if the previous switch didn't have a way to create a script,

@@ -53,6 +53,8 @@ namespace Xceed.Zip
         internal void WriteEntry(string entryName, Stream content, bool replaceExisting)
         {
             string path = this.zipFile.FullName;
+            // The archive's folder is created with the archive (AcquisitionManager zips into a new folder).
+            Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             using (Ionic.Zip.ZipFile zip = File.Exists(path) ? Ionic.Zip.ZipFile.Read(path) : new Ionic.Zip.ZipFile(path))
             {
                 if (zip.ContainsEntry(entryName))

@@ -22,7 +22,6 @@ namespace ElleRia.Utils
                 {
                    OnPropertyChanging("Build");
                    build = value;
-                   OnBuildChanged();
                    OnPropertyChanged("Build");
                 }
             }

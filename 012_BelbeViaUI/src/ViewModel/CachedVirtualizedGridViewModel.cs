@@ -1265,11 +1265,13 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// The ID of a row (the master row's ID).
+        /// The ID of a row's item: the ItemID of its item summary when the row has one (timeline,
+        /// tag and agent event rows stand for items of other tables), else the master row's ID.
         /// </summary>
         public virtual long? GetRowIDFromRow(DataRowView row)
         {
-            return GetLong(row, "ID");
+            long? itemID = GetLong(row, "ItemID");
+            return itemID.HasValue ? itemID : GetLong(row, "ID");
         }
 
         /// <summary>
@@ -1344,7 +1346,7 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Copy (with and without headers), select all, export and, when enabled, tags.
+        /// Copy (with and without headers), select all, export and, when enabled, the tags.
         /// </summary>
         protected virtual List<ContextMenuUserViewModelCommand> InitializeContextCommands()
         {
@@ -1357,7 +1359,14 @@ namespace BelbeVia.UI.ViewModel
             };
             if (IsTagMenuEnabled)
             {
-                commands.Add(new TagSelectionContextMenuCommand(this) { Title = "Tag" });
+                // One sub-command per tag; the view shows them under "Tag" with the tag's icon.
+                TagSelectionContextMenuCommand tagMenu = new TagSelectionContextMenuCommand(this) { Title = "Tag" };
+                TagManager tags = (Manager != null && Manager.TagManager != null) ? Manager.TagManager : TagManager.Manager;
+                for (int index = 0; tags.Tags != null && index < tags.Tags.Count; index++)
+                {
+                    tagMenu.SubMenus.Add(new TagSelectionContextMenuCommand(this) { TagIndex = index, Title = tags.Tags[index] });
+                }
+                commands.Add(tagMenu);
             }
             return commands;
         }

@@ -26,8 +26,8 @@ namespace BelbeVia.UI.ViewModel
             this.RunAsynchronously = true;
             this.IsSilent = true;
             this.IsManaged = false;
-            // Multiple selected rows are allowed.
-            this.SelectedItemsMode = SelectedItemsCommandMode.MoreThanOne;
+            // One or more selected rows are tagged.
+            this.SelectedItemsMode = SelectedItemsCommandMode.OneOrMore;
             this.Title = "Tag";
         }
 

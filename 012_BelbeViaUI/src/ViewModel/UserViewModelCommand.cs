@@ -46,13 +46,12 @@ namespace BelbeVia.UI.ViewModel
         #region Constructors
 
         /// <summary>
-        /// Creates a command owned by the given view model. It captures the dispatcher of the
-        /// creating (UI) thread, so progress can be written back to bound data from a worker.
+        /// Creates a command owned by the given view model.
         /// </summary>
         protected UserViewModelCommand(UserViewModel viewModel)
         {
             this.viewModel = viewModel;
-            this.Dispatcher = Dispatcher.CurrentDispatcher;
+            this.creationDispatcher = Dispatcher.CurrentDispatcher;
             this.Worker = new BackgroundWorker();
             this.Worker.DoWork += (sender, e) => this.ExecuteStart(e.Argument);
             this.Worker.RunWorkerCompleted += (sender, e) =>
@@ -87,9 +86,43 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Dispatcher of the thread that created the command.
+        /// The dispatcher progress and bound data are written through: the application's (UI)
+        /// dispatcher, or without an application the dispatcher of the thread that created the
+        /// command. Commands are also created on worker threads (commands queued by a running
+        /// command), whose own dispatcher runs no message loop.
         /// </summary>
-        public Dispatcher Dispatcher { get; private set; }
+        public Dispatcher Dispatcher
+        {
+            get { return GetApplicationDispatcher() ?? this.creationDispatcher; }
+        }
+        private Dispatcher creationDispatcher;
+        private static bool noPresentationFramework;
+
+        private static Dispatcher GetApplicationDispatcher()
+        {
+            if (noPresentationFramework)
+            {
+                return null;
+            }
+            try
+            {
+                return ReadApplicationDispatcher();
+            }
+            catch (System.IO.FileNotFoundException)
+            {
+                // Mono has no PresentationFramework, so there is no WPF application to ask; on
+                // Windows this is never reached.
+                noPresentationFramework = true;
+                return null;
+            }
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static Dispatcher ReadApplicationDispatcher()
+        {
+            System.Windows.Application application = System.Windows.Application.Current;
+            return application != null ? application.Dispatcher : null;
+        }
 
         /// <summary>
         /// The worker of unmanaged asynchronous runs.

@@ -20,6 +20,7 @@ namespace Security.Tests.Loader
     /// AnalysisSession with the real SQLite and audit data factories, and read back. D5/D10: collector
     /// scripts written from session modules and from IOCs, and indicator validation.
     /// </summary>
+    [Collection("BelbeVia user data")]
     public class AuditLoadTests : IDisposable
     {
         private const string Ns = "xmlns:xsi=\"http://www.w3.org/2001/XMLSchema-instance\" xmlns:xsd=\"http://www.w3.org/2001/XMLSchema\"";

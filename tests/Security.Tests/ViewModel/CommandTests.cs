@@ -12,6 +12,7 @@ namespace Security.Tests.ViewModel
     /// completion and the commands it queued, and how the ViewModelCommandManager runs managed
     /// background commands.
     /// </summary>
+    [Collection("ApplicationManager")]
     public class CommandTests
     {
         /// <summary>A command that records what ran, optionally failing or cancelling itself.</summary>

@@ -121,5 +121,22 @@ namespace Security.Tests.ViewModel
             grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
             Assert.Equal(7, grid.Count);
         }
+        [Fact]
+        public void TagCommand_TagsTheSelectedRowsItems()
+        {
+            var grid = NewGrid();
+            grid.AuditType = AuditType.Files;
+            var page = new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter, Offset = 0, Limit = 6 };
+            grid.QueryPage(page);
+            var row = page.Rows.First(r => (string)r["FileName"] == "c.exe");
+            grid.SelectedItems.Add(row);
+            // The grid's context menu holds one such command per tag (the menu's copy commands need WPF).
+            var suspicious = new TagSelectionContextMenuCommand(grid) { TagIndex = 2 };
+
+            suspicious.ExecuteSynchronously(new System.Collections.ArrayList { row });
+
+            Assert.Equal(2L, Convert.ToInt64(database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 3;")));
+            Assert.Equal(DBNull.Value, database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 4;"));
+        }
     }
 }
