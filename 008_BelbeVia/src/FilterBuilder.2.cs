@@ -185,9 +185,7 @@ namespace BelbeVia
         [StringValue("OR")]
         OrCondition = OR,
         [StringValue("AND")]
-        And = AND,
-        [StringValue("AND")]
-        AndCondition = AND
+        And = AND
     }
 
     public partial class FilterBuilderList

@@ -944,7 +944,11 @@ namespace BelbeVia.UI.ViewModel
             {
                 return;
             }
-            QueryItemCountCommand.Execute(new QueryInfo() { Sort = Sort, Filter = CurrentFilter });
+            // The grid asks again until the count is loaded; one count runs at a time.
+            if (!QueryItemCountCommand.Worker.IsBusy)
+            {
+                QueryItemCountCommand.Execute(new QueryInfo() { Sort = Sort, Filter = CurrentFilter });
+            }
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace BelbeVia.UI.ViewModel
         private ProgressData progressData;
         private bool isSilent;
         private bool allowsCancel;
-        private bool isManaged = true;
+        private bool isManaged;
         private bool runAsynchronously = true;
         private bool cancelled;
         private bool isExecuting;
@@ -215,7 +215,8 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Whether runs go through the application's ViewModelCommandManager.
+        /// Whether runs go through the application's ViewModelCommandManager; by default a command
+        /// runs by itself (most commands act on the view and run on the UI thread).
         /// </summary>
         public bool IsManaged
         {

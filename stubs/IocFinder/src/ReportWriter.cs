@@ -23,11 +23,14 @@ namespace IocFinder
             File.WriteAllText(Path.Combine(folder, "index.html"), Page("IOC Report",
                 string.Format("<div id=\"summary\"><p>{0} IOC(s) searched in {1} audit bundle(s); {2} hit(s).</p></div>\n", iocs.Count, bundles.Count, hits.Count)
                 + "<div id=\"IOC_BODY\"></div>\n"));
-            File.WriteAllText(Path.Combine(folder, "ByHost.html"), Page("IOC Report by host",
-                "<div class=\"module_body module_body_border\"><ul id=\"siglist\">\n"
+            // The program keeps the first 74 characters of ByHost.html and the text from the host list on
+            // (IOCFinderDelegator.ConvertReport), so the page opens with exactly 74 characters of whole tags.
+            File.WriteAllText(Path.Combine(folder, "ByHost.html"), "<html>\n<head><title>IOC Report by host</title></head>\n<body class=\"hosts\">"
+                + "\n<h1>IOC Report by host</h1>\n"
+                + "<div class=\"module_body module_body_border\"><ul id=\"siglist\">\n"
                 + string.Concat(bundles.Select(b => string.Format("<li>{0}<ul>{1}</ul></li>\n", Encode(b.Host),
                     string.Concat(hits.Where(h => h.Host == b.Host).Select(h => string.Format("<li>{0} ({1} hit(s))</li>", Encode(h.Ioc.Name), h.Count))))))
-                + "</ul></div>\n"));
+                + "</ul></div>\n</body>\n</html>\n");
             File.WriteAllText(Path.Combine(folder, "BySig.html"), Page("IOC Report by indicator",
                 "<div class=\"module_body module_body_border\"><ul id=\"siglist\">\n"
                 + string.Concat(iocs.Select(i => string.Format("<li>{0}<ul>{1}</ul></li>\n", Encode(i.Name),

@@ -1,5 +1,5 @@
-// Stand-in for the outside GeckoFX browser control: the members 011's IocReportView calls, handed on
-// to WinForms' WebBrowser (the Internet Explorer engine that Windows carries) instead of a XulRunner engine.
+// Stand-in for the outside browser control: the members 011's IocReportView calls, handed on
+// to WinForms' WebBrowser (the browser engine that Windows carries).
 using System.Reflection;
 
 [assembly: AssemblyTitle("Skybound.Gecko (stand-in)")]

@@ -46,7 +46,7 @@ namespace Security.Tests.SQLite
             db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process, Summary1 = "evil.exe" },
                 pid: 666, parentPid: 4, name: "evil.exe", path: @"C:\Temp\my_tools", starttime: new DateTime(2020, 1, 1, 9, 0, 0));
             db.InsertURLHistoryItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.UrlHistory, Summary1 = "http://example.test/" },
-                browsername: "Firefox", url: "http://example.test/", lastvisitdate: new DateTime(2020, 1, 1, 10, 0, 0), visitcount: 3);
+                browsername: "TestBrowser", url: "http://example.test/", lastvisitdate: new DateTime(2020, 1, 1, 10, 0, 0), visitcount: 3);
             db.CommitTransaction();
             return db;
         }

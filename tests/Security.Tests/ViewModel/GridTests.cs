@@ -138,5 +138,23 @@ namespace Security.Tests.ViewModel
             Assert.Equal(2L, Convert.ToInt64(database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 3;")));
             Assert.Equal(DBNull.Value, database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 4;"));
         }
+        [Fact]
+        public void CountRequestOfTheView_IsCountedInTheBackground_ThenTheViewIsAskedToRefresh()
+        {
+            var grid = NewGrid();
+            bool refreshRequested = false;
+            grid.RefreshRequested += (sender, e) => refreshRequested = true;
+
+            grid.QueryItemCount(this, null);
+            DateTime deadline = DateTime.Now.AddSeconds(20);
+            while (!refreshRequested && DateTime.Now < deadline)
+            {
+                System.Threading.Thread.Sleep(20);
+            }
+
+            Assert.True(grid.CountLoaded);
+            Assert.Equal(6, grid.Count);
+            Assert.True(refreshRequested);
+        }
     }
 }

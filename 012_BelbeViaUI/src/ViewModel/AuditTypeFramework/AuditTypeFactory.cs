@@ -51,18 +51,6 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             }
         }
 
-        /// <summary>
-        /// Registers (or replaces) the factory for its audit type.
-        /// </summary>
-        public static void RegisterFactory(IAuditTypeFactory factory)
-        {
-            IDictionary<AuditType, IAuditTypeFactory> registered = Factories;
-            lock (factoriesLock)
-            {
-                Register(registered, factory);
-            }
-        }
-
         private static void Register(IDictionary<AuditType, IAuditTypeFactory> registered, IAuditTypeFactory factory)
         {
             if (factory == null)
