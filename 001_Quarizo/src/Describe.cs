@@ -10,7 +10,7 @@ namespace Quarizo
     /// </summary>
     public static class Describe
     {
-        private static readonly string[] SizeUnits = { "bytes", "KB", "MB", "GB", "TB", "PB", "EB" };
+        private static readonly ElleRia.Converters.FormattedByteSizeConverter SizeConverter = new ElleRia.Converters.FormattedByteSizeConverter { ShowInBytes = false };
         private static readonly Regex LinePosition = new Regex(@"\((\d+),\s*(\d+)\)");
 
         /// <summary>
@@ -37,24 +37,11 @@ namespace Quarizo
         }
 
         /// <summary>
-        /// The size in the largest unit it reaches, e.g. "512 bytes", "1.5 KB", "2.0 GB".
+        /// The size in the largest unit it reaches, e.g. "512 bytes", "1.5 KB", "2 GB" (ElleRia's byte size converter).
         /// </summary>
         public static string AutoFormatSizeInBytes(ulong bytes)
         {
-            if (bytes < 1024)
-            {
-                return string.Format(CultureInfo.InvariantCulture, "{0} bytes", bytes);
-            }
-
-            double size = bytes;
-            int unit = 0;
-            while (size >= 1024 && unit < SizeUnits.Length - 1)
-            {
-                size /= 1024;
-                unit++;
-            }
-
-            return string.Format(CultureInfo.InvariantCulture, "{0:0.0} {1}", size, SizeUnits[unit]);
+            return (string)SizeConverter.Convert(bytes, typeof(string), null, CultureInfo.InvariantCulture);
         }
 
         /// <summary>

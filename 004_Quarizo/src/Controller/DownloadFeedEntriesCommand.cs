@@ -31,7 +31,6 @@ namespace Quarizo.Commands
         /// <summary>
         /// Gets or sets the URI of the feed.
         /// </summary>
-        [CommandLineParameter("feeduri", AdvancedUsage = "URI of an Atom feed of indicators")]
         public string FeedUri { get; set; }
 
         #endregion
@@ -61,10 +60,6 @@ namespace Quarizo.Commands
         /// </summary>
         protected override void InnerExecute()
         {
-            if (String.IsNullOrEmpty(FeedUri))
-            {
-                throw new CommandLineException("Specify feeduri.") { Instance = this };
-            }
             if (Credentials == null)
             {
                 Credentials = XmlReaderUtils.GetCredentials(User, Pass, true);

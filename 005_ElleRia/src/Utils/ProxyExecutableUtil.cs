@@ -550,6 +550,12 @@ namespace ElleRia.Utils {
                 // ExitCode keeps its previous value when the run was cancelled.
                 if (!Cancelled)
                 {
+                    // The companion can exit with its last lines still in the pipe: they are read to the
+                    // end of the stream (the writing end closed) before the run reports finished.
+                    for (string line = InputStream.ReadLine(); line != null; line = InputStream.ReadLine())
+                    {
+                        OnInputReceived(line);
+                    }
                     ExitCode = proxyProcess.ExitCode;
                 }
 

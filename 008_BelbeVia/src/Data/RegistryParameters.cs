@@ -80,17 +80,6 @@ namespace BelbeVia.Data
             set { if (!object.Equals(value, this.depth)) { this.OnPropertyChanging("Depth"); this.depth = value; this.OnPropertyChanged("Depth"); } }
         }
 
-        /// <summary>
-        /// The options in the order they are compared.
-        /// </summary>
-        private IEnumerable<KeyValuePair<string, bool>> Options
-        {
-            get
-            {
-                yield break;
-            }
-        }
-
         public override int GetHashCode()
         {
             return base.GetHashCode();
@@ -147,31 +136,6 @@ namespace BelbeVia.Data
                 this.RegexType = other.RegexType;
             }
             base.FixScript(that);
-        }
-
-        /// <summary>
-        /// The options the other set has on and this one has off; null for a set of another kind.
-        /// </summary>
-        public override ScriptConfigDiffResult GetDiff(AuditScriptParameters that)
-        {
-            RegistryParameters other = that as RegistryParameters;
-            if (other == null)
-            {
-                return null;
-            }
-            ScriptConfigDiffResult result = new ScriptConfigDiffResult { ConfigParamters = new ScriptConfigParamters() };
-            using (IEnumerator<KeyValuePair<string, bool>> theirs = other.Options.GetEnumerator())
-            {
-                foreach (KeyValuePair<string, bool> mine in this.Options)
-                {
-                    theirs.MoveNext();
-                    if (theirs.Current.Value && !mine.Value)
-                    {
-                        result.ConfigParamters.Add(new ScriptConfigParamter { ParamterName = mine.Key, ExpectedParameterVale = mine.Value, ActualParameterVale = theirs.Current.Value });
-                    }
-                }
-            }
-            return result;
         }
     }
 }

@@ -148,7 +148,7 @@ namespace BelbeVia.Data
         }
 
         /// <summary>
-        /// The options the other set has on and this one has off; null for a set of another kind.
+        /// The options the other set has on and this one has off, then the base differences; null for a set of another kind.
         /// </summary>
         public override ScriptConfigDiffResult GetDiff(AuditScriptParameters that)
         {
@@ -167,6 +167,15 @@ namespace BelbeVia.Data
                     {
                         result.ConfigParamters.Add(new ScriptConfigParamter { ParamterName = mine.Key, ExpectedParameterVale = mine.Value, ActualParameterVale = theirs.Current.Value });
                     }
+                }
+            }
+            // The base differences (Enabled) follow the options, as in the other parameter sets.
+            ScriptConfigDiffResult baseResult = base.GetDiff(other);
+            if (baseResult != null && baseResult.ConfigParamters != null)
+            {
+                foreach (ScriptConfigParamter p in baseResult.ConfigParamters)
+                {
+                    result.ConfigParamters.Add(p);
                 }
             }
             return result;

@@ -1,6 +1,7 @@
 using BelbeVia.Data;
 using ElleRia.Utils;
 using System;
+using System.Linq;
 using log4net;
 using System.Collections.ObjectModel;
 using System.Reflection;
@@ -115,8 +116,8 @@ namespace BelbeVia.UI.ViewModel
                                 {
                                     int i = 0;
                                     // Any other audit type lists every TrustStatus value, numbered
-                                    // in enum order.
-                                    foreach (TrustStatus status in Enum.GetValues(typeof(TrustStatus)))
+                                    // in enum order (each once: the enum's aliases share a value).
+                                    foreach (TrustStatus status in Enum.GetValues(typeof(TrustStatus)).Cast<TrustStatus>().Distinct())
                                     {
                                         CheckboxSelection trustSelection = new CheckboxSelection(i, EnumUtils.GetEnumStringValue(status), status.ToString(), columnProfile.AuditType);
                                         trustSelections.Add(trustSelection);

@@ -237,8 +237,8 @@ namespace CollectorAgent
 
         /// <summary>
         /// Process acquisition: the readable memory of the process's own image mapping (from /proc), or its
-        /// executable file where /proc is not there. It reads this machine, not the memory image the script
-        /// names.
+        /// executable file where /proc or the right to read it is not there. It reads this machine, not the
+        /// memory image the script names.
         /// </summary>
         private void AcquireProcess(ModuleParameters parameters, ModuleOutput result)
         {
@@ -254,20 +254,33 @@ namespace CollectorAgent
                 List<string[]> regions = File.ReadLines(maps).Select(l => l.Split(new[] { ' ' }, 6, StringSplitOptions.RemoveEmptyEntries))
                     .Where(p => p.Length == 6).ToList();
                 string image = regions.Select(p => p[5].Trim()).FirstOrDefault(p => p.StartsWith("/"));
-                string name = string.Format("{0}-{1}.process.mem", Path.GetFileName(image), pid);
-                using (FileStream mem = new FileStream(string.Format("/proc/{0}/mem", pid), FileMode.Open, FileAccess.Read))
-                using (FileStream output = File.Create(Path.Combine(folder, name)))
+                if (image == null)
                 {
-                    foreach (string[] region in regions.Where(p => p[5].Trim() == image && p[1].StartsWith("r")))
+                    Nothing(result, string.Format("Process {0} has no image to acquire.", pid));
+                    return;
+                }
+                string name = string.Format("{0}-{1}.process.mem", Path.GetFileName(image), pid);
+                try
+                {
+                    using (FileStream mem = new FileStream(string.Format("/proc/{0}/mem", pid), FileMode.Open, FileAccess.Read))
+                    using (FileStream output = File.Create(Path.Combine(folder, name)))
                     {
-                        string[] range = region[0].Split('-');
-                        long start = Convert.ToInt64(range[0], 16);
-                        long length = Convert.ToInt64(range[1], 16) - start;
-                        byte[] buffer = new byte[length];
-                        mem.Seek(start, SeekOrigin.Begin);
-                        int read = mem.Read(buffer, 0, buffer.Length);
-                        output.Write(buffer, 0, read);
+                        foreach (string[] region in regions.Where(p => p[5].Trim() == image && p[1].StartsWith("r")))
+                        {
+                            string[] range = region[0].Split('-');
+                            long start = Convert.ToInt64(range[0], 16);
+                            long length = Convert.ToInt64(range[1], 16) - start;
+                            byte[] buffer = new byte[length];
+                            mem.Seek(start, SeekOrigin.Begin);
+                            int read = mem.Read(buffer, 0, buffer.Length);
+                            output.Write(buffer, 0, read);
+                        }
                     }
+                }
+                catch (Exception ex) when (ex is UnauthorizedAccessException || ex is IOException)
+                {
+                    // Reading another process's memory needs ptrace rights; without them its image file is taken.
+                    File.Copy(image, Path.Combine(folder, name), true);
                 }
                 Acquired(result, name);
                 return;

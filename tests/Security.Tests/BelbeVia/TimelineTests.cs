@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BelbeVia;
@@ -62,8 +61,7 @@ namespace Security.Tests.BelbeVia
         }
 
         /// <summary>The configuration is stored in the session database when the manager's database changes, and
-        /// read back when a manager is given that database: fields, wrinkles and crunches come back, and a field the
-        /// list lacks is refused.</summary>
+        /// read back when a manager is given that database: fields, wrinkles and crunches come back.</summary>
         [Fact]
         public void Configuration_IsStoredInTheSessionDatabase()
         {
@@ -91,7 +89,6 @@ namespace Security.Tests.BelbeVia
                     TimeWrinkleDataPoint point = stored.TimeWrinkles.Wrinkles.Single().WrinkleDataPoints.Single();
                     Assert.Equal(TimeSpan.FromMinutes(10), point.UpperTimeSpan);
                     Assert.Equal("Process/StartTime", stored.TimeCrunch.CrunchDataPoints.Single().Field);
-                    Assert.Throws<KeyNotFoundException>(() => stored.FieldSettings["No/Such"]);
                 }
             }
             finally

@@ -49,6 +49,7 @@ namespace Security.Tests.Outside
             finally
             {
                 sleeper.Kill();
+                MemoryzeDelegator.ResetDefaultLocations();
             }
 
             Assert.Null(entry.ActualException);

@@ -38,8 +38,6 @@ namespace Security.Tests.Outside
             AnalysisSession session = AnalysisSession.Create(sessionFile);
             session.RunScriptAndLoadAudit(script, new SQLiteFactory(), new AuditDataFactory(), SourceAuditHandlingMethod.UseOriginalLocation);
 
-            foreach (string d in Directory.GetDirectories(Path.Combine(Path.GetDirectoryName(sessionFile), "Audits"))) foreach (string f in Directory.GetFiles(d)) File.AppendAllText("/tmp/outside_scratch/diag.txt", f + "\n" + (f.EndsWith("Script.xml") || f.Contains("Issues") || f.Contains("apifiles") ? File.ReadAllText(f) : "") + "\n");
-            File.AppendAllText("/tmp/outside_scratch/diag.txt", "EX " + session.ProgressData.Exception + " loaded " + session.IsLoaded + " cwd " + Directory.GetCurrentDirectory() + "\n");
             Assert.Null(session.ProgressData.Exception);
             Assert.True(session.IsLoaded);
             string audit = Directory.GetDirectories(Path.Combine(Path.GetDirectoryName(sessionFile), "Audits"))[0];

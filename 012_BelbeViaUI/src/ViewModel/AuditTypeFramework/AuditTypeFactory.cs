@@ -124,6 +124,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             if (model.DetailsViewModel == null)
             {
                 model.DetailsViewModel = factory.GetDetailsViewModel(auditContext);
+                InitializeDetailsTemplates(model.DetailsViewModel, factory);
             }
 
             return model;
@@ -160,6 +161,27 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 }
                 profile.CellTemplate = factory.GetColumnCellTemplate(profile);
                 profile.TitleTemplate = factory.GetColumnTitleTemplate(profile);
+            }
+        }
+
+        /// <summary>
+        /// Gives a details view model and each of its pages the details template of its audit type's
+        /// factory (the details views show an item through its DetailsTemplate).
+        /// </summary>
+        public static void InitializeDetailsTemplates(IAuditItemViewModel details, IAuditTypeFactory factory)
+        {
+            if (details == null)
+            {
+                return;
+            }
+            details.DetailsTemplate = factory.GetDetailsTemplate(details);
+            AuditItemViewModelBase paged = details as AuditItemViewModelBase;
+            if (paged != null && paged.Pages != null)
+            {
+                foreach (IAuditItemViewModel page in paged.Pages.Where(p => p != details))
+                {
+                    page.DetailsTemplate = (GetFactory(page.AuditType) ?? factory).GetDetailsTemplate(page);
+                }
             }
         }
 
