@@ -278,5 +278,29 @@ namespace BelbeVia.Properties {
                 return ((string)(this["DnsRecordTypeDescriptionsLocation"]));
             }
         }
+        
+        /// <summary>
+        /// The XSLT that turns a malware rating index report into the Word document body, relative to the program.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("./Configuration/MRISingleProcessReport.xslt")]
+        public string WordMRISingleProcessReportXsltLocation {
+            get {
+                return ((string)(this["WordMRISingleProcessReportXsltLocation"]));
+            }
+        }
+        
+        /// <summary>
+        /// The Word template the report is written into, relative to the program.
+        /// </summary>
+        [global::System.Configuration.ApplicationScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("./Configuration/MRISingleProcessReport.docx")]
+        public string WordMRISingleProcessReportTemplate {
+            get {
+                return ((string)(this["WordMRISingleProcessReportTemplate"]));
+            }
+        }
     }
 }
