@@ -18,6 +18,11 @@ namespace BelbeVia.UI
         public OptionsDialog(RedlineConfigViewModel model, OptionsPage page)
         {
             this.InitializeComponent();
+
+            // The options show the saved configuration (its first load also makes the whitelist
+            // and timeline models); the whitelist page asks for its files and messages itself.
+            model.RevertConfiguration();
+            RequestHandlers.RegisterDefaults(model.WhitelistConfig);
             model.SetPage(page);
             this.DataContext = model;
         }

@@ -92,7 +92,8 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// The audit types of the session's item summaries that a factory can show, in the order
-        /// of the AuditType enumeration; the Timeline is always there.
+        /// of the AuditType enumeration; the Timeline is always there, the process tree with the
+        /// processes.
         /// </summary>
         public static List<AuditType> GetSessionAuditTypes(IDatabaseInterface database)
         {
@@ -105,6 +106,11 @@ namespace BelbeVia.UI.ViewModel
                 {
                     found.Add(auditType);
                 }
+            }
+            // The process tree (built by the analyses from the processes) has no item summaries of its own.
+            if (found.Contains(AuditType.Processes))
+            {
+                found.Add(AuditType.ProcessTree);
             }
             return found.Where(auditType => AuditTypeFactory.GetFactory(auditType) != null).OrderBy(auditType => (int)auditType).ToList();
         }
@@ -164,7 +170,8 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// The node of an audit type: the system information, DNS and network adapter nodes have
-        /// their own details; every other audit type gets a grid node.
+        /// their own details; every other audit type gets a grid node (the process tree's in its
+        /// own context).
         /// </summary>
         private static NavigationNodeViewModel CreateNode(AuditType auditType)
         {
@@ -176,6 +183,8 @@ namespace BelbeVia.UI.ViewModel
                     return new DnsRecordGridNodeViewModel(auditType, AuditTypeContext.Default);
                 case AuditType.SystemNetworkAdapters:
                     return new NetwokAdaptersNodeViewModel(AuditTypeContext.Default);
+                case AuditType.ProcessTree:
+                    return new GridNodeViewModel(auditType, AuditTypeContext.ProcessTree);
                 default:
                     return new GridNodeViewModel(auditType, AuditTypeContext.Default);
             }

@@ -16,7 +16,7 @@ namespace Security.Tests.Outside
 
     /// <summary>
     /// Puts the outside programs (the stand-ins, and the proxy host) where the program looks for them beside the
-    /// application, and writes the test's input: a folder, a collection script, an audit, IOC files.
+    /// application, and writes the test's input: a folder, IOC files.
     /// </summary>
     public sealed class OutsideFixture : IDisposable
     {
@@ -71,30 +71,6 @@ namespace Security.Tests.Outside
         public string Folder(string name)
         {
             return Directory.CreateDirectory(Path.Combine(Root, name)).FullName;
-        }
-
-        /// <summary>
-        /// A collection script with the given module commands, each "name" or "name|param=value|...".
-        /// </summary>
-        public string WriteScript(string name, params string[] modules)
-        {
-            string commands = string.Empty;
-            foreach (string module in modules)
-            {
-                string[] parts = module.Split('|');
-                string parameters = string.Empty;
-                for (int i = 1; i < parts.Length; i++)
-                {
-                    string[] pair = parts[i].Split('=');
-                    parameters += "<param name='" + pair[0] + "'><value xsi:type='xsd:string'>" + pair[1] + "</value></param>";
-                }
-                commands += "<command xsi:type='ExecuteModuleCommand'><module name='" + parts[0] + "' version='1.0' />"
-                    + "<config xsi:type='ParameterListModuleConfig'><parameters>" + parameters + "</parameters></config></command>";
-            }
-            string file = Path.Combine(Root, name);
-            File.WriteAllText(file, "<script xmlns:xsi='http://www.w3.org/2001/XMLSchema-instance' xmlns:xsd='http://www.w3.org/2001/XMLSchema' "
-                + "chaining='implicit'><commands>" + commands + "</commands></script>");
-            return file;
         }
 
         /// <summary>
