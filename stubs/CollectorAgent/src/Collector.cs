@@ -236,9 +236,8 @@ namespace CollectorAgent
         #region Acquisitions
 
         /// <summary>
-        /// Process acquisition: the readable memory of the process's own image mapping (from /proc), or its
-        /// executable file where /proc or the right to read it is not there. It reads this machine, not the
-        /// memory image the script names.
+        /// Process acquisition: the process's image file, taken from this machine; the memory image the script
+        /// names is not read.
         /// </summary>
         private void AcquireProcess(ModuleParameters parameters, ModuleOutput result)
         {
@@ -248,54 +247,28 @@ namespace CollectorAgent
                 Nothing(result, string.Format("No process id given ('{0}').", parameters["pid"]));
                 return;
             }
-            string maps = string.Format("/proc/{0}/maps", pid);
-            if (File.Exists(maps))
-            {
-                List<string[]> regions = File.ReadLines(maps).Select(l => l.Split(new[] { ' ' }, 6, StringSplitOptions.RemoveEmptyEntries))
-                    .Where(p => p.Length == 6).ToList();
-                string image = regions.Select(p => p[5].Trim()).FirstOrDefault(p => p.StartsWith("/"));
-                if (image == null)
-                {
-                    Nothing(result, string.Format("Process {0} has no image to acquire.", pid));
-                    return;
-                }
-                string name = string.Format("{0}-{1}.process.mem", Path.GetFileName(image), pid);
-                try
-                {
-                    using (FileStream mem = new FileStream(string.Format("/proc/{0}/mem", pid), FileMode.Open, FileAccess.Read))
-                    using (FileStream output = File.Create(Path.Combine(folder, name)))
-                    {
-                        foreach (string[] region in regions.Where(p => p[5].Trim() == image && p[1].StartsWith("r")))
-                        {
-                            string[] range = region[0].Split('-');
-                            long start = Convert.ToInt64(range[0], 16);
-                            long length = Convert.ToInt64(range[1], 16) - start;
-                            byte[] buffer = new byte[length];
-                            mem.Seek(start, SeekOrigin.Begin);
-                            int read = mem.Read(buffer, 0, buffer.Length);
-                            output.Write(buffer, 0, read);
-                        }
-                    }
-                }
-                catch (Exception ex) when (ex is UnauthorizedAccessException || ex is IOException)
-                {
-                    // Reading another process's memory needs ptrace rights; without them its image file is taken.
-                    File.Copy(image, Path.Combine(folder, name), true);
-                }
-                Acquired(result, name);
-                return;
-            }
+            ProcessInfo info;
             try
             {
-                string file = Process.GetProcessById(pid).MainModule.FileName;
-                string name = string.Format("{0}-{1}.process.mem", Path.GetFileName(file), pid);
-                File.Copy(file, Path.Combine(folder, name));
-                Acquired(result, name);
+                info = ProcessInfo.Read(Process.GetProcessById(pid));
             }
             catch (ArgumentException)
             {
-                Nothing(result, string.Format("Process {0} was not found.", pid));
+                info = null;
             }
+            if (info == null)
+            {
+                Nothing(result, string.Format("Process {0} was not found.", pid));
+                return;
+            }
+            if (info.Directory == null)
+            {
+                Nothing(result, string.Format("Process {0} has no image to acquire.", pid));
+                return;
+            }
+            string name = string.Format("{0}-{1}.process.mem", info.Name, pid);
+            File.Copy(Path.Combine(info.Directory, info.Name), Path.Combine(folder, name));
+            Acquired(result, name);
         }
 
         /// <summary>

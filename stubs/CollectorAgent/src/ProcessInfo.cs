@@ -78,8 +78,16 @@ namespace CollectorAgent
                     // "pid (comm) state ppid ...": comm may hold spaces, so fields are counted after the last ')'.
                     info.ParentPid = int.Parse(stat.Substring(stat.LastIndexOf(')') + 2).Split(' ')[1]);
                     info.Arguments = File.ReadAllText(proc + "/cmdline").Replace('\0', ' ').Trim();
-                    image = File.ReadLines(proc + "/maps").Select(l => l.Split(new[] { ' ' }, 6, StringSplitOptions.RemoveEmptyEntries))
-                        .Where(p => p.Length == 6).Select(p => p[5].Trim()).FirstOrDefault(p => p.StartsWith("/"));
+                    try
+                    {
+                        image = File.ReadLines(proc + "/maps").Select(l => l.Split(new[] { ' ' }, 6, StringSplitOptions.RemoveEmptyEntries))
+                            .Where(p => p.Length == 6).Select(p => p[5].Trim()).FirstOrDefault(p => p.StartsWith("/"));
+                    }
+                    catch (UnauthorizedAccessException)
+                    {
+                        // Another user's mappings may not be read; the process is listed without its image.
+                        image = null;
+                    }
                     string uid = File.ReadLines(proc + "/status").Where(l => l.StartsWith("Uid:")).Select(l => l.Split('\t')[1]).FirstOrDefault();
                     info.User = File.ReadLines("/etc/passwd").Select(l => l.Split(':')).Where(p => p.Length > 2 && p[2] == uid).Select(p => p[0]).FirstOrDefault() ?? uid;
                 }

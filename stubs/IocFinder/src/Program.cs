@@ -8,7 +8,7 @@
 // subfolders holding item lists), and writes to standard output the lines the delegator parses:
 //     "INFO: <n> iocs were loaded."  "INFO: Beginning search of audit bundle (i of n) ..."  "INFO: Searched ..."
 //     "<yyyyMMddHHmmss>,<host>,<IOC file>,<hit count>" for each IOC that matched a host
-//     "INFO: Generating HTML report at <folder>..." (index.html, ByHost.html, BySig.html) or
+//     "INFO: Generating HTML report at <folder>..." (index.html, ByHost.html) or
 //     "INFO: Generating docx report at <file>..." (the report as a Word-readable HTML document).
 // Exit codes: 0 done, 1 bad arguments or input.
 using System;

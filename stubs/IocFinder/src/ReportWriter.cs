@@ -15,7 +15,7 @@ namespace IocFinder
         #region Methods
 
         /// <summary>
-        /// The HTML report folder: index.html (summary), ByHost.html and BySig.html (the hits by host and by IOC).
+        /// The HTML report folder: index.html (summary) and ByHost.html (the hits by host), the two pages the program reads.
         /// </summary>
         public static void WriteHtml(string folder, List<Indicator> iocs, List<AuditBundle> bundles, List<Hit> hits)
         {
@@ -31,11 +31,6 @@ namespace IocFinder
                 + string.Concat(bundles.Select(b => string.Format("<li>{0}<ul>{1}</ul></li>\n", Encode(b.Host),
                     string.Concat(hits.Where(h => h.Host == b.Host).Select(h => string.Format("<li>{0} ({1} hit(s))</li>", Encode(h.Ioc.Name), h.Count))))))
                 + "</ul></div>\n</body>\n</html>\n");
-            File.WriteAllText(Path.Combine(folder, "BySig.html"), Page("IOC Report by indicator",
-                "<div class=\"module_body module_body_border\"><ul id=\"siglist\">\n"
-                + string.Concat(iocs.Select(i => string.Format("<li>{0}<ul>{1}</ul></li>\n", Encode(i.Name),
-                    string.Concat(hits.Where(h => h.Ioc == i).Select(h => string.Format("<li>{0} ({1} hit(s))</li>", Encode(h.Host), h.Count))))))
-                + "</ul></div>\n"));
         }
 
         /// <summary>

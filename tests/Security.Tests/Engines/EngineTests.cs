@@ -12,8 +12,10 @@ namespace Security.Tests.Engines
 {
     /// <summary>
     /// D10, D11, D12: the analysis engines over a session database the test fills, reached as the
-    /// program reaches them: SQLiteFactory's analysis engine bound to the session database.
+    /// program reaches them: SQLiteFactory's analysis engine bound to the session database. The
+    /// engine loads the per-user whitelist, which the whitelist test replaces and resets.
     /// </summary>
+    [Collection("BelbeVia user data")]
     public class EngineTests : IDisposable
     {
         private readonly string folder = Path.Combine(Path.GetTempPath(), "EngineTests-" + Guid.NewGuid().ToString("N"));

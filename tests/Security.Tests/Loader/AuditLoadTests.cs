@@ -11,6 +11,7 @@ using BelbeVia.Data.FentaLio;
 using BelbeVia.Data.SQLite;
 using ElleRia.Utils;
 using Quarizo.Model;
+using static Security.Tests.IocTool.IocToolRun;
 using Xunit;
 
 namespace Security.Tests.Loader
@@ -96,7 +97,7 @@ namespace Security.Tests.Loader
             Assert.True(session.IsLoaded);
             IDatabaseInterface db = session.Database;
             Assert.Equal(2, Count(db, "Processes"));
-            Assert.Equal("System", db.ExecuteScalar("SELECT ProcessName FROM Processes WHERE PID = 4"));
+            Assert.Equal("System", db.ExecuteScalar("SELECT ProcessName FROM Processes WHERE PID = @pid", new QueryParameter("@pid", 4)));
             Assert.Equal(1, Count(db, "Files"));
             Assert.Equal(3, Count(db, "ItemSummaries"));
             Assert.True(Count(db, "TimelineItems") >= 3);
@@ -253,7 +254,7 @@ namespace Security.Tests.Loader
             string iocDir = Path.Combine(root, "iocs");
             Directory.CreateDirectory(iocDir);
             File.WriteAllText(Path.Combine(iocDir, "b.ioc"), "<ioc xmlns=\"http://schemas.quarizo.com/2010/ioc\" id=\"2\"><definition><Indicator operator=\"OR\" id=\"i\">"
-                + Item("ProcessItem/name", "mir") + Item("FileItem/Md5sum", "mir") + Item("FileItem/Nothing", "mir") + Item("ProcessItem/name", "other")
+                + Item("ProcessItem/name", "v") + Item("FileItem/Md5sum", "v") + Item("FileItem/Nothing", "v") + Item("ProcessItem/name", "v", contextType: "other")
                 + "</Indicator></definition></ioc>");
             var modules = new SessionAuditModules();
             modules.Add(new SessionAuditModule { Generator = "w32processes-API" });
@@ -264,12 +265,6 @@ namespace Security.Tests.Loader
 
             Assert.Equal(new[] { IndicatorTermValidationType.FullMatch, IndicatorTermValidationType.PartialMatch, IndicatorTermValidationType.Invalid, IndicatorTermValidationType.Invalid },
                 result.IndicatorTerms.Select(t => t.ValidationType).ToArray());
-        }
-
-        private static string Item(string term, string type)
-        {
-            return "<IndicatorItem id=\"" + Guid.NewGuid() + "\" condition=\"is\"><Context document=\"x\" search=\"" + term + "\" type=\"" + type + "\" />"
-                + "<Content type=\"string\">v</Content></IndicatorItem>";
         }
 
         private static string FilterOf(ExecuteModuleCommand command)

@@ -45,7 +45,7 @@ namespace Security.Tests.Outside
             session.Close();
             IDatabaseInterface database = new SQLiteFactory().GetDatabaseInterface();
             database.Open(sessionFile);
-            DataRow file = database.ExecuteQueryFirstRowOnly("SELECT * FROM Files WHERE FileName = 'note.txt'");
+            DataRow file = database.ExecuteQueryFirstRowOnly("SELECT * FROM Files WHERE FileName = @name", new QueryParameter("@name", "note.txt"));
             Assert.Equal(Path.Combine(files, "note.txt"), file["FullPath"]);
             Assert.NotNull(database.ExecuteQueryFirstRowOnly("SELECT * FROM Processes WHERE PID = @pid", new QueryParameter("@pid", Process.GetCurrentProcess().Id)));
             database.Close();

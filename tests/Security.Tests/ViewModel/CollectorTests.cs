@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using BelbeVia;
 using BelbeVia.Data;
-using BelbeVia.Data.AuditData;
-using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
 using ElleRia.Utils;
 using Security.Tests.Outside;
@@ -22,10 +20,6 @@ namespace Security.Tests.ViewModel
         [Fact]
         public void GeneratingAPortableCollector_WritesScriptAgentsRunScriptsAndIocs()
         {
-            if (UserViewModel.ApplicationManager == null)
-            {
-                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
-            }
             using (var outside = new OutsideFixture())
             {
                 // The agents are placed beside the program by the fixture; the run scripts come

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using BelbeVia;
 using BelbeVia.Data;
-using BelbeVia.Data.AuditData;
 using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
 using Xunit;
@@ -27,17 +26,13 @@ namespace Security.Tests.ViewModel
 
         public GridTests()
         {
-            if (UserViewModel.ApplicationManager == null)
-            {
-                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
-            }
             database = new SQLiteFactory().GetDatabaseInterface();
             database.Open(path, true);
             string[] names = { "a.exe", "b.dll", "c.exe", "d.exe", "e.sys", "f.exe" };
             for (int i = 0; i < names.Length; i++)
             {
-                database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType, Hash) VALUES (@id, @id, 'Files', @hash);",
-                    new QueryParameter("@id", i + 1), new QueryParameter("@hash", "h" + i));
+                database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType, Hash) VALUES (@id, @id, @auditType, @hash);",
+                    new QueryParameter("@id", i + 1), new QueryParameter("@auditType", "Files"), new QueryParameter("@hash", "h" + i));
                 database.ExecuteNonQuery("INSERT INTO Files (ID, FullPath, FileName, ItemSummaryID) VALUES (@id, @path, @name, @id);",
                     new QueryParameter("@id", i + 1), new QueryParameter("@path", @"C:\w\" + names[i]), new QueryParameter("@name", names[i]));
             }
@@ -112,7 +107,8 @@ namespace Security.Tests.ViewModel
             var grid = NewGrid();
             grid.AuditType = AuditType.Files;
             grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
-            database.ExecuteNonQuery("INSERT INTO Files (ID, FullPath, FileName) VALUES (7, 'C:\\w\\g.exe', 'g.exe');");
+            database.ExecuteNonQuery("INSERT INTO Files (ID, FullPath, FileName) VALUES (@id, @path, @name);",
+                new QueryParameter("@id", 7), new QueryParameter("@path", @"C:\w\g.exe"), new QueryParameter("@name", "g.exe"));
 
             grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
             Assert.Equal(6, grid.Count);
@@ -135,8 +131,8 @@ namespace Security.Tests.ViewModel
 
             suspicious.ExecuteSynchronously(new System.Collections.ArrayList { row });
 
-            Assert.Equal(2L, Convert.ToInt64(database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 3;")));
-            Assert.Equal(DBNull.Value, database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = 4;"));
+            Assert.Equal(2L, Convert.ToInt64(database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = @id;", new QueryParameter("@id", 3))));
+            Assert.Equal(DBNull.Value, database.ExecuteScalar("SELECT Tag FROM ItemSummaries WHERE ID = @id;", new QueryParameter("@id", 4)));
         }
         [Fact]
         public void CountRequestOfTheView_IsCountedInTheBackground_ThenTheViewIsAskedToRefresh()

@@ -3,7 +3,6 @@ using System.IO;
 using BelbeVia;
 using BelbeVia.Data;
 using BelbeVia.Data.AuditData;
-using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
 using Xunit;
 
@@ -18,17 +17,10 @@ namespace Security.Tests.ViewModel
     {
         private readonly string root = Path.Combine(Path.GetTempPath(), "vm-load-" + Guid.NewGuid().ToString("n"));
 
-        public LoadSessionTests()
-        {
-            if (UserViewModel.ApplicationManager == null)
-            {
-                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
-            }
-        }
-
         public void Dispose()
         {
             UserViewModel.ApplicationManager.CurrentSession = null;
+            try { Directory.Delete(root, true); } catch (IOException) { }
         }
 
         /// <summary>An audit folder: the agent's batch result naming one process list.</summary>
@@ -67,7 +59,8 @@ namespace Security.Tests.ViewModel
             AnalysisSession session = UserViewModel.ApplicationManager.CurrentSession;
             Assert.Equal(sessionLocation, session.SessionLocation);
             Assert.Same(session.Database, UserViewModel.ApplicationManager.Database);
-            Assert.Equal(2L, Convert.ToInt64(session.Database.ExecuteScalar("SELECT COUNT(*) FROM Processes WHERE ProcessName IN ('System', 'smss.exe');")));
+            Assert.Equal(2L, Convert.ToInt64(session.Database.ExecuteScalar("SELECT COUNT(*) FROM Processes WHERE ProcessName IN (@system, @smss);",
+                new QueryParameter("@system", "System"), new QueryParameter("@smss", "smss.exe"))));
             Assert.Contains(sessionLocation, UserViewModel.ApplicationManager.GetRecentSessions());
         }
 

@@ -1,5 +1,3 @@
-using BelbeVia.Data.AuditData;
-using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
 using Xunit;
 
@@ -15,11 +13,6 @@ namespace Security.Tests.ViewModel
         [Fact]
         public void OpenedOptions_ShowTheSavedConfiguration_AndOkSavesAChange()
         {
-            if (UserViewModel.ApplicationManager == null)
-            {
-                UserViewModel.InitializeApplicationManager(new SQLiteFactory(), new AuditDataFactory());
-            }
-
             // As OptionsDialog does on opening.
             var model = new RedlineConfigViewModel();
             model.RevertConfiguration();

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using BelbeVia;
 using BelbeVia.Data;
@@ -19,43 +20,41 @@ namespace Security.Tests.ViewModel
         {
             database = new SQLiteFactory().GetDatabaseInterface();
             database.Open(path, true);
-            database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType) VALUES (10, 5, 'Files'), (11, 5, 'Registry');");
+            // Item 5 has a summary in two audit types.
+            foreach (var summary in new[] { new { Id = 10, AuditType = "Files" }, new { Id = 11, AuditType = "Registry" } })
+            {
+                database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType) VALUES (@id, @itemId, @auditType);",
+                    new QueryParameter("@id", summary.Id), new QueryParameter("@itemId", 5), new QueryParameter("@auditType", summary.AuditType));
+            }
         }
 
         public void Dispose()
         {
             database.Close();
             File.Delete(path);
+            File.Delete(path + ".cache");
+        }
+
+        private DataRow Summary(long id)
+        {
+            return database.ExecuteQueryFirstRowOnly("SELECT Tag, Comment FROM ItemSummaries WHERE ID = @id;", new QueryParameter("@id", id));
         }
 
         [Fact]
-        public void TaggingAnItem_SetsTagAndCommentOfItsSummaryOnly_AndKeepsThemAsOverrides()
+        public void TaggingThenCommentingAnItem_SetsBothOnItsSummaryOnly_AndKeepsThemAsOverrides()
         {
             var tags = new TagManager() { Database = database };
 
-            tags.CreateOrUpdateTagRelation(5, AuditType.Files, 3, "seen on host", null);
+            tags.CreateOrUpdateTagRelation(5, AuditType.Files, 3, null, null);
+            tags.CreateOrUpdateTagRelation(5, AuditType.Files, null, "seen on host", null);
 
-            var files = database.ExecuteQueryFirstRowOnly("SELECT Tag, Comment FROM ItemSummaries WHERE ID = 10;");
-            var registry = database.ExecuteQueryFirstRowOnly("SELECT Tag, Comment FROM ItemSummaries WHERE ID = 11;");
+            DataRow files = Summary(10);
             Assert.Equal(3L, Convert.ToInt64(files["Tag"]));
             Assert.Equal("seen on host", files["Comment"]);
-            Assert.Equal(DBNull.Value, registry["Tag"]);
+            Assert.Equal(DBNull.Value, Summary(11)["Tag"]);
             Assert.Equal(3L, tags.GetOverridenTag(10, AuditType.Files));
             Assert.Equal("seen on host", tags.GetOverridenComment(10, AuditType.Files));
             Assert.Null(tags.GetOverridenTag(11, AuditType.Registry));
-        }
-
-        [Fact]
-        public void CommentOnly_LeavesTheTag()
-        {
-            var tags = new TagManager() { Database = database };
-            tags.CreateOrUpdateTagRelation(5, AuditType.Files, 2, null, null);
-
-            tags.CreateOrUpdateTagRelation(5, AuditType.Files, null, "later", null);
-
-            var files = database.ExecuteQueryFirstRowOnly("SELECT Tag, Comment FROM ItemSummaries WHERE ID = 10;");
-            Assert.Equal(2L, Convert.ToInt64(files["Tag"]));
-            Assert.Equal("later", files["Comment"]);
         }
     }
 }
