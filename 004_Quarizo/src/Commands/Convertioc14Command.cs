@@ -176,7 +176,7 @@ namespace Quarizo.Commands
                     failures++;
                 }
             }
-            WriteLine("Wrote {0} indicators ({1} failed) to \"{2}\"", i - failures, failures, OutDir);
+            WriteLine("Wrote {0} indicators ({1} failed) to \"{2}\"", i, failures, OutDir);
         }
         protected override void InnerExecute()
         {

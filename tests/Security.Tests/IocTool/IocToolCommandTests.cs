@@ -76,7 +76,8 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C3: copies keep only mir, non-Network items, drop emptied indicators and keep APT threat group links.</summary>
+        /// <summary>C3: copies keep only mir, non-Network items, drop emptied indicators and keep APT threat group links;
+        /// the count names the written and failed files, and a copy without an authored date passes check.</summary>
         [Fact]
         public void ConvertIoc14_KeepsMirItemsAndAptLinks()
         {
@@ -89,8 +90,10 @@ namespace Security.Tests.IocTool
                     IocToolRun.Item("Network/DNS", "bad.example", document: "Network") +
                     IocToolRun.Item("Custom/x", "y", contextType: "other") +
                     "<Indicator operator='AND'>" + IocToolRun.Item("Network/URI", "u", document: "Network") + "</Indicator>", bare: true);
+                File.WriteAllText(run.PathOf("in/b.ioc"), "<ioc><broken");
 
                 run.Run("convertioc14", "-iocdir:" + run.PathOf("in"), "-outdir:" + run.PathOf("out"));
+                Assert.Contains("Wrote 1 indicators (1 failed)", run.Output);
 
                 var ioc = XmlUtils.Deserialize<IndicatorOfCompromise>(run.PathOf("out/a.ioc"));
                 IocIndicator top = Assert.Single(ioc.Definition);
@@ -100,6 +103,11 @@ namespace Security.Tests.IocTool
                 Assert.Equal("group", link.Relationship);
                 Assert.Equal("APT", link.Content);
                 Assert.Equal(new DateTime(2020, 1, 1), ioc.LastModified.Value.ToUniversalTime());
+
+                run.Run("check", "-iocdir:" + run.PathOf("out"), "-iocxsd:" + Path.Combine(Schemas, "ioc.xsd"),
+                    "-ioctrxsd:" + Path.Combine(Schemas, "ioc-tr.xsd"), "-xmldsigxsd:" + Path.Combine(Schemas, "xmldsig-core-schema.xsd"));
+                Assert.Contains("1 checked, 0 have unrecognized terms, 0 failed", run.Output);
+                Assert.DoesNotContain("XML Error", run.Error);
             }
         }
 
