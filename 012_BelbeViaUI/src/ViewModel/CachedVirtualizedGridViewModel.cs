@@ -178,7 +178,7 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// The columns of the grid.
+        /// The columns of the grid; setting them hands each column's filter this grid.
         /// </summary>
         public ColumnProfiles ColumnProfiles
         {
@@ -190,6 +190,14 @@ namespace BelbeVia.UI.ViewModel
                     OnPropertyChanging("ColumnProfiles");
                     columnProfiles = value;
                     OnPropertyChanged("ColumnProfiles");
+                    // Each column's filter popup applies its filter to this grid.
+                    if (value != null && value.Profiles != null)
+                    {
+                        foreach (ColumnProfile profile in value.Profiles.Where(p => p.AdvancedColumnFilter != null))
+                        {
+                            profile.AdvancedColumnFilter.VirtualizedGridViewModel = this;
+                        }
+                    }
                 }
             }
         }
@@ -474,11 +482,8 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Adds the filter each column has (its advanced column filter). A method of its own: the
-        /// column profiles hold WPF templates, which Mono cannot load, and it is compiled only when
-        /// the grid has columns.
+        /// Adds the filter each column has (its advanced column filter).
         /// </summary>
-        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
         private void AddColumnFilters(ComplexFilterSpec filters)
         {
             if (ColumnProfiles.Profiles == null)
@@ -1363,8 +1368,9 @@ namespace BelbeVia.UI.ViewModel
             };
             if (IsTagMenuEnabled)
             {
-                // One sub-command per tag; the view shows them under "Tag" with the tag's icon.
-                TagSelectionContextMenuCommand tagMenu = new TagSelectionContextMenuCommand(this) { Title = "Tag" };
+                // One sub-command per tag; the view shows them under "Tags" with the tag's icon, and
+                // finds that menu by this title to rename the tags.
+                TagSelectionContextMenuCommand tagMenu = new TagSelectionContextMenuCommand(this) { Title = "Tags" };
                 TagManager tags = (Manager != null && Manager.TagManager != null) ? Manager.TagManager : TagManager.Manager;
                 for (int index = 0; tags.Tags != null && index < tags.Tags.Count; index++)
                 {

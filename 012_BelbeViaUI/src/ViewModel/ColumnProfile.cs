@@ -25,8 +25,10 @@ namespace BelbeVia.UI.ViewModel
         private AdvancedColumnFilterViewModel advancedColumnFilter = null;
         private Type dataType = typeof(string);
         private bool allowSort = true;
-        private DataTemplate titleTemplate =null;
-        private DataTemplate cellTemplate = null;
+        // Held as object: a field's type loads with its class, and the view-model tests load column
+        // profiles under Mono, which has no WPF. The properties below give them as DataTemplate.
+        private object titleTemplate =null;
+        private object cellTemplate = null;
         /// <summary>
         /// Default width is 150 in the default unit type.
         /// </summary>
@@ -348,7 +350,7 @@ namespace BelbeVia.UI.ViewModel
         [XmlIgnore]
         public DataTemplate TitleTemplate
         {
-            get { return this.titleTemplate; }
+            get { return (DataTemplate)this.titleTemplate; }
             set 
             {
                 if (value != this.titleTemplate)
@@ -363,7 +365,7 @@ namespace BelbeVia.UI.ViewModel
         [XmlIgnore]
         public DataTemplate CellTemplate
         {
-            get { return this.cellTemplate; }
+            get { return (DataTemplate)this.cellTemplate; }
             set 
             {
                 if (value != this.cellTemplate)

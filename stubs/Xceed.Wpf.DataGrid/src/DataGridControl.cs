@@ -1,5 +1,6 @@
 // Stand-in for the outside Xceed WPF DataGrid library: the grid control, shown as a WPF ListView whose
-// GridView columns follow Columns; rows are DataRow containers; Copy runs the clipboard exporters.
+// GridView columns follow Columns; rows are DataRow containers; Copy runs the clipboard exporters, Select All
+// selects every row.
 namespace Xceed.Wpf.DataGrid
 {
     using System;
@@ -94,6 +95,7 @@ namespace Xceed.Wpf.DataGrid
                 { "HTML Format", new HtmlClipboardExporter() },
             };
             this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy, this.Copy_Executed, this.Copy_CanExecute));
+            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.SelectAll, this.SelectAll_Executed));
             this.AddHandler(GridViewColumnHeader.ClickEvent, new RoutedEventHandler(this.ColumnHeader_Click));
         }
 
@@ -346,6 +348,12 @@ namespace Xceed.Wpf.DataGrid
             }
 
             Clipboard.SetDataObject(data, true);
+            e.Handled = true;
+        }
+
+        private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.SelectAll();
             e.Handled = true;
         }
 

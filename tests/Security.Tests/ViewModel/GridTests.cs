@@ -152,5 +152,27 @@ namespace Security.Tests.ViewModel
             Assert.Equal(6, grid.Count);
             Assert.True(refreshRequested);
         }
+
+        [Fact]
+        public void ColumnFilterAddedInItsPopup_FiltersTheGridOfItsColumn()
+        {
+            // D7: a File column's filter as AdvancedColumnFilterFactory makes it; the grid is handed its columns.
+            var profile = new ColumnProfile("FileName", "File Name") { LogicalType = LogicalType.File };
+            var columnFilter = new AdvancedColumnFilterMultipleViewModel(profile, AdvancedColumnFilterViewModel.ColumnFilterType.String);
+            var editor = new StringFilterViewModel(columnFilter.Field, columnFilter);
+            columnFilter.ColumnFilterViewModel = editor;
+            profile.AdvancedColumnFilter = columnFilter;
+            var profiles = new ColumnProfiles();
+            profiles.Profiles.Add(profile);
+            var grid = NewGrid();
+            grid.ColumnProfiles = profiles;
+
+            editor.FilterAs = FilterOperator.EndsWith;
+            editor.Value = ".exe";
+            columnFilter.AddFilterCommand.ExecuteSynchronously(null);
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+
+            Assert.Equal(4, grid.Count);
+        }
     }
 }
