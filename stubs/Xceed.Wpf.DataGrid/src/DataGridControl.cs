@@ -54,6 +54,24 @@ namespace Xceed.Wpf.DataGrid
     }
 
     /// <summary>
+    /// The cell of a column in a row: shows the field's value with the column's CellContentTemplate, and
+    /// tells the template which column it belongs to.
+    /// </summary>
+    public class DataCell : ContentPresenter
+    {
+        /// <summary>Identifies <see cref="ParentColumn"/>.</summary>
+        public static readonly DependencyProperty ParentColumnProperty =
+            DependencyProperty.Register("ParentColumn", typeof(ColumnBase), typeof(DataCell), new FrameworkPropertyMetadata(null));
+
+        /// <summary>The column of this cell.</summary>
+        public ColumnBase ParentColumn
+        {
+            get { return (ColumnBase)this.GetValue(ParentColumnProperty); }
+            set { this.SetValue(ParentColumnProperty, value); }
+        }
+    }
+
+    /// <summary>
     /// The container of one item (row) of the grid; its DataContext is the item.
     /// </summary>
     public class DataRow : ListViewItem
@@ -288,7 +306,8 @@ namespace Xceed.Wpf.DataGrid
             foreach (var entry in ordered)
             {
                 ColumnBase column = entry.Column;
-                var cell = new FrameworkElementFactory(typeof(ContentPresenter));
+                var cell = new FrameworkElementFactory(typeof(DataCell));
+                cell.SetValue(DataCell.ParentColumnProperty, column);
                 cell.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new FieldValueConverter(column.FieldName) });
                 if (column.CellContentTemplate != null)
                 {
