@@ -358,6 +358,61 @@ namespace BelbeVia.UI.ViewModel
         }
         #endregion
                 
+        #region CancelTaskCommand DependencyProperty
+        private CancelTaskViewModelCommand cancelTaskCommand;
+
+        /// <summary>
+        /// Cancels the task given as its parameter: the modal task of the progress overlay, or a task
+        /// of the background task list.
+        /// </summary>
+        public CancelTaskViewModelCommand CancelTaskCommand
+        {
+            get
+            {
+                if (this.cancelTaskCommand == null)
+                {
+                    this.cancelTaskCommand = new CancelTaskViewModelCommand(this);
+                }
+                return cancelTaskCommand;
+            }
+        }
+
+        /// <summary>
+        /// Calls the task's own Cancel, which stops its work (a session load, an acquisition, a
+        /// whitelist comparison ...).
+        /// </summary>
+        public class CancelTaskViewModelCommand : UserViewModelCommand
+        {
+            public CancelTaskViewModelCommand(UserViewModel viewModel)
+                : base(viewModel)
+            {
+                this.IsManaged = false;
+                this.IsSilent = true;
+                this.RunAsynchronously = false;
+            }
+
+            /// <summary>
+            /// Only a running task that allows cancelling; a queued one is not yet running, and its
+            /// start clears a cancel.
+            /// </summary>
+            public override bool CanExecute(object parameter)
+            {
+                IManagedCommand task = parameter as IManagedCommand;
+                return task != null && task.AllowsCancel && task.ProgressData != null &&
+                       task.ProgressData.State == ProgressState.Running && base.CanExecute(parameter);
+            }
+
+            protected override void ExecuteCommand(object parameter)
+            {
+                ((IManagedCommand)parameter).Cancel();
+            }
+
+            protected override void ExecuteCommandCompleted()
+            {
+            }
+        }
+        #endregion
+
         #region ModalCommand DependencyProperty
 
         private IManagedCommand modalCommand;

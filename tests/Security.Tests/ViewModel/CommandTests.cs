@@ -32,6 +32,7 @@ namespace Security.Tests.ViewModel
 
             public Exception Failure { get; set; }
             public bool CancelDuringWork { get; set; }
+            public bool WorkUntilCancelled { get; set; }
             public List<RecordingCommand> Next { get; } = new List<RecordingCommand>();
 
             protected override void ExecuteCommand(object parameter)
@@ -44,6 +45,10 @@ namespace Security.Tests.ViewModel
                 if (CancelDuringWork)
                 {
                     Cancel();
+                }
+                for (DateTime deadline = DateTime.Now.AddSeconds(20); WorkUntilCancelled && !Cancelled && DateTime.Now < deadline; )
+                {
+                    Thread.Sleep(10);
                 }
                 if (Failure != null)
                 {
@@ -119,6 +124,30 @@ namespace Security.Tests.ViewModel
 
             Assert.Equal(new[] { "a:1", "a completed", "b:1", "b completed", "c:1", "c completed" }, log);
             Assert.Equal(3, manager.History.Count);
+        }
+
+        [Fact]
+        public void CancelOfTheProgressScreens_ReachesARunningTaskThatAllowsIt()
+        {
+            var manager = new ViewModelCommandManager();
+            var task = new RecordingCommand(new List<string>(), "load", true, true) { WorkUntilCancelled = true };
+            var cancel = new ProgressViewModel.CancelTaskViewModelCommand(new UserViewModel());
+            manager.RunInBackground(task, null);
+            for (DateTime deadline = DateTime.Now.AddSeconds(20); DateTime.Now < deadline && (task.ProgressData == null || task.ProgressData.State != ProgressState.Running); )
+            {
+                Thread.Sleep(10);
+            }
+            Assert.False(cancel.CanExecute(task));
+
+            task.AllowsCancel = true;
+            cancel.Execute(task);
+            for (DateTime deadline = DateTime.Now.AddSeconds(20); DateTime.Now < deadline && task.ProgressData.State != ProgressState.Cancelled; )
+            {
+                Thread.Sleep(10);
+            }
+
+            Assert.Equal(ProgressState.Cancelled, task.ProgressData.State);
+            Assert.False(cancel.CanExecute(task));
         }
     }
 }
