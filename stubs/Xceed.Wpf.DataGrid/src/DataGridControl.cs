@@ -1,5 +1,6 @@
 // Stand-in for the outside Xceed WPF DataGrid library: the grid control, shown as a WPF ListView whose
-// GridView columns follow Columns; rows are DataRow containers; Copy runs the clipboard exporters.
+// GridView columns follow Columns; rows are DataRow containers; Copy runs the clipboard exporters, Select All
+// selects every row.
 namespace Xceed.Wpf.DataGrid
 {
     using System;
@@ -53,6 +54,24 @@ namespace Xceed.Wpf.DataGrid
     }
 
     /// <summary>
+    /// The cell of a column in a row: shows the field's value with the column's CellContentTemplate, and
+    /// tells the template which column it belongs to.
+    /// </summary>
+    public class DataCell : ContentPresenter
+    {
+        /// <summary>Identifies <see cref="ParentColumn"/>.</summary>
+        public static readonly DependencyProperty ParentColumnProperty =
+            DependencyProperty.Register("ParentColumn", typeof(ColumnBase), typeof(DataCell), new FrameworkPropertyMetadata(null));
+
+        /// <summary>The column of this cell.</summary>
+        public ColumnBase ParentColumn
+        {
+            get { return (ColumnBase)this.GetValue(ParentColumnProperty); }
+            set { this.SetValue(ParentColumnProperty, value); }
+        }
+    }
+
+    /// <summary>
     /// The container of one item (row) of the grid; its DataContext is the item.
     /// </summary>
     public class DataRow : ListViewItem
@@ -94,6 +113,7 @@ namespace Xceed.Wpf.DataGrid
                 { "HTML Format", new HtmlClipboardExporter() },
             };
             this.CommandBindings.Add(new CommandBinding(ApplicationCommands.Copy, this.Copy_Executed, this.Copy_CanExecute));
+            this.CommandBindings.Add(new CommandBinding(ApplicationCommands.SelectAll, this.SelectAll_Executed));
             this.AddHandler(GridViewColumnHeader.ClickEvent, new RoutedEventHandler(this.ColumnHeader_Click));
         }
 
@@ -286,7 +306,8 @@ namespace Xceed.Wpf.DataGrid
             foreach (var entry in ordered)
             {
                 ColumnBase column = entry.Column;
-                var cell = new FrameworkElementFactory(typeof(ContentPresenter));
+                var cell = new FrameworkElementFactory(typeof(DataCell));
+                cell.SetValue(DataCell.ParentColumnProperty, column);
                 cell.SetBinding(ContentPresenter.ContentProperty, new Binding { Converter = new FieldValueConverter(column.FieldName) });
                 if (column.CellContentTemplate != null)
                 {
@@ -346,6 +367,12 @@ namespace Xceed.Wpf.DataGrid
             }
 
             Clipboard.SetDataObject(data, true);
+            e.Handled = true;
+        }
+
+        private void SelectAll_Executed(object sender, ExecutedRoutedEventArgs e)
+        {
+            this.SelectAll();
             e.Handled = true;
         }
 
