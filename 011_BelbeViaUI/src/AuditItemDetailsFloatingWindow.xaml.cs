@@ -61,11 +61,20 @@ namespace BelbeVia.UI
 
         #region Methods
 
+        /// <summary>
+        /// A closed window is not shown again; the details of its grid return to their docked
+        /// place.
+        /// </summary>
         private static void SharedWindow_Closed(object sender, EventArgs e)
         {
             if (sharedWindow == sender)
             {
                 sharedWindow = null;
+            }
+            AuditItemDetailsFloatingWindow window = sender as AuditItemDetailsFloatingWindow;
+            if (window != null && window.Model != null)
+            {
+                window.Model.IsDocked = true;
             }
         }
 

@@ -117,7 +117,7 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// The navigation of the session: a grid node per audit type under the host node, then
-        /// the acquisition history; the IOC reports node beside it.
+        /// the acquisition history and the IOC reports; the home page's system summary.
         /// </summary>
         public static NavigationViewModel Build(IEnumerable<AuditType> auditTypes)
         {
@@ -131,6 +131,8 @@ namespace BelbeVia.UI.ViewModel
                 node.DisplayName = GetDisplayName(auditType);
                 node.NavigationModel = navigation;
                 node.Parent = host;
+                // Loads the node's own content (the system information, the device tree's details ...).
+                node.InitializeNode();
                 host.Children.Add(node);
                 if (auditType == AuditType.Processes)
                 {
@@ -140,7 +142,9 @@ namespace BelbeVia.UI.ViewModel
             host.Children.Add(new AcquisitionHistoryNodeViewModel() { DisplayName = "Acquisition History", NavigationModel = navigation, Parent = host });
             root.HostRootNode = host;
 
-            IocReportsNodeViewModel reports = new IocReportsNodeViewModel() { DisplayName = NavigationViewModel.HomeTab_IOCReports, NavigationModel = navigation, Parent = root };
+            // The navigation tree shows the host node's children, so the IOC reports are one of them.
+            IocReportsNodeViewModel reports = new IocReportsNodeViewModel() { DisplayName = NavigationViewModel.HomeTab_IOCReports, NavigationModel = navigation, Parent = host };
+            host.Children.Add(reports);
             IOCReportManager reportManager = navigation.Manager != null ? navigation.Manager.IOCReportManager : null;
             if (reportManager != null && reportManager.Reports != null)
             {
@@ -164,14 +168,23 @@ namespace BelbeVia.UI.ViewModel
             }
             root.IocReportsRootNode = reports;
 
+            // The home page's system summary: the session's system information row.
+            System.Data.DataRow systemInformation = navigation.Database.ExecuteQueryFirstRowOnly("SELECT * FROM SystemInformation ORDER BY ID;");
+            if (systemInformation != null)
+            {
+                AuditItemViewModel systemDetails = new AuditItemViewModel() { Name = "System Information", AuditType = AuditType.SystemInformation, RowInfo = systemInformation };
+                AuditTypeFactory.InitializeDetailsTemplates(systemDetails, AuditTypeFactory.GetFactory(AuditType.SystemInformation));
+                root.SystemDetails = systemDetails;
+            }
+
             navigation.RootNode = root;
             return navigation;
         }
 
         /// <summary>
-        /// The node of an audit type: the system information, DNS and network adapter nodes have
-        /// their own details; every other audit type gets a grid node (the process tree's in its
-        /// own context).
+        /// The node of an audit type: the system information, DNS, network adapter and device tree
+        /// (the Drivers grid lists the DeviceTree rows) nodes have their own details; every other
+        /// audit type gets a grid node (the process tree's in its own context).
         /// </summary>
         private static NavigationNodeViewModel CreateNode(AuditType auditType)
         {
@@ -183,6 +196,8 @@ namespace BelbeVia.UI.ViewModel
                     return new DnsRecordGridNodeViewModel(auditType, AuditTypeContext.Default);
                 case AuditType.SystemNetworkAdapters:
                     return new NetwokAdaptersNodeViewModel(AuditTypeContext.Default);
+                case AuditType.Drivers:
+                    return new DeviceTreeNodeViewModel(AuditTypeContext.Default);
                 case AuditType.ProcessTree:
                     return new GridNodeViewModel(auditType, AuditTypeContext.ProcessTree);
                 default:

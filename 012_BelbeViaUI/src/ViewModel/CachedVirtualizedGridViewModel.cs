@@ -1206,7 +1206,8 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Whether the details are docked beside the grid.
+        /// Whether the details are docked beside the grid (else in the floating details window);
+        /// a change moves them there.
         /// </summary>
         public bool IsDocked
         {
@@ -1219,6 +1220,7 @@ namespace BelbeVia.UI.ViewModel
                     isDocked = value;
                     OnPropertyChanged("IsDocked");
                     ViewSettings.Default.DetailsIsDocked = value;
+                    UpdateDetailsWindowSettings();
                 }
             }
         }
@@ -1258,14 +1260,20 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Takes the docked or floating placement of the details from the saved view settings.
+        /// Takes the docked or floating placement of the details from the saved view settings; the
+        /// floating details window is shown or closed when that placement changes.
         /// </summary>
         public void UpdateDetailsWindowSettings()
         {
             bool docked = ViewSettings.Default.DetailsIsDocked;
             IsDocked = docked;
+            bool wasFloating = ShowFloat;
             ShowDocked = IsDetailsEnabled && docked;
             ShowFloat = IsDetailsEnabled && !docked;
+            if (ShowFloat != wasFloating)
+            {
+                OnShowHideDetails(!ShowFloat);
+            }
         }
 
         /// <summary>

@@ -1,3 +1,6 @@
+using System;
+using System.Data;
+
 namespace BelbeVia.UI.ViewModel {
     public class DnsRecordGridNodeViewModel : GridNodeViewModel {
         
@@ -32,5 +35,21 @@ namespace BelbeVia.UI.ViewModel {
         }
 
         #endregion // Properties
+
+        #region Event Handlers
+
+        /// <summary>
+        /// Shows the description of the selected DNS row's record type, the way the device tree
+        /// follows the selected device; a record type the descriptions lack shows as unknown.
+        /// </summary>
+        protected override void OnSelectedItemChanged(object sender, EventArgs e) {
+            DataRowView currentItem = this.VirtualizedGridViewModel.SelectedItem as DataRowView;
+            if (currentItem == null) {
+                return;
+            }
+            this.DnsRecordDetails = new DnsRecordDetailsViewModel(DnsRecordTypes.GetDnsRecordTypes().DnsRecordTypeDescriptions[currentItem["RecordType"] as string]);
+        }
+
+        #endregion // Event Handlers
     }
 }

@@ -246,7 +246,6 @@ namespace BelbeVia.UI.ViewModel
       {
         IDatabaseInterface database = null;
         int index;
-        string query;
         int tagID;
         string comment;
 
@@ -283,9 +282,9 @@ namespace BelbeVia.UI.ViewModel
             tags.Add(new TagSelection(index, viewModel.Manager.TagManager, viewModel.RowID, viewModel.AuditType));
           }
 
-          // Retrieve Current Tag Value and Current Comment Value
-          query = "SELECT Tag, Comment FROM ItemSummaries WHERE ID = @id;";
-          DataRow row = database.ExecuteQueryFirstRowOnly(query, new QueryParameter("@id", viewModel.RowID));
+          // Retrieve Current Tag Value and Current Comment Value: RowID is the item's ID, as the
+          // tag and comment are written.
+          DataRow row = viewModel.Manager.TagManager.GetTagAndComment(viewModel.RowID, viewModel.AuditType);
 
           // The stored tag is used as an index only when it parses and lies in 0 to Count-1;
           // anything else, including a missing row, selects the first tag, which requires at least

@@ -192,6 +192,16 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
+        /// The Tag and Comment of an item (its ItemID, a row of its audit type's table, as
+        /// CreateOrUpdateTagRelation takes it), from its first item summary; null when it has none.
+        /// </summary>
+        public DataRow GetTagAndComment(long itemID, AuditType auditType)
+        {
+            return Database.ExecuteQueryFirstRowOnly("SELECT Tag, Comment FROM ItemSummaries WHERE ItemID = @itemID AND AuditType = @auditType ORDER BY ID;",
+                new QueryParameter("@itemID", itemID), new QueryParameter("@auditType", auditType.ToString()));
+        }
+
+        /// <summary>
         /// The tag set in this run for an item summary, or null.
         /// </summary>
         public long? GetOverridenTag(long? summaryID, AuditType auditType)

@@ -56,5 +56,20 @@ namespace Security.Tests.ViewModel
             Assert.Equal("seen on host", tags.GetOverridenComment(10, AuditType.Files));
             Assert.Null(tags.GetOverridenTag(11, AuditType.Registry));
         }
+
+        [Fact]
+        public void TheTagsAndCommentsPage_ReadsWhatTheTagCommandWroteForTheItem_NotTheSummaryNumberedLikeIt()
+        {
+            // Summary 5 belongs to another file (item 9); the page of item 5 (its RowID) must not show it.
+            database.ExecuteNonQuery("INSERT INTO ItemSummaries (ID, ItemID, AuditType, Tag, Comment) VALUES (5, 9, 'Files', 1, 'other file');");
+            var tags = new TagManager() { Database = database };
+
+            tags.CreateOrUpdateTagRelation(5, AuditType.Files, 3, "seen on host", null);
+
+            DataRow shown = tags.GetTagAndComment(5, AuditType.Files);
+            Assert.Equal(3L, Convert.ToInt64(shown["Tag"]));
+            Assert.Equal("seen on host", shown["Comment"]);
+            Assert.Null(tags.GetTagAndComment(5, AuditType.Hooks));
+        }
     }
 }

@@ -1,0 +1,24 @@
+using BelbeVia;
+using BelbeVia.UI.ViewModel;
+using Xunit;
+
+namespace Security.Tests.ViewModel
+{
+    /// <summary>
+    /// D6 browse audit data: the DNS node's side panel describes the selected row's record type
+    /// from the shipped Configuration/DnsRecordTypes.xml.
+    /// </summary>
+    [Collection("ApplicationManager")]
+    public class DetailsTests
+    {
+        [Fact]
+        public void ADnsRecordType_IsDescribedFromTheShippedDescriptions()
+        {
+            // What the DNS node shows for a selected row whose RecordType is CNAME.
+            var details = new DnsRecordDetailsViewModel(DnsRecordTypes.GetDnsRecordTypes().DnsRecordTypeDescriptions["CNAME"]);
+
+            Assert.Equal("DNS Record Type: CNAME", details.DisplayType);
+            Assert.Contains("alias", details.RecordDescription.RecordTypeDescription);
+        }
+    }
+}
