@@ -40,7 +40,7 @@ namespace BelbeVia.UI.ViewModel {
 
         /// <summary>
         /// Shows the description of the selected DNS row's record type, the way the device tree
-        /// follows the selected device; a record type the descriptions lack shows as unknown.
+        /// follows the selected device (from Configuration/DnsRecordTypes.xml, by the stored name).
         /// </summary>
         protected override void OnSelectedItemChanged(object sender, EventArgs e) {
             DataRowView currentItem = this.VirtualizedGridViewModel.SelectedItem as DataRowView;
