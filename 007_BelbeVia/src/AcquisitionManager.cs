@@ -150,7 +150,7 @@ namespace BelbeVia
         private ProgressState ConvertStringToProgressState(string state)
         {
             // Exact, case-sensitive match on enum names as written by ToString in
-            // SaveAcquisitionEntry. Anything else, including null, gives None.
+            // SaveAcquisitionEntry. Anything else, including null, gives Unknown.
             if (state == "Cancelled") return ProgressState.Cancelled;
             if (state == "Completed") return ProgressState.Completed;
             if (state == "Running") return ProgressState.Running;
@@ -158,28 +158,7 @@ namespace BelbeVia
             if (state == "Failed") return ProgressState.Failed;
             if (state == "Initialized") return ProgressState.Initialized;
             if (state == "Paused") return ProgressState.Paused;
-            return ProgressState.None;
-        }
-
-        /// <summary>
-        /// The stored spelling of a progress state, as ConvertStringToProgressState reads it. ProgressState
-        /// has several names for some values, so ToString alone may return another of them.
-        /// </summary>
-        /// <param name="state">The progress state to store.</param>
-        /// <returns>The stored name</returns>
-        private static string ConvertProgressStateToString(ProgressState state)
-        {
-            switch (state)
-            {
-                case ProgressState.Cancelled: return "Cancelled";
-                case ProgressState.Completed: return "Completed";
-                case ProgressState.Running: return "Running";
-                case ProgressState.Queued: return "Queued";
-                case ProgressState.Failed: return "Failed";
-                case ProgressState.Initialized: return "Initialized";
-                case ProgressState.Paused: return "Paused";
-                default: return state.ToString();
-            }
+            return ProgressState.Unknown;
         }
 
         public AcquisitionManager(IDataUtility dataUtility)
@@ -496,7 +475,7 @@ namespace BelbeVia
             this.Database.ExecuteNonQuery(query,
                 new QueryParameter("@name", entry.Name),
                 new QueryParameter("@acquirevalue", entry.AcquireValue),
-                new QueryParameter("@state", ConvertProgressStateToString(entry.State)),
+                new QueryParameter("@state", entry.State.ToString()),
                 new QueryParameter("@location", entry.OutputDirectory),
                 new QueryParameter("@type", entry.Type.ToString()),
                 new QueryParameter("@acquisitiondate", entry.AcquireDate),
@@ -529,7 +508,7 @@ namespace BelbeVia
                 new QueryParameter("@id", (newId = (newId.HasValue ? (long?)(newId.Value + 1) : null))),
                 new QueryParameter("@name", entry.Name),
                 new QueryParameter("@acquirevalue", entry.AcquireValue),
-                new QueryParameter("@state", ConvertProgressStateToString(entry.State)),
+                new QueryParameter("@state", entry.State.ToString()),
                 new QueryParameter("@location", entry.OutputDirectory),
                 new QueryParameter("@type", entry.Type.ToString()),
                 new QueryParameter("@acquisitiondate", entry.AcquireDate),

@@ -19,10 +19,6 @@ namespace BelbeVia
         /// <summary>
         /// What 012's history shows for a stored type other than Driver or ProcessMemory; not acquired.
         /// </summary>
-        Physical,
-        /// <summary>
-        /// 012's name for a type not set: the same value as Unknown.
-        /// </summary>
-        None = Unknown
+        Physical
     }
 }

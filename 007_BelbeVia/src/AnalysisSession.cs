@@ -374,8 +374,8 @@ namespace BelbeVia
             string currentLocation = location;
 
             // Any other handling method loads the audit from its given location.
-            if ((auditHandling == SourceAuditHandlingMethod.MoveAudit) ||
-                (auditHandling == SourceAuditHandlingMethod.CopyAudit))
+            if ((auditHandling == SourceAuditHandlingMethod.Move) ||
+                (auditHandling == SourceAuditHandlingMethod.Copy))
             {
                 string slimSessionDir = Path.GetFullPath(Path.GetDirectoryName(this.SessionLocation));
                 // Audits already inside the session directory are loaded where they are, with no
@@ -398,7 +398,7 @@ namespace BelbeVia
                     // Subdirectories stay behind and are not loaded from the new location.
                     foreach (var fileItem in auditInfo.EnumerateFiles())
                     {
-                        if (auditHandling == SourceAuditHandlingMethod.MoveAudit)
+                        if (auditHandling == SourceAuditHandlingMethod.Move)
                         {
                             // FileInfo.MoveTo throws if the destination file already exists, and
                             // the catch below does not cover this step. Only the copy branch
@@ -887,7 +887,7 @@ namespace BelbeVia
                 Exception = null,
                 CompletedCount = 0,
                 StartTime = DateTime.Now,
-                State = ProgressState.Initializing,
+                State = ProgressState.Initialized,
                 TotalCount = 0,
                 RequiresVerbosity = false,
                 CompletionTime = null
@@ -901,13 +901,13 @@ namespace BelbeVia
         {
             // Expects ProgressData to be set already; a null value throws here. A progress record
             // left from an earlier run is replaced instead of reused.
-            if(this.ProgressData.State != ProgressState.Initializing)
+            if(this.ProgressData.State != ProgressState.Initialized)
             {
                 InitializeProgressData();
             }
             this.ProgressData.StartTime = DateTime.Now;
             this.ProgressData.CompletedCount = 0;
-            this.ProgressData.State = ProgressState.Processing;
+            this.ProgressData.State = ProgressState.Running;
             // Clears any earlier cancellation so it cannot stop the new run at its first check.
             this.Cancelled = false;
             this.OnProgress();
@@ -956,7 +956,7 @@ namespace BelbeVia
             }
             else if (null != ex)
             {
-                this.ProgressData.State = ProgressState.Errored;
+                this.ProgressData.State = ProgressState.Failed;
                 this.ProgressData.Description = ex.Message;
                 log.ErrorFormat("Error Encountered in Analysis Session Progress: {0}", ex.Message);
                 log.Error(ex.StackTrace);
@@ -1025,7 +1025,7 @@ namespace BelbeVia
             this.ProgressData.TotalCount = args.Progress.TotalCount;
             // A child that errors or is cancelled finishes this session's progress too. Other
             // states are re-raised with this session as sender.
-            if (args.Progress.State == ProgressState.Errored || args.Progress.State == ProgressState.Cancelled)
+            if (args.Progress.State == ProgressState.Failed || args.Progress.State == ProgressState.Cancelled)
             {
                 this.FinishProgress(args.Progress.State == ProgressState.Cancelled,args.Progress.Exception);
             }

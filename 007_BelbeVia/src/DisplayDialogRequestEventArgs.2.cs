@@ -9,11 +9,7 @@ namespace BelbeVia
     {
         Message,
         Error,
-        DetailedError,
-
-        // The names the interface's callers use.
-        Exception = Error,
-        Details = DetailedError
+        DetailedError
     }
 
     public delegate void DisplayDialogRequestEventHandler(Object sender, DisplayDialogRequestEventArgs e);

@@ -9,16 +9,7 @@ namespace BelbeVia
     {
         OpenFile,
         OpenDirectory,
-        SaveFile,
-
-        // The names the interface's callers use for the same three modes.
-        FileOpen = OpenFile,
-        Open = OpenFile,
-        SelectFile = OpenFile,
-        Directory = OpenDirectory,
-        SelectDirectory = OpenDirectory,
-        FileSave = SaveFile,
-        Save = SaveFile
+        SaveFile
     }
 
     public delegate void FileLocationRequestEventHandler(Object obj, FileLocationRequestEventArgs args);

@@ -355,7 +355,7 @@ body {
 										  TotalCount = 2,
 										  CompletedCount = 0,
 										  StartTime = DateTime.Now,
-										  State = ProgressState.Pending,
+										  State = ProgressState.Initialized,
 									  };
 			this.CalculateTotalProgress();
 			try
@@ -394,7 +394,7 @@ body {
 				log.InfoFormat(@"Using '{0}' as the Run Proxy Location", proxyLocation);
 
 				this.ProgressData.Description = string.Format("Starting Process: {0} {1}", fileToUse, argsDoc);
-				this.ProgressData.State = ProgressState.Working;
+				this.ProgressData.State = ProgressState.Running;
 				OnProgress();
 
 				if (GenerateDocReport)
@@ -539,7 +539,7 @@ body {
 			{
 				this.ProgressData.Description = ex.Message;
 				this.ProgressData.Exception = ex;
-				this.ProgressData.State = ProgressState.Error;
+				this.ProgressData.State = ProgressState.Failed;
 				this.ProgressData.CompletionTime = DateTime.Now;
 				OnProgress();
 				this.Report = null;
@@ -558,7 +558,7 @@ body {
 				TotalCount = 2,
 				CompletedCount = 0,
 				StartTime = DateTime.Now,
-				State = ProgressState.Pending,
+				State = ProgressState.Initialized,
 			};
 			this.CalculateTotalProgress();
 			try
@@ -603,7 +603,7 @@ body {
 				log.InfoFormat(@"Using '{0}' as the Run Proxy Location", proxyLocation);
 
 				this.ProgressData.Description = string.Format("Starting Process: {0} {1}", fileToUse, argsDoc);
-				this.ProgressData.State = ProgressState.Working;
+				this.ProgressData.State = ProgressState.Running;
 				OnProgress();
 
 				if (GenerateDocReport)
@@ -749,7 +749,7 @@ body {
 				this.Report = null;
 				this.ProgressData.Description = ex.Message;
 				this.ProgressData.Exception = ex;
-				this.ProgressData.State = ProgressState.Error;
+				this.ProgressData.State = ProgressState.Failed;
 				this.ProgressData.CompletionTime = DateTime.Now;
 				OnProgress();
 			}

@@ -364,7 +364,7 @@ namespace BelbeVia
                                                  "./ElleRia/ElleRia.Utils.Uac.exe");
                 log.InfoFormat("Using '{0}' as the Run Proxy Location", runProxy);
                 ProgressData.Description = String.Format("Starting Process: {0} {1}",auditExec,startArgs);
-                ProgressData.State = ProgressState.Started;
+                ProgressData.State = ProgressState.Running;
                 OnProgress();
                 
                 StreamReader logreader = null;
@@ -557,7 +557,7 @@ namespace BelbeVia
                }
                else
                {
-                  ProgressData.State = ProgressState.Complete;
+                  ProgressData.State = ProgressState.Completed;
 
                   // The script file is moved into the results as Script.xml. Afterwards it no
                   // longer exists at ScriptLocation, so another run needs a script file there
@@ -577,7 +577,7 @@ namespace BelbeVia
                // state and is never propagated.
                ProgressData.Description = ex.Message;
                ProgressData.Exception = ex;
-               ProgressData.State = ProgressState.Error;
+               ProgressData.State = ProgressState.Failed;
                ProgressData.CompletionTime = DateTime.Now;
                OnProgress();
             }

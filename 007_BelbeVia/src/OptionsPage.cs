@@ -41,9 +41,6 @@ namespace BelbeVia.UI.ViewModel
         [Description("Suspicious Handles")]
         SuspiciousHandlesPage,
 
-        FileLocations,
-
-        [Description("Whitelist")]
-        Whitelisting = WhitelistPage,
+        FileLocations
     }
 }

@@ -25,7 +25,7 @@ namespace BelbeVia {
         public ComplexFilterSpec GetTimeCrunchFilter() {
             if (CrunchDataPoints != null && CrunchDataPoints.Count > 0) {
                 ComplexFilterSpec cfs = new ComplexFilterSpec();
-                cfs.FilterCondition = FilterCondition.And;
+                cfs.FilterCondition = FilterCondition.AND;
                 foreach (TimeCrunchDataPoint crunchDataPoint in CrunchDataPoints) {
                     cfs.Filters.Add(crunchDataPoint.GetTimeCrunchDataPointFilter());
                 }

@@ -45,17 +45,17 @@ namespace BelbeVia {
         /// </summary>
         public IFilterSpec GetTimeCrunchDataPointFilter() {
             ComplexFilterSpec diffType = new ComplexFilterSpec();
-            diffType.FilterCondition = FilterCondition.And;
+            diffType.FilterCondition = FilterCondition.AND;
             // Negate applies to the whole And group, not to each child on its own.
             diffType.Negate = true;
 
             SimpleFilterSpec ssFilterField = new SimpleFilterSpec();
             ssFilterField.FilterField = FieldColumnName;
-            ssFilterField.FilterOperator = FilterOperator.Equals;
+            ssFilterField.FilterOperator = FilterOperator.Equal;
             ssFilterField.FilterValue = Field;
 
             TwoValueFilterSpec tssFilterTime = new TwoValueFilterSpec();
-            tssFilterTime.FilterOperator = FilterOperator.GreaterThanOrEqualToOrLessThanOrEqualTo;
+            tssFilterTime.FilterOperator = FilterOperator.Between;
             tssFilterTime.FilterField = TimestampColumnName;
             // When RoundUp gives the next whole minute, 10:04:30 gives the slot 10:04:00 to
             // 10:05:00.

@@ -32,7 +32,7 @@ namespace BelbeVia {
                 ComplexFilterSpec cfs = new ComplexFilterSpec();
                 // Or, so an event inside any one enabled point's window passes the combined
                 // filter.
-                cfs.FilterCondition = FilterCondition.Or;
+                cfs.FilterCondition = FilterCondition.OR;
                 foreach (TimeWrinkleDataPoint wrinkleDataPoint in WrinkleDataPoints) {
                     // Disabled points are skipped here but stay in the list, so they are still
                     // saved to XML.

@@ -62,7 +62,7 @@ namespace BelbeVia {
         /// </summary>
         public IFilterSpec GetTimeWrinkleDataPointFilter() {
             TwoValueFilterSpec twoValueFilterSpec = new TwoValueFilterSpec();
-            twoValueFilterSpec.FilterOperator = FilterOperator.GreaterThanOrEqualToOrLessThanOrEqualTo;
+            twoValueFilterSpec.FilterOperator = FilterOperator.Between;
             twoValueFilterSpec.FilterField = TimestampColumnName;
             // Subtracting more ticks than TimeStamp holds would go below DateTime.MinValue and
             // throw ArgumentOutOfRangeException. In that case the first value becomes 0 instead of

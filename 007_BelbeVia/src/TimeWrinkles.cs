@@ -42,7 +42,7 @@ namespace BelbeVia
                 return null;
             }
 
-            ComplexFilterSpec filter = new ComplexFilterSpec() { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec filter = new ComplexFilterSpec() { FilterCondition = FilterCondition.OR };
             foreach( TimeWrinkle wrinkle in this.Wrinkles ) {
                 ComplexFilterSpec cfs = wrinkle.GetTimeWrinkleFilter();
                 if( cfs != null && cfs.Filters != null && cfs.Filters.Count > 0 ) {

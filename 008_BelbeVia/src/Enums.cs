@@ -127,91 +127,7 @@ namespace BelbeVia
         eventlogMetadata,
         filelistMetadata,
         formhistoryindexdatMetadata,
-        registryAPIMetadata,
-
-        // The names the callers use for the members above (same values).
-        AddressAgentEvents = AddressNotificationAgentEvents,
-        AddressNotificationAgentEvent = AddressNotificationAgentEvents,
-        AddressNotificationEvent = AddressNotificationAgentEvents,
-        AlternateDataStreams = FileStreams,
-        Arp = ARPEntries,
-        ArpTable = ARPEntries,
-        DNSCache = DNSEntries,
-        DNSEntry = DNSEntries,
-        DnsEntry = DNSEntries,
-        Disk = Disks,
-        DnsAgentEvents = DNSLookupAgentEvents,
-        DnsLookupAgentEvent = DNSLookupAgentEvents,
-        DnsLookupEvent = DNSLookupAgentEvents,
-        DNSLookupEvent = DNSLookupAgentEvents,
-        Driver = Drivers,
-        DriverModuleImports = DriverImports,
-        EventLog = EventLogs,
-        SystemEventsLogs = EventLogs,
-        EventLogMessage = EventLogMessages,
-        ExdAlert = ExploitAlertsAgentEvents,
-        ExploitAlert = ExploitAlertsAgentEvents,
-        ExploitAlertAgentEvents = ExploitAlertsAgentEvents,
-        FILE = Files,
-        File = Files,
-        FileAgentEvents = FileWriteAgentEvents,
-        FileWriteEvent = FileWriteAgentEvents,
-        FileResources = FileResourceInformations,
-        FileVersions = FileVersionInformations,
-        FilesStrings = FileStrings,
-        GenericEvent = UnknownAgentEvents,
-        OtherAgentEvents = UnknownAgentEvents,
-        UnknownAgentEvent = UnknownAgentEvents,
-        Hook = Hooks,
-        HookItems = Hooks,
-        ImageAgentEvents = ImageLoadAgentEvents,
-        ImageLoadAgentEvent = ImageLoadAgentEvents,
-        ImageLoadEvent = ImageLoadAgentEvents,
-        Ipv4NetworkEvent = NetworkAgentEvents,
-        NetworkAgentEvent = NetworkAgentEvents,
-        NetworkConnectEvent = NetworkAgentEvents,
-        MemorySections = ProcessSections,
-        ProcessMemorySections = ProcessSections,
-        ProcessSection = ProcessSections,
-        Module = Modules,
-        RunningDll = Modules,
-        NetworkAdapters = SystemNetworkAdapters,
-        None = Unknown,
-        PersistenceItems = Persistence,
-        Port = Ports,
-        PrefetchVolume = PrefetchVolumes,
-        Process = Processes,
-        RunningProcess = Processes,
-        ProcessAgentEvent = ProcessAgentEvents,
-        ProcessEvent = ProcessAgentEvents,
-        RegAgentEvents = RegistryKeyAgentEvents,
-        RegKeyEvent = RegistryKeyAgentEvents,
-        RegkeyEvent = RegistryKeyAgentEvents,
-        RegistryNotificationEvent = RegistryKeyAgentEvents,
-        RegistryHive = Hives,
-        RegistryItem = Registry,
-        RegistryKey = Registry,
-        RegistryTextValues = RegistryKeyTextValues,
-        RouteTable = RouteEntries,
-        Routes = RouteEntries,
-        SERVICE = Services,
-        Service = Services,
-        ScheduledTasks = Tasks,
-        TASK = Tasks,
-        Task = Tasks,
-        SysInfo = SystemInformation,
-        SystemRestoreEntry = SystemRestore,
-        SystemRestorePoints = SystemRestore,
-        SystemRestores = SystemRestore,
-        TaskAction = TaskActions,
-        TaskTrigger = TaskTriggers,
-        UrlHistory = URLHistory,
-        Urls = URLHistory,
-        UrlMonitorAgentEvent = UrlMonitorAgentEvents,
-        UrlMonitorEvent = UrlMonitorAgentEvents,
-        User = Users,
-        UserAccounts = Users,
-        Volume = Volumes
+        registryAPIMetadata
     }
 
     /// <summary>
@@ -230,10 +146,7 @@ namespace BelbeVia
         Debug,
         DebugSystem,
         DebugApp,
-        DebugComm,
-
-        // The names the callers use for the members above (same values).
-        Normal = Info
+        DebugComm
     }
 
     /// <summary>
@@ -316,49 +229,7 @@ namespace BelbeVia
         Tagging,
         Unknown,
         ViewFile,
-        WithQuery,
-
-        // The names the callers use for the members above (same values).
-        A_Records = DNS_A,
-        AAAA_Records = DNS_AAAA,
-        PTR_Records = DNS_PTR,
-        NS_Records = DNS_NS,
-        CNAME_Records = DNS_CNAME,
-        DNAME_Records = DNS_DNAME,
-        MB_Records = DNS_MB,
-        MD_Records = DNS_MD,
-        MF_Records = DNS_MF,
-        MG_Records = DNS_MG,
-        MR_Records = DNS_MR,
-        MX_Records = DNS_MX,
-        AFSDB_Records = DNS_AFSDB,
-        WINSR_Records = DNS_WINSR,
-        WINS_Records = DNS_WINS,
-        WKS_Records = DNS_WKS,
-        SOA_Records = DNS_SOA,
-        MINFO_Records = DNS_MINFO,
-        RP_Records = DNS_RP,
-        RT_Records = DNS_RT,
-        HINFO_Records = DNS_HINFO,
-        ISDN_Records = DNS_ISDN,
-        TEXT_Records = DNS_TEXT,
-        X25_Records = DNS_X25,
-        NULL_Records = DNS_NULL,
-        DHCID_Records = DNS_DHCID,
-        OPT_Records = DNS_OPT,
-        KEY_Records = DNS_KEY,
-        SIG_Records = DNS_SIG,
-        RRSIG_Records = DNS_RRSIG,
-        DS_Records = DNS_DS,
-        DNSKEY_Records = DNS_DNSKEY,
-        TSIG_Records = DNS_TSIG,
-        TKEY_Records = DNS_TKEY,
-        ATMA_Records = DNS_ATMA,
-        NXT_Records = DNS_NXT,
-        NSEC_Records = DNS_NSEC,
-        SRV_Records = DNS_SRV,
-        NAPTR_Records = DNS_NAPTR,
-        None = Default
+        WithQuery
     }
 
     /// <summary>
@@ -414,24 +285,7 @@ namespace BelbeVia
         RegValueName,
         Service,
         Task,
-        TaskEventTriggerCollection,
-
-        // The names the callers use for the members above (same values).
-        AlertCheckboxes = Alert,
-        Boolean = Bool,
-        HashMD5 = MD5,
-        MD5Hash = MD5,
-        HashSHA1 = SHA1,
-        SHA1Hash = SHA1,
-        HashSHA256 = SHA256,
-        SHA256Hash = SHA256,
-        HeterogeneousColumn = Heterogeneous,
-        IPAddress = IP,
-        MacAddress = MAC,
-        PortNumber = Port,
-        Integer = Numeric,
-        TrustRating = TrustStatus,
-        Span = Duration
+        TaskEventTriggerCollection
     }
 
     /// <summary>
@@ -447,24 +301,7 @@ namespace BelbeVia
         Failed,
         Queued,
         Cancelling,
-        Cancelled,
-
-        // The names the callers use for the same states. Stored states are written by name (see
-        // AcquisitionManager), so those are converted explicitly rather than through ToString.
-        None = Unknown,
-        Initializing = Initialized,
-        Pending = Initialized,
-        Started = Running,
-        Processing = Running,
-        Working = Running,
-        InProgress = Running,
-        WaitingForInput = Paused,
-        Complete = Completed,
-        Error = Failed,
-        Errored = Failed,
-        Faulted = Failed,
-        CancelRequested = Cancelling,
-        Canceled = Cancelled
+        Cancelled
     }
 
 }
@@ -484,10 +321,6 @@ namespace BelbeVia.Data
         RedlineSessionAudit_v2,
         Historical,
         HostOnly,
-        Network,
-
-        // The names the callers use for the members above (same values).
-        Undefined = Unknown,
-        IMSuspectAudit = MemoryImage
+        Network
     }
 }

@@ -83,90 +83,7 @@ namespace BelbeVia
         /// Exact match of a path; its value is bound without an escape clause.
         /// </summary>
         [StringValue("= {value}")]
-        PathEquals,
-
-        // The names the callers use. Each copies the attributes of the member it stands for, because
-        // ToString may return either name.
-        [StringValue("= {value}")]
-        [Description("equals")]
-        Equals = Equal,
-        [StringValue("= {value}")]
-        [Description("equals")]
-        Eq = Equal,
-        [StringValue("= {value}")]
-        [Description("equals")]
-        EqualTo = Equal,
-        [StringValue("= {value}")]
-        [Description("equals")]
-        IsEqual = Equal,
-        [StringValue("= {value}")]
-        [Description("equals")]
-        CustomFilter = Equal,
-        [StringValue("!= {value}")]
-        [Description("does not equal")]
-        DoesNotEqual = NotEqual,
-        [StringValue("!= {value}")]
-        [Description("does not equal")]
-        NotEquals = NotEqual,
-        [StringValue("!= {value}")]
-        [Description("does not equal")]
-        NotEqualTo = NotEqual,
-        [StringValue("!= {value}")]
-        [Description("does not equal")]
-        IsNotEqual = NotEqual,
-        [StringValue("!= {value}")]
-        [Description("does not equal")]
-        IsNotEqualTo = NotEqual,
-        [StringValue("> {value}")]
-        Greater = GreaterThan,
-        [StringValue(">= {value}")]
-        GreaterEqual = GreaterThanOrEqual,
-        [StringValue(">= {value}")]
-        GreaterThanEqualTo = GreaterThanOrEqual,
-        [StringValue(">= {value}")]
-        GreatherThanOrEqual = GreaterThanOrEqual,
-        [StringValue("<= {value}")]
-        LessEqual = LessThanOrEqual,
-        [StringValue("<= {value}")]
-        LessThanEqualTo = LessThanOrEqual,
-        [StringValue("like {value}_%")]
-        [Description("starts with")]
-        BeginsWith = StartsWith,
-        [StringValue("not like {value}_%")]
-        [Description("does not start with")]
-        NotStartsWith = DoesNotStartWith,
-        [StringValue("not like %_{value}")]
-        [Description("does not end with")]
-        NotEndsWith = DoesNotEndWith,
-        [StringValue("like %{value}%")]
-        [Description("contains")]
-        Contains = Like,
-        [StringValue("like %{value}%")]
-        [Description("contains")]
-        IsLike = Like,
-        [StringValue("not like %{value}%")]
-        [Description("does not contain")]
-        NotContains = NotLike,
-        [StringValue("between {value}")]
-        GreaterThanOrEqualToOrLessThanOrEqualTo = Between,
-        [StringValue("is null")]
-        [Description("empty")]
-        IsEmpty = IsNull,
-        [StringValue("is null")]
-        [Description("empty")]
-        NullOrBlank = IsNull,
-        [StringValue("is not null")]
-        [Description("not empty")]
-        IsNotNull = NotNull,
-        [StringValue("is not null")]
-        [Description("not empty")]
-        NotIsNull = NotNull,
-        [StringValue("is not null")]
-        [Description("not empty")]
-        NotEmpty = NotNull,
-        [StringValue("is not null")]
-        [Description("not empty")]
-        IsNotBlank = NotNull
+        PathEquals
     }
 
     /// <summary>
@@ -177,15 +94,7 @@ namespace BelbeVia
         [StringValue("OR")]
         OR,
         [StringValue("AND")]
-        AND,
-
-        // The names the callers use, with the same text.
-        [StringValue("OR")]
-        Or = OR,
-        [StringValue("OR")]
-        OrCondition = OR,
-        [StringValue("AND")]
-        And = AND
+        AND
     }
 
     public partial class FilterBuilderList

@@ -247,7 +247,7 @@ namespace BelbeVia.Data.SQLite
             DetermineUniqueProcesses();
             DetermineUniqueUsers();
 
-            OnAnalysisCompleted(AnalysisType.UniqueFieldFilters);
+            OnAnalysisCompleted(AnalysisType.UniqueFilterFields);
         }
 
         public void CheckUniqueFieldFilters()
@@ -303,7 +303,7 @@ namespace BelbeVia.Data.SQLite
             // Check method.
             if (numUniqueProcesses > 0 || numUniqueUsers > 0 || totalRecords <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.UniqueFieldFilters);
+                OnAnalysisCompleted(AnalysisType.UniqueFilterFields);
             }
         }
 
@@ -628,7 +628,7 @@ namespace BelbeVia.Data.SQLite
             long numRegistryKeys = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys"));
             if (numRegistryKeys > 1000000)
             {
-                OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.RegistryTree);
                 Database.InsertAuditModuleIssue("w32registryapi", 0, "Fatal", "The registry audit contained too many items to display", null);
                 return;
             }
@@ -652,7 +652,7 @@ namespace BelbeVia.Data.SQLite
 
             Database.CommitTransaction();
 
-            OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
+            OnAnalysisCompleted(AnalysisType.RegistryTree);
         }
 
         public void CheckRegistryTree()
@@ -665,13 +665,13 @@ namespace BelbeVia.Data.SQLite
             long numRegistryKeys = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryKeys;"));
             if (numRegistryKeys > 1000000)
             {
-                OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.RegistryTree);
             }
 
             long numRgTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM RegistryTree;"));
             if (numRgTree > 0 || numRegistryKeys <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.RegistryTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.RegistryTree);
             }
         }
 
@@ -968,7 +968,7 @@ namespace BelbeVia.Data.SQLite
 
             Database.CommitTransaction();
 
-            OnAnalysisCompleted(AnalysisType.DirectoryTreeReconstruction);
+            OnAnalysisCompleted(AnalysisType.DirectoryTree);
         }
 
         public void CheckDirectoryTree()
@@ -981,7 +981,7 @@ namespace BelbeVia.Data.SQLite
             long numDirTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM DirectoryTree;"));
             if (numDirTree > 0 || numFileRecords <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.DirectoryTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.DirectoryTree);
             }
         }
 
@@ -1233,7 +1233,7 @@ namespace BelbeVia.Data.SQLite
                     if (signatureExists.HasValue && signatureExists.Value == true
                         && signatureVerified.HasValue && signatureVerified.Value == true)
                     {
-                        trust = TrustStatus.SignatureVerified;
+                        trust = TrustStatus.DigitallySignedAndVerified;
                     }
 
                     long devCount = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM DriverDevices WHERE DriverID = @id;", new QueryParameter("@id", driverid)));
@@ -1269,7 +1269,7 @@ namespace BelbeVia.Data.SQLite
                 Database.RollBackTransaction();
             }
 
-            OnAnalysisCompleted(AnalysisType.DeviceTreeReconstruction);
+            OnAnalysisCompleted(AnalysisType.DeviceTree);
         }
 
         public void CheckDeviceTree()
@@ -1284,7 +1284,7 @@ namespace BelbeVia.Data.SQLite
 
             if (numDeviceTree > 0 || numDrivers <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.DeviceTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.DeviceTree);
             }
         }
 
@@ -1310,7 +1310,7 @@ namespace BelbeVia.Data.SQLite
                 if (signatureExists.HasValue && signatureExists.Value == true
                     && signatureVerified.HasValue && signatureVerified.Value == true)
                 {
-                    trust = TrustStatus.SignatureVerified;
+                    trust = TrustStatus.DigitallySignedAndVerified;
                 }
 
                 foreach (DataRow dataRow in Database.ExecuteQueryEnumerable("SELECT * FROM DriverDevices WHERE DriverID = @id;", new QueryParameter("@id", driverid)))
@@ -1425,7 +1425,7 @@ namespace BelbeVia.Data.SQLite
 		    GC.Collect();
 
 
-            OnAnalysisCompleted(AnalysisType.ProcessTreeReconstruction);
+            OnAnalysisCompleted(AnalysisType.ProcessTree);
         }
 
         public void CheckProcessTree()
@@ -1439,7 +1439,7 @@ namespace BelbeVia.Data.SQLite
             long numProcessTree = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM ProcessTree;"));
             if (numProcessTree > 0 || numProcesses <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.ProcessTreeReconstruction);
+                OnAnalysisCompleted(AnalysisType.ProcessTree);
             }
         }
 
@@ -1497,7 +1497,7 @@ namespace BelbeVia.Data.SQLite
 
                 if (String.IsNullOrEmpty(hookingModule))
                 {
-                    Database.InsertHookTrustStatus(TrustStatus.Indeterminate.ToString(), id);
+                    Database.InsertHookTrustStatus(TrustStatus.Unknown.ToString(), id);
                     continue;
                 }
 
@@ -1508,7 +1508,7 @@ namespace BelbeVia.Data.SQLite
                     if (!hookingSignatureExists.HasValue || hookingSignatureExists.Value != true
                         || !hookingSignatureVerified.HasValue || hookingSignatureVerified.Value != true)
                     {
-                        Database.InsertHookTrustStatus(TrustStatus.Indeterminate.ToString(), id);
+                        Database.InsertHookTrustStatus(TrustStatus.Unknown.ToString(), id);
                         continue;
                     }
                 }
@@ -1516,14 +1516,14 @@ namespace BelbeVia.Data.SQLite
                 if (hookingSignatureExists.HasValue && hookingSignatureExists.Value == true
                     && hookingSignatureVerified.HasValue && hookingSignatureVerified.Value == true)
                 {
-                    Database.InsertHookTrustStatus(TrustStatus.SignatureVerified.ToString(), id);
+                    Database.InsertHookTrustStatus(TrustStatus.DigitallySignedAndVerified.ToString(), id);
                     continue;
                 }                
 
                 Database.InsertHookTrustStatus(TrustStatus.Untrusted.ToString(), id);
             }
             Database.CommitTransaction();
-            OnAnalysisCompleted(AnalysisType.HookTrustAnalysis);
+            OnAnalysisCompleted(AnalysisType.HookTrustStatus);
         }
 
         public void CheckHookTrustStatus()
@@ -1536,7 +1536,7 @@ namespace BelbeVia.Data.SQLite
             long numHTS = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM HookTrustStatus;"));
             if (numHTS > 0 || numHooks <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.HookTrustAnalysis);
+                OnAnalysisCompleted(AnalysisType.HookTrustStatus);
             }
         }
 
@@ -1580,7 +1580,7 @@ namespace BelbeVia.Data.SQLite
 
             Database.CommitTransaction();
 
-            OnAnalysisCompleted(AnalysisType.FileMD5Whitelisting);
+            OnAnalysisCompleted(AnalysisType.MD5Whitelisting);
         }
 
         public void CheckMD5Whitelisting()
@@ -1596,7 +1596,7 @@ namespace BelbeVia.Data.SQLite
                 // as the other checks do.
                 if (WhitelistingEngine.IsMD5WhitelistingUpToDate())
                 {
-                    OnAnalysisCompleted(AnalysisType.FileMD5Whitelisting);
+                    OnAnalysisCompleted(AnalysisType.MD5Whitelisting);
                 }
             }
         }
@@ -1621,10 +1621,10 @@ namespace BelbeVia.Data.SQLite
             MRIEngine.CalculateMalwareRatingIndex(refresh);
             Database.CommitTransaction();
 
-            OnAnalysisCompleted(AnalysisType.MalwareRatingIndexCalculation);
+            OnAnalysisCompleted(AnalysisType.MRIScoring);
             // Both MRI analyses are marked complete by one run, while the checks below judge each
             // one from its own output table.
-            OnAnalysisCompleted(AnalysisType.MalwareRatingIndexHandleAnalysis);
+            OnAnalysisCompleted(AnalysisType.HandleTrustStatus);
         }
 
         public void CheckMalwareRatingIndex()
@@ -1638,7 +1638,7 @@ namespace BelbeVia.Data.SQLite
             long numMRIScores = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM MRIScores;"));
             if (numMRIScores > 0 || numProcesses <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.MalwareRatingIndexCalculation);
+                OnAnalysisCompleted(AnalysisType.MRIScoring);
             }
         }
 
@@ -1653,7 +1653,7 @@ namespace BelbeVia.Data.SQLite
             long numMRIH = Convert.ToInt64(Database.ExecuteScalar("SELECT COUNT(*) FROM MRIHandles;"));
             if (numMRIH > 0 || numHandles <= 0)
             {
-                OnAnalysisCompleted(AnalysisType.MalwareRatingIndexHandleAnalysis);
+                OnAnalysisCompleted(AnalysisType.HandleTrustStatus);
             }
         }
 
@@ -1747,7 +1747,7 @@ namespace BelbeVia.Data.SQLite
             this.ProgressData.CompletedCount = args.Progress.CompletedCount;
             this.ProgressData.TotalCount = args.Progress.TotalCount;
 
-            if (args.Progress.State == ProgressState.Errored || args.Progress.State == ProgressState.Cancelled)
+            if (args.Progress.State == ProgressState.Failed || args.Progress.State == ProgressState.Cancelled)
             {
                 FinishProgress((args.Progress.State == ProgressState.Cancelled), args.Progress.Exception);
             }
@@ -1776,7 +1776,7 @@ namespace BelbeVia.Data.SQLite
                     Exception = null,
                     CompletedCount = 0,
                     StartTime = DateTime.Now,
-                    State = ProgressState.WaitingForInput,
+                    State = ProgressState.Paused,
                     TotalCount = 0,
                     RequiresVerbosity = false,
                     CompletionTime = null
@@ -1789,7 +1789,7 @@ namespace BelbeVia.Data.SQLite
 
             this.ProgressData.StartTime = DateTime.Now;
             this.ProgressData.CompletedCount = 0;
-            this.ProgressData.State = ProgressState.InProgress;
+            this.ProgressData.State = ProgressState.Running;
 
             Cancelled = false;
             OnProgress();
@@ -1837,14 +1837,14 @@ namespace BelbeVia.Data.SQLite
             }
             else if (ex != null)
             {
-                this.ProgressData.State = ProgressState.Errored;
+                this.ProgressData.State = ProgressState.Failed;
                 this.ProgressData.Description = ex.Message;
                 log.ErrorFormat("Error Encountered in Analysis Engine Progress: {0}", ex.Message);
                 log.Error(ex.StackTrace);
             }
             else
             {
-                this.ProgressData.State = ProgressState.Complete;
+                this.ProgressData.State = ProgressState.Completed;
             }
 
             OnProgress();

@@ -42,12 +42,12 @@ namespace BelbeVia.Data.SQLite
                 // rows that follow reuse this id as their key.
                 InsertAlertItemCommand.ExecuteNonQuery();
 
-                // Only Exd takes the detection path, and only that path uses agentEventID and
+                // Only XPL takes the detection path, and only that path uses agentEventID and
                 // summaryId. Every other type, including any added later, is stored as an
                 // indicator alert.
                 switch (alert.Type)
                 {
-                    case AlertType.Exd:
+                    case AlertType.XPL:
                         InsertExdAlertItem(id, alert, agentEventID, summaryId);
                         break;
                     default:

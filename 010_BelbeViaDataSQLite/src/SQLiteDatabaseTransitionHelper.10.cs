@@ -45,7 +45,7 @@ namespace BelbeVia.Data.SQLite
 					FROM UserAccounts user
 					LEFT OUTER JOIN TagRelations tag ON user.ID = tag.UserId
 					WHERE tag.TimelineId IS NULL;",
-				new QueryParameter( "@auditType", AuditType.UserAccounts.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// The join is on ItemID alone, and ItemIDs from different audit types can be equal, so
 			// the AuditType filter is what limits it to user summaries. The filter on sum also
@@ -57,7 +57,7 @@ namespace BelbeVia.Data.SQLite
 					FROM UserAccounts user 
 					LEFT OUTER JOIN ItemSummaries sum ON user.ID = sum.ItemID
 					WHERE sum.AuditType = @auditType;",
-				new QueryParameter( "@auditType", AuditType.UserAccounts.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// Timeline entries attach to the summary row, not to the user. If a user has more than
 			// one summary row, each entry is copied once for every one of them.
@@ -68,7 +68,7 @@ namespace BelbeVia.Data.SQLite
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.UserId = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-				new QueryParameter( "@auditType", AuditType.UserAccounts.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// Drop only after the three copies, because each of them reads from UserAccounts.
 			this.Database.ExecuteNonQuery( "DROP TABLE UserAccounts;" );
@@ -114,7 +114,7 @@ namespace BelbeVia.Data.SQLite
 					FROM EventLogItems log
 					LEFT OUTER JOIN TagRelations tag ON log.ID = tag.EventsId 
 					WHERE tag.TimelineId IS NULL;",
-				new QueryParameter( "@auditType", AuditType.SystemEventsLogs.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			// Old columns are renamed on the way in: Log to SystemLog, Source to EventLogSource,
 			// Type to EventLogType, User to Username.
@@ -124,7 +124,7 @@ namespace BelbeVia.Data.SQLite
 					FROM EventLogItems log
 					LEFT OUTER JOIN ItemSummaries sum ON log.ID = sum.ItemID
 					WHERE sum.AuditType = @auditType;",
-				new QueryParameter( "@auditType", AuditType.SystemEventsLogs.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO TimelineItems
 					( EventTimestamp, EventType, ItemSummaryID )
@@ -133,7 +133,7 @@ namespace BelbeVia.Data.SQLite
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.EventsId = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-				new QueryParameter( "@auditType", AuditType.SystemEventsLogs.ToString() ) );
+				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			// EventLogs must exist before EventLogMessages is created, because its foreign key
 			// points at EventLogs(ID).

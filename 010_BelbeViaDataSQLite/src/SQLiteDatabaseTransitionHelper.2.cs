@@ -157,7 +157,7 @@ namespace BelbeVia.Data.SQLite
 					section.ID, @auditType, section.RowId, NULL, NULL, section.Name
 					FROM MemorySections section;"
 					, 
-					new QueryParameter("@auditType", AuditType.MemorySections.ToString())
+					new QueryParameter("@auditType", AuditType.ProcessSections.ToString())
 					);
 			
 			// Copy data to new Sections table
@@ -169,7 +169,7 @@ namespace BelbeVia.Data.SQLite
 					LEFT OUTER JOIN ItemSummaries sum ON section.ID = sum.ItemID 
 					WHERE sum.AuditType = @auditType;"
 					,
-					new QueryParameter("@auditType", AuditType.MemorySections.ToString())
+					new QueryParameter("@auditType", AuditType.ProcessSections.ToString())
 					);
 
 			

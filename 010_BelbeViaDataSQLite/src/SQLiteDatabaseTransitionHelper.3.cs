@@ -45,7 +45,7 @@ namespace BelbeVia.Data.SQLite
 					item.ID, @auditType, item.RowId, tag.Tag, tag.Comment, item.ModuleName, item.ModulePath, item.ModuleSize
 					FROM ModuleItems item
 					LEFT OUTER JOIN TagRelations tag ON item.ID = tag.ModuleItemId
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Driver.ToString()));
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
 
 			// The AuditType filter is needed because ItemID values from different item tables can
 			// be equal; it also drops modules that have no driver summary. DISTINCT applies to the
@@ -56,7 +56,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(module.ID), module.ModuleName, module.ModulePath, module.ModuleSize, TOBYTES(module.ModuleSize), module.ModuleAddress, TOHEX(module.ModuleAddress), module.ModuleBase, TOHEX(module.ModuleBase), module.ModuleInit, TOHEX(module.ModuleInit), sum.ID 
 					FROM ModuleItems module
 					LEFT OUTER JOIN ItemSummaries sum ON module.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Driver.ToString()));
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
 			
 			// Drop only after both the summary and the Modules copies have read ModuleItems.
 			Database.ExecuteNonQuery(@"DROP TABLE ModuleItems;");
@@ -279,7 +279,7 @@ namespace BelbeVia.Data.SQLite
 					file.ID, @auditType, file.RowId, tag.Tag, tag.Comment, file.FullPath, file.Hashes_MD5Sum, file.Username, GETNORMALIZEDPATH(file.FullPath), file.Username
 					FROM FileItems file
 					LEFT OUTER JOIN TagRelations tag ON file.ID = tag.FileItemId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.File.ToString()));
+					WHERE tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// Each TimeRelations row becomes a timeline event: the related column name becomes
 			// EventType and its value becomes EventTimestamp. Rows whose file has no file summary
@@ -290,7 +290,7 @@ namespace BelbeVia.Data.SQLite
 					time.RelatedValue, time.RelatedColumn, sum.ID
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.FileItemId = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.File.ToString()));
+					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// per.RegistryId NOT NULL yields 1 when the file has a persistence relation and 0 when
 			// the left join finds none. A file with two persistence rows, or two PE rows, produces
@@ -306,7 +306,7 @@ namespace BelbeVia.Data.SQLite
 					LEFT OUTER JOIN PersistenceRelations per ON per.FileId = file.ID
 					LEFT OUTER JOIN PEInfos pe ON pe.FileId = file.ID
 					LEFT OUTER JOIN ItemSummaries sum ON file.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.File.ToString()));
+					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// FileItems is still read by the three statements above, so this drop must stay after
 			// them.
@@ -335,7 +335,7 @@ namespace BelbeVia.Data.SQLite
 					(ID, Size, SizeAsDisplayed, Name, MD5, SHA1, SHA256, IsMD5InWhitelist, FileID)
 					SELECT 
 					DISTINCT(file.ID), file.SizeInBytes, TOBYTES(file.SizeInBytes), file.Name, file.Hashes_Md5Sum, file.Hashes_SHA1Sum, file.Hashes_SHA256Sum, file.IsMD5InWhitelist, file.FileItemID
-					FROM FileStreams file", new QueryParameter("@auditType", AuditType.File.ToString()));
+					FROM FileStreams file", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			Database.ExecuteNonQuery(@"DROP TABLE FileStreams;");
 			// The rename only works once the old FileStreams name has been freed by the drop

@@ -5,7 +5,7 @@ namespace BelbeVia.Data.SQLite
     public partial class SQLiteDatabaseTransitionHelper
     {
         /// <summary>
-        /// Summaries for hooks are stored under AuditType.Process, not a hook-specific type. The
+        /// Summaries for hooks are stored under AuditType.Processes, not a hook-specific type. The
         /// lookup that fills Hooks_Temp.ItemSummaryID must pass that same value, or no summaries
         /// will match.
         /// </summary>
@@ -45,7 +45,7 @@ namespace BelbeVia.Data.SQLite
 					FROM Hooks hook
 					LEFT OUTER JOIN TagRelations tag ON hook.ID = tag.HookId 
 					WHERE tag.TimelineId IS NULL;",
-                new QueryParameter("@auditType", AuditType.Process.ToString()));
+                new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The WHERE on sum.AuditType makes the outer join act like an inner join, so a hook
             // with no matching summary is not copied. The AuditType filter is needed because
@@ -56,7 +56,7 @@ namespace BelbeVia.Data.SQLite
 					FROM Hooks hook
 					LEFT OUTER JOIN ItemSummaries sum ON hook.ID = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.Process.ToString()));
+                new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The old table has to be dropped first so its name is free for the rename on the next
             // line.
@@ -100,7 +100,7 @@ namespace BelbeVia.Data.SQLite
 					);");
 
             // This must run before DNSEntries_Temp and the timeline insert, because both find
-            // their summary through ItemID plus AuditType.DNSEntry. Old rows without any tag still
+            // their summary through ItemID plus AuditType.DNSEntries. Old rows without any tag still
             // get a summary through the outer join.
             this.Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3)
@@ -109,9 +109,9 @@ namespace BelbeVia.Data.SQLite
 					FROM DNSEntries dns
 					LEFT OUTER JOIN TagRelations tag ON dns.ID = tag.DnsId 
 					WHERE tag.TimelineId IS NULL;",
-                new QueryParameter("@auditType", AuditType.DNSEntry.ToString()));
+                new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
-            // DNS entries that have no summary under AuditType.DNSEntry are dropped, because the
+            // DNS entries that have no summary under AuditType.DNSEntries are dropped, because the
             // WHERE filters out the NULL rows the outer join would produce. Hostname is filled
             // from the old Host column.
             this.Database.ExecuteNonQuery(@"INSERT INTO DNSEntries_Temp( ID, DataLength, DataLengthAsDisplayed, Flags, Hostname, RecordName, RecordType, TimeToLive, ItemSummaryID )
@@ -120,7 +120,7 @@ namespace BelbeVia.Data.SQLite
 					FROM DnsEntries dns
 					LEFT OUTER JOIN ItemSummaries sum ON dns.ID = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.DNSEntry.ToString()));
+                new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DNSEntries;");
             this.Database.ExecuteNonQuery(@"ALTER TABLE DNSEntries_Temp RENAME TO DNSEntries;");
@@ -200,7 +200,7 @@ namespace BelbeVia.Data.SQLite
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.DnsId = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.DNSEntry.ToString()));
+                new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             // The old Key column feeds KeyData and Services feeds ServiceNames. The DnsEntryId
             // values are carried over unchanged, which works because DNSEntries kept its old IDs.
@@ -296,9 +296,9 @@ namespace BelbeVia.Data.SQLite
 					FROM DiskItems disk
 					LEFT OUTER JOIN TagRelations tag ON disk.ID = tag.DiskId 
 					WHERE tag.TimelineId IS NULL;",
-                new QueryParameter("@auditType", AuditType.Disk.ToString()));
+                new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
-            // Disks that have no summary under AuditType.Disk are not copied. DiskItems is dropped
+            // Disks that have no summary under AuditType.Disks are not copied. DiskItems is dropped
             // right after this, so any such disks are lost.
             this.Database.ExecuteNonQuery(@"INSERT INTO Disks( ID, DiskName, DiskSize, DiskSizeAsDisplayed, ItemSummaryID)
 					SELECT
@@ -306,7 +306,7 @@ namespace BelbeVia.Data.SQLite
 					FROM DiskItems disk
 					LEFT OUTER JOIN ItemSummaries sum ON disk.ID = sum.ItemID
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.Disk.ToString()));
+                new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DiskItems;");
 
@@ -363,7 +363,7 @@ namespace BelbeVia.Data.SQLite
 
             // Summary6 stores IsMounted as it is. This has to run before both the timeline insert
             // and the Volumes copy, because both look up the summary by ItemID and
-            // AuditType.Volume.
+            // AuditType.Volumes.
             this.Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					(ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, Summary5, Summary6)
 					SELECT 
@@ -371,7 +371,7 @@ namespace BelbeVia.Data.SQLite
 					FROM VolumeItems vol
 					LEFT OUTER JOIN TagRelations tag ON vol.ID = tag.VolumeId 
 					WHERE tag.TimelineId IS NULL;",
-                new QueryParameter("@auditType", AuditType.Volume.ToString()));
+                new QueryParameter("@auditType", AuditType.Volumes.ToString()));
 
             // Time relations for volumes become TimelineItems that are tied to the volume's
             // summary.
@@ -382,18 +382,18 @@ namespace BelbeVia.Data.SQLite
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.VolumeId = sum.ItemID 
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.Volume.ToString()));
+                new QueryParameter("@auditType", AuditType.Volumes.ToString()));
 
             // The allocation-unit counts use TONUMERIC and the sector size uses TOBYTES.
             // DevicePath maps to Device and DriveLetter maps to Drive. Volumes that have no
-            // summary under AuditType.Volume are not copied.
+            // summary under AuditType.Volumes are not copied.
             this.Database.ExecuteNonQuery(@"INSERT INTO Volumes(ID, ActualAvailableAllocationUnits, ActualAvailableAllocationUnitsAsDisplayed, TotalAllocationUnits, TotalAllocationUnitsAsDisplayed, VolumeSerialNumber, BytesPerSector, BytesPerSectorAsDisplayed, SectorsPerAllocationUnit, SectorsPerAllocationUnitAsDisplayed, CreationTime, IsMounted, Device, Drive, FileSystemFlags, FileSystemName, Name, VolumeName, VolumeType, PrefetchID, ItemSummaryID)
 					SELECT
 					DISTINCT(vol.ID), vol.ActualAvailableAllocationUnits, TONUMERIC(vol.ActualAvailableAllocationUnits), vol.TotalAllocationUnits, TONUMERIC(vol.TotalAllocationUnits), vol.VolumeSerialNumber, vol.BytesPerSector, TOBYTES(vol.BytesPerSector), vol.SectorsPerAllocationUnit, TONUMERIC(vol.SectorsPerAllocationUnit), vol.CreationTime, vol.IsMounted, vol.DevicePath, vol.DriveLetter, vol.FileSystemFlags, vol.FileSystemName, vol.Name, vol.VolumeName, vol.VolumeType, vol.PrefetchID, sum.Id
 					FROM VolumeItems vol
 					LEFT OUTER JOIN ItemSummaries sum ON vol.ID = sum.ItemID
 					WHERE sum.AuditType = @auditType;",
-                new QueryParameter("@auditType", AuditType.Volume.ToString()));
+                new QueryParameter("@auditType", AuditType.Volumes.ToString()));
         }
 
     }

@@ -318,7 +318,7 @@ namespace BelbeVia.Data.SQLite
 					arp.ID, @auditType, arp.RowId, tag.Tag, tag.Comment, arp.IPv4Address, arp.PhysicalAddress, arp.CacheType
 					FROM ARPEntries arp
 					LEFT OUTER JOIN TagRelations tag ON arp.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Arp.ToString() ) );
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.ARPEntries.ToString() ) );
 
             // ItemID values overlap between item types, so the AuditType filter is what ties each
             // ARP row to its own summary and not to a system, route or port summary.
@@ -327,7 +327,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(arp.ID), CacheType, arp.ARPInterface, arp.InterfaceType, arp.IPv4Address, arp.IPv6Address, arp.IsRouter, arp.LastReachable, arp.LastUnreachable, arp.PhysicalAddress, arp.State, sum.ID
 					FROM ARPEntries arp 
 					LEFT OUTER JOIN ItemSummaries sum ON arp.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Arp.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.ARPEntries.ToString() ) );
             Database.ExecuteNonQuery(  @"DROP TABLE ARPEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE ARPEntries_Temp RENAME TO ARPEntries;" );
 
@@ -364,7 +364,7 @@ namespace BelbeVia.Data.SQLite
 					route.ID, @auditType, route.RowId, tag.Tag, tag.Comment, route.Destination, route.RouteInterface, route.Gateway, route.RouteType
 					FROM RouteEntries route
 					LEFT OUTER JOIN TagRelations tag ON route.ID = tag.RouteEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Routes.ToString() ) );
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RouteEntries.ToString() ) );
 
             // Metric keeps its raw value, and the formatted text from TONUMERIC goes into
             // MetricAsDisplayed.
@@ -373,7 +373,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(route.ID), route.Destination, route.Gateway, route.RouteInterface, route.IsAutoconfigureAddress, route.IsImmortal, route.IsIPv6, route.IsLoopback, route.IsPublish, route.Metric, TONUMERIC(route.Metric), route.Netmask, route.Origin, route.PreferredLifetime, route.Protocol, route.RouteAge, route.RouteType, route.ValidLifetime, sum.ID
 					FROM RouteEntries route
 					LEFT OUTER JOIN ItemSummaries sum ON route.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Routes.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.RouteEntries.ToString() ) );
 
             Database.ExecuteNonQuery(  @"DROP TABLE RouteEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE RouteEntries_Temp RENAME TO RouteEntries;" );

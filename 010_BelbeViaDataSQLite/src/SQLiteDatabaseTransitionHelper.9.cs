@@ -55,7 +55,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM FileWriteAgentEvents frae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON frae.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;", 
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteAgentEvents)));
 
             // Runs after the summary insert for this type, because the summary rows must already
             // exist to supply sum.ID. Summaries are matched on ItemID plus AuditType, since event
@@ -68,7 +68,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM FileWriteAgentEvents frae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON frae.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE ImageLoadAgentEvents_Temp\r\n" +
 									"					(\r\n" +
@@ -92,7 +92,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM ImageLoadAgentEvents ilae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON ilae.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadAgentEvents)));
 
             // Same ordering as the file write copy: this needs the image load summaries inserted
             // just above.
@@ -102,7 +102,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM ImageLoadAgentEvents ilae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON ilae.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE AddressNotificationAgentEvents_Temp\r\n" +
 									"					(\r\n" +
@@ -120,7 +120,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM AddressNotificationAgentEvents anae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON anae.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationAgentEvents)));
 
             // Needs the address notification summaries from the previous statement, matched by
             // ItemID and AuditType.
@@ -130,7 +130,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM AddressNotificationAgentEvents anae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON anae.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE NetworkAgentEvents_Temp\r\n" +
 									"					(\r\n" +
@@ -152,7 +152,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM NetworkAgentEvents nae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON nae.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkConnectEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkAgentEvents)));
 
             // Needs the network summaries from the previous statement. Pid and ProcessName are
             // left out of this table and move to AgentEvents.
@@ -162,7 +162,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM NetworkAgentEvents nae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON nae.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkConnectEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkAgentEvents)));
 
             // Registry events get a new table name, so this table is created under its final name.
             // The old RegKeyAgentEvents is later dropped with no rename.
@@ -190,7 +190,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM RegKeyAgentEvents rkae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON rkae.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryKeyAgentEvents)));
 
             // Old column Key becomes RegistryKey, and old TextValue becomes TextData.
             Database.ExecuteNonQuery("INSERT INTO RegistryKeyAgentEvents ( ID, Hive, Path, RegistryKey, NotificationType, ValueName, ValueType, Data, TextData, AgentEventID, ItemSummaryID )\r\n" +
@@ -199,7 +199,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM RegKeyAgentEvents rkae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON rkae.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryKeyAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE DNSLookupAgentEvents_Temp\r\n" +
 									"					(\r\n" +
@@ -217,7 +217,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM DNSLookupAgentEvents dla\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON dla.AgentEventID = tag.AgentEventID \r\n" +
 					"					WHERE tag.TimelineId IS NULL;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupAgentEvents)));
 
             // Needs the DNS summaries from the previous statement. Pid and ProcessName move to
             // AgentEvents.
@@ -227,7 +227,7 @@ namespace BelbeVia.Data.SQLite
 					"					FROM DNSLookupAgentEvents dla\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON dla.ID = sum.ItemID\r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupAgentEvents)));
 
 
             // AgentEvents is rebuilt so that each event points at its item summary. It has no link
@@ -265,7 +265,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  FileWriteAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteAgentEvents)));
 
             // The joins back to the old image load table have to happen before it is dropped.
             Database.ExecuteNonQuery("INSERT INTO AgentEvents_Temp( ID, EventTimestamp, EventType, ItemSummaryID, Pid, Processname)\r\n" +
@@ -283,7 +283,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  ImageLoadAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID  \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadAgentEvents)));
 
             // Address notification rows carry no Pid or ProcessName, so those columns stay NULL.
             Database.ExecuteNonQuery("INSERT INTO AgentEvents_Temp( ID, EventTimestamp, EventType, ItemSummaryID)\r\n" +
@@ -300,7 +300,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  AddressNotificationAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID  \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationAgentEvents)));
 
             // The joins back to the old network table have to happen before it is dropped.
             Database.ExecuteNonQuery("INSERT INTO AgentEvents_Temp( ID, EventTimestamp, EventType, ItemSummaryID, Pid, ProcessName)\r\n" +
@@ -318,7 +318,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  NetworkAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkConnectEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkAgentEvents)));
 
             // Registry rows also leave Pid and ProcessName NULL. This reads the final
             // RegistryKeyAgentEvents table, because it has no temporary counterpart.
@@ -336,7 +336,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  RegistryKeyAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryNotificationEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryKeyAgentEvents)));
 
             // The joins back to the old DNS table have to happen before it is dropped.
             Database.ExecuteNonQuery("INSERT INTO AgentEvents_Temp( ID, EventTimestamp, EventType, ItemSummaryID, PID, ProcessName)\r\n" +
@@ -356,7 +356,7 @@ namespace BelbeVia.Data.SQLite
 					"					LEFT OUTER JOIN  DNSLookupAgentEvents event ON event.AgentEventID = time.AgentEventID \r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON event.ID = sum.ItemID \r\n" +
 					"					WHERE sum.AuditType = @auditType;",
-					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupEvent)));
+					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupAgentEvents)));
 
 
             // Drops start only after every read of the old tables is done. Each rename gives the

@@ -77,7 +77,7 @@ namespace BelbeVia.Data.SQLite
 					reg.ID, @auditType, reg.RowId, tag.Tag, tag.Comment, reg.KeyPath, reg.RegistryType, reg.TextValue, reg.Username , GETNORMALIZEDPATHIFVALID(TextValue), reg.Username
 					FROM RegistryItems reg
 					LEFT OUTER JOIN TagRelations tag ON reg.ID = tag.RegistryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RegistryItem.ToString() ) );
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // ItemSummaries is joined on ItemID alone, and IDs from different source tables can
             // overlap. The AuditType filter is what keeps a registry key from picking up a hive's
@@ -92,7 +92,7 @@ namespace BelbeVia.Data.SQLite
 					FROM RegistryItems reg
 					LEFT OUTER JOIN PersistenceRelations per ON per.RegistryId = reg.ID
 					LEFT OUTER JOIN ItemSummaries sum ON reg.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.RegistryItem.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // Only TimeRelations rows whose RegistryId matches a registry summary are carried
             // over. EventType keeps the old RelatedColumn text unchanged.
@@ -102,7 +102,7 @@ namespace BelbeVia.Data.SQLite
 					time.RelatedValue, time.RelatedColumn, sum.ID
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum ON time.RegistryId = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.RegistryItem.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // Here the new name differs from the old table's name, so the rename can come before
             // the drop. RegistryKeys must exist under its final name before the text-value table
@@ -127,7 +127,7 @@ namespace BelbeVia.Data.SQLite
 					( TextValue, RegistryKeyId )
 					SELECT 
 					StringValue, RegistryItemTextValueId
-					FROM RegistryItemStrings;", new QueryParameter( "@auditType", AuditType.RegistryItem.ToString() ) );
+					FROM RegistryItemStrings;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             Database.ExecuteNonQuery( "ALTER TABLE RegistryKeyTextValues_Temp RENAME TO RegistryKeyTextValues;" );
             Database.ExecuteNonQuery( "DROP TABLE RegistryItemStrings;" );
@@ -155,7 +155,7 @@ namespace BelbeVia.Data.SQLite
 					hive.ID, @auditType, hive.RowId, tag.Tag, tag.Comment, hive.HiveName, hive.HiveKey
 					FROM RegistryHives hive
 					LEFT OUTER JOIN TagRelations tag ON hive.ID = tag.RegistryHiveId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RegistryHive.ToString() ) );
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
 
             // This depends on the hive summaries inserted just above. Hives without a summary are
@@ -166,7 +166,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(hive.ID), hive.HiveName, hive.HiveKey, sum.ID
 					FROM RegistryHives hive
 					LEFT OUTER JOIN ItemSummaries sum ON hive.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.RegistryHive.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
             // Hive data that was not copied into Hives is lost here.
             Database.ExecuteNonQuery( "DROP TABLE RegistryHives;" );
@@ -238,7 +238,7 @@ namespace BelbeVia.Data.SQLite
 					url.ID, @auditType, url.RowId, tag.Tag, tag.Comment, url.URL, url.PageTitle, url.VisitType, url.BrowserName, url.BrowserVersion, url.Username
 					FROM URLHistory url
 					LEFT OUTER JOIN TagRelations tag ON url.ID = tag.UrlHistoryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.UrlHistory.ToString() ) );
+					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The UrlHistory audit type separates URL summaries from other families that share the
             // same ItemID values.
@@ -248,7 +248,7 @@ namespace BelbeVia.Data.SQLite
 					time.RelatedValue, time.RelatedColumn, sum.ID
 					FROM TimeRelations time
 					LEFT OUTER JOIN ItemSummaries sum on time.UrlHistoryId = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.UrlHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The WHERE filter on the summary's AuditType makes this an inner match, so only URLs
             // with a summary survive. VisitCount is stored both raw and as TONUMERIC text.
@@ -257,7 +257,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(url.ID), url.BrowserName, url.BrowserVersion, url.FirstBookmarkDate, url.FirstVisitDate, url.Hidden, url.Hostname, url.IndexedContent, url.LastVisitDate, url.LastVisitDateLocal, url.PageTitle, url.Profile, url.Thumbnail, url.Typed, url.URL, url.Username, url.VisitCount, TONUMERIC(url.VisitCount), url.VisitFrom, url.VisitType, sum.ID
 					FROM URLHistory url
 					LEFT OUTER JOIN ItemSummaries sum ON url.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.UrlHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The temp table is going to take the old table's name, so the old table must be
             // dropped first, or the rename would fail on the name clash.

@@ -40,16 +40,16 @@ namespace BelbeVia.Data.SQLite
             // Pairs each display label with its FilterOperator; the order of the Add calls is the
             // order callers receive.
             FilterOpInfoList opInfoList = new FilterOpInfoList();
-            opInfoList.Add(new FilterOpInfo("equals",FilterOperator.EqualTo));
-            opInfoList.Add(new FilterOpInfo("does not equal", FilterOperator.NotEqualTo));
+            opInfoList.Add(new FilterOpInfo("equals",FilterOperator.Equal));
+            opInfoList.Add(new FilterOpInfo("does not equal", FilterOperator.NotEqual));
             opInfoList.Add(new FilterOpInfo("less than", FilterOperator.LessThan));
             opInfoList.Add(new FilterOpInfo("greater than",FilterOperator.GreaterThan));
-            opInfoList.Add(new FilterOpInfo("less than or equal",FilterOperator.LessThanEqualTo));
-            opInfoList.Add(new FilterOpInfo("greater than or equal",FilterOperator.GreaterThanEqualTo));
+            opInfoList.Add(new FilterOpInfo("less than or equal",FilterOperator.LessThanOrEqual));
+            opInfoList.Add(new FilterOpInfo("greater than or equal",FilterOperator.GreaterThanOrEqual));
             opInfoList.Add(new FilterOpInfo("starts with", FilterOperator.StartsWith));
-            opInfoList.Add(new FilterOpInfo("does not start with", FilterOperator.NotStartsWith));
+            opInfoList.Add(new FilterOpInfo("does not start with", FilterOperator.DoesNotStartWith));
             opInfoList.Add(new FilterOpInfo("ends with", FilterOperator.EndsWith));
-            opInfoList.Add(new FilterOpInfo("does not end with", FilterOperator.NotEndsWith));
+            opInfoList.Add(new FilterOpInfo("does not end with", FilterOperator.DoesNotEndWith));
             opInfoList.Add(new FilterOpInfo("like", FilterOperator.Like));
             opInfoList.Add(new FilterOpInfo("not like", FilterOperator.NotLike));
             opInfoList.Add(new FilterOpInfo("between", FilterOperator.Between));
@@ -57,7 +57,7 @@ namespace BelbeVia.Data.SQLite
             opInfoList.Add(new FilterOpInfo("in", FilterOperator.In));
             opInfoList.Add(new FilterOpInfo("not in", FilterOperator.NotIn));
             opInfoList.Add(new FilterOpInfo("is null", FilterOperator.IsNull));
-            opInfoList.Add(new FilterOpInfo("is not null", FilterOperator.NotIsNull));
+            opInfoList.Add(new FilterOpInfo("is not null", FilterOperator.NotNull));
 
             return opInfoList;
         }
@@ -105,7 +105,7 @@ namespace BelbeVia.Data.SQLite
             // match the slots later filled by BuildWhereClause, or slots end up unused or missing.
             if (!string.IsNullOrEmpty(filterSpec.FilterField) &&
                 filterSpec.FilterOperator != FilterOperator.IsNull &&
-                filterSpec.FilterOperator != FilterOperator.NotIsNull)
+                filterSpec.FilterOperator != FilterOperator.NotNull)
                 count++;
 
             // Children are counted whether or not this node has a field, since a node may act only
@@ -145,7 +145,7 @@ namespace BelbeVia.Data.SQLite
             if (filterSpec != null)
             {
                 if (filterSpec.FilterOperator == FilterOperator.IsNull ||
-                    filterSpec.FilterOperator == FilterOperator.NotIsNull)
+                    filterSpec.FilterOperator == FilterOperator.NotNull)
                     return true;
                 else if (filterSpec.FilterSpecs != null && filterSpec.FilterSpecs.Count > 0)
                 {
@@ -326,7 +326,7 @@ namespace BelbeVia.Data.SQLite
                     // operand.
                     if (-1 != queryParamSlot &&
                         filterSpec.FilterOperator != FilterOperator.IsNull &&
-                        filterSpec.FilterOperator != FilterOperator.NotIsNull)
+                        filterSpec.FilterOperator != FilterOperator.NotNull)
                     {
                         string paramName = string.Format("@{0}{1}", filterSpec.FilterField.Replace(".", ""), queryParamSlot);
                         whereclausebuilder.Append(paramName);

@@ -30,11 +30,11 @@ namespace BelbeVia.Data.SQLite
         {
             FilterOpInfoList filterOps = new FilterOpInfoList();
             filterOps.Add(new FilterOpInfo("equals", FilterOperator.Equal));
-            filterOps.Add(new FilterOpInfo("does not equal", FilterOperator.DoesNotEqual));
+            filterOps.Add(new FilterOpInfo("does not equal", FilterOperator.NotEqual));
             filterOps.Add(new FilterOpInfo("less than", FilterOperator.LessThan));
             filterOps.Add(new FilterOpInfo("greater than", FilterOperator.GreaterThan));
             filterOps.Add(new FilterOpInfo("less than or equal", FilterOperator.LessThanOrEqual));
-            filterOps.Add(new FilterOpInfo("greater than or equal", FilterOperator.GreatherThanOrEqual));
+            filterOps.Add(new FilterOpInfo("greater than or equal", FilterOperator.GreaterThanOrEqual));
             filterOps.Add(new FilterOpInfo("starts with", FilterOperator.StartsWith));
             filterOps.Add(new FilterOpInfo("does not start with", FilterOperator.DoesNotStartWith));
             filterOps.Add(new FilterOpInfo("ends with", FilterOperator.EndsWith));
@@ -44,7 +44,7 @@ namespace BelbeVia.Data.SQLite
             filterOps.Add(new FilterOpInfo("between", FilterOperator.Between));
             filterOps.Add(new FilterOpInfo("not between", FilterOperator.NotBetween));
             filterOps.Add(new FilterOpInfo("is null", FilterOperator.IsNull));
-            filterOps.Add(new FilterOpInfo("is not null", FilterOperator.IsNotNull));
+            filterOps.Add(new FilterOpInfo("is not null", FilterOperator.NotNull));
             filterOps.Add(new FilterOpInfo("path starts with", FilterOperator.PathStartsWith));
             return filterOps;
         }
@@ -278,7 +278,7 @@ namespace BelbeVia.Data.SQLite
             }
             else if (simpleFilter != null)
             {
-                if (!String.IsNullOrEmpty(simpleFilter.FilterField) && simpleFilter.FilterOperator != FilterOperator.IsNull && simpleFilter.FilterOperator != FilterOperator.IsNotNull)
+                if (!String.IsNullOrEmpty(simpleFilter.FilterField) && simpleFilter.FilterOperator != FilterOperator.IsNull && simpleFilter.FilterOperator != FilterOperator.NotNull)
                 {
                     // The values list is never added to, so this check never finds a match and
                     // each simple filter counts one slot.
@@ -607,9 +607,9 @@ namespace BelbeVia.Data.SQLite
                 {
                     simpleFilter.FilterOperator = FilterOperator.IsNull;
                 }
-                else if (simpleFilter.FilterValue == null && simpleFilter.FilterOperator == FilterOperator.DoesNotEqual)
+                else if (simpleFilter.FilterValue == null && simpleFilter.FilterOperator == FilterOperator.NotEqual)
                 {
-                    simpleFilter.FilterOperator = FilterOperator.IsNotNull;
+                    simpleFilter.FilterOperator = FilterOperator.NotNull;
                 }
             }
 

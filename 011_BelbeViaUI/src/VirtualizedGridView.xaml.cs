@@ -302,7 +302,7 @@ namespace BelbeVia.UI
                     }
                 }
             }
-            else if (args.State == NavigationState.Default)
+            else if (args.State == NavigationState.Navigate)
             {
                 // The index is narrowed to int. Negative values mean there is no target row and
                 // are ignored.

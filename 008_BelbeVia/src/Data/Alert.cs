@@ -16,13 +16,7 @@ namespace BelbeVia.Data
         presence,
         execution,
         IOC,
-        XPL,
-
-        // The names the callers use for the members above (same values).
-        Exd = XPL,
-        ExDAlert = XPL,
-        Ioc = IOC,
-        IOCAlert = IOC
+        XPL
     }
 
     /// <summary>

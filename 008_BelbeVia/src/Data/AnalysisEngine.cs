@@ -22,34 +22,7 @@ namespace BelbeVia.Data
         MRIScoring,
         HandleTrustStatus,
         MD5Whitelisting,
-        UniqueFilterFields,
-
-        // The names the callers use for the members above (same values).
-        RegistryTreeReconstruction = RegistryTree,
-        DirectoryTreeReconstruction = DirectoryTree,
-        DeviceTreeReconstruction = DeviceTree,
-        ProcessTreeReconstruction = ProcessTree,
-        UniqueFieldFilters = UniqueFilterFields,
-        HookTrust = HookTrustStatus,
-        HookTrustAnalysis = HookTrustStatus,
-        FileMD5Whitelisting = MD5Whitelisting,
-        Whitelist = MD5Whitelisting,
-        WhitelistMD5 = MD5Whitelisting,
-        WhitelistIdentification = MD5Whitelisting,
-        WhitelistSupport = MD5Whitelisting,
-        WhitelistCollection = MD5Whitelisting,
-        FileInternalDataRiskAnalysis = MD5Whitelisting,
-        ContentExaminationAnalysis = MD5Whitelisting,
-        MalwareRatingIndexCalculation = MRIScoring,
-        QuarizoReputation = MRIScoring,
-        SectionProperties = MRIScoring,
-        MalwareRatingIndexHandleAnalysis = HandleTrustStatus,
-        QuarizoHandleReputation = HandleTrustStatus,
-        DriverAnalysis = DeviceTree,
-        DriverSummary = DeviceTree,
-        DriverMerge = DeviceTree,
-        FileUnification = AgentEventBoundaries,
-        QuarizoTimeline = AgentEventBoundaries
+        UniqueFilterFields
     }
 
     /// <summary>

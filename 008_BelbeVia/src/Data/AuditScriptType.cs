@@ -15,11 +15,6 @@ namespace BelbeVia.Data
         StandardScript,
         QuickScript,
         CompleteScript,
-        Compromise,
-
-        // The names the callers use for the members above (same values).
-        Blank = EmptyScript,
-        Standard = StandardScript,
-        Comprehensive = CompleteScript
+        Compromise
     }
 }

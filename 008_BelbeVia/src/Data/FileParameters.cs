@@ -593,11 +593,7 @@ namespace BelbeVia.Data {
             public enum FileMode {
                   API,
                   Raw,
-                  Both,
-
-                  // The names the script builder uses.
-                  File = API,
-                  Memory = Raw
+                  Both
             }
       }
 }

@@ -11,15 +11,7 @@ namespace BelbeVia.Data
         Unknown = 0,
         Supported = 1,
         NotCollected = 2,
-        Unsupported = 3,
-
-        // The names the callers use for the members above (same values).
-        Invalid = Unsupported,
-        UnsupportedTerm = Unsupported,
-        PartialMatch = NotCollected,
-        NoSearchResult = NotCollected,
-        FullMatch = Supported,
-        SupportedTerm = Supported
+        Unsupported = 3
     }
 
     /// <summary>

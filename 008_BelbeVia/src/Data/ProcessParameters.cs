@@ -301,12 +301,7 @@ namespace BelbeVia.Data
             API = 0,
             Memory = 1,
             Handles = 2,
-            All = 3,
-
-            // The names the script builder uses.
-            Api = API,
-            Handle = Handles,
-            Both = All
+            All = 3
         }
 
         /// <summary>

@@ -15,11 +15,7 @@ namespace BelbeVia.Data
         {
             API,
             Raw,
-            Both,
-
-            // The names the script builder uses.
-            Registry = API,
-            Memory = Raw
+            Both
         }
 
         #region Fields

@@ -66,39 +66,6 @@ namespace BelbeVia.Data
         [StringValue("Reputation")]
         REPUTATION,
         [StringValue("Suspicious")]
-        SUSPICIOUS,
-
-        // The names the callers use for the members above; attributes are copied because ToString
-        // may return either name.
-        [StringValue("Unknown")]
-        Indeterminate = Unknown,
-        [StringValue("Unknown")]
-        UNKNOWN = Unknown,
-        [StringValue("Implicitly Trusted")]
-        ImplicitTrust = ImplicitlyTrusted,
-        [StringValue("Implicitly Trusted")]
-        TrustedByPrevalence = ImplicitlyTrusted,
-        [StringValue("Digitally Signed and Verified")]
-        TrustedCertificate = DigitallySignedAndVerified,
-        [StringValue("Digitally Signed and Verified")]
-        SignatureVerified = DigitallySignedAndVerified,
-        [StringValue("Digitally Signed and Verified")]
-        TrustedByDetection = DigitallySignedAndVerified,
-        [StringValue("User Trusted")]
-        TrustedByUser = UserTrusted,
-        [StringValue("User Untrusted")]
-        UserUntrusted = UserUnTrusted,
-        [StringValue("User Untrusted")]
-        UntrustedByUser = UserUnTrusted,
-        [StringValue("Untrusted")]
-        UntrustedByDetection = Untrusted,
-        [StringValue("Ignored")]
-        UntrustedByConfiguration = Ignored,
-        [StringValue("No Digital Signature Available")]
-        UntrustedByNoDigitalSignature = NoDigSigAvailable,
-        [StringValue("Positive Factor")]
-        Positive = PositiveFactor,
-        [StringValue("Negative Factor")]
-        Negative = NegativeFactor
+        SUSPICIOUS
     }
 }

@@ -234,7 +234,7 @@ namespace BelbeVia.Data.AuditData
         /// <param name="location"></param>
         public void UpdateFromAuditResultLocation(String location)
         {
-            this.UpdateFromAuditResultLocation(location, null, null, null, SourceAuditHandlingMethod.NoHandling);
+            this.UpdateFromAuditResultLocation(location, null, null, null, SourceAuditHandlingMethod.UseOriginalLocation);
         }
 
         /// <summary>
@@ -257,7 +257,7 @@ namespace BelbeVia.Data.AuditData
             // For copied or moved audits the stored location is made relative to the session
             // folder. The files array was read from the absolute path before this, so both scans
             // below still see absolute paths.
-            if (auditHandling == SourceAuditHandlingMethod.CopyToSessionLocation || auditHandling == SourceAuditHandlingMethod.MoveToSessionLocation)
+            if (auditHandling == SourceAuditHandlingMethod.Copy || auditHandling == SourceAuditHandlingMethod.Move)
             {
                 location = BelbeVia.AnalysisSession.MakeRelativePath(sessionLocation, location);
             }
@@ -488,7 +488,7 @@ namespace BelbeVia.Data.AuditData
                                 if (!String.IsNullOrEmpty(memfile) && File.Exists(memfile))
                                 {
                                     this.MemoryImageLocation = memfile;
-                                    this.CollectionType = CollectionType.IMSuspectAudit;
+                                    this.CollectionType = CollectionType.MemoryImage;
                                     break;
                                 }
                             }
@@ -722,7 +722,7 @@ namespace BelbeVia.Data.AuditData
             }
             else
             {
-                alert.Type = AlertType.Ioc;
+                alert.Type = AlertType.IOC;
             }
 
             // Empty text gives null. Other text must be "true" or "false" in any case, or
@@ -982,7 +982,7 @@ namespace BelbeVia.Data.AuditData
                     }
                     else if (info.Level == 4)
                     {
-                        issues.Add(new AuditIssue(AuditIssueLevel.Normal, info.Message, 15001L));
+                        issues.Add(new AuditIssue(AuditIssueLevel.Info, info.Message, 15001L));
                     }
                 }
             }
@@ -1014,7 +1014,7 @@ namespace BelbeVia.Data.AuditData
                     {
                         issues.Add(new AuditIssue(issue.Level, issue.Summary, issue.Number) { Reference = issue.Reference, Context = issue.Context, Code = issue.Code });
                     }
-                    else if (issue.Level == AuditIssueLevel.Normal)
+                    else if (issue.Level == AuditIssueLevel.Info)
                     {
                         issues.Add(new AuditIssue(issue.Level, issue.Summary, issue.Number)
                         {

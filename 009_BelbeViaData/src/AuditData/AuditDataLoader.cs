@@ -535,7 +535,7 @@ namespace BelbeVia.Data.AuditData
             }
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Process,
+                AuditType = AuditType.Processes,
                 RowGUID = auditProcessItem.ItemId,
                 Summary1 = auditProcessItem.Name,
                 Summary2 = auditProcessItem.Path,
@@ -570,7 +570,7 @@ namespace BelbeVia.Data.AuditData
                     // inserted.
                     rowSummary = new SQLiteDatabase.ItemSummary
                     {
-                        AuditType = AuditType.ProcessSection,
+                        AuditType = AuditType.ProcessSections,
                         Summary1 = section.Name
                     };
                     var sectionRow = Database.InsertProcessSection(rowSummary, section.Protection, (long?) section.RegionStart,
@@ -724,7 +724,7 @@ namespace BelbeVia.Data.AuditData
                 normalizedPath = GetNormalizedPath(auditFileItem.FullPath);
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.File,
+                AuditType = AuditType.Files,
                 RowGUID = auditFileItem.ItemId,
                 Summary1 = auditFileItem.FullPath,
                 Summary2 = auditFileItem.Md5Sum == null ? null : auditFileItem.Md5Sum.StringValue,
@@ -791,7 +791,7 @@ namespace BelbeVia.Data.AuditData
             }
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.RegistryKey,
+                AuditType = AuditType.Registry,
                 RowGUID = auditRegistryItem.ItemId,
                 Summary1 = auditRegistryItem.KeyPath,
                 Summary2 = auditRegistryItem.Type.ToString(),
@@ -834,7 +834,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Service,
+                AuditType = AuditType.Services,
                 RowGUID = auditServiceItem.ItemId,
                 Summary1 = auditServiceItem.name,
                 Summary2 = auditServiceItem.descriptiveName,
@@ -1037,7 +1037,7 @@ namespace BelbeVia.Data.AuditData
                 normalizedPath = GetNormalizedPath(fullPath);
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.FileWriteEvent,
+                AuditType = AuditType.FileWriteAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = fullPath,
                 Summary2 = textAtLowestOffset,
@@ -1101,7 +1101,7 @@ namespace BelbeVia.Data.AuditData
             }
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.RegkeyEvent,
+                AuditType = AuditType.RegistryKeyAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = path,
                 Summary2 = valueType,
@@ -1132,7 +1132,7 @@ namespace BelbeVia.Data.AuditData
 
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.DnsLookupAgentEvent,
+                AuditType = AuditType.DNSLookupAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = hostname,
                 Summary2 = processName,
@@ -1156,7 +1156,7 @@ namespace BelbeVia.Data.AuditData
 
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.AddressNotificationAgentEvent,
+                AuditType = AuditType.AddressNotificationAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = address
             };
@@ -1203,7 +1203,7 @@ namespace BelbeVia.Data.AuditData
             // stays null.
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.ImageLoadAgentEvent,
+                AuditType = AuditType.ImageLoadAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = path,
                 Summary2 = type,
@@ -1236,7 +1236,7 @@ namespace BelbeVia.Data.AuditData
 
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.NetworkAgentEvent,
+                AuditType = AuditType.NetworkAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = FormatIPAddressAndPort(remoteIP, remotePort),
                 Summary2 = FormatIPAddressAndPort(localIP, localPort),
@@ -1273,7 +1273,7 @@ namespace BelbeVia.Data.AuditData
             // A missing start time gives an empty Summary5 rather than null.
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.ProcessAgentEvent,
+                AuditType = AuditType.ProcessAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = processPath,
                 Summary2 = parentProcessPath,
@@ -1318,7 +1318,7 @@ namespace BelbeVia.Data.AuditData
             // image events apply.
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.UrlMonitorAgentEvent,
+                AuditType = AuditType.UrlMonitorAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Path = processPath,
                 Summary1 = hostname,
@@ -1361,7 +1361,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.UnknownAgentEvent,
+                AuditType = AuditType.UnknownAgentEvents,
                 RowGUID = auditAgentItem.ItemId,
                 Summary1 = string.Format("{0} (Unrecognized type)", auditAgentItem.EventType)
             };
@@ -1382,7 +1382,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.User,
+                AuditType = AuditType.Users,
                 RowGUID = auditUserItem.ItemId,
                 Summary1 = auditUserItem.UserName,
                 Summary2 = auditUserItem.GroupNames == null ? null : auditUserItem.GroupNames.Combine(","),
@@ -1417,7 +1417,7 @@ namespace BelbeVia.Data.AuditData
             bool internalPidIsValid = Int64.TryParse(auditEventLogItem.ExecutionProcessId, out pid);
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.EventLog,
+                AuditType = AuditType.EventLogs,
                 RowGUID = auditEventLogItem.ItemId,
                 Summary1 = auditEventLogItem.Message,
                 Summary2 = auditEventLogItem.Type,
@@ -1459,7 +1459,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Task,
+                AuditType = AuditType.Tasks,
                 RowGUID = auditTaskItem.ItemId,
                 Summary1 = auditTaskItem.Name,
                 Summary2 = auditTaskItem.Status.ToString(),
@@ -1533,7 +1533,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Port,
+                AuditType = AuditType.Ports,
                 RowGUID = auditPortItem.ItemId,
                 Summary1 = string.Format("{0}:{1}", auditPortItem.RemoteIP, auditPortItem.RemotePort),
                 Summary2 = string.Format("{0}:{1}", auditPortItem.LocalIP, auditPortItem.LocalPort),
@@ -1561,7 +1561,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Module,
+                AuditType = AuditType.Modules,
                 RowGUID = auditModuleItem.ItemId,
                 Summary1 = auditModuleItem.ModuleName,
                 Summary2 = auditModuleItem.ModulePath,
@@ -1701,7 +1701,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Hook,
+                AuditType = AuditType.Hooks,
                 RowGUID = auditHookItem.ItemId,
                 Summary1 = auditHookItem.HookedFunction,
                 Summary2 = auditHookItem.HookedModule,
@@ -1754,7 +1754,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.DnsEntry,
+                AuditType = AuditType.DNSEntries,
                 RowGUID = auditDNSEntryItem.ItemId,
                 Summary1 = auditDNSEntryItem.Host,
                 Summary2 = auditDNSEntryItem.RecordName,
@@ -1861,7 +1861,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.ArpTable,
+                AuditType = AuditType.ARPEntries,
                 RowGUID = auditArpEntryItem.ItemId,
                 Summary1 = auditArpEntryItem.IPv4Address,
                 Summary2 = auditArpEntryItem.PhysicalAddress,
@@ -1894,7 +1894,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.RouteTable,
+                AuditType = AuditType.RouteEntries,
                 RowGUID = auditRouteEntryItem.ItemId,
                 Summary1 = auditRouteEntryItem.Destination,
                 Summary2 = auditRouteEntryItem.Interface,
@@ -1935,7 +1935,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.SystemRestoreEntry,
+                AuditType = AuditType.SystemRestore,
                 RowGUID = auditSystemRestoreItem.ItemId,
                 Summary1 = auditSystemRestoreItem.RestorePointName,
                 Summary2 = auditSystemRestoreItem.RestorePointDescription,
@@ -2026,7 +2026,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Disk,
+                AuditType = AuditType.Disks,
                 RowGUID = auditDiskItem.ItemId,
                 Summary1 = auditDiskItem.DiskName,
                 Summary2 = ByteConverter.Convert(auditDiskItem.DiskSize, null, null, null) as string
@@ -2069,7 +2069,7 @@ namespace BelbeVia.Data.AuditData
             }
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.Volume,
+                AuditType = AuditType.Volumes,
                 RowGUID = auditVolumeItem.ItemId,
                 Summary1 = auditVolumeItem.DriveLetter,
                 Summary2 = auditVolumeItem.Name,
@@ -2105,7 +2105,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.RegistryHive,
+                AuditType = AuditType.Hives,
                 RowGUID = auditHiveItem.ItemId,
                 Summary1 = auditHiveItem.HiveName,
                 Summary2 = auditHiveItem.HiveKey
@@ -2125,7 +2125,7 @@ namespace BelbeVia.Data.AuditData
                 throw new ApplicationException("The database was not properly opened");
             var rowSummary = new SQLiteDatabase.ItemSummary
             {
-                AuditType = AuditType.UrlHistory,
+                AuditType = AuditType.URLHistory,
                 RowGUID = auditUrlHistoryItem.ItemId,
                 Summary1 = auditUrlHistoryItem.URL,
                 Summary2 = auditUrlHistoryItem.PageTitle,
@@ -2274,7 +2274,7 @@ namespace BelbeVia.Data.AuditData
                         exdAlert.IsEventAvailable = true;
                         var rowSummary = new SQLiteDatabase.ItemSummary
                         {
-                            AuditType = AuditType.ExdAlert,
+                            AuditType = AuditType.ExploitAlertsAgentEvents,
                             RowGUID = exdAlert.GetEventId(),
                             Summary1 = exdAlert.ToString(),
                             Summary2 = exdAlert.ProcessName,

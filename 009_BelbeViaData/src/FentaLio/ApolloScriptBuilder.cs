@@ -364,19 +364,19 @@ namespace BelbeVia.Data.FentaLio
             // Indicator term is invalid
             if (term.Context != "mir" || !this.IsTermInIOCMap(term))
             {
-                term.ValidationType = IndicatorTermValidationType.Invalid;
+                term.ValidationType = IndicatorTermValidationType.Unsupported;
                 return;
             }
 
             // Term is possibly valid, but is it being collected?
             if (!this.IsTermCollected(term, script, mode))
             {
-                term.ValidationType = IndicatorTermValidationType.PartialMatch;
+                term.ValidationType = IndicatorTermValidationType.NotCollected;
                 return;
             }
 
             // It is a valid term and it will be collected
-            term.ValidationType = IndicatorTermValidationType.FullMatch;
+            term.ValidationType = IndicatorTermValidationType.Supported;
             return;
         }
 
@@ -1669,9 +1669,9 @@ namespace BelbeVia.Data.FentaLio
                             // The processes-handle command switches the mode to Both unless the
                             // current mode is Api, in which case it stays Api. The two commands
                             // below follow the same pattern with their own modes.
-                            if (ret.ProcessParameters.Mode != ProcessParameters.ProcessMode.Api)
+                            if (ret.ProcessParameters.Mode != ProcessParameters.ProcessMode.API)
                             {
-                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.Both;
+                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.All;
                             }
 
                             if (paramList.Parameters["Prevent Hibernation"] != null &&
@@ -1706,9 +1706,9 @@ namespace BelbeVia.Data.FentaLio
                                 ret.UseProcessApiXpathFilter = true;
                             }
 
-                            if (ret.ProcessParameters.Mode != ProcessParameters.ProcessMode.Handle)
+                            if (ret.ProcessParameters.Mode != ProcessParameters.ProcessMode.Handles)
                             {
-                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.Both;
+                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.All;
                             }
 
                             if (paramList.Parameters["Prevent Hibernation"] != null &&
@@ -1745,7 +1745,7 @@ namespace BelbeVia.Data.FentaLio
 
                             if (ret.ProcessParameters.Mode != ProcessParameters.ProcessMode.Memory)
                             {
-                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.Both;
+                                ret.ProcessParameters.Mode = ProcessParameters.ProcessMode.All;
                             }
 
                             if (paramList.Parameters["pid"] != null &&
@@ -2139,7 +2139,7 @@ namespace BelbeVia.Data.FentaLio
                             }
 
                             // This is for Both and File modes (not used by memoryImage)
-                            if (ret.FileParameters.Mode != FileParameters.FileMode.File)
+                            if (ret.FileParameters.Mode != FileParameters.FileMode.API)
                             {
                                 ret.FileParameters.Mode = FileParameters.FileMode.Both;
                             }
@@ -2519,7 +2519,7 @@ namespace BelbeVia.Data.FentaLio
                             }
 
                             // This is for Both and Memory modes (not used by memoryImage)
-                            if (ret.FileParameters.Mode != FileParameters.FileMode.Memory)
+                            if (ret.FileParameters.Mode != FileParameters.FileMode.Raw)
                             {
                                 ret.FileParameters.Mode = FileParameters.FileMode.Both;
                             }
@@ -3324,7 +3324,7 @@ namespace BelbeVia.Data.FentaLio
                             }
 
                             // This is for Both and Registry modes (not used by memoryImage)
-                            if (ret.RegistryParameters.Mode != RegistryParameters.RegistryMode.Registry)
+                            if (ret.RegistryParameters.Mode != RegistryParameters.RegistryMode.API)
                             {
                                 ret.RegistryParameters.Mode = RegistryParameters.RegistryMode.Both;
                             }
@@ -3392,7 +3392,7 @@ namespace BelbeVia.Data.FentaLio
                             }
 
                             // This is for Both and Memory modes (not used by memoryImage)
-                            if (ret.RegistryParameters.Mode != RegistryParameters.RegistryMode.Memory)
+                            if (ret.RegistryParameters.Mode != RegistryParameters.RegistryMode.Raw)
                             {
                                 ret.RegistryParameters.Mode = RegistryParameters.RegistryMode.Both;
                             }

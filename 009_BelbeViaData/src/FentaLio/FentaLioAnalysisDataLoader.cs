@@ -501,7 +501,7 @@ namespace BelbeVia.Data.FentaLio
                         {
                             // Cancellation is checked once per item, before it is stored, so a
                             // request takes effect at the next item boundary.
-                            if (progress.State == ProgressState.CancelRequested || progress.State == ProgressState.Cancelling)
+                            if (progress.State == ProgressState.Cancelling || progress.State == ProgressState.Cancelling)
                             {
                                 throw new UserCancelledException("Loading into database is cancelled by the user.");
                             }

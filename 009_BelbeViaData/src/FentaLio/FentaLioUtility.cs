@@ -333,7 +333,7 @@ namespace BelbeVia.Data.FentaLio
                 throw new ArgumentNullException("database");
             }
 
-            CollectionType type = CollectionType.Undefined;
+            CollectionType type = CollectionType.Unknown;
             // The result set is disposed when the block exits, even on a throw.
             using (var resultSet = database.ExecuteQuery("SELECT CollectionType FROM AnalysisSessionInfo"))
             {
@@ -973,7 +973,7 @@ namespace BelbeVia.Data.FentaLio
                     // enabled.
                     if (auditAdapter.ProcessParameters.Enabled &&
                         (auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Memory ||
-                        auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Both))
+                        auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.All))
                     {
                         ParameterListModuleConfig cfg = processMemory.Configuration as ParameterListModuleConfig;
 
@@ -1164,7 +1164,7 @@ namespace BelbeVia.Data.FentaLio
                         // The process API module runs for the Both and API modes only. Handle and
                         // Memory modes remove it.
                         if (auditAdapter.ProcessParameters.Enabled &&
-                            (auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Both || auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.API))
+                            (auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.All || auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.API))
                         {
                             ParameterListModuleConfig cfg = processAPIs.Configuration as ParameterListModuleConfig;
 
@@ -1191,7 +1191,7 @@ namespace BelbeVia.Data.FentaLio
                     {
                         // The handle module runs for the Handle and Both modes only.
                         if (auditAdapter.ProcessParameters.Enabled &&
-                            (auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Handle || auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Both))
+                            (auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.Handles || auditAdapter.ProcessParameters.Mode == ProcessParameters.ProcessMode.All))
                         {
                             ParameterListModuleConfig cfg = processHandles.Configuration as ParameterListModuleConfig;
 

@@ -61,7 +61,7 @@ namespace BelbeVia.UI.Commands
 
             FileLocationRequestEventArgs args = new FileLocationRequestEventArgs()
             {
-                RequestType = FileLocationRequestType.Save,
+                RequestType = FileLocationRequestType.SaveFile,
                 DefaultExt = ".csv",
                 Filter = "Comma Seperated Files|*.csv|All Files (*.*)|*.*",
                 DefaultFilename = "export.csv",

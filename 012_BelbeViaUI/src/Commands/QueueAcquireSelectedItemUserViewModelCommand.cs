@@ -215,7 +215,7 @@ namespace BelbeVia.UI.Commands
 
                         // None is rejected here, so MassageString only sees File or process-like
                         // types from this path.
-                        if (AcquisitionType == AcquisitionType.None)
+                        if (AcquisitionType == AcquisitionType.Unknown)
                             throw new ApplicationException("Unknown acquisition Type");
 
 
@@ -244,7 +244,7 @@ namespace BelbeVia.UI.Commands
         private String MassageString(string str, DataRowView rowView)
         {
             if (AcquisitionType == AcquisitionType.File ||
-                 AcquisitionType == AcquisitionType.None)
+                 AcquisitionType == AcquisitionType.Unknown)
                 return str;
 
             if (rowView == null || rowView.DataView == null ||

@@ -25,33 +25,33 @@ namespace BelbeVia.UI.ValueConverters
 
             // Statuses are compared by name text, so both an enum value and its name as a string
             // convert.
-            if (value.ToString() == TrustStatus.TrustedByPrevalence.ToString())
+            if (value.ToString() == TrustStatus.ImplicitlyTrusted.ToString())
             {
                 // The prevalence threshold is read from the configuration on every conversion and
                 // shown through PercentageConverter.
                 return string.Format("Found in {0} of all Processes", perccontver.Convert(MalwareRatingIndexRulesConfiguration.OpenMalwareRatingIndexConfiguration().ImplicitTrustThreshold,null,null,null));
             }
-            else if (value.ToString() == TrustStatus.TrustedByDetection.ToString())
+            else if (value.ToString() == TrustStatus.DigitallySignedAndVerified.ToString())
             {
                 return "Digitally signed and verified";
             }
-            else if (value.ToString() == TrustStatus.TrustedByUser.ToString())
+            else if (value.ToString() == TrustStatus.UserTrusted.ToString())
             {
                 return "User trusted";
             }
-            else if (value.ToString() == TrustStatus.UntrustedByDetection.ToString())
+            else if (value.ToString() == TrustStatus.Untrusted.ToString())
             {
                 return "Not signed and verified";
             }
-            else if (value.ToString() == TrustStatus.UntrustedByUser.ToString())
+            else if (value.ToString() == TrustStatus.UserUnTrusted.ToString())
             {
                 return "User untrusted";
             }
-            else if (value.ToString() == TrustStatus.UntrustedByConfiguration.ToString())
+            else if (value.ToString() == TrustStatus.Ignored.ToString())
             {
                 return "Ignored per configuration";
             }
-            else if (value.ToString() == TrustStatus.UntrustedByNoDigitalSignature.ToString())
+            else if (value.ToString() == TrustStatus.NoDigSigAvailable.ToString())
             {
                 return "No Digital Signature";       
             }

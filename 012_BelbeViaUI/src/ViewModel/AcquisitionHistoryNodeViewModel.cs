@@ -253,7 +253,7 @@ namespace BelbeVia.UI.ViewModel
             else
             {
                 // default
-                return ProgressState.None;
+                return ProgressState.Unknown;
             }
         }
 

@@ -1,7 +1,6 @@
 using BelbeVia.Data;
 using ElleRia.Utils;
 using System;
-using System.Linq;
 using log4net;
 using System.Collections.ObjectModel;
 using System.Reflection;
@@ -64,7 +63,7 @@ namespace BelbeVia.UI.ViewModel
                         advancedFilter.ColumnFilterViewModel = new TagAndCommentsFilterViewModel(advancedFilter.Field, advancedFilter, tagOptions, commentSelections);
                         break;
                     }
-                case LogicalType.TrustRating:
+                case LogicalType.TrustStatus:
                     {
                         advancedFilter = new AdvancedColumnFilterViewModel(columnProfile, AdvancedColumnFilterViewModel.ColumnFilterType.CheckboxList);
                         ObservableCollection<CheckboxSelection> trustSelections = null;
@@ -74,7 +73,7 @@ namespace BelbeVia.UI.ViewModel
                         // from 0 in display order.
                         switch (columnProfile.AuditType)
                         {
-                            case AuditType.FILE:
+                            case AuditType.Files:
                                 {
                                     CheckboxSelection trustSelection = new CheckboxSelection(0, EnumUtils.GetEnumStringValue(TrustStatus.KNOWN_BAD), TrustStatus.KNOWN_BAD.ToString(), columnProfile.AuditType);
                                     trustSelections.Add(trustSelection);
@@ -94,7 +93,7 @@ namespace BelbeVia.UI.ViewModel
                                     trustSelections.Add(trustSelection);
                                     break;
                                 }
-                            case AuditType.SERVICE:
+                            case AuditType.Services:
                                 {
                                     CheckboxSelection trustSelection = new CheckboxSelection(0, EnumUtils.GetEnumStringValue(TrustStatus.KNOWN_GOOD), TrustStatus.KNOWN_GOOD.ToString(), columnProfile.AuditType);
                                     trustSelections.Add(trustSelection);
@@ -102,13 +101,13 @@ namespace BelbeVia.UI.ViewModel
                                     trustSelections.Add(trustSelection);
                                     break;
                                 }
-                            case AuditType.TASK:
+                            case AuditType.Tasks:
                                 {
                                     CheckboxSelection trustSelection = new CheckboxSelection(0, EnumUtils.GetEnumStringValue(TrustStatus.KNOWN_GOOD), TrustStatus.KNOWN_GOOD.ToString(), columnProfile.AuditType);
                                     trustSelections.Add(trustSelection);
                                     trustSelection = new CheckboxSelection(1, EnumUtils.GetEnumStringValue(TrustStatus.UNKNOWN_GOOD), TrustStatus.UNKNOWN_GOOD.ToString(), columnProfile.AuditType);
                                     trustSelections.Add(trustSelection);
-                                    trustSelection = new CheckboxSelection(2, EnumUtils.GetEnumStringValue(TrustStatus.UNKNOWN), TrustStatus.UNKNOWN.ToString(), columnProfile.AuditType);
+                                    trustSelection = new CheckboxSelection(2, EnumUtils.GetEnumStringValue(TrustStatus.Unknown), TrustStatus.Unknown.ToString(), columnProfile.AuditType);
                                     trustSelections.Add(trustSelection);
                                     break;
                                 }
@@ -116,8 +115,8 @@ namespace BelbeVia.UI.ViewModel
                                 {
                                     int i = 0;
                                     // Any other audit type lists every TrustStatus value, numbered
-                                    // in enum order (each once: the enum's aliases share a value).
-                                    foreach (TrustStatus status in Enum.GetValues(typeof(TrustStatus)).Cast<TrustStatus>().Distinct())
+                                    // in enum order.
+                                    foreach (TrustStatus status in Enum.GetValues(typeof(TrustStatus)))
                                     {
                                         CheckboxSelection trustSelection = new CheckboxSelection(i, EnumUtils.GetEnumStringValue(status), status.ToString(), columnProfile.AuditType);
                                         trustSelections.Add(trustSelection);
@@ -135,7 +134,7 @@ namespace BelbeVia.UI.ViewModel
 
                         break;
                     }
-                case LogicalType.Boolean:
+                case LogicalType.Bool:
                     {
                         advancedFilter = new AdvancedColumnFilterViewModel(columnProfile, AdvancedColumnFilterViewModel.ColumnFilterType.CheckboxList);
                         ObservableCollection<CheckboxSelection> boolSelections = null;
@@ -191,7 +190,7 @@ namespace BelbeVia.UI.ViewModel
 
                         break;
                     }
-                case LogicalType.Integer:
+                case LogicalType.Numeric:
                 case LogicalType.Port:
                 case LogicalType.FirewallRuleDefaultAction:
                     {
@@ -221,23 +220,23 @@ namespace BelbeVia.UI.ViewModel
 
                         break;
                     }
-                case LogicalType.Span:
+                case LogicalType.Duration:
                     {
                         advancedFilter = new AdvancedColumnFilterMultipleViewModel(columnProfile, AdvancedColumnFilterViewModel.ColumnFilterType.Duration);
                         advancedFilter.ColumnFilterViewModel = new DurationFilterViewModel(advancedFilter.Field, advancedFilter);
 
                         break;
                     }
-                case LogicalType.MD5Hash:
-                case LogicalType.SHA1Hash:
-                case LogicalType.SHA256Hash:
+                case LogicalType.MD5:
+                case LogicalType.SHA1:
+                case LogicalType.SHA256:
                     {
                         advancedFilter = new AdvancedColumnFilterMultipleViewModel(columnProfile, AdvancedColumnFilterViewModel.ColumnFilterType.String);
                         advancedFilter.ColumnFilterViewModel = new HashFilterViewModel(advancedFilter.Field, advancedFilter);
 
                         break;
                     }
-                case LogicalType.AlertCheckboxes:
+                case LogicalType.Alert:
                     {
                         //picking out checkboxes.
                         advancedFilter = new AdvancedColumnFilterViewModel(columnProfile, AdvancedColumnFilterViewModel.ColumnFilterType.CheckboxList);

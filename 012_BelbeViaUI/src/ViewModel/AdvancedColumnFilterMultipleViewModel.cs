@@ -122,7 +122,7 @@ namespace BelbeVia.UI.ViewModel
       ComplexFilterSpec totalFilter = new ComplexFilterSpec();
       // An empty list or all-disabled entries still yield a ComplexFilterSpec, just with no
       // sub-filters.
-      totalFilter.FilterCondition = FilterCondition.And;
+      totalFilter.FilterCondition = FilterCondition.AND;
 
       foreach (AdvancedFilterViewModel afilter in this.ColumnFilterViewModels)
       {

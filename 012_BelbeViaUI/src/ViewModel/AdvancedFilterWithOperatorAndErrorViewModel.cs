@@ -135,7 +135,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 this.Value = "<null>";
             }
-            else if (this.FilterAs == FilterOperator.IsNotNull)
+            else if (this.FilterAs == FilterOperator.NotNull)
             {
                 this.Value = "<not null>";
             }

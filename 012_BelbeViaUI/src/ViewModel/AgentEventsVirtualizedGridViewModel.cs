@@ -77,9 +77,9 @@ namespace BelbeVia.UI.ViewModel
 
         public AgentEventsVirtualizedGridViewModel() : base()
         {
-            // The boundaries need the file unification analysis; InitializeBoundaries does nothing
+            // The boundaries need the agent event boundaries analysis; InitializeBoundaries does nothing
             // until AnalysisCompleted is true.
-            AnalysisDependencies.Add(AnalysisType.FileUnification);
+            AnalysisDependencies.Add(AnalysisType.AgentEventBoundaries);
             CheckAnalysisDependencies();            
         }
 
@@ -99,16 +99,16 @@ namespace BelbeVia.UI.ViewModel
         {
             return new List<AuditType>()
             {
-                AuditType.GenericEvent,
-                AuditType.ImageLoadEvent,
-                AuditType.DnsLookupEvent,
-                AuditType.Ipv4NetworkEvent,
-                AuditType.FileWriteEvent,
-                AuditType.RegKeyEvent,
-                AuditType.AddressNotificationEvent,
-                AuditType.ProcessEvent,
-                AuditType.ExploitAlert,
-                AuditType.UrlMonitorEvent
+                AuditType.UnknownAgentEvents,
+                AuditType.ImageLoadAgentEvents,
+                AuditType.DNSLookupAgentEvents,
+                AuditType.NetworkAgentEvents,
+                AuditType.FileWriteAgentEvents,
+                AuditType.RegistryKeyAgentEvents,
+                AuditType.AddressNotificationAgentEvents,
+                AuditType.ProcessAgentEvents,
+                AuditType.ExploitAlertsAgentEvents,
+                AuditType.UrlMonitorAgentEvents
             };
         }
 
@@ -130,43 +130,43 @@ namespace BelbeVia.UI.ViewModel
         public virtual void InitializeBoundaries()
         {
             // Don't do anything without a valid database or analysis that has completed
-            if (Database == null || !Database.IsOpen || AuditType == AuditType.None || !AnalysisCompleted)
+            if (Database == null || !Database.IsOpen || AuditType == AuditType.Unknown || !AnalysisCompleted)
                 return;
 
             string sqlQry = @"SELECT * FROM AgentEventsMetadata WHERE EventType = @type";
-            // Types with no case below fall back to "unknownEvent", the same key as GenericEvent.
+            // Types with no case below fall back to "unknownEvent", the same key as UnknownAgentEvents.
             // These keys must match the EventType values stored in AgentEventsMetadata.
             string lookup = "unknownEvent";
             switch (AuditType)
             {
-                case AuditType.FileWriteEvent:
+                case AuditType.FileWriteAgentEvents:
                     lookup = "fileWriteEvent";
                     break;
-                case AuditType.DnsLookupEvent:
+                case AuditType.DNSLookupAgentEvents:
                     lookup = "dnsLookupEvent";
                     break;
-                case AuditType.Ipv4NetworkEvent:
+                case AuditType.NetworkAgentEvents:
                     lookup = "ipv4NetworkEvent";
                     break;
-                case AuditType.AddressNotificationEvent:
+                case AuditType.AddressNotificationAgentEvents:
                     lookup = "addressNotificationEvent";
                     break;
-                case AuditType.ImageLoadEvent:
+                case AuditType.ImageLoadAgentEvents:
                     lookup = "imageLoadEvent";
                     break;
-                case AuditType.RegKeyEvent:
+                case AuditType.RegistryKeyAgentEvents:
                     lookup = "regKeyEvent";
                     break;
-                case AuditType.ProcessEvent:
+                case AuditType.ProcessAgentEvents:
                     lookup = "processEvent";
                     break;
-                case AuditType.UrlMonitorEvent:
+                case AuditType.UrlMonitorAgentEvents:
                     lookup = "urlMonitorEvent";
                     break;
-                case AuditType.GenericEvent:
+                case AuditType.UnknownAgentEvents:
                     lookup = "unknownEvent";
                     break;
-                case AuditType.ExploitAlert:
+                case AuditType.ExploitAlertsAgentEvents:
                     lookup = "ExploitAlert/Generated";
                     break;
 

@@ -23,7 +23,7 @@ namespace BelbeVia.UI.ViewModel
 
         public override IFilterSpec GetFilter()
         {
-            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 
             AlertCheckboxes alertType;
             foreach (CheckboxSelection selection in CheckboxSelections)
@@ -39,7 +39,7 @@ namespace BelbeVia.UI.ViewModel
                             case AlertCheckboxes.AlertsOnly:
                                 // The field name is fixed, so this ignores the column the filter
                                 // is attached to.
-                                spec = new SimpleFilterSpec { FilterField = "AlertType", FilterOperator = FilterOperator.NotEmpty };
+                                spec = new SimpleFilterSpec { FilterField = "AlertType", FilterOperator = FilterOperator.NotNull };
                                 break;
                         }
                         // If the value parses to an enum member that has no case, spec stays null

@@ -569,7 +569,7 @@ namespace BelbeVia.UI.ViewModel
                 if (string.IsNullOrEmpty(newLocation))
                 {
                     // The dialog opens at the last chosen audit folder.
-                    FileLocationRequestEventArgs args = new FileLocationRequestEventArgs() { RequestType = FileLocationRequestType.Directory, InitialDirectory = Settings.Default.RecentAuditLocation};
+                    FileLocationRequestEventArgs args = new FileLocationRequestEventArgs() { RequestType = FileLocationRequestType.OpenDirectory, InitialDirectory = Settings.Default.RecentAuditLocation};
                     vm.OnFileLocationRequest(args);
                     // The recent location is saved before Cancel is checked, so a cancelled dialog
                     // still overwrites it with whatever FileLocation holds. Settings access is
@@ -626,7 +626,7 @@ namespace BelbeVia.UI.ViewModel
                     // through the All Files filter.
                     FileLocationRequestEventArgs args = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.Open,
+                        RequestType = FileLocationRequestType.OpenFile,
                         InitialDirectory = Settings.Default.RecentMemoryImageLocation,
                         DefaultExt = ".img",
                         Filter = "Memory Images|*.img|All Files (*.*)|*.*"
@@ -681,7 +681,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     // This command reads and stores the same recent-location setting as the audit
                     // browse command, so choosing one folder changes where the other dialog opens.
-                    FileLocationRequestEventArgs args = new FileLocationRequestEventArgs() { RequestType = FileLocationRequestType.Directory, InitialDirectory = Settings.Default.RecentAuditLocation };
+                    FileLocationRequestEventArgs args = new FileLocationRequestEventArgs() { RequestType = FileLocationRequestType.OpenDirectory, InitialDirectory = Settings.Default.RecentAuditLocation };
                     vm.OnFileLocationRequest(args);
                     lock (SettingsUpgradeUtil.SettingsMutex)
                     {

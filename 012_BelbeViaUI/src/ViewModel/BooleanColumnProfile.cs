@@ -20,7 +20,7 @@ namespace BelbeVia.UI.ViewModel
             : base(column, displayname)
         {
             this.IsSearchable = false;
-            this.LogicalType = LogicalType.Boolean;
+            this.LogicalType = LogicalType.Bool;
             this.DataType = typeof(bool);
             this.Width = 40;
         }

@@ -451,7 +451,7 @@ namespace BelbeVia.UI.ViewModel
         /// </summary>
         public virtual IFilterSpec GetFilters()
         {
-            ComplexFilterSpec filters = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
+            ComplexFilterSpec filters = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
             if (ColumnProfiles != null)
             {
                 AddColumnFilters(filters);
@@ -689,7 +689,7 @@ namespace BelbeVia.UI.ViewModel
                 }
                 SetFilterValues(template, FindValue);
 
-                ComplexFilterSpec findFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
+                ComplexFilterSpec findFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
                 findFilter.Filters.Add(template);
                 QueryParameter[] findParameters;
                 string whereClause = QueryUtil.BuildWhereClause(findFilter, out findParameters);

@@ -71,7 +71,7 @@ namespace BelbeVia.UI.ViewModel
         {
             // An empty list of checked options still returns this empty OR filter rather than
             // null, except in the tag case below.
-            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 
             int numSelected = 0;
             foreach (CheckboxSelection selection in CheckboxSelections)
@@ -82,7 +82,7 @@ namespace BelbeVia.UI.ViewModel
 
                     SimpleFilterSpec simpleSpec = new SimpleFilterSpec();
                     simpleSpec.FilterField = Field;
-                    simpleSpec.FilterOperator = FilterOperator.Equals;
+                    simpleSpec.FilterOperator = FilterOperator.Equal;
                     simpleSpec.FilterValue = selection.OptionValue;
 
                     //special case; for "Suspicious" tag, need to include blank tags if 0 is specified
@@ -95,7 +95,7 @@ namespace BelbeVia.UI.ViewModel
 
                         SimpleFilterSpec simpleSpecTag = new SimpleFilterSpec();
                         simpleSpecTag.FilterField = Field;
-                        simpleSpecTag.FilterOperator = FilterOperator.IsEmpty;
+                        simpleSpecTag.FilterOperator = FilterOperator.IsNull;
 
                         filter.Filters.Add(simpleSpecTag);
                     }

@@ -148,7 +148,7 @@ namespace BelbeVia.UI.ViewModel
         }
         public MD5ColumnProfile(string column, string displayname) : base(column, displayname)
         {
-            LogicalType = LogicalType.HashMD5;
+            LogicalType = LogicalType.MD5;
             DataType = typeof(string);
             Width = 60.0;
         }
@@ -210,7 +210,7 @@ namespace BelbeVia.UI.ViewModel
         {
             var findFilter = new BelbeVia.ComplexFilterSpec
                                  {
-                                     FilterCondition = FilterCondition.Or
+                                     FilterCondition = FilterCondition.OR
                                  };
             findFilter.Filters.Add(new SimpleFilterSpec
             {
@@ -250,7 +250,7 @@ namespace BelbeVia.UI.ViewModel
 
         public SHA1ColumnProfile(string column, string displayname) : base(column, displayname)
         {
-            LogicalType = LogicalType.HashSHA1;
+            LogicalType = LogicalType.SHA1;
             DataType = typeof(string);
             Width = 60.0;
         }
@@ -268,7 +268,7 @@ namespace BelbeVia.UI.ViewModel
 
         public SHA256ColumnProfile(string column, string displayname) : base(column, displayname)
         {
-            LogicalType = LogicalType.HashSHA256;
+            LogicalType = LogicalType.SHA256;
             DataType = typeof(string);
             Width = 100.0;
         }
@@ -409,7 +409,7 @@ namespace BelbeVia.UI.ViewModel
         public IPColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            LogicalType = LogicalType.IPAddress;
+            LogicalType = LogicalType.IP;
             DataType = typeof(string);
             Width = 100.0;
         }
@@ -430,7 +430,7 @@ namespace BelbeVia.UI.ViewModel
         public PortColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            LogicalType = LogicalType.PortNumber;
+            LogicalType = LogicalType.Port;
             DataType = typeof(long);
             Width = 40.0;
         }
@@ -450,7 +450,7 @@ namespace BelbeVia.UI.ViewModel
         public MACColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            LogicalType = LogicalType.MacAddress;
+            LogicalType = LogicalType.MAC;
             DataType = typeof(string);
             Width = 110.0;
         }

@@ -289,7 +289,7 @@ namespace BelbeVia.UI.ViewModel
                 filterSpec = new SimpleFilterSpec()
                 {
                     FilterField = filterField,
-                    FilterOperator = FilterOperator.Contains
+                    FilterOperator = FilterOperator.Like
                 };
             }
 

@@ -115,7 +115,7 @@ namespace BelbeVia.UI.ViewModel
                 columnProfile.VisiblePosition = this.Profiles.IndexOf(columnProfile);
 
             // Disabling default sort so that the backend order is returned
-            if (this.AuditType == AuditType.RunningProcess || this.AuditType == AuditType.RunningDll)
+            if (this.AuditType == AuditType.Processes || this.AuditType == AuditType.Modules)
             {
                 // This runs after the caller has configured the profile, so any AllowSort value
                 // the caller set is overridden for these two audit types.
@@ -212,7 +212,7 @@ namespace BelbeVia.UI.ViewModel
             //Initialize a complex filterspec of OR filters
             ComplexFilterSpec foundFilterSpec = new ComplexFilterSpec()
             {
-                FilterCondition = FilterCondition.OrCondition
+                FilterCondition = FilterCondition.OR
             };
 
             IFilterSpec fs;
@@ -240,7 +240,7 @@ namespace BelbeVia.UI.ViewModel
             //Initialize a complex filterspec of OR filters
             ComplexFilterSpec foundFilterSpec = new ComplexFilterSpec()
             {
-                FilterCondition = FilterCondition.OrCondition
+                FilterCondition = FilterCondition.OR
             };
 
             IFilterSpec baseFindFilter;

@@ -432,7 +432,7 @@ namespace BelbeVia.UI.ViewModel
                 if (advFilter != null)
                 {
                     //Apply advFilter
-                    ComplexFilterSpec newFilter = new ComplexFilterSpec() { FilterCondition = FilterCondition.And };
+                    ComplexFilterSpec newFilter = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
                     newFilter.Filters.Add(advFilter);
 
                     // Wrapping the filter in an AND group lets BuildWhereClause handle it the same

@@ -25,13 +25,13 @@ namespace BelbeVia.UI.ViewModel
         public HexFilterViewModel(string alias, AdvancedColumnFilterViewModel parent)
             : base(alias, parent)
         {
-            AllowedOperators.Remove(FilterOperator.Contains);
-            AllowedOperators.Remove(FilterOperator.NotContains);
+            AllowedOperators.Remove(FilterOperator.Like);
+            AllowedOperators.Remove(FilterOperator.NotLike);
             AllowedOperators.Remove(FilterOperator.EndsWith);
-            AllowedOperators.Remove(FilterOperator.NotEndsWith);
+            AllowedOperators.Remove(FilterOperator.DoesNotEndWith);
             AllowedOperators.Remove(FilterOperator.StartsWith);
 
-            FilterAs = FilterOperator.IsLike;
+            FilterAs = FilterOperator.Like;
         }
 
         public override IFilterSpec GetFilter()

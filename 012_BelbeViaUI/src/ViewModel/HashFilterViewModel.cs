@@ -12,11 +12,11 @@ namespace BelbeVia.UI.ViewModel
         public HashFilterViewModel(string alias, AdvancedColumnFilterViewModel parent)
             : base(alias, parent)
         {
-            AllowedOperators.Remove(FilterOperator.IsLike);
+            AllowedOperators.Remove(FilterOperator.Like);
             AllowedOperators.Remove(FilterOperator.NotLike);
             AllowedOperators.Remove(FilterOperator.StartsWith);
 
-            FilterAs = FilterOperator.Contains;
+            FilterAs = FilterOperator.Like;
 
             // For MD5 profiles the filter uses that profile's MD5 column instead of the column it
             // was created for.

@@ -47,7 +47,7 @@ namespace BelbeVia.UI.ViewModel
         public HeterogeneousColumnProfile(string column, string displayname)
             : base(column, displayname)
         {
-            this.LogicalType = LogicalType.HeterogeneousColumn;
+            this.LogicalType = LogicalType.Heterogeneous;
             this.DataType = typeof(string);
             this.AllowSort = false;
             this.IsVirtual = true;
@@ -60,19 +60,19 @@ namespace BelbeVia.UI.ViewModel
         /// </summary>
         public override IFilterSpec GetFindFilter()
         {
-            var filterComplex = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary1", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary2", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary3", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary4", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary5", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary6", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary7", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary8", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniqueUsername", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID1", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID2", FilterOperator = FilterOperator.Contains });
-            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "NormalizedPath", FilterOperator = FilterOperator.Contains });
+            var filterComplex = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary1", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary2", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary3", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary4", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary5", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary6", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary7", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "Summary8", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniqueUsername", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID1", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "UniquePID2", FilterOperator = FilterOperator.Like });
+            filterComplex.Filters.Add(new SimpleFilterSpec { FilterField = "NormalizedPath", FilterOperator = FilterOperator.Like });
             return filterComplex;
         }
 

@@ -24,22 +24,22 @@ namespace BelbeVia.UI.ViewModel
             {
                 FilterOperator oper = FilterAs;
 
-                if (oper == FilterOperator.IsNotEqual)
+                if (oper == FilterOperator.NotEqual)
                 {
-                    oper = FilterOperator.IsEqual;
+                    oper = FilterOperator.Equal;
                     root.Negate = true;
                 }
-                else if (oper == FilterOperator.NotContains)
+                else if (oper == FilterOperator.NotLike)
                 {
-                    oper = FilterOperator.Contains;
+                    oper = FilterOperator.Like;
                     root.Negate = true;
                 }
-                else if( oper == FilterOperator.NotStartsWith)
+                else if( oper == FilterOperator.DoesNotStartWith)
                 {
                     oper = FilterOperator.StartsWith;
                     root.Negate = true;
                 }
-                else if (oper == FilterOperator.NotEndsWith)
+                else if (oper == FilterOperator.DoesNotEndWith)
                 {
                     oper = FilterOperator.EndsWith;
                     root.Negate = true;

@@ -247,17 +247,17 @@ namespace BelbeVia.UI.ViewModel
 
 			//Update unsupported terms
 			this.UnsupportedTerms = new List<IndicatorTerm>();
-			this.UnsupportedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.UnsupportedTerm));
+			this.UnsupportedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.Unsupported));
 			this.HasUnsupportedTerms = (this.UnsupportedTerms.Count > 0);
 
 			//Update supported terms
 			this.SupportedTerms = new List<IndicatorTerm>();
-			this.SupportedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.SupportedTerm));
+			this.SupportedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.Supported));
 			this.HasSupportedTerms = (this.SupportedTerms.Count > 0);
 
 			//Update not collected terms
 			this.NotCollectedTerms = new List<IndicatorTerm>();
-			this.NotCollectedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.NoSearchResult));
+			this.NotCollectedTerms.AddRange(this.Result.IndicatorTerms.Where(term => term.ValidationType == IndicatorTermValidationType.NotCollected));
 			this.HasNotCollectedTerms = (this.NotCollectedTerms.Count > 0);
 			
 			//Update Issue

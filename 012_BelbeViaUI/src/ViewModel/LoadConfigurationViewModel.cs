@@ -253,7 +253,7 @@ namespace BelbeVia.UI.ViewModel
                     {
                         if (ScriptViewModel == null)
                             ScriptViewModel = new ScriptEditorViewModel();
-                        ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
+                        ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript);
                         // Collector scripts gather from the live host, so FromImage is cleared
                         // explicitly on the preconfigured script.
                         ScriptViewModel.Script.FromImage = false;
@@ -266,7 +266,7 @@ namespace BelbeVia.UI.ViewModel
                     {
                         if (ScriptViewModel == null)
                             ScriptViewModel = new ScriptEditorViewModel();
-                        ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Comprehensive);
+                        ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.CompleteScript);
                         ScriptViewModel.Script.FromImage = false;
                         ConfirmationTitle = "You have chosen to create a Comprehensive Collector";
                         ConfirmationInstructions = "The comprehensive collector will gather most of the data Redline is capable of collecting.  Note: this will not collect strings which can be manually enabled by choosing to edit the script below.";
@@ -290,7 +290,7 @@ namespace BelbeVia.UI.ViewModel
                 case LoadConfigurationMode.CollectAndAnalyzeLocal:
                     if (ScriptViewModel == null)
                         ScriptViewModel = new ScriptEditorViewModel();
-                    ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
+                    ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript);
                     ScriptViewModel.Script.FromImage = false;
                     ConfirmationTitle = "You have chosen to analyze your Local Computer";
                     ConfirmationInstructions = "This will collect the data necessary to perform a Redline Analysis from this computer.  This mode should only be utilized for familiarizing yourself with Redline's analysis capabilities.  For a real investigation, you should use of one of the Collector options.";
@@ -303,7 +303,7 @@ namespace BelbeVia.UI.ViewModel
                 case LoadConfigurationMode.RunImageAnalysis:
                     if (ScriptViewModel == null)
                         ScriptViewModel = new ScriptEditorViewModel();
-                    ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
+                    ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript);
                     ScriptViewModel.Script.FromImage = true;
                     ScriptViewModel.Script.RedlineOnly = true;
                     ConfirmationTitle = "You have chosen to analyze a Saved Memory Image File";
@@ -409,7 +409,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var args = new FileLocationRequestEventArgs
                     {
-                        RequestType = FileLocationRequestType.SelectFile,
+                        RequestType = FileLocationRequestType.OpenFile,
                         InitialDirectory = Settings.Default.RecentMemoryImageLocation,
                         DefaultExt = ".img",
                         Filter = "Memory Images|*.img|All Files (*.*)|*.*"
@@ -594,7 +594,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var args = new FileLocationRequestEventArgs
                     {
-                        RequestType = FileLocationRequestType.SelectDirectory,
+                        RequestType = FileLocationRequestType.OpenDirectory,
                         InitialDirectory = model.SuggestedLocation
                     };
                     model.OnFileLocationRequest(args);
@@ -751,7 +751,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var args = new FileLocationRequestEventArgs
                     {
-                        RequestType = FileLocationRequestType.SelectDirectory,
+                        RequestType = FileLocationRequestType.OpenDirectory,
                         InitialDirectory = Settings.Default.RecentAuditLocation
                     };
                     // Unlike the other pickers, this saves args.FileLocation before checking
@@ -848,7 +848,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var args = new FileLocationRequestEventArgs
                     {
-                        RequestType = FileLocationRequestType.SelectDirectory,
+                        RequestType = FileLocationRequestType.OpenDirectory,
                         InitialDirectory = Settings.Default.RecentPortableLocation
                     };
                     model.OnFileLocationRequest(args);
@@ -993,7 +993,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var args = new FileLocationRequestEventArgs
                     {
-                        RequestType = FileLocationRequestType.SelectDirectory,
+                        RequestType = FileLocationRequestType.OpenDirectory,
                         InitialDirectory = Settings.Default.RecentIocLocation
                     };
                     model.OnFileLocationRequest(args);
@@ -1096,16 +1096,16 @@ namespace BelbeVia.UI.ViewModel
                     // created from them.
                     utility.InitializeIndicators(indicators.ToArray());
                     model.ScriptViewModel.BaseScript = utility.CreateScriptAdapterFromIndicatorTerms(
-                        searchTerms, AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Blank) as AuditScript);
+                        searchTerms, AuditScript.GetPreconfiguredScriptByType(AuditScriptType.EmptyScript) as AuditScript);
                     model.ScriptViewModel.Script = utility.CreateScriptAdapterFromIndicators(indicators,
                         false,
-                        AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Blank) as AuditScript);
+                        AuditScript.GetPreconfiguredScriptByType(AuditScriptType.EmptyScript) as AuditScript);
                     model.ScriptViewModel.UseIocs = true;
                 }
                 else
                 {
                     model.ScriptViewModel.BaseScript = null;
-                    model.ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
+                    model.ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript);
                     model.ScriptViewModel.UseIocs = false;
                 }
             }

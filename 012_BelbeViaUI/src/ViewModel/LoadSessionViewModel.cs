@@ -44,7 +44,7 @@ namespace BelbeVia.UI.ViewModel
                 IsSilent = true;
                 RunAsynchronously = false;
                 Mode = LoadConfigurationMode.RunScript;
-                AuditHandling = SourceAuditHandlingMethod.StandardProcess;
+                AuditHandling = SourceAuditHandlingMethod.Move;
             }
             #endregion Constructor
 
@@ -216,7 +216,7 @@ namespace BelbeVia.UI.ViewModel
                 // Errors from the load are reported through the session's progress data, not
                 // thrown. They are rethrown here so that the command itself fails. An error state
                 // with no exception attached falls through as if the load had succeeded.
-                if ((Session.ProgressData != null) && (Session.ProgressData.State == ProgressState.Error))
+                if ((Session.ProgressData != null) && (Session.ProgressData.State == ProgressState.Failed))
                 {
                     if (Session.ProgressData.Exception != null)
                     {
@@ -291,7 +291,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     FileLocationRequestEventArgs e = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.Open,
+                        RequestType = FileLocationRequestType.OpenFile,
                         DefaultExt = ".mans",
                         Filter = "Malware Analysis Sessions|*.mans|All Files (*.*)|*.*"
                     };
@@ -364,7 +364,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     FileLocationRequestEventArgs e = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.Open,
+                        RequestType = FileLocationRequestType.OpenFile,
                         DefaultExt = ".mans",
                         Filter = "Malware Analysis Sessions|*.mans|All Files (*.*)|*.*"
                     };
@@ -678,8 +678,8 @@ namespace BelbeVia.UI.ViewModel
                 try
                 {
                     //If we were canceled by the user or failed, clean up the files and directories
-                    if (psd.ProgressData.State == ProgressState.Canceled ||
-                        psd.ProgressData.State == ProgressState.Error)
+                    if (psd.ProgressData.State == ProgressState.Cancelled ||
+                        psd.ProgressData.State == ProgressState.Failed)
                     {
                         // The session is closed first so that its files are released before they
                         // are deleted.

@@ -27,7 +27,7 @@ namespace BelbeVia.UI.ViewModel
 
         public override IFilterSpec GetFilter()
         {
-            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 
             int numSelected = 0;
             BadgeType type;
@@ -49,7 +49,7 @@ namespace BelbeVia.UI.ViewModel
                             // Safe covers scores up to and including the half threshold.
                             case BadgeType.CircleEmpty:
                                 simpleSpec.FilterField = Field;
-                                simpleSpec.FilterOperator = FilterOperator.LessEqual;
+                                simpleSpec.FilterOperator = FilterOperator.LessThanOrEqual;
                                 simpleSpec.FilterValue = Properties.Settings.Default.MRIBadgeHalfScoreThreshold;
                                 spec = simpleSpec;
                                 break;
@@ -58,15 +58,15 @@ namespace BelbeVia.UI.ViewModel
                             // matches scores 4 to 7.
                             case BadgeType.CircleHalf:
                                 simpleSpec.FilterField = Field;
-                                simpleSpec.FilterOperator = FilterOperator.Greater;
+                                simpleSpec.FilterOperator = FilterOperator.GreaterThan;
                                 simpleSpec.FilterValue = Properties.Settings.Default.MRIBadgeHalfScoreThreshold;
 
-                                ComplexFilterSpec complexSpec = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
+                                ComplexFilterSpec complexSpec = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
                                 complexSpec.Filters.Add(simpleSpec);
 
                                 simpleSpec = new SimpleFilterSpec();
                                 simpleSpec.FilterField = Field;
-                                simpleSpec.FilterOperator = FilterOperator.LessEqual;
+                                simpleSpec.FilterOperator = FilterOperator.LessThanOrEqual;
                                 simpleSpec.FilterValue = Properties.Settings.Default.MRIBadgeFullScoreThreshold;
                                 complexSpec.Filters.Add(simpleSpec);
 
@@ -76,7 +76,7 @@ namespace BelbeVia.UI.ViewModel
                             // cover every score without overlap.
                             case BadgeType.CircleFull:
                                 simpleSpec.FilterField = Field;
-                                simpleSpec.FilterOperator = FilterOperator.Greater;
+                                simpleSpec.FilterOperator = FilterOperator.GreaterThan;
                                 simpleSpec.FilterValue = Properties.Settings.Default.MRIBadgeFullScoreThreshold;
                                 spec = simpleSpec;
                                 break;

@@ -30,7 +30,7 @@ namespace BelbeVia.UI.ViewModel
 
             var converter = new PercentageConverter();
 
-            if (TrustStatus == TrustStatus.ImplicitTrust)
+            if (TrustStatus == TrustStatus.ImplicitlyTrusted)
             {
                 Title = "Implicitly Trusted";
                 // The threshold is read from the rating-index configuration each time this runs,
@@ -38,7 +38,7 @@ namespace BelbeVia.UI.ViewModel
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), string.Format("Trusted because they were found in {0} of all processes", converter.Convert(BelbeVia.Data.MalwareRatingIndexRulesConfiguration.OpenMalwareRatingIndexConfiguration().ImplicitTrustThreshold, null, null, null)));
                 return;
             }
-            else if (TrustStatus == TrustStatus.TrustedCertificate)
+            else if (TrustStatus == TrustStatus.DigitallySignedAndVerified)
             {
                 Title = "Digitally Signed and Verified";
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), "Trusted because Digital Signatures existed and were verified");
@@ -56,7 +56,7 @@ namespace BelbeVia.UI.ViewModel
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), string.Format("Untrusted Because they were not signed, verified, or found in {0} of all processes", converter.Convert(BelbeVia.Data.MalwareRatingIndexRulesConfiguration.OpenMalwareRatingIndexConfiguration().ImplicitTrustThreshold, null, null, null)));
                 return;
             }
-            else if (TrustStatus == TrustStatus.UserUntrusted)
+            else if (TrustStatus == TrustStatus.UserUnTrusted)
             {
                 Title = "User Untrusted";
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), "Untrusted on request of the user");
@@ -69,14 +69,14 @@ namespace BelbeVia.UI.ViewModel
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), "Ignored due to Malware Risk Index configuration settings");
                 return;
             }
-            else if (TrustStatus == TrustStatus.Positive)
+            else if (TrustStatus == TrustStatus.PositiveFactor)
             {
                 Title = "Positive Factors";
                 BrushString = "#00548b";
                 Description = string.Format("{0,-4}{1}", converter.Convert(Value, null, null, null), "Factors that positively affected the MRI Score");
                 return;
             }
-            else if (TrustStatus == TrustStatus.Negative)
+            else if (TrustStatus == TrustStatus.NegativeFactor)
             {
                 Title = "Negative Factors";
                 BrushString = "#d30600";

@@ -10,7 +10,6 @@ namespace BelbeVia.UI.ViewModel
         Show,
         Hide,
         Detail,
-        Search,
-        Default = Navigate,
+        Search
     }
 }

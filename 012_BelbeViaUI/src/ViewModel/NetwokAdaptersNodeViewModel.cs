@@ -14,7 +14,7 @@ namespace BelbeVia.UI.ViewModel
   {
     private static readonly log4net.ILog log = log4net.LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     public NetwokAdaptersNodeViewModel(AuditTypeContext context)
-      : base(AuditType.NetworkAdapters, context)
+      : base(AuditType.SystemNetworkAdapters, context)
     {
     }
 

@@ -58,13 +58,13 @@ namespace BelbeVia.UI.ViewModel
 
         public override IFilterSpec GetFilter()
         {
-            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
+            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
 
             // the values are entered in the selected unit, but compared in bytes
 
-            SimpleFilterSpec fromFilter = new SimpleFilterSpec { FilterField = Field, FilterValue = ConvertToBytes(Value, Unit), FilterOperator = FilterOperator.GreaterEqual };
+            SimpleFilterSpec fromFilter = new SimpleFilterSpec { FilterField = Field, FilterValue = ConvertToBytes(Value, Unit), FilterOperator = FilterOperator.GreaterThanOrEqual };
             SimpleFilterSpec toFilter =
-                new SimpleFilterSpec { FilterField = Field, FilterValue = ConvertToBytes(ValueTo, Unit), FilterOperator = FilterOperator.LessEqual };
+                new SimpleFilterSpec { FilterField = Field, FilterValue = ConvertToBytes(ValueTo, Unit), FilterOperator = FilterOperator.LessThanOrEqual };
 
             filter.Filters.Add(fromFilter);
             filter.Filters.Add(toFilter);

@@ -132,7 +132,7 @@ namespace BelbeVia.UI.ViewModel
             // a row to match both Pids.
             processFilter = new ComplexFilterSpec
             {
-                FilterCondition = FilterCondition.And
+                FilterCondition = FilterCondition.AND
             };
             // The cast in foreach throws InvalidCastException if the collection holds any item
             // that is not a UniqueProcessesFilterViewModel.

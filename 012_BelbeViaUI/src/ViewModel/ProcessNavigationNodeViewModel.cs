@@ -95,7 +95,7 @@ namespace BelbeVia.UI.ViewModel
                 Parent = this,
                 NavigationModel = this.NavigationModel,
                 IdFilter = this.ID,
-                Filter = new FilterSpec() { FilterField = "HandleType", FilterOperator =FilterOperator.Equals,
+                Filter = new FilterSpec() { FilterField = "HandleType", FilterOperator =FilterOperator.Equal,
                 FilterValue = "File" }
             };
 
@@ -107,7 +107,7 @@ namespace BelbeVia.UI.ViewModel
                 NavigationModel = this.NavigationModel,
                 IdFilter = this.ID,
                 Filter = new FilterSpec() 
-                { FilterField = "HandleType", FilterOperator =FilterOperator.Equals,
+                { FilterField = "HandleType", FilterOperator =FilterOperator.Equal,
                 FilterValue = "Directory" }
             };
 
@@ -120,7 +120,7 @@ namespace BelbeVia.UI.ViewModel
                 Filter = new FilterSpec()
                 {
                     FilterField = "HandleType",
-                    FilterOperator = FilterOperator.Equals,
+                    FilterOperator = FilterOperator.Equal,
                     FilterValue = "Process"
                 }
             };
@@ -134,7 +134,7 @@ namespace BelbeVia.UI.ViewModel
                 Filter = new FilterSpec()
                 {
                     FilterField = "HandleType",
-                    FilterOperator = FilterOperator.Equals,
+                    FilterOperator = FilterOperator.Equal,
                     FilterValue = "Key"
                 }
             };
@@ -148,7 +148,7 @@ namespace BelbeVia.UI.ViewModel
                 Filter = new FilterSpec()
                 {
                     FilterField = "HandleType",
-                    FilterOperator = FilterOperator.Equals,
+                    FilterOperator = FilterOperator.Equal,
                     FilterValue = "Semaphore"
                 }
             };
@@ -162,7 +162,7 @@ namespace BelbeVia.UI.ViewModel
                 Filter = new FilterSpec()
                 {
                     FilterField = "HandleType",
-                    FilterOperator = FilterOperator.Equals,
+                    FilterOperator = FilterOperator.Equal,
                     FilterValue = "Mutant"
                 }
             };
@@ -176,7 +176,7 @@ namespace BelbeVia.UI.ViewModel
                 Filter = new FilterSpec()
                 {
                     FilterField = "HandleType",
-                    FilterOperator = FilterOperator.Equals,
+                    FilterOperator = FilterOperator.Equal,
                     FilterValue = "Event"
                 }
             };
@@ -188,7 +188,7 @@ namespace BelbeVia.UI.ViewModel
                 Parent = this,
                 NavigationModel = this.NavigationModel,
                 IdFilter = this.ID,
-                Filter = new FilterSpec() { FilterField = "HandleType", FilterOperator =FilterOperator.Equals,
+                Filter = new FilterSpec() { FilterField = "HandleType", FilterOperator =FilterOperator.Equal,
                 FilterValue = "Section" }
             };
 

@@ -18,10 +18,10 @@ namespace BelbeVia.UI.ViewModel
         public SingleNumberFilterViewModel(string alias, AdvancedColumnFilterViewModel parent)
             : base(alias, parent)
         {
-            AllowedOperators.Add(FilterOperator.Equals);
+            AllowedOperators.Add(FilterOperator.Equal);
             AllowedOperators.Add(FilterOperator.NotEqual);
-            AllowedOperators.Add(FilterOperator.IsEmpty);
-            AllowedOperators.Add(FilterOperator.NotEmpty);
+            AllowedOperators.Add(FilterOperator.IsNull);
+            AllowedOperators.Add(FilterOperator.NotNull);
         }
 
         public override bool HasValue()
@@ -31,7 +31,7 @@ namespace BelbeVia.UI.ViewModel
 
             // The empty and not-empty operators need no number, so they are valid even with blank
             // input.
-            if (FilterAs == FilterOperator.IsEmpty || FilterAs == FilterOperator.NotEmpty)
+            if (FilterAs == FilterOperator.IsNull || FilterAs == FilterOperator.NotNull)
             {
                 hasValue = true;
                 error = string.Empty;

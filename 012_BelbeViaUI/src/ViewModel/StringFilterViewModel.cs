@@ -27,18 +27,18 @@ namespace BelbeVia.UI.ViewModel
         public StringFilterViewModel(string alias, AdvancedColumnFilterViewModel parent)
             : base(alias, parent)
         {
-            AllowedOperators.Add(FilterOperator.IsLike);
+            AllowedOperators.Add(FilterOperator.Like);
             AllowedOperators.Add(FilterOperator.NotLike);
-            AllowedOperators.Add(FilterOperator.Equals);
+            AllowedOperators.Add(FilterOperator.Equal);
             AllowedOperators.Add(FilterOperator.NotEqual);
-            AllowedOperators.Add(FilterOperator.Contains);
-            AllowedOperators.Add(FilterOperator.NotContains);
+            AllowedOperators.Add(FilterOperator.Like);
+            AllowedOperators.Add(FilterOperator.NotLike);
             AllowedOperators.Add(FilterOperator.EndsWith);
-            AllowedOperators.Add(FilterOperator.NotEndsWith);
+            AllowedOperators.Add(FilterOperator.DoesNotEndWith);
             // StartsWith has no negated counterpart in this list, unlike the other operators.
             AllowedOperators.Add(FilterOperator.StartsWith);
 
-            FilterAs = FilterOperator.IsLike;
+            FilterAs = FilterOperator.Like;
         }
 
         public override IFilterSpec GetFilter()

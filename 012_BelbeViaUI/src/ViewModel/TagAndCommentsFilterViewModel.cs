@@ -123,7 +123,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 // Checked tags are alternatives. For example, checking "no tags" and tag 5 gives
                 // (Tag = 0 Or Tag is null) Or (Tag = 5).
-                var parentTags = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+                var parentTags = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
                 foreach (var tagOption in checkedTags)
                 {
                     var subtag = new ComplexFilterSpec();
@@ -131,14 +131,14 @@ namespace BelbeVia.UI.ViewModel
                     // null, so those two conditions are joined with Or.
                     if (tagOption.OptionValue == 0)
                     {
-                        subtag.FilterCondition = FilterCondition.Or;
-                        subtag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.EqualTo, FilterValue = 0});
+                        subtag.FilterCondition = FilterCondition.OR;
+                        subtag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.Equal, FilterValue = 0});
                         subtag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.IsNull});
                     }
                     else
                     {
-                        subtag.FilterCondition = FilterCondition.And;
-                        subtag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.EqualTo, FilterValue = tagOption.OptionValue });
+                        subtag.FilterCondition = FilterCondition.AND;
+                        subtag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.Equal, FilterValue = tagOption.OptionValue });
                     }
                     parentTags.Filters.Add(subtag);
                 }
@@ -158,7 +158,7 @@ namespace BelbeVia.UI.ViewModel
                     switch (optionSelected)
                     {
                         case CommentState.Commented:
-                            commentedFilter = new SimpleFilterSpec { FilterField = "Comment", FilterOperator = FilterOperator.IsNotNull };
+                            commentedFilter = new SimpleFilterSpec { FilterField = "Comment", FilterOperator = FilterOperator.NotNull };
                             break;
                         case CommentState.NotCommented:
                             notCommentedFilter = new SimpleFilterSpec { FilterField = "Comment", FilterOperator = FilterOperator.IsNull };
@@ -177,7 +177,7 @@ namespace BelbeVia.UI.ViewModel
                 commentsFilter = commentedFilter == null ? notCommentedFilter : commentedFilter;
 
             //combine the tags filter and the comments filter... (must have at least one of them)
-            var parentFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.And };
+            var parentFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
             if (tagsFilter != null)
                 parentFilter.Filters.Add(tagsFilter);
             if (commentsFilter != null)

@@ -354,7 +354,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     this.ProgressData.Description = e.Message;
                     this.ProgressData.Exception = e;
-                    this.ProgressData.State = ProgressState.Error;
+                    this.ProgressData.State = ProgressState.Failed;
                     this.ProgressData.CompletionTime = DateTime.Now;
                 }
             }
@@ -474,7 +474,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     this.ProgressData.Description = e.Message;
                     this.ProgressData.Exception = e;
-                    this.ProgressData.State = ProgressState.Error;
+                    this.ProgressData.State = ProgressState.Failed;
                     this.ProgressData.CompletionTime = DateTime.Now;
                 }
             }

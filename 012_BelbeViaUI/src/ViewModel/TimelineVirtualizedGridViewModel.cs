@@ -322,7 +322,7 @@ namespace BelbeVia.UI.ViewModel {
 			if (!this.ShowAllUniqueUsernames) {
 				return null;
 			}
-			ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+			ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 			// The loop casts each item to UniqueUsernameFilterViewModel, so any other
 			// UniqueFieldFilterViewModel in this list throws InvalidCastException.
 			foreach (UniqueUsernameFilterViewModel viewModel in this.UniqueUsernames) {
@@ -354,7 +354,7 @@ namespace BelbeVia.UI.ViewModel {
 			if (!this.ShowAllUniqueProcesses) {
 				return null;
 			}
-			ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+			ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 			foreach (UniqueProcessesFilterViewModel viewModel in this.UniqueProcesses) {
 				if (viewModel.Selected) {
 					filter.Filters.Add(new SimpleFilterSpec { FilterValue = viewModel.Pid, FilterField = "UniquePID1", FilterOperator = FilterOperator.Equal });
@@ -498,7 +498,7 @@ namespace BelbeVia.UI.ViewModel {
 			if (!this.UpdateFilter) {
 				return;
 			}
-			ComplexFilterSpec complexFieldFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+			ComplexFilterSpec complexFieldFilter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 			if (this.ShowFileCreated) {
 				complexFieldFilter.Filters.Add(new SimpleFilterSpec { FilterValue = "File/Created", FilterField = "EventType", FilterOperator = FilterOperator.Equal });
 			}
@@ -725,7 +725,7 @@ namespace BelbeVia.UI.ViewModel {
 			string cacheQuery = QueryUtil.BuildCacheQuery(this.BaseQuery, this.Sort, filter, out filterParameters);
 			string cachedTable = this.Database.FindOrCreateCachedQueryTable(cacheQuery, this.BaseQuery, this.Sort, filterParameters);
 			ObservableCollection<Alert> alerts = new ObservableCollection<Alert>();
-			HashSet<string> iocIDs = this.GetAlerts(cachedTable, AlertType.IOCAlert);
+			HashSet<string> iocIDs = this.GetAlerts(cachedTable, AlertType.IOC);
 			if ((Manager.CurrentSession.AuditInformation.IocAlerts != null) && (iocIDs.Count > 0)) {
 				foreach (Alert alert in Manager.CurrentSession.AuditInformation.IocAlerts) {
 					if (iocIDs.Contains(alert.RawId)) {
@@ -733,7 +733,7 @@ namespace BelbeVia.UI.ViewModel {
 					}
 				}
 			}
-			HashSet<string> exdIDs = this.GetAlerts(cachedTable, AlertType.ExDAlert);
+			HashSet<string> exdIDs = this.GetAlerts(cachedTable, AlertType.XPL);
 			if ((Manager.CurrentSession.AuditInformation.ExdAlerts != null) && (exdIDs.Count > 0)) {
 				foreach (Alert alert in Manager.CurrentSession.AuditInformation.ExdAlerts) {
 					if (exdIDs.Contains(alert.SummaryId.ToString())) {
@@ -1593,7 +1593,7 @@ namespace BelbeVia.UI.ViewModel {
 		private HashSet<string> GetAlerts(string cacheTableName, AlertType alertType)
 		{
 			string query = string.Empty;
-			if (alertType == AlertType.ExDAlert) {
+			if (alertType == AlertType.XPL) {
 				query = "SELECT DISTINCT master.ItemSummaryID as ID FROM " + cacheTableName + " c " + "INNER JOIN TimelineItems master ON master.ID = c.MasterID " + "INNER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = master.ItemSummaryID";
 			} else {
 				query = "SELECT DISTINCT a.RawId as ID FROM " + cacheTableName + " c " + "INNER JOIN TimelineItems master ON master.ID = c.MasterID " + "INNER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID " + "INNER JOIN IOCAlerts h ON h.EventId = summary.RowGUID " + "INNER JOIN Alerts a ON a.ID = h.Id";

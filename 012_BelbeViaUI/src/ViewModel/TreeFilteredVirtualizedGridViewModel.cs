@@ -446,18 +446,18 @@ namespace BelbeVia.UI.ViewModel
                         QueryParameter[] foldersWhereClause;
                         ComplexFilterSpec folderFilter = new ComplexFilterSpec()
                         {
-                            FilterCondition = FilterCondition.And
+                            FilterCondition = FilterCondition.AND
                         };
                         folderFilter.Filters.Add(new SimpleFilterSpec()
                         {
                             FilterField = model.HasChildrenField,
-                            FilterOperator = FilterOperator.Eq,
+                            FilterOperator = FilterOperator.Equal,
                             FilterValue = true
                         });
                         folderFilter.Filters.Add(new SimpleFilterSpec()
                         {
                             FilterField = "TreePath",
-                            FilterOperator = FilterOperator.BeginsWith,
+                            FilterOperator = FilterOperator.StartsWith,
                             FilterValue = node.Path
                         });
                         string sqlFoldersBase = String.Format("UPDATE {0} SET Selected = @selected %WHERE CLAUSE%", model.TreeTableName);
@@ -479,7 +479,7 @@ namespace BelbeVia.UI.ViewModel
                         SimpleFilterSpec fileFilter = new SimpleFilterSpec()
                         {
                             FilterField = "TreePath",
-                            FilterOperator = FilterOperator.BeginsWith,
+                            FilterOperator = FilterOperator.StartsWith,
                             FilterValue = node.Path
                         };
 
@@ -684,7 +684,7 @@ namespace BelbeVia.UI.ViewModel
             IFilterSpec treeFilter = new SimpleFilterSpec()
             {
                 FilterField = "Displayed",
-                FilterOperator = FilterOperator.Eq,
+                FilterOperator = FilterOperator.Equal,
                 FilterValue = true
             };
             TreeItemSelectionFilter = treeFilter;

@@ -18,7 +18,7 @@ namespace BelbeVia.UI.ViewModel
 
         public override IFilterSpec GetFilter()
         {
-            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec filter = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
 
             foreach (CheckboxSelection selection in CheckboxSelections)
             {
@@ -30,11 +30,11 @@ namespace BelbeVia.UI.ViewModel
                     // "Undetermined" is shown on the interface and filtered as an empty value
                     if (selection.OptionValue.ToString().Equals("Undetermined"))
                     {
-                        simpleSpec.FilterOperator = FilterOperator.IsEmpty;
+                        simpleSpec.FilterOperator = FilterOperator.IsNull;
                     }
                     else
                     {
-                        simpleSpec.FilterOperator = FilterOperator.Equals;
+                        simpleSpec.FilterOperator = FilterOperator.Equal;
                         simpleSpec.FilterValue = selection.OptionValue;
                     }
                     filter.Filters.Add(simpleSpec);

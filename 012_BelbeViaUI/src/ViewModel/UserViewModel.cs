@@ -245,7 +245,7 @@ namespace BelbeVia.UI.ViewModel
             var args = new DisplayDialogRequestEventArgs
                            {
                                Exception = ex, 
-                               Mode = showDetails ? DisplayDialogMode.Details : DisplayDialogMode.Exception,
+                               Mode = showDetails ? DisplayDialogMode.DetailedError : DisplayDialogMode.Error,
                                Message = ex.Message
                            };
 

@@ -244,7 +244,7 @@ namespace BelbeVia.UI.ViewModel
       protected void Worker_DoWork(object sender, DoWorkEventArgs e)
       {
          QueuedCommand queued = DequeueCommand();
-         queued.State = ProgressState.Processing;
+         queued.State = ProgressState.Running;
          if (queued.Command == null)
          {
             log.Warn("Invalid command found in Background processing Queue, and ignored");
@@ -298,7 +298,7 @@ namespace BelbeVia.UI.ViewModel
                {
                   if (command != null && command.Command != null && command.Command.ProgressData != null)
                   {
-                     if (command.Command.ProgressData.State == ProgressState.Cancelled || command.Command.ProgressData.State == ProgressState.Completed || command.Command.ProgressData.State == ProgressState.Faulted)
+                     if (command.Command.ProgressData.State == ProgressState.Cancelled || command.Command.ProgressData.State == ProgressState.Completed || command.Command.ProgressData.State == ProgressState.Failed)
                      {
                         done.Add(command);
                      }

@@ -217,7 +217,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 IdFilterSpec = new FilterSpec();
                 IdFilterSpec.FilterOperator = FilterOperator.Equal;
-                IdFilterSpec.FilterCondition = FilterCondition.And;
+                IdFilterSpec.FilterCondition = FilterCondition.AND;
             }
 
             // update the filter
@@ -329,8 +329,8 @@ namespace BelbeVia.UI.ViewModel
             if (FindFilterSpec == null)
             {
                 FindFilterSpec = new FilterSpec();
-                FindFilterSpec.FilterOperator = FilterOperator.Contains;
-                FindFilterSpec.FilterCondition = FilterCondition.And;
+                FindFilterSpec.FilterOperator = FilterOperator.Like;
+                FindFilterSpec.FilterCondition = FilterCondition.AND;
             }
 
             // update the filter
@@ -615,18 +615,18 @@ namespace BelbeVia.UI.ViewModel
 
                 if (hideWhitelistItems)
                 {
-                    FilterSpec topFilter = new FilterSpec { FilterCondition = FilterCondition.And };
+                    FilterSpec topFilter = new FilterSpec { FilterCondition = FilterCondition.AND };
                     topFilter.FilterName = "Whitelist";
                     FilterSpec whiteLstExistFilter = new FilterSpec();
                     whiteLstExistFilter.FilterField = "IsMD5InWhitelist";
                     whiteLstExistFilter.FilterOperator = FilterOperator.Equal;
                     whiteLstExistFilter.FilterValue = 0;
-                    whiteLstExistFilter.FilterCondition = FilterCondition.Or;
+                    whiteLstExistFilter.FilterCondition = FilterCondition.OR;
                     FilterSpec whitelistFilter = new FilterSpec();
                     whitelistFilter.FilterField = "IsMD5InWhitelist";
                     whitelistFilter.FilterOperator = FilterOperator.NotEqual;
-                    whitelistFilter.FilterCondition = FilterCondition.Or;
-                    FilterSpec whitelistFilterSet = new FilterSpec { FilterCondition = FilterCondition.Or };
+                    whitelistFilter.FilterCondition = FilterCondition.OR;
+                    FilterSpec whitelistFilterSet = new FilterSpec { FilterCondition = FilterCondition.OR };
                     whitelistFilterSet.FilterSpecs.Add(whiteLstExistFilter);
                     whitelistFilterSet.FilterSpecs.Add(whitelistFilter);
 
@@ -640,21 +640,21 @@ namespace BelbeVia.UI.ViewModel
                         memoryValueFilter.FilterField = "Hashes_Md5Sum";
                         memoryValueFilter.FilterOperator = FilterOperator.NotEqual;
                         memoryValueFilter.FilterValue = 0;  
-                        memoryValueFilter.FilterCondition = FilterCondition.And;
+                        memoryValueFilter.FilterCondition = FilterCondition.AND;
 
                         FilterSpec memWhiteListFilterExists = new FilterSpec();
                         memWhiteListFilterExists.FilterField = "IsMemD5InWhitelist";
                         memWhiteListFilterExists.FilterOperator = FilterOperator.Equal;                        
                         memWhiteListFilterExists.FilterValue = 0;
-                        memWhiteListFilterExists.FilterCondition = FilterCondition.Or;
+                        memWhiteListFilterExists.FilterCondition = FilterCondition.OR;
                         FilterSpec memWhitelistFilter = new FilterSpec();
                         memWhitelistFilter.FilterField = "IsMemD5InWhitelist";
                         memWhitelistFilter.FilterOperator = FilterOperator.NotEqual;
-                        memWhitelistFilter.FilterCondition = FilterCondition.Or;
-                        FilterSpec memFilterSpec = new FilterSpec {FilterCondition = FilterCondition.And};
+                        memWhitelistFilter.FilterCondition = FilterCondition.OR;
+                        FilterSpec memFilterSpec = new FilterSpec {FilterCondition = FilterCondition.AND};
                         memFilterSpec.FilterSpecs.Add(memWhiteListFilterExists);
                         memFilterSpec.FilterSpecs.Add(memWhitelistFilter);
-                        whitelistMemoryFilter = new FilterSpec { FilterCondition = FilterCondition.And };
+                        whitelistMemoryFilter = new FilterSpec { FilterCondition = FilterCondition.AND };
                         whitelistMemoryFilter.FilterSpecs.Add(memoryValueFilter);
                         whitelistMemoryFilter.FilterSpecs.Add(memFilterSpec);
                     }

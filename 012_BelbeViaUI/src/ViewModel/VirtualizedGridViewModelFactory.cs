@@ -348,8 +348,8 @@ namespace BelbeVia.UI.ViewModel
             // to the model filter before the layout and queries are set.
             FilterSpec spec = new FilterSpec();
             spec.FilterField = "handle.Name";
-            spec.FilterOperator = FilterOperator.IsNotEqualTo;
-            spec.FilterCondition = FilterCondition.And;
+            spec.FilterOperator = FilterOperator.NotEqual;
+            spec.FilterCondition = FilterCondition.AND;
             model.Filter.FilterSpecs.Add( spec );
 
             model.LayoutManager.Name                   = "HandleListingView";
@@ -388,18 +388,18 @@ namespace BelbeVia.UI.ViewModel
             // are joined to each other by Or, so a row passes the group when either child matches.
             // No filter values are set here.
             FilterSpec filter = new FilterSpec();
-            filter.FilterCondition = FilterCondition.And;
+            filter.FilterCondition = FilterCondition.AND;
 
             FilterSpec filter1 = new FilterSpec();
             filter1.FilterField = "sections.Name";
-            filter1.FilterOperator = FilterOperator.IsNotEqualTo;
-            filter1.FilterCondition = FilterCondition.Or;
+            filter1.FilterOperator = FilterOperator.NotEqual;
+            filter1.FilterCondition = FilterCondition.OR;
             filter.FilterSpecs.Add( filter1 );
 
             FilterSpec filter2 = new FilterSpec();
             filter2.FilterField = "Injected";
-            filter2.FilterOperator = FilterOperator.IsNotEqualTo;
-            filter2.FilterCondition = FilterCondition.Or;
+            filter2.FilterOperator = FilterOperator.NotEqual;
+            filter2.FilterCondition = FilterCondition.OR;
             filter.FilterSpecs.Add( filter2 );
             
             model.Filter.FilterSpecs.Add( filter );
@@ -591,8 +591,8 @@ namespace BelbeVia.UI.ViewModel
             // Default spec on peinfo.ID with no value set here, added before the queries are set.
             FilterSpec spec = new FilterSpec();
             spec.FilterField = "peinfo.ID";
-            spec.FilterOperator = FilterOperator.IsNotEqualTo;
-            spec.FilterCondition = FilterCondition.And;
+            spec.FilterOperator = FilterOperator.NotEqual;
+            spec.FilterCondition = FilterCondition.AND;
             model.Filter.FilterSpecs.Add( spec );
 
 
@@ -625,8 +625,8 @@ namespace BelbeVia.UI.ViewModel
             
             FilterSpec spec = new FilterSpec();
             spec.FilterField = "peinfo.ID";
-            spec.FilterOperator = FilterOperator.IsNotEqualTo;
-            spec.FilterCondition = FilterCondition.And;
+            spec.FilterOperator = FilterOperator.NotEqual;
+            spec.FilterCondition = FilterCondition.AND;
             model.Filter.FilterSpecs.Add( spec );
 
             model.LayoutManager.Name                        = "SectionExportsListingView";
@@ -655,8 +655,8 @@ namespace BelbeVia.UI.ViewModel
             
             FilterSpec spec = new FilterSpec();
             spec.FilterField = "peinfo.ID";
-            spec.FilterOperator = FilterOperator.IsNotEqualTo;
-            spec.FilterCondition = FilterCondition.And;
+            spec.FilterOperator = FilterOperator.NotEqual;
+            spec.FilterCondition = FilterCondition.AND;
             model.Filter.FilterSpecs.Add( spec );
 
 
@@ -688,8 +688,8 @@ namespace BelbeVia.UI.ViewModel
             
             FilterSpec spec = new FilterSpec();
             spec.FilterField = "peinfo.ID";
-            spec.FilterOperator = FilterOperator.IsNotEqualTo;
-            spec.FilterCondition = FilterCondition.And;
+            spec.FilterOperator = FilterOperator.NotEqual;
+            spec.FilterCondition = FilterCondition.AND;
             model.Filter.FilterSpecs.Add( spec );
 
             model.LayoutManager.Name                        = "DriverExportsListingView";

@@ -35,12 +35,12 @@ namespace BelbeVia.UI.ViewModel
             }
 
             SupportsConfigurationRequesting = true;
-            this.OpenConfigurationCommand.Page = OptionsPage.Whitelisting;
+            this.OpenConfigurationCommand.Page = OptionsPage.WhitelistPage;
 
             // setup our whitelist filter
             ComplexFilterSpec whitelistFilter =  new ComplexFilterSpec
             {
-                FilterCondition = FilterCondition.And
+                FilterCondition = FilterCondition.AND
             };
             // A row is kept only when its MD5 is not flagged as whitelisted and the MD5 is not
             // blank, so with exclusion on, rows without an MD5 are hidden as well.
@@ -53,7 +53,7 @@ namespace BelbeVia.UI.ViewModel
             whitelistFilter.Filters.Add(new SimpleFilterSpec
             {
                 FilterField = "MD5",
-                FilterOperator = FilterOperator.IsNotBlank
+                FilterOperator = FilterOperator.NotNull
             });
             // Going through the property raises the change notifications, which in turn call
             // OnFiltersChanged during construction.

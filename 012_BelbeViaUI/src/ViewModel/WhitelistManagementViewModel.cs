@@ -176,12 +176,12 @@ namespace BelbeVia.UI.ViewModel
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.FullFileList);
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.Hooks);
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.LoadedImageState);
-                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.ProcessMemorySections);
+                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.ProcessSections);
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.KernelModules);
-                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.HookItems);
+                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.Hooks);
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.Services);
                 CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.Files);
-                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.PersistenceItems);
+                CachedVirtualizedGridViewModel.CacheManager.NotifyCacheInvalidated(null, AuditType.Persistence);
             }
         }
         
@@ -477,7 +477,7 @@ namespace BelbeVia.UI.ViewModel
                     // create the event args to route the request
                     FileLocationRequestEventArgs e = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.FileOpen,
+                        RequestType = FileLocationRequestType.OpenFile,
                         InitialDirectory = Settings.Default.RecentMd5WhitelistImportLocation,
                         DefaultExt = ".txt",
                         Filter = "Whitelist File|*.txt|All Files (*.*)|*.*"
@@ -601,7 +601,7 @@ namespace BelbeVia.UI.ViewModel
                     // create the event args to route the request
                     FileLocationRequestEventArgs e = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.FileOpen,
+                        RequestType = FileLocationRequestType.OpenFile,
                         InitialDirectory = Settings.Default.RecentMd5WhitelistImportLocation,
                         DefaultExt = ".txt",
                         Filter = "Whitelist File|*.txt|All Files (*.*)|*.*"
@@ -885,7 +885,7 @@ namespace BelbeVia.UI.ViewModel
                     // create the event args to route the request
                     FileLocationRequestEventArgs e = new FileLocationRequestEventArgs()
                     {
-                        RequestType = FileLocationRequestType.FileSave,
+                        RequestType = FileLocationRequestType.SaveFile,
                         InitialDirectory = Settings.Default.RecentMd5WhitelistExportLocation,
                         DefaultFilename = "ExportedWhitelist.txt",
                         DefaultExt = ".txt",

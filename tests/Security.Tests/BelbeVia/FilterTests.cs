@@ -12,15 +12,15 @@ namespace Security.Tests.BelbeVia
         [Fact]
         public void OperatorText_IsFoundUnderEveryName()
         {
-            Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.Equals));
-            Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.EqualTo));
-            Assert.Equal("like %{value}%", EnumUtils.GetEnumStringValue(FilterOperator.Contains));
-            Assert.Equal("not like {value}_%", EnumUtils.GetEnumStringValue(FilterOperator.NotStartsWith));
-            Assert.Equal("between {value}", EnumUtils.GetEnumStringValue(FilterOperator.GreaterThanOrEqualToOrLessThanOrEqualTo));
-            Assert.Equal("is not null", EnumUtils.GetEnumStringValue(FilterOperator.IsNotNull));
-            Assert.Equal("AND", EnumUtils.GetEnumStringValue(FilterCondition.And));
-            Assert.Equal("OR", EnumStringValue.GetEnumStringValue(FilterCondition.Or));
-            Assert.Equal("Digitally Signed and Verified", EnumUtils.GetEnumStringValue(TrustStatus.TrustedByDetection));
+            Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.Equal));
+            Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.Equal));
+            Assert.Equal("like %{value}%", EnumUtils.GetEnumStringValue(FilterOperator.Like));
+            Assert.Equal("not like {value}_%", EnumUtils.GetEnumStringValue(FilterOperator.DoesNotStartWith));
+            Assert.Equal("between {value}", EnumUtils.GetEnumStringValue(FilterOperator.Between));
+            Assert.Equal("is not null", EnumUtils.GetEnumStringValue(FilterOperator.NotNull));
+            Assert.Equal("AND", EnumUtils.GetEnumStringValue(FilterCondition.AND));
+            Assert.Equal("OR", EnumStringValue.GetEnumStringValue(FilterCondition.OR));
+            Assert.Equal("Digitally Signed and Verified", EnumUtils.GetEnumStringValue(TrustStatus.DigitallySignedAndVerified));
         }
 
         private class Builder : IFilterBuilder
@@ -34,7 +34,7 @@ namespace Security.Tests.BelbeVia
         {
             FilterBuilderList list = new FilterBuilderList();
             Assert.Null(list.Filter);
-            SimpleFilterSpec name = new SimpleFilterSpec { FilterField = "Name", FilterOperator = FilterOperator.Contains, FilterValue = "svc" };
+            SimpleFilterSpec name = new SimpleFilterSpec { FilterField = "Name", FilterOperator = FilterOperator.Like, FilterValue = "svc" };
             list.Add(new Builder { Filter = name });
             list.Add(new Builder());
             list.Add(new Builder { Filter = new SimpleFilterSpec { FilterField = "Pid", FilterOperator = FilterOperator.Equal, FilterValue = 4 } });

@@ -10,10 +10,10 @@ namespace Security.Tests.BelbeVia
         [Fact]
         public void PreconfiguredScripts_MergeAndValidate()
         {
-            AuditScript standard = (AuditScript)AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard, false);
+            AuditScript standard = (AuditScript)AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript, false);
             Assert.True(standard.ProcessParameters.Enabled);
             Assert.False(standard.FileParameters.Enabled);
-            AuditScript blank = (AuditScript)AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Blank, false);
+            AuditScript blank = (AuditScript)AuditScript.GetPreconfiguredScriptByType(AuditScriptType.EmptyScript, false);
             Assert.False(blank.ProcessParameters.Enabled);
 
             AuditScript ioc = new AuditScript(false);

@@ -70,11 +70,11 @@ namespace Security.Tests.BelbeVia
             AnalysisSession session = AnalysisSession.Create(Path.Combine(this.dir, "session", "case.mans"));
             Directory.CreateDirectory(Path.Combine(this.dir, "session"));
 
-            session.LoadFromAuditLocation(audit, new LockedDatabaseFactory(), new UnusedAuditDataFactory(), SourceAuditHandlingMethod.CopyToSessionLocation);
+            session.LoadFromAuditLocation(audit, new LockedDatabaseFactory(), new UnusedAuditDataFactory(), SourceAuditHandlingMethod.Copy);
 
             Assert.True(File.Exists(Path.Combine(this.dir, "session", AnalysisSession.AuditDirName, "host1-audit", "w32system.xml")));
             Assert.True(File.Exists(Path.Combine(audit, "w32system.xml")));
-            Assert.Equal(ProgressState.Error, session.ProgressData.State);
+            Assert.Equal(ProgressState.Failed, session.ProgressData.State);
             Assert.Equal("database is locked", session.ProgressData.Exception.Message);
             Assert.False(session.IsLoaded);
         }
@@ -86,7 +86,7 @@ namespace Security.Tests.BelbeVia
             File.WriteAllText(path, "");
             AnalysisSession session = AnalysisSession.Open(path);
             session.Load(new LockedDatabaseFactory(), new UnusedAuditDataFactory());
-            Assert.Equal(ProgressState.Errored, session.ProgressData.State);
+            Assert.Equal(ProgressState.Failed, session.ProgressData.State);
 
             // Close without a database leaves the session open; the load refuses nothing else then.
             session.Close();

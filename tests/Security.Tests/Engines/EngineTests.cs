@@ -79,7 +79,7 @@ namespace Security.Tests.Engines
                 Assert.Equal(1, Scalar("SELECT IsMD5InWhitelist FROM Files WHERE ID = 1;"));
                 Assert.Equal(0, Scalar("SELECT IsMD5InWhitelist FROM Files WHERE ID = 2;"));
                 Assert.True(engine.WhitelistingEngine.IsMD5WhitelistingUpToDate());
-                Assert.True(engine.IsAnalysisCompleted(AnalysisType.FileMD5Whitelisting));
+                Assert.True(engine.IsAnalysisCompleted(AnalysisType.MD5Whitelisting));
             }
             finally
             {
@@ -126,8 +126,8 @@ namespace Security.Tests.Engines
 
             Assert.Equal(0, Score(1));
             Assert.Equal(35, Score(2));
-            Assert.Equal(TrustStatus.TrustedByPrevalence.ToString(), database.ExecuteScalar("SELECT TrustStatus FROM MRISections WHERE ProcessSectionID = 2;"));
-            Assert.Equal(TrustStatus.UntrustedByNoDigitalSignature.ToString(), database.ExecuteScalar("SELECT TrustStatus FROM MRISections WHERE ProcessSectionID = 3;"));
+            Assert.Equal(TrustStatus.ImplicitlyTrusted.ToString(), database.ExecuteScalar("SELECT TrustStatus FROM MRISections WHERE ProcessSectionID = 2;"));
+            Assert.Equal(TrustStatus.NoDigSigAvailable.ToString(), database.ExecuteScalar("SELECT TrustStatus FROM MRISections WHERE ProcessSectionID = 3;"));
 
             engine.MRIConfiguration.Rules.Add(new ExpectedPathForProcessRule() { ProcessName = "svchost.exe", ExpectedPath = @"C:\Users\bob\AppData" });
             engine.CalculateMalwareRatingIndex(false);
@@ -136,7 +136,7 @@ namespace Security.Tests.Engines
             engine.CalculateMalwareRatingIndex(true);
             Assert.Equal(5, Score(2));
             Assert.Equal(2, Scalar("SELECT COUNT(*) FROM MRIScores;"));
-            Assert.True(engine.IsAnalysisCompleted(AnalysisType.MalwareRatingIndexCalculation));
+            Assert.True(engine.IsAnalysisCompleted(AnalysisType.MRIScoring));
         }
 
         [Fact]

@@ -236,7 +236,7 @@ namespace Security.Tests.Loader
             IDataUtility utility = new AuditDataFactory().GetDataUtility();
             utility.InitializeIndicators(new[] { ioc });
             IScriptAdapter adapter = utility.CreateScriptAdapterFromIndicators(new[] { ioc }.ToList(), false,
-                AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Blank) as AuditScript);
+                AuditScript.GetPreconfiguredScriptByType(AuditScriptType.EmptyScript) as AuditScript);
 
             Script script = XmlUtils.Deserialize<Script>(adapter.CreateScriptFile(utility, Path.Combine(root, "Script.xml")));
 
@@ -263,7 +263,7 @@ namespace Security.Tests.Loader
             IocValidationResult result = new AuditDataFactory().GetDataUtility().GetScriptBuilder()
                 .GetIndicatorValidationResults(iocDir, modules, LoadConfigurationMode.Standard).Single();
 
-            Assert.Equal(new[] { IndicatorTermValidationType.FullMatch, IndicatorTermValidationType.PartialMatch, IndicatorTermValidationType.Invalid, IndicatorTermValidationType.Invalid },
+            Assert.Equal(new[] { IndicatorTermValidationType.Supported, IndicatorTermValidationType.NotCollected, IndicatorTermValidationType.Unsupported, IndicatorTermValidationType.Unsupported },
                 result.IndicatorTerms.Select(t => t.ValidationType).ToArray());
         }
 

@@ -83,7 +83,7 @@ namespace Security.Tests.Outside
                 DownloadLocation = fixture.Folder("unset-acquisitions"),
                 ImageLocation = Path.Combine(fixture.Root, "memory.img"),
             };
-            AcquisitionEntry entry = new AcquisitionEntry { Name = "x", AcquireValue = "1", Type = AcquisitionType.None };
+            AcquisitionEntry entry = new AcquisitionEntry { Name = "x", AcquireValue = "1", Type = AcquisitionType.Unknown };
 
             manager.Acquire(entry);
 

@@ -1,9 +1,11 @@
 using System;
 using System.Data;
 using System.IO;
+using System.Linq;
 using BelbeVia;
 using BelbeVia.Data;
 using BelbeVia.Data.SQLite;
+using BelbeVia.UI.ViewModel;
 using Xunit;
 
 namespace Security.Tests.SQLite
@@ -41,11 +43,11 @@ namespace Security.Tests.SQLite
             var db = NewDatabase();
             db.Open(location, true);
             db.BeginTransaction();
-            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process, Summary1 = "System" },
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes, Summary1 = "System" },
                 pid: 4, name: "System", path: @"C:\Windows\System32", starttime: new DateTime(2020, 1, 1, 8, 0, 0));
-            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process, Summary1 = "evil.exe" },
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes, Summary1 = "evil.exe" },
                 pid: 666, parentPid: 4, name: "evil.exe", path: @"C:\Temp\my_tools", starttime: new DateTime(2020, 1, 1, 9, 0, 0));
-            db.InsertURLHistoryItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.UrlHistory, Summary1 = "http://example.test/" },
+            db.InsertURLHistoryItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.URLHistory, Summary1 = "http://example.test/" },
                 browsername: "TestBrowser", url: "http://example.test/", lastvisitdate: new DateTime(2020, 1, 1, 10, 0, 0), visitcount: 3);
             db.CommitTransaction();
             return db;
@@ -61,7 +63,7 @@ namespace Security.Tests.SQLite
                 Assert.Equal(1L, db.ExecuteScalar("SELECT COUNT(*) FROM URLHistory"));
                 Assert.Equal(3L, db.ExecuteScalar("SELECT COUNT(*) FROM ItemSummaries"));
                 Assert.Equal("URLHistory/LastVisitDate", db.ExecuteScalar(
-                    "SELECT t.EventType FROM TimelineItems t JOIN ItemSummaries s ON s.ID = t.ItemSummaryID WHERE s.AuditType = 'UrlHistory'"));
+                    "SELECT t.EventType FROM TimelineItems t JOIN ItemSummaries s ON s.ID = t.ItemSummaryID WHERE s.AuditType = 'URLHistory'"));
 
                 // a grid's filter (D7) through the query util, into a cached query table (D6)
                 QueryParameter[] parameters;
@@ -87,6 +89,40 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void OrFilterOfTheTagsNode_AndTheUnknownAgentEventsQuery_FindTheirRows()
+        {
+            using (var db = CreateFilledSession())
+            {
+                db.BeginTransaction();
+                long unknown = db.InsertUnknownAgentEventItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.UnknownAgentEvents,
+                    Summary1 = "fooEvent (Unrecognized type)" }, new DateTime(2020, 1, 1), "unknownEvent");
+                db.InsertProcessAgentEventItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.ProcessAgentEvents }, new DateTime(2020, 1, 1), "processEvent", 4);
+                db.CommitTransaction();
+                var tags = new TagManager { Database = db };
+                tags.CreateOrUpdateTagRelation(null, AuditType.Processes, 2, null, 2);
+                tags.CreateOrUpdateTagRelation(null, AuditType.URLHistory, null, "seen", 3);
+
+                // TagAuditTypeFactory's filter: Comment set OR (Tag > 0 AND Tag set), into a cached query table.
+                var tagged = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
+                var tag = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
+                tag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.GreaterThan, FilterValue = 0 });
+                tag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.NotNull });
+                tagged.Filters.Add(new SimpleFilterSpec { FilterField = "Comment", FilterOperator = FilterOperator.NotNull });
+                tagged.Filters.Add(tag);
+                QueryParameter[] parameters;
+                var query = new SQLiteQueryUtil().BuildCacheQuery("SELECT DISTINCT(master.ID) as MasterID FROM ItemSummaries master %WHERE CLAUSE% %SORT CLAUSE%;",
+                    null, tagged, out parameters);
+                var rows = db.ExecuteQuery("SELECT MasterID FROM " + db.FindOrCreateCachedQueryTable(query, query, null, parameters) + " ORDER BY MasterID").Tables[0].Rows;
+                Assert.Equal(new long[] { 2, 3 }, rows.Cast<DataRow>().Select(row => Convert.ToInt64(row["MasterID"])).ToArray());
+
+                // UnknownAgentEventsAuditTypeFactory's details query, for the grid's row.
+                var details = db.ExecuteQueryFirstRowOnly("SELECT EventTimeStamp, Tag, Summary1 AS 'EventType' from AgentEvents ae INNER JOIN ItemSummaries itsm " +
+                    "ON ItemSummaryID = itsm.ID WHERE AuditType = 'UnknownAgentEvents' AND ItemID = @RowID", new QueryParameter("@RowID", unknown));
+                Assert.Equal("fooEvent (Unrecognized type)", details["EventType"]);
+            }
+        }
+
+        [Fact]
         public void SameItemTwice_SecondSummaryIsFlaggedDuplicate()
         {
             using (var db = NewDatabase())
@@ -95,7 +131,7 @@ namespace Security.Tests.SQLite
                 db.BeginTransaction();
                 for (int i = 0; i < 2; i++)
                 {
-                    db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Process }, pid: 4, name: "System", path: @"C:\Windows");
+                    db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 4, name: "System", path: @"C:\Windows");
                 }
                 db.CommitTransaction();
                 Assert.Equal(2L, db.ExecuteScalar("SELECT COUNT(*) FROM Processes"));
@@ -119,7 +155,7 @@ namespace Security.Tests.SQLite
             using (var db = CreateFilledSession())
             {
                 db.BeginTransaction();
-                db.InsertRegistryKey(new SQLiteDatabase.ItemSummary { AuditType = AuditType.RegistryKey }, hive: "HKLM",
+                db.InsertRegistryKey(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Registry }, hive: "HKLM",
                     keypath: @"SOFTWARE\Run", path: @"HKLM\SOFTWARE\Run\evil", valuename: "evil", registrytype: "REG_SZ");
                 db.CommitTransaction();
 
@@ -156,7 +192,7 @@ namespace Security.Tests.SQLite
             db.Open(location);
             Assert.True(db.IsExpectedVersion);
             // the summary counter goes on from the stored rows
-            db.InsertHiveItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.RegistryHive }, "SYSTEM", @"HKLM\SYSTEM");
+            db.InsertHiveItem(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Hives }, "SYSTEM", @"HKLM\SYSTEM");
             Assert.Equal(4L, db.ExecuteScalar("SELECT MAX(ID) FROM ItemSummaries"));
             db.Close();
         }

@@ -41,7 +41,7 @@ namespace Security.Tests.ViewModel
 
                 var generate = new LoadSessionViewModel.ProcessGenerateCollectorViewModelCommand(new LoadSessionViewModel())
                 {
-                    Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard),
+                    Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.StandardScript),
                     IOCLocations = new List<string> { ioc }
                 };
                 generate.ExecuteStart(collector);

@@ -89,7 +89,7 @@ namespace Security.Tests.ViewModel
         public void Find_MovesThroughTheMatchingRowsInGridOrder()
         {
             var grid = NewGrid();
-            grid.FindFilterTemplate = new SimpleFilterSpec { FilterField = "FileName", FilterOperator = FilterOperator.Contains };
+            grid.FindFilterTemplate = new SimpleFilterSpec { FilterField = "FileName", FilterOperator = FilterOperator.Like };
             var found = new System.Collections.Generic.List<long>();
             grid.NavigateToIndex += (sender, args) => found.Add(args.Index);
 

@@ -7,14 +7,6 @@ namespace BelbeVia.Data.AuditData
     {
         Move,
         Copy,
-        UseOriginalLocation,
-
-        // The names the callers use.
-        MoveAudit = Move,
-        MoveToSessionLocation = Move,
-        StandardProcess = Move,
-        CopyAudit = Copy,
-        CopyToSessionLocation = Copy,
-        NoHandling = UseOriginalLocation
+        UseOriginalLocation
     }
 }

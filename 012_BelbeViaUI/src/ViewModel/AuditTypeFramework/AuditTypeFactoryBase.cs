@@ -472,7 +472,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             
             ComplexFilterSpec fspec = new ComplexFilterSpec
                                           {
-                                              FilterCondition = FilterCondition.And,
+                                              FilterCondition = FilterCondition.AND,
                                           };
 
             fspec.Filters.Add(new SimpleFilterSpec

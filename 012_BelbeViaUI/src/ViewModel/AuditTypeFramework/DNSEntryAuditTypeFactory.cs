@@ -48,102 +48,102 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // record type.
             switch (auditContext)
             {
-                case AuditTypeContext.A_Records:
+                case AuditTypeContext.DNS_A:
                     cols.AddColumn(new IPColumnProfile("IPv4Address", "IPv4 Address"));
                     break;
-                case AuditTypeContext.AAAA_Records:
+                case AuditTypeContext.DNS_AAAA:
                     cols.AddColumn(new IPColumnProfile("IPv6Address", "IPv6 Address"));
                     break;
                 // AFSDB records reuse the MXHost and Preference columns, the same pair MX and RT
                 // use.
-                case AuditTypeContext.AFSDB_Records:
+                case AuditTypeContext.DNS_AFSDB:
                     cols.AddColumn(new ColumnProfile("MXHost", "MXHost"));
                     cols.AddColumn(new ColumnProfile("Preference", "Preference"));
                     break;
-                case AuditTypeContext.ATMA_Records:
+                case AuditTypeContext.DNS_ATMA:
                     cols.AddColumn(new ColumnProfile("AddressType", "Address Type"));
                     break;
-                case AuditTypeContext.CNAME_Records:
+                case AuditTypeContext.DNS_CNAME:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.DNAME_Records:
+                case AuditTypeContext.DNS_DNAME:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.DNSKEY_Records:
+                case AuditTypeContext.DNS_DNSKEY:
                     // Columns built without a title argument, like this one, are given only the
                     // field name.
                     cols.AddColumn(new ColumnProfile("Algorithm"));
                     cols.AddColumn(new ColumnProfile("Protocol"));
                     cols.AddColumn(new DurationColumnProfile("DefaultTimeToLive"));
                     break;
-                case AuditTypeContext.DS_Records:
+                case AuditTypeContext.DNS_DS:
                     cols.AddColumn(new ColumnProfile("Algorithm"));
                     cols.AddColumn(new ColumnProfile("DigestType", "Digest Type"));
                     cols.AddColumn(new ByteSizeColumnProfile("DigestLength", "Digest Length"));
                     cols.AddColumn(new ColumnProfile("KeyTag", "Key Tag"));
                     break;
-                case AuditTypeContext.KEY_Records:
+                case AuditTypeContext.DNS_KEY:
                     cols.AddColumn(new ColumnProfile("Algorithm"));
                     cols.AddColumn(new ColumnProfile("Protocol"));
                     cols.AddColumn(new ColumnProfile("KeyFlags", "Key Flags"));
                     break;
-                case AuditTypeContext.HINFO_Records:
+                case AuditTypeContext.DNS_HINFO:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MB_Records:
+                case AuditTypeContext.DNS_MB:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MD_Records:
+                case AuditTypeContext.DNS_MD:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MF_Records:
+                case AuditTypeContext.DNS_MF:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MG_Records:
+                case AuditTypeContext.DNS_MG:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MINFO_Records:
+                case AuditTypeContext.DNS_MINFO:
                     cols.AddColumn(new ColumnProfile("MailboxName", "Mailbox"));
                     cols.AddColumn(new ColumnProfile("MailboxErrorsName", "Mailbox Errors"));
                     break;
-                case AuditTypeContext.MR_Records:
+                case AuditTypeContext.DNS_MR:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.MX_Records:
+                case AuditTypeContext.DNS_MX:
                     cols.AddColumn(new ColumnProfile("MXHost", "MXHost"));
                     cols.AddColumn(new ColumnProfile("Preference", "Preference"));
                     break;
-                case AuditTypeContext.NAPTR_Records:
+                case AuditTypeContext.DNS_NAPTR:
                     cols.AddColumn(new ColumnProfile("RecordDataOrder", "Order"));
                     cols.AddColumn(new ColumnProfile("Services"));
                     cols.AddColumn(new ColumnProfile("RegularExpression", "Regular Expression"));
                     cols.AddColumn(new ColumnProfile("Replacement"));
                     break;
-                case AuditTypeContext.NS_Records:
+                case AuditTypeContext.DNS_NS:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.NSEC_Records:
+                case AuditTypeContext.DNS_NSEC:
                     // NSEC and NXT both show the same NextHost field.
                     cols.AddColumn(new ColumnProfile("NextHost", "Next Host"));
                     break;
-                case AuditTypeContext.NXT_Records:
+                case AuditTypeContext.DNS_NXT:
                     cols.AddColumn(new ColumnProfile("NextHost", "Next Host"));
                     break;
-                case AuditTypeContext.PTR_Records:
+                case AuditTypeContext.DNS_PTR:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     break;
-                case AuditTypeContext.RP_Records:
+                case AuditTypeContext.DNS_RP:
                     cols.AddColumn(new ColumnProfile("MailboxName", "Mailbox"));
                     cols.AddColumn(new ColumnProfile("MailboxErrorsName", "Mailbox Errors"));
                     break;
-                case AuditTypeContext.RRSIG_Records:
+                case AuditTypeContext.DNS_RRSIG:
                     cols.AddColumn(new ColumnProfile("Algorithm", "Algorithm"));
                     break;
-                case AuditTypeContext.RT_Records:
+                case AuditTypeContext.DNS_RT:
                     cols.AddColumn(new ColumnProfile("MXHost", "MXHost"));
                     cols.AddColumn(new ColumnProfile("Preference", "Preference"));
                     break;
-                case AuditTypeContext.SIG_Records:
+                case AuditTypeContext.DNS_SIG:
                     cols.AddColumn(new ColumnProfile("Algorithm", "Algorithm"));
                     cols.AddColumn(new ColumnProfile("Signer", "Signer"));
                     cols.AddColumn(new DateTimeColumnProfile("DateSigned", "Date Signed", "DnsEntry/RecordData/DateSigned"));
@@ -153,7 +153,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                     cols.AddColumn(new ColumnProfile("KeyTag", "Key Tag"));
 
                     break;
-                case AuditTypeContext.SOA_Records:
+                case AuditTypeContext.DNS_SOA:
                     cols.AddColumn(new ColumnProfile("PrimaryServerName", "Primary Server Name"));
                     cols.AddColumn(new ColumnProfile("AdministratorName", "Administrator Tag"));
                     cols.AddColumn(new ColumnProfile("SerialNumber", "Serial Number"));
@@ -162,14 +162,14 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                     cols.AddColumn(new ColumnProfile("Expire", "Expire"));
                     cols.AddColumn(new DurationColumnProfile("DefaultTimeToLive", "Default Time To Live"));
                     break;
-                case AuditTypeContext.SRV_Records:
+                case AuditTypeContext.DNS_SRV:
                     cols.AddColumn(new ColumnProfile("TargetHost", "Target Host"));
                     cols.AddColumn(new ColumnProfile("Priority", "Priority"));
                     cols.AddColumn(new NumericColumnProfile("Weight", "Weight"));
                     cols.AddColumn(new NumericColumnProfile("Port", "Port"));
                     cols.AddColumn(new ColumnProfile("Preference", "Preference"));
                     break;
-                case AuditTypeContext.TKEY_Records:
+                case AuditTypeContext.DNS_TKEY:
                     cols.AddColumn(new ColumnProfile("KeyName", "KeyName"));
                     // The "Serial KeyLength" title is shown as written, and the TSIG case below
                     // repeats it.
@@ -179,7 +179,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                     cols.AddColumn(new ColumnProfile("Error", "Error"));
                     cols.AddColumn(new ColumnProfile("Mode", "Mode"));
                     break;
-                case AuditTypeContext.TSIG_Records:
+                case AuditTypeContext.DNS_TSIG:
                     cols.AddColumn(new ColumnProfile("Algorithm", "Algorithm"));
                     cols.AddColumn(new ColumnProfile("KeyName", "KeyName"));
                     cols.AddColumn(new ByteSizeColumnProfile("KeyLength", "Serial KeyLength"));
@@ -192,18 +192,18 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                     cols.AddColumn(new ColumnProfile("OriginalXID", "Original XID"));
 
                     break;
-                case AuditTypeContext.WINS_Records:
+                case AuditTypeContext.DNS_WINS:
                     cols.AddColumn(new ColumnProfile("MappingFlag", "Mapping Flag"));
                     cols.AddColumn(new DurationColumnProfile("LookupTimeout", "Lookup Timeout"));
                     cols.AddColumn(new DurationColumnProfile("CacheTimeout", "Cache Timeout"));
                     break;
-                case AuditTypeContext.WINSR_Records:
+                case AuditTypeContext.DNS_WINSR:
                     cols.AddColumn(new ColumnProfile("Host", "Host"));
                     cols.AddColumn(new ColumnProfile("MappingFlag", "Mapping Flag"));
                     cols.AddColumn(new DurationColumnProfile("LookupTimeout", "Lookup Timeout"));
                     cols.AddColumn(new DurationColumnProfile("CacheTimeout", "Cache Timeout"));
                     break;
-                case AuditTypeContext.WKS_Records:
+                case AuditTypeContext.DNS_WKS:
                     cols.AddColumn(new IPColumnProfile("IPv4Address", "IPv4 Address"));
                     cols.AddColumn(new ColumnProfile("Bitmask", "Bitmask"));
                     cols.AddColumn(new ColumnProfile("Protocol", "Protocol"));
@@ -275,262 +275,262 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // every entry.
             switch (auditContext)
             {
-                case AuditTypeContext.A_Records:
+                case AuditTypeContext.DNS_A:
                     // The filter value must equal the stored RecordType text exactly, as Equals is
                     // used, so a spelling change in the collected data would leave this grid
                     // empty.
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "A"
                     };
                     break;
-                case AuditTypeContext.AAAA_Records:
+                case AuditTypeContext.DNS_AAAA:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "AAAA"
                     };
                     break;
-                case AuditTypeContext.PTR_Records:
+                case AuditTypeContext.DNS_PTR:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "PTR"
                     };
                     break;
-                case AuditTypeContext.NS_Records:
+                case AuditTypeContext.DNS_NS:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "NS"
                     };
                     break;
-                case AuditTypeContext.CNAME_Records:
+                case AuditTypeContext.DNS_CNAME:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "CNAME"
                     };
                     break;
-                case AuditTypeContext.DNAME_Records:
+                case AuditTypeContext.DNS_DNAME:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "DNAME"
                     };
                     break;
-                case AuditTypeContext.MB_Records:
+                case AuditTypeContext.DNS_MB:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MB"
                     };
                     break;
-                case AuditTypeContext.MD_Records:
+                case AuditTypeContext.DNS_MD:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MD"
                     };
                     break;
-                case AuditTypeContext.MF_Records:
+                case AuditTypeContext.DNS_MF:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MF"
                     };
                     break;
-                case AuditTypeContext.MG_Records:
+                case AuditTypeContext.DNS_MG:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MG"
                     };
                     break;
-                case AuditTypeContext.MR_Records:
+                case AuditTypeContext.DNS_MR:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MR"
                     };
                     break;
-                case AuditTypeContext.MX_Records:
+                case AuditTypeContext.DNS_MX:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MX"
                     };
                     break;
-                case AuditTypeContext.AFSDB_Records:
+                case AuditTypeContext.DNS_AFSDB:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "AFSDB"
                     };
                     break;
-                case AuditTypeContext.WINSR_Records:
+                case AuditTypeContext.DNS_WINSR:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "WINSR"
                     };
 
                     break;
-                case AuditTypeContext.WINS_Records:
+                case AuditTypeContext.DNS_WINS:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "WINS"
                     };
                     break;
-                case AuditTypeContext.WKS_Records:
+                case AuditTypeContext.DNS_WKS:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "WKS"
                     };
                     break;
-                case AuditTypeContext.SOA_Records:
+                case AuditTypeContext.DNS_SOA:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "SOA"
                     };
                     break;
-                case AuditTypeContext.MINFO_Records:
+                case AuditTypeContext.DNS_MINFO:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "MINFO"
                     };
                     break;
-                case AuditTypeContext.RP_Records:
+                case AuditTypeContext.DNS_RP:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "RP"
                     };
                     break;
-                case AuditTypeContext.RT_Records:
+                case AuditTypeContext.DNS_RT:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "RT"
                     };
                     break;
-                case AuditTypeContext.HINFO_Records:
+                case AuditTypeContext.DNS_HINFO:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "HINFO"
                     };
                     break;
-                case AuditTypeContext.ISDN_Records:
+                case AuditTypeContext.DNS_ISDN:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "ISDN"
                     };
                     break;
                 // The TEXT filter, like ISDN, X25, NULL, DHCID and OPT below, has no matching case
                 // in GetColumnProfiles, so its grid shows only the shared columns.
-                case AuditTypeContext.TEXT_Records:
+                case AuditTypeContext.DNS_TEXT:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "TEXT"
                     };
                     break;
-                case AuditTypeContext.X25_Records:
+                case AuditTypeContext.DNS_X25:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "X25"
                     };
                     break;
-                case AuditTypeContext.NULL_Records:
+                case AuditTypeContext.DNS_NULL:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "NULL"
                     };
                     break;
-                case AuditTypeContext.DHCID_Records:
+                case AuditTypeContext.DNS_DHCID:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "DHCID"
                     };
                     break;
-                case AuditTypeContext.OPT_Records:
+                case AuditTypeContext.DNS_OPT:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "OPT"
                     };
                     break;
-                case AuditTypeContext.KEY_Records:
+                case AuditTypeContext.DNS_KEY:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "KEY"
                     };
 
                     break;
-                case AuditTypeContext.SIG_Records:
+                case AuditTypeContext.DNS_SIG:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "SIG"
                     };
                     break;
-                case AuditTypeContext.RRSIG_Records:
+                case AuditTypeContext.DNS_RRSIG:
                     // RRSIG is the only context that takes an Or of two values, so rows stored as
                     // either "RRSIG" or "RSIG" both appear.
                     ComplexFilterSpec compositeFilter = new ComplexFilterSpec
                     {
-                        FilterCondition = FilterCondition.Or
+                        FilterCondition = FilterCondition.OR
                     };
                     compositeFilter.Filters.Add(new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "RRSIG"
                     });
                     compositeFilter.Filters.Add(new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "RSIG"
                     });
 
@@ -538,75 +538,75 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                     // are added.
                     vmGrid.PrimaryFilter = compositeFilter;
                     break;
-                case AuditTypeContext.DS_Records:
+                case AuditTypeContext.DNS_DS:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "DS"
                     };
                     break;
-                case AuditTypeContext.DNSKEY_Records:
+                case AuditTypeContext.DNS_DNSKEY:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "DNSKEY"
                     };
                     break;
-                case AuditTypeContext.TSIG_Records:
+                case AuditTypeContext.DNS_TSIG:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "TSIG"
                     };
                     break;
-                case AuditTypeContext.TKEY_Records:
+                case AuditTypeContext.DNS_TKEY:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "TKEY"
                     };
                     break;
-                case AuditTypeContext.ATMA_Records:
+                case AuditTypeContext.DNS_ATMA:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "ATMA"
                     };
                     break;
-                case AuditTypeContext.NXT_Records:
+                case AuditTypeContext.DNS_NXT:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "NXT"
                     };
                     break;
-                case AuditTypeContext.NSEC_Records:
+                case AuditTypeContext.DNS_NSEC:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "NSEC"
                     };
                     break;
-                case AuditTypeContext.SRV_Records:
+                case AuditTypeContext.DNS_SRV:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "SRV"
                     };
                     break;
-                case AuditTypeContext.NAPTR_Records:
+                case AuditTypeContext.DNS_NAPTR:
                     vmGrid.PrimaryFilter = new SimpleFilterSpec
                     {
                         FilterField = "RecordType",
-                        FilterOperator = FilterOperator.Equals,
+                        FilterOperator = FilterOperator.Equal,
                         FilterValue = "NAPTR"
                     };
                     break;

@@ -156,7 +156,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			// This And filter on ProcessID is built but never assigned to the view model.
 			var complexFilterSpec = new ComplexFilterSpec()
 			                        {
-			                           FilterCondition = FilterCondition.And
+			                           FilterCondition = FilterCondition.AND
 			                        };
 			complexFilterSpec.Filters.Add(new SimpleFilterSpec()
 											{

@@ -11,7 +11,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 	{
 		public DiskAuditTypeFactory()
 		{
-			AuditType = AuditType.Disk;
+			AuditType = AuditType.Disks;
 			MasterTableName = "Disks";
 			DictionaryLocation = @"/BelbeVia.UI;component/AuditTypeFramework/DiskAuditTypeTemplates.xaml";
 		}

@@ -12,7 +12,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 	{
 		public DriverAuditTypeFactory()
 		{
-			this.AuditType = AuditType.Driver;
+			this.AuditType = AuditType.Drivers;
 			this.MasterTableName = "DeviceTree";
 			this.DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/DriverAuditTypeTemplates.xaml";
 		}
@@ -82,8 +82,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
 			// The grid depends on both analyses; the check must come after both are added or it
 			// sees an incomplete list.
-			vm.AnalysisDependencies.Add(AnalysisType.DriverAnalysis);
-			vm.AnalysisDependencies.Add(AnalysisType.DriverSummary);
+			vm.AnalysisDependencies.Add(AnalysisType.DeviceTree);
 			vm.CheckAnalysisDependencies();
 			
 			// We need to refresh when any of our dependeices change. We can
@@ -141,7 +140,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
 			// The completion state is read once here, and RefreshOnAnalysisCompletion is off, so a
 			// later merge completion does not reload this grid.
-			vm.AnalysisCompleted = UserViewModel.ApplicationManager.AnalysisEngine.IsAnalysisCompleted(AnalysisType.DriverMerge);
+			vm.AnalysisCompleted = UserViewModel.ApplicationManager.AnalysisEngine.IsAnalysisCompleted(AnalysisType.DeviceTree);
 			vm.RefreshOnAnalysisCompletion = false;
 
 			vm.Context = AuditTypeContext.ItemMerge;
@@ -163,7 +162,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 			VirtualizedGridAuditItemViewModel duplicatesVm = new VirtualizedGridAuditItemViewModel()
 			                                                 	{
 			                                                 		Name = "Duplicates Drivers",
-			                                                 		AuditType = AuditType.Driver
+			                                                 		AuditType = AuditType.Drivers
 			                                                 	};
 
 			// Asks the factory for the Driver type in ItemMerge context, which routes to the merge

@@ -11,7 +11,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 	{
 		public DriverImportsAuditTypeFactory()
 		{
-			this.AuditType = AuditType.DriverModuleImports;
+			this.AuditType = AuditType.DriverImports;
 			this.MasterTableName = "PEInfoImports";
 		}
 

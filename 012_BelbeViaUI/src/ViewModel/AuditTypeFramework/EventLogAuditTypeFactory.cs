@@ -15,7 +15,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public EventLogAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.AuditType.EventLog;
+      this.AuditType = BelbeVia.AuditType.EventLogs;
       MasterTableName = "EventLogs";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/EventLogAuditTypeTemplates.xaml";
     }
@@ -103,7 +103,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
       VirtualizedGridAuditItemViewModel messageViewModel = new VirtualizedGridAuditItemViewModel()
       {
         Name = "Unformatted Messages",
-        AuditType = AuditType.EventLogMessage
+        AuditType = AuditType.EventLogMessages
       };
 
       messageViewModel.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(messageViewModel.AuditType, AuditTypeContext.DataGrid);

@@ -11,7 +11,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
   {
     public EventLogMessageAuditTypeFactory()
     {
-      this.AuditType = BelbeVia.AuditType.EventLogMessage;
+      this.AuditType = BelbeVia.AuditType.EventLogMessages;
       MasterTableName = "EventLogMessages";
       DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/EventLogAuditTypeTemplates.xaml";
     }

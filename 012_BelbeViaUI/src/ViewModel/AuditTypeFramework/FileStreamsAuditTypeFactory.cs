@@ -59,12 +59,12 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
       // The whitelist filter is an And of two conditions: IsMD5InWhitelist is true and streamMD5
       // is null or blank.
-      ComplexFilterSpec fs = new ComplexFilterSpec() { FilterCondition = FilterCondition.And };
+      ComplexFilterSpec fs = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
       fs.Filters.Add(
         new SimpleFilterSpec()
         {
           FilterField = "master.IsMD5InWhitelist",
-          FilterOperator = FilterOperator.Equals,
+          FilterOperator = FilterOperator.Equal,
           FilterValue = true
         });
 
@@ -72,13 +72,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         new SimpleFilterSpec()
         {
           FilterField = "streamMD5",
-          FilterOperator = FilterOperator.NullOrBlank
+          FilterOperator = FilterOperator.IsNull
         });
 
       returnValue.WhitelistFilter = fs;
       // Registering the whitelist analysis as a dependency and setting refresh on completion make
       // the grid reload once that analysis finishes.
-      returnValue.AnalysisDependencies.Add(AnalysisType.Whitelist);
+      returnValue.AnalysisDependencies.Add(AnalysisType.MD5Whitelisting);
       // This check runs after the dependency has been added, so it sees the whitelist entry.
       returnValue.CheckAnalysisDependencies();
       returnValue.RefreshOnAnalysisCompletion = true;

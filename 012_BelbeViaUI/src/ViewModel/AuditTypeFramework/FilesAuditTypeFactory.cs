@@ -98,13 +98,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             VirtualizedGridAuditItemViewModel streamItems = new VirtualizedGridAuditItemViewModel();
             streamItems.Name = "Alternate Data Streams";
-            streamItems.AuditType = AuditType.AlternateDataStreams;
+            streamItems.AuditType = AuditType.FileStreams;
             streamItems.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(streamItems.AuditType, AuditTypeContext.Details);
             additional.Add(streamItems);
 
             VirtualizedGridAuditItemViewModel stringItems = new VirtualizedGridAuditItemViewModel();
             stringItems.Name = "Strings";
-            stringItems.AuditType = AuditType.FilesStrings;
+            stringItems.AuditType = AuditType.FileStrings;
             stringItems.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(stringItems.AuditType, AuditTypeContext.Details);
             additional.Add(stringItems);
 
@@ -122,13 +122,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             VirtualizedGridAuditItemViewModel versionItems = new VirtualizedGridAuditItemViewModel();
             versionItems.Name = "PEInfo Version Information";
-            versionItems.AuditType = AuditType.FileVersions;
+            versionItems.AuditType = AuditType.FileVersionInformations;
             versionItems.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(versionItems.AuditType, AuditTypeContext.Details);
             additional.Add(versionItems);
 
             VirtualizedGridAuditItemViewModel resourceItems = new VirtualizedGridAuditItemViewModel();
             resourceItems.Name = "Resource Data";
-            resourceItems.AuditType = AuditType.FileResources;
+            resourceItems.AuditType = AuditType.FileResourceInformations;
             resourceItems.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(resourceItems.AuditType, AuditTypeContext.Details);
             additional.Add(resourceItems);
 
@@ -175,8 +175,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // This overrides the DataSelection setting made above, which is why it is applied
             // again at the end.
             gridViewModel.ConstituentsFiltered = true;
-            gridViewModel.AnalysisDependencies.Add(AnalysisType.FileInternalDataRiskAnalysis);
-            gridViewModel.AnalysisDependencies.Add(AnalysisType.ContentExaminationAnalysis);
+            gridViewModel.AnalysisDependencies.Add(AnalysisType.MD5Whitelisting);
             // Refreshes at once when the analyses have already completed; otherwise the grid
             // refreshes when they finish.
             gridViewModel.CheckAnalysisDependencies();

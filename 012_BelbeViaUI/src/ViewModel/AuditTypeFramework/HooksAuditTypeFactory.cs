@@ -92,7 +92,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             viewModel.ScrollToolTipBindingPath = "[HookedModule]";
             // Trust status comes from the hook-trust analysis; the dependency is checked now and
             // the grid refreshes when analysis completes so that column fills in.
-            viewModel.AnalysisDependencies.Add(AnalysisType.HookTrust);
+            viewModel.AnalysisDependencies.Add(AnalysisType.HookTrustStatus);
             viewModel.CheckAnalysisDependencies();
             viewModel.RefreshOnAnalysisCompletion = true;
             return viewModel;

@@ -118,7 +118,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             viewModel.ScrollToolTipBindingPath = "[PersistenceType]";
             // The whitelist flags filled in by this analysis are what the filter below tests, so
             // the dependency is checked before the filter is set.
-            viewModel.AnalysisDependencies.Add(Data.AnalysisType.WhitelistCollection);
+            viewModel.AnalysisDependencies.Add(Data.AnalysisType.MD5Whitelisting);
             viewModel.CheckAnalysisDependencies();
             // The grid reloads when the whitelist analysis finishes, so the flags it writes become
             // visible.
@@ -127,9 +127,9 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // OR keeps a row if any of its three hashed files is not whitelisted; a row is hidden
             // only when all three flags equal true. A null flag also counts as not equal to true.
             fltr.FilterCondition = FilterCondition.OR;
-            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "FileIsMD5InWhitelist", FilterOperator = FilterOperator.NotEquals, FilterValue = true });
-            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "ServicePathIsMD5InWhitelist", FilterOperator = FilterOperator.NotEquals, FilterValue = true });
-            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "ServiceDLLIsMD5InWhitelist", FilterOperator = FilterOperator.NotEquals, FilterValue = true });
+            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "FileIsMD5InWhitelist", FilterOperator = FilterOperator.NotEqual, FilterValue = true });
+            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "ServicePathIsMD5InWhitelist", FilterOperator = FilterOperator.NotEqual, FilterValue = true });
+            fltr.Filters.Add(new SimpleFilterSpec() { FilterField = "ServiceDLLIsMD5InWhitelist", FilterOperator = FilterOperator.NotEqual, FilterValue = true });
             viewModel.WhitelistFilter = fltr;
             // The filter is fixed for this audit type, so its options are hidden from the user.
             viewModel.ShowWhitelistFilterOptions = false;
@@ -160,7 +160,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 Name = "File",
                 UpdateQuery = string.Format("SELECT file.* FROM Files file INNER JOIN PersistenceRelations persist ON persist.FileID = file.ID WHERE persist.PersistenceID = @RowID;"),
-                AuditType = AuditType.File
+                AuditType = AuditType.Files
             });
 
             //Service

@@ -73,7 +73,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             fileVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(fileVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(fileVM);
 
-            var volumeVM = new VirtualizedGridAuditItemViewModel { Name = "Volumes", AuditType = AuditType.PrefetchVolume };
+            var volumeVM = new VirtualizedGridAuditItemViewModel { Name = "Volumes", AuditType = AuditType.PrefetchVolumes };
             volumeVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(volumeVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(volumeVM);
 
@@ -146,7 +146,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public VolumeAuditTypeFactory()
         {
-            AuditType = AuditType.Volume;
+            AuditType = AuditType.Volumes;
             MasterTableName = "Volumes";
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/PrefetchAuditTypeTemplates.xaml";
         }
@@ -252,7 +252,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         public PrefetchVolumeAuditTypeFactory()
             : base()
         {
-            AuditType = AuditType.PrefetchVolume;
+            AuditType = AuditType.PrefetchVolumes;
         }
 
         public override List<IAuditItemViewModel> GetAdditionalDetailsViewModels(AuditTypeContext auditContext)
@@ -331,7 +331,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             // PrefetchID is matched by a custom filter, which is what ties these rows to the
             // selected prefetch entry.
-            gridVM.PrimaryFilter = new SimpleFilterSpec() { FilterField = "PrefetchID", FilterOperator = FilterOperator.CustomFilter };
+            gridVM.PrimaryFilter = new SimpleFilterSpec() { FilterField = "PrefetchID", FilterOperator = FilterOperator.NotNull };
             gridVM.ScrollToolTipBindingPath = "[VolumeName]";
 
             return gridVM;

@@ -81,7 +81,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             LEFT OUTER JOIN MRIHandles mri ON mri.MRIHandleName = master.HandleName
             %PAGING CLAUSE%";
             viewModel.ScrollToolTipBindingPath = "[HandleName]";
-            viewModel.AnalysisDependencies.Add(AnalysisType.QuarizoHandleReputation);
+            viewModel.AnalysisDependencies.Add(AnalysisType.HandleTrustStatus);
             viewModel.CheckAnalysisDependencies();
             viewModel.RefreshOnAnalysisCompletion = true;
             // Unlike the other settings, this one is applied after CheckAnalysisDependencies has

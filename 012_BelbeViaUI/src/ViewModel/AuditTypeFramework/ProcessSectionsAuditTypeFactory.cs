@@ -158,13 +158,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             // A section with an on-disk MD5 passes the filter when that MD5 is not whitelisted.
             ComplexFilterSpec whitelistspecMD5 = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
-            whitelistspecMD5.Filters.Add(new SimpleFilterSpec() { FilterField = "IsMD5InWhitelist", FilterOperator = FilterOperator.Equals, FilterValue = false });
-            whitelistspecMD5.Filters.Add(new SimpleFilterSpec() { FilterField = "MD5", FilterOperator = FilterOperator.IsNotNull });
+            whitelistspecMD5.Filters.Add(new SimpleFilterSpec() { FilterField = "IsMD5InWhitelist", FilterOperator = FilterOperator.Equal, FilterValue = false });
+            whitelistspecMD5.Filters.Add(new SimpleFilterSpec() { FilterField = "MD5", FilterOperator = FilterOperator.NotNull });
 
             // A section with no MD5 is judged by its memory hash instead, so each row is tested
             // against exactly one of the two hashes.
             ComplexFilterSpec whitelistspecMemD5 = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
-            whitelistspecMemD5.Filters.Add(new SimpleFilterSpec() { FilterField = "IsMemD5InWhitelist", FilterOperator = FilterOperator.Equals, FilterValue = false });
+            whitelistspecMemD5.Filters.Add(new SimpleFilterSpec() { FilterField = "IsMemD5InWhitelist", FilterOperator = FilterOperator.Equal, FilterValue = false });
             whitelistspecMemD5.Filters.Add(new SimpleFilterSpec() { FilterField = "MD5", FilterOperator = FilterOperator.IsNull });
 
             // The two branches exclude each other on whether MD5 is null, so joining them with OR
@@ -175,10 +175,10 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             whitelistspec.Filters.Add(whitelistspecMemD5);
 
             viewModel.WhitelistFilter = whitelistspec;
-            viewModel.AnalysisDependencies.Add(AnalysisType.QuarizoReputation);
+            viewModel.AnalysisDependencies.Add(AnalysisType.MRIScoring);
             // SectionProperties is required along with reputation because SectionCount and
             // TrustStatus come from the MRISections table.
-            viewModel.AnalysisDependencies.Add(AnalysisType.SectionProperties);
+            viewModel.AnalysisDependencies.Add(AnalysisType.MRIScoring);
             viewModel.CheckAnalysisDependencies();
             viewModel.RefreshOnAnalysisCompletion = true;
             return viewModel;

@@ -96,7 +96,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // Adding items to the dependency list keeps the QuarizoReputation entry the base
             // already added, so that type appears twice in the list.
             viewModel.AnalysisDependencies.Add(AnalysisType.ProcessTree);
-            viewModel.AnalysisDependencies.Add(AnalysisType.QuarizoReputation);
+            viewModel.AnalysisDependencies.Add(AnalysisType.MRIScoring);
             viewModel.CheckAnalysisDependencies();
             viewModel.RefreshOnAnalysisCompletion = true;
             return viewModel;

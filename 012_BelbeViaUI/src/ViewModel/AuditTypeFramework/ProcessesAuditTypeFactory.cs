@@ -302,7 +302,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             viewModel.ScrollToolTipBindingPath = "[ProcessName]";
             // The grid waits on reputation analysis and refreshes itself when it completes,
             // because MRI scores and whitelist flags fill in only after that analysis has run.
-            viewModel.AnalysisDependencies.Add(AnalysisType.QuarizoReputation);
+            viewModel.AnalysisDependencies.Add(AnalysisType.MRIScoring);
             viewModel.CheckAnalysisDependencies();
             viewModel.RefreshOnAnalysisCompletion = true;
             return viewModel;

@@ -70,7 +70,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                                "INNER JOIN RegistryKeys parent ON registrysummary.ID = parent.ItemSummaryID " +
                                "LEFT OUTER JOIN PEInfos peinfo on file.ID = peinfo.FileID " +
                                "WHERE parent.ID = @RowID";
-            file.AuditType = AuditType.File;
+            file.AuditType = AuditType.Files;
             models.Add(file);
 
             AuditItemViewModel persistence = new AuditItemViewModel();
@@ -83,7 +83,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             VirtualizedGridAuditItemViewModel textValues = new VirtualizedGridAuditItemViewModel();
             textValues.Name = "Text Values";
-            textValues.AuditType = AuditType.RegistryTextValues;
+            textValues.AuditType = AuditType.RegistryKeyTextValues;
             // The text value grid uses the SpecificRegistry context so that it shows values of the
             // selected key only.
             textValues.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(textValues.AuditType, AuditTypeContext.SpecificRegistry);
@@ -149,7 +149,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 model.ConstituentsFiltered = true;
                 // Whitelist support must finish before this grid runs; if it already has,
                 // dependencies are refreshed at once.
-                model.AnalysisDependencies.Add(AnalysisType.WhitelistSupport);
+                model.AnalysisDependencies.Add(AnalysisType.MD5Whitelisting);
                 model.CheckAnalysisDependencies();
                 if (model.AnalysisCompleted)
                 {

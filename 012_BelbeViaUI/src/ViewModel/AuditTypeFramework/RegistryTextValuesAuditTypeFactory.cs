@@ -17,7 +17,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public RegistryTextValuesAuditTypeFactory()
         {
-            this.AuditType = AuditType.RegistryTextValues;
+            this.AuditType = AuditType.RegistryKeyTextValues;
             this.MasterTableName = "RegistryKeyTextValues";
             this.DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/PersistenceAuditTypeTemplates.xaml";
         }

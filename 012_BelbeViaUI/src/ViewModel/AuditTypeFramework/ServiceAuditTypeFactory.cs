@@ -93,7 +93,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             {
                 Name = "Persistence",
                 UpdateQuery = "SELECT persist.* FROM PersistenceItems persist INNER JOIN PersistenceRelations relation ON relation.PersistenceID = persist.ID WHERE relation.ServiceID = @RowID",
-                AuditType = AuditType.PersistenceItems
+                AuditType = AuditType.Persistence
             });
 
             // add the descriptions view model   
@@ -136,7 +136,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             gridViewModel.ScrollToolTipBindingPath = "[Name]";
 
             // setup the analysis dependencies
-            gridViewModel.AnalysisDependencies.Add(AnalysisType.WhitelistMD5);
+            gridViewModel.AnalysisDependencies.Add(AnalysisType.MD5Whitelisting);
             gridViewModel.CheckAnalysisDependencies();
             // Whitelist membership flags change when that analysis finishes, so the grid reloads
             // to pick them up.
@@ -151,14 +151,14 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             whitelistFilter.Filters.Add(new SimpleFilterSpec()
             {
                 FilterField = "PathIsMD5InWhitelist",
-                FilterOperator = FilterOperator.EqualTo,
+                FilterOperator = FilterOperator.Equal,
                 FilterValue = true
             });
 
             whitelistFilter.Filters.Add(new SimpleFilterSpec()
             {
                 FilterField = "ServiceDLLIsMD5InWhitelist",
-                FilterOperator = FilterOperator.EqualTo,
+                FilterOperator = FilterOperator.Equal,
                 FilterValue = true
             });
 

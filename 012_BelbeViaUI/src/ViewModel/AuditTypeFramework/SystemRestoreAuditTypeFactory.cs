@@ -18,7 +18,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public SystemRestoreAuditTypeFactory()
         {
-            AuditType = AuditType.SystemRestores;
+            AuditType = AuditType.SystemRestore;
             MasterTableName = "SystemRestores";
 
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/SystemRestoreAuditTypeTemplates.xaml";
@@ -66,7 +66,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
         /// <summary>
         /// Keeps the base pages and adds one grid of registry hives, built with
-        /// AuditTypeContext.None.
+        /// AuditTypeContext.Default.
         /// </summary>
         public override List<IAuditItemViewModel> GetAdditionalDetailsViewModels(AuditTypeContext auditContext)
         {
@@ -76,9 +76,9 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 Name = "Registry Hives",
                 AuditType = AuditType.SystemRestoreHives,
             };
-            // The hives grid is built under AuditTypeContext.None, so the hives factory leaves out
+            // The hives grid is built under AuditTypeContext.Default, so the hives factory leaves out
             // its Restore Point column, which would only repeat the restore point already open.
-            vml.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(vml.AuditType, AuditTypeContext.None);
+            vml.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(vml.AuditType, AuditTypeContext.Default);
             addlViewModels.Add(vml);
 
             return addlViewModels;
@@ -127,7 +127,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // context is given.
             cols.AddColumn(new RegistryPathColumnProfile("Hive", "Hive") { Width = 400 });
 
-            if (auditContext != AuditTypeContext.None)
+            if (auditContext != AuditTypeContext.Default)
             {
                 cols.AddColumn(new ColumnProfile("RestorePointName", "Restore Point"));
             }
@@ -147,7 +147,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             // This check has no effect of its own, since the plain assignment that follows turns
             // constituent filtering off in every context.
-            if (auditContext == AuditTypeContext.None)
+            if (auditContext == AuditTypeContext.Default)
             {
                 // no parent to filter on, so this isn't valid.
                 vmGrid.ConstituentsFiltered = false;

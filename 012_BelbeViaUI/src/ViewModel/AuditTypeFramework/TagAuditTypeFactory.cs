@@ -59,13 +59,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             // Rows pass when they carry a comment OR (Tag greater than 0 AND the custom tag filter
             // holds), so untagged, uncommented items are hidden.
-            ComplexFilterSpec cf = new ComplexFilterSpec() { FilterCondition = FilterCondition.Or };
+            ComplexFilterSpec cf = new ComplexFilterSpec() { FilterCondition = FilterCondition.OR };
 
-            ComplexFilterSpec cf2 = new ComplexFilterSpec() { FilterCondition = FilterCondition.And };
+            ComplexFilterSpec cf2 = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
             cf2.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.GreaterThan, FilterValue = 0 });
-            cf2.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.CustomFilter });
+            cf2.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.NotNull });
 
-            cf.Filters.Add(new SimpleFilterSpec() { FilterField = "Comment", FilterOperator = FilterOperator.CustomFilter });
+            cf.Filters.Add(new SimpleFilterSpec() { FilterField = "Comment", FilterOperator = FilterOperator.NotNull });
             cf.Filters.Add(cf2);
             gridVM.PrimaryFilter = cf;
 

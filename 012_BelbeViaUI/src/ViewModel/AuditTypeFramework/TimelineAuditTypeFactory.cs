@@ -58,7 +58,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             viewModel.ConstituentsFiltered = false;
             viewModel.ScrollToolTipBindingPath = "[EventTimestamp]";
             // The timeline rows come from this analysis, so the grid depends on it having run.
-            viewModel.AnalysisDependencies.Add(Data.AnalysisType.QuarizoTimeline);
+            viewModel.AnalysisDependencies.Add(Data.AnalysisType.AgentEventBoundaries);
             viewModel.CheckAnalysisDependencies();
             // If the analysis had already completed when checked, its dependencies are refreshed
             // right away, because no completion event will trigger a refresh.

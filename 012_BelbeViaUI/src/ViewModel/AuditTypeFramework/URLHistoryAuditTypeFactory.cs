@@ -21,7 +21,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         public URLHistoryAuditTypeFactory()
             : base()
         {
-            AuditType = AuditType.Urls;
+            AuditType = AuditType.URLHistory;
             // MasterTableName also prefixes the date column paths below, such as
             // "URLHistory/FirstVisitDate". Renaming the table means updating those paths too.
             MasterTableName = "URLHistory";

@@ -18,7 +18,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public TaskAuditTypeFactory()
         {
-            AuditType = AuditType.Task;
+            AuditType = AuditType.Tasks;
             MasterTableName = "Tasks";
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/TaskAuditTypeTemplates.xaml";
 
@@ -65,11 +65,11 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         {
             List<IAuditItemViewModel> additionalDetails = base.GetAdditionalDetailsViewModels(auditContext, true);
 
-            var triggersVM = new VirtualizedGridAuditItemViewModel { Name = "Triggers", AuditType = AuditType.TaskTrigger };
+            var triggersVM = new VirtualizedGridAuditItemViewModel { Name = "Triggers", AuditType = AuditType.TaskTriggers };
             triggersVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(triggersVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(triggersVM);
 
-            var actionsVM = new VirtualizedGridAuditItemViewModel { Name = "Actions", AuditType = AuditType.TaskAction };
+            var actionsVM = new VirtualizedGridAuditItemViewModel { Name = "Actions", AuditType = AuditType.TaskActions };
             actionsVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(actionsVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(actionsVM);
 
@@ -94,7 +94,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             gridVM.ScrollToolTipBindingPath = "[Name]";
             // Order matters: the dependency is registered, its state checked once now, and the
             // grid reloads when the whitelist analysis finishes so the MD5 status fills in.
-            gridVM.AnalysisDependencies.Add(BelbeVia.Data.AnalysisType.WhitelistIdentification);
+            gridVM.AnalysisDependencies.Add(BelbeVia.Data.AnalysisType.MD5Whitelisting);
             gridVM.CheckAnalysisDependencies();
             gridVM.RefreshOnAnalysisCompletion = true;
             return gridVM;
@@ -109,7 +109,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public TaskTriggerAuditTypeFactory()
         {
-            AuditType = AuditType.TaskTrigger;
+            AuditType = AuditType.TaskTriggers;
             MasterTableName = "TaskTriggers";
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/TaskAuditTypeTemplates.xaml";
         }
@@ -173,7 +173,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public TaskActionAuditTypeFactory()
         {
-            AuditType = AuditType.TaskAction;
+            AuditType = AuditType.TaskActions;
             MasterTableName = "TaskActions";
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/TaskAuditTypeTemplates.xaml";
         }
@@ -248,7 +248,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             gridVM.ScrollToolTipBindingPath = "[Name]";
             // Same ordering as the task grid: register the whitelist dependency, check it, then
             // refresh when the analysis completes.
-            gridVM.AnalysisDependencies.Add(BelbeVia.Data.AnalysisType.WhitelistIdentification);
+            gridVM.AnalysisDependencies.Add(BelbeVia.Data.AnalysisType.MD5Whitelisting);
             gridVM.CheckAnalysisDependencies();
             gridVM.RefreshOnAnalysisCompletion = true;
             return gridVM;

@@ -54,22 +54,22 @@ namespace BelbeVia.UI.ViewModel.ValueConverters
                 case AuditType.Services:
                     summaryValue = GetServicesItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.EventLog:
+                case AuditType.EventLogs:
                     summaryValue = GetEventLogItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.File:
+                case AuditType.Files:
                     summaryValue = GetFileItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.ScheduledTasks:
+                case AuditType.Tasks:
                     summaryValue = GetTaskItemSummaryTemplatedValue(item);
                     break;
                 case AuditType.Hives:
                     summaryValue = GetHivesItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.UserAccounts:
+                case AuditType.Users:
                     summaryValue = GetUserItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.SysInfo:
+                case AuditType.SystemInformation:
                     summaryValue = GetSysInfoItemSummaryTemplatedValue(item);
                     break;
                 case AuditType.URLHistory:
@@ -84,13 +84,13 @@ namespace BelbeVia.UI.ViewModel.ValueConverters
                 case AuditType.FileDownloadHistory:
                     summaryValue = GetFileDownloadHistoryItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.Arp:
+                case AuditType.ARPEntries:
                     summaryValue = GetArpItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.DNSCache:
+                case AuditType.DNSEntries:
                     summaryValue = GetDnsItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.Routes:
+                case AuditType.RouteEntries:
                     summaryValue = GetRouteItemSummaryTemplatedValue(item);
                     break;
                 case AuditType.Prefetch:
@@ -99,13 +99,13 @@ namespace BelbeVia.UI.ViewModel.ValueConverters
                 case AuditType.Persistence:
                     summaryValue = GetPersistenceItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.SystemRestorePoints:
+                case AuditType.SystemRestore:
                     summaryValue = GetSysRestoreItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.OtherAgentEvents:
+                case AuditType.UnknownAgentEvents:
                     summaryValue = GetOtherAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.ImageAgentEvents:
+                case AuditType.ImageLoadAgentEvents:
                     summaryValue = GetImageAgentEventItemSummaryTemplatedValue(item);
                     break;
                 case AuditType.ProcessAgentEvents:
@@ -114,22 +114,22 @@ namespace BelbeVia.UI.ViewModel.ValueConverters
                 case AuditType.UrlMonitorAgentEvents:
                     summaryValue = GetUrlMonitorAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.DnsAgentEvents:
+                case AuditType.DNSLookupAgentEvents:
                     summaryValue = GetDnsAgentEventItemSummaryTemplatedValue(item);
                     break;
                 case AuditType.NetRedirectAgentEvents:
                     summaryValue = GetNetAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.FileAgentEvents:
+                case AuditType.FileWriteAgentEvents:
                     summaryValue = GetFileAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.RegAgentEvents:
+                case AuditType.RegistryKeyAgentEvents:
                     summaryValue = GetRegAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.AddressAgentEvents:
+                case AuditType.AddressNotificationAgentEvents:
                     summaryValue = GetAddressAgentEventItemSummaryTemplatedValue(item);
                     break;
-                case AuditType.ExploitAlertAgentEvents:
+                case AuditType.ExploitAlertsAgentEvents:
                     summaryValue = GetExploitAlertsAgentEventItemSummaryTemplatedValue(item);
                     break;
             }
