@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.SQLite
 {
     /// <summary>
-    /// The session database (D2, D3, D6, D7): created from the shipped schema, filled through the inserts the loader
+    /// The session database (D2, D3, D6, D7, D8): created from the shipped schema, filled through the inserts the loader
     /// calls, queried through the filter builders, reopened and upgraded, as AnalysisSession and the grids use it.
     /// </summary>
     public class SessionDatabaseTests : IDisposable
@@ -102,7 +102,8 @@ namespace Security.Tests.SQLite
                 tags.CreateOrUpdateTagRelation(null, AuditType.Processes, 2, null, 2);
                 tags.CreateOrUpdateTagRelation(null, AuditType.URLHistory, null, "seen", 3);
 
-                // TagAuditTypeFactory's filter: Comment set OR (Tag > 0 AND Tag set), into a cached query table.
+                // TagAuditTypeFactory's filter (the factories hold WPF resources, which Mono lacks): Comment set
+                // OR (Tag > 0 AND Tag set), into a cached query table.
                 var tagged = new ComplexFilterSpec { FilterCondition = FilterCondition.OR };
                 var tag = new ComplexFilterSpec { FilterCondition = FilterCondition.AND };
                 tag.Filters.Add(new SimpleFilterSpec { FilterField = "Tag", FilterOperator = FilterOperator.GreaterThan, FilterValue = 0 });

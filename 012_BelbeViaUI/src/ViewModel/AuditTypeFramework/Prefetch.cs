@@ -329,8 +329,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 "ON parent.ID = master.PrefetchID %PAGING CLAUSE%",
                 MasterTableName);
 
-            // PrefetchID is matched by a custom filter, which is what ties these rows to the
-            // selected prefetch entry.
+            // Only volumes of a prefetch entry (PrefetchID set) are listed; on a prefetch row's
+            // details page the ID filter on ParentID keeps that entry's.
             gridVM.PrimaryFilter = new SimpleFilterSpec() { FilterField = "PrefetchID", FilterOperator = FilterOperator.NotNull };
             gridVM.ScrollToolTipBindingPath = "[VolumeName]";
 

@@ -57,8 +57,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             gridVM.ItemSummaryIDField = "ID";
             gridVM.ConstituentsFiltered = false;
 
-            // Rows pass when they carry a comment OR (Tag greater than 0 AND the custom tag filter
-            // holds), so untagged, uncommented items are hidden.
+            // Rows pass when they carry a comment OR (Tag greater than 0 AND a tag is set), so
+            // untagged, uncommented items are hidden.
             ComplexFilterSpec cf = new ComplexFilterSpec() { FilterCondition = FilterCondition.OR };
 
             ComplexFilterSpec cf2 = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
