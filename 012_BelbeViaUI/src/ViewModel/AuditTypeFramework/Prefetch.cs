@@ -73,7 +73,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             fileVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(fileVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(fileVM);
 
-            var volumeVM = new VirtualizedGridAuditItemViewModel { Name = "Volumes", AuditType = AuditType.PrefetchVolume };
+            var volumeVM = new VirtualizedGridAuditItemViewModel { Name = "Volumes", AuditType = AuditType.PrefetchVolumes };
             volumeVM.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(volumeVM.AuditType, AuditTypeContext.SubDetails);
             additionalDetails.Add(volumeVM);
 
@@ -146,7 +146,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
     {
         public VolumeAuditTypeFactory()
         {
-            AuditType = AuditType.Volume;
+            AuditType = AuditType.Volumes;
             MasterTableName = "Volumes";
             DictionaryLocation = "/BelbeVia.UI;component/AuditTypeFramework/PrefetchAuditTypeTemplates.xaml";
         }
@@ -252,7 +252,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         public PrefetchVolumeAuditTypeFactory()
             : base()
         {
-            AuditType = AuditType.PrefetchVolume;
+            AuditType = AuditType.PrefetchVolumes;
         }
 
         public override List<IAuditItemViewModel> GetAdditionalDetailsViewModels(AuditTypeContext auditContext)
@@ -329,9 +329,9 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 "ON parent.ID = master.PrefetchID %PAGING CLAUSE%",
                 MasterTableName);
 
-            // PrefetchID is matched by a custom filter, which is what ties these rows to the
-            // selected prefetch entry.
-            gridVM.PrimaryFilter = new SimpleFilterSpec() { FilterField = "PrefetchID", FilterOperator = FilterOperator.CustomFilter };
+            // Only volumes of a prefetch entry (PrefetchID set) are listed; on a prefetch row's
+            // details page the ID filter on ParentID keeps that entry's.
+            gridVM.PrimaryFilter = new SimpleFilterSpec() { FilterField = "PrefetchID", FilterOperator = FilterOperator.NotNull };
             gridVM.ScrollToolTipBindingPath = "[VolumeName]";
 
             return gridVM;
