@@ -440,10 +440,15 @@ namespace ElleRia.Utils {
             string ans;
             // Embedded quotes are doubled so each value stays one quoted argument, e.g. a"b
             // becomes "a""b". Filename and Arguments must not be null here. StreamName is not
-            // escaped, and a GUID holds no quotes.
+            // escaped, and a GUID holds no quotes. Mono off Windows splits a command line by the
+            // shell's rules: a quote inside quotes is written \" there, and arguments ending in a
+            // quote (which the proxy's switch parser strips, and Windows then closes by itself)
+            // keep it behind a trailing space.
+            bool unix = Environment.OSVersion.Platform == PlatformID.Unix;
+            string quote = unix ? @"\""" : @"""""";
             ans =  String.Format("proxyexecutable -filename:\"{0}\" -arguments:\"{1}\" -streamname:\"{2}\"",
-                Filename.Replace(@"""", @""""""),
-                Arguments.Replace(@"""", @""""""),
+                Filename.Replace(@"""", quote),
+                Arguments.Replace(@"""", quote) + (unix ? " " : string.Empty),
                 StreamName);
 
             return ans;

@@ -14,26 +14,6 @@ namespace BelbeVia.Data
         StandardCollector = 6,
         FollowUpIOC = 7,
         AnalyzeAuditDirectoryFromCmdLine = 8,
-        LoadRedlineAudit,
-        LoadRedlineAuditSession,
-        DisplayCollector,
-        Analysis,
-        MemoryComparison,
 
-        // The names the callers use for the members above (same values).
-        Unknown = Unitialized,
-        LoadAuditFile = AnalyzeAuditDirectory,
-        LoadAuditFileCmdLine = AnalyzeAuditDirectoryFromCmdLine,
-        RunScript = AnalyzeLocalAudit,
-        CollectAndAnalyzeLocal = AnalyzeLocalAudit,
-        RunImageAnalysis = AnalyzeImage,
-        GenerateCollectorIOC = IOCCollector,
-        RunIOCPortableCollector = IOCCollector,
-        GenerateCollectorComprehensive = ComprehensiveCollector,
-        RunComprehensivePortableCollector = ComprehensiveCollector,
-        GenerateCollectorStandard = StandardCollector,
-        RunPortableCollector = StandardCollector,
-        Standard = StandardCollector,
-        LoadIOCCollectorAudit = FollowUpIOC
     }
 }
