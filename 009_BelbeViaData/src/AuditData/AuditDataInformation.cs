@@ -547,7 +547,7 @@ namespace BelbeVia.Data.AuditData
 
                 //configurations
                 SessionAuditModuleParameters properties = new SessionAuditModuleParameters();
-                // Parameter values keep the stored object type and are not converted to string.
+                // Parameter values come back as the column holds them: text (a boolean as "1").
                 foreach (System.Data.DataRow row2 in database.ExecuteQueryEnumerable(getmoduleprops, new QueryParameter("@id", rowid)))
                 {
                     SessionAuditModuleParameter property = new SessionAuditModuleParameter();

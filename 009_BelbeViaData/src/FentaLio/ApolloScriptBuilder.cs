@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using Quarizo;
@@ -385,9 +386,9 @@ namespace BelbeVia.Data.FentaLio
         /// </summary>
         private bool IsTermCollected(IndicatorTerm term, Script script, LoadConfigurationMode mode)
         {
-            // A memory comparison ignores the script entirely. Only the four item types checked in
-            // IsTermValidForMemoryImage count as collected there.
-            if(mode == LoadConfigurationMode.MemoryComparison)
+            // Indicators run against a memory image ignore the script entirely. Only the four item
+            // types checked in IsTermValidForMemoryImage count as collected there.
+            if(mode == LoadConfigurationMode.AnalyzeImage)
             {
                 return this.IsTermValidForMemoryImage(term);
             }
@@ -807,7 +808,7 @@ namespace BelbeVia.Data.FentaLio
 
                         if (module.Parameters[scriptModuleParameter] == null ||
                             module.Parameters[scriptModuleParameter].Value == null ||
-                            !module.Parameters[scriptModuleParameter].Value.Equals(scriptModuleParameterValue))
+                            !IsSameParameterValue(module.Parameters[scriptModuleParameter].Value, scriptModuleParameterValue))
                         {
                             continue;
                         }
@@ -824,6 +825,22 @@ namespace BelbeVia.Data.FentaLio
             }
 
             return ret;
+        }
+
+        /// <summary>
+        /// A loaded audit holds its module parameters typed (a boolean as true), while a reopened
+        /// session reads them back from its database as text (a boolean as "1"); a text value is
+        /// therefore compared with the text the database stores for the expected value.
+        /// </summary>
+        private static bool IsSameParameterValue(object value, object expected)
+        {
+            string text = value as string;
+            if (text == null || expected is string)
+            {
+                return value.Equals(expected);
+            }
+            object stored = expected is bool ? ((bool)expected ? 1 : 0) : expected;
+            return text == Convert.ToString(stored, CultureInfo.InvariantCulture);
         }
 
         #endregion
@@ -4261,7 +4278,7 @@ namespace BelbeVia.Data.FentaLio
         {
             // An empty batch result path skips the not-collected check, so every term the IOC map
             // supports goes into the script.
-            IndicatorValidationResults validationResults = this.GetValidIndicatorTerms(iocPaths, string.Empty, LoadConfigurationMode.Standard);
+            IndicatorValidationResults validationResults = this.GetValidIndicatorTerms(iocPaths, string.Empty, LoadConfigurationMode.StandardCollector);
             if (validationResults == null || validationResults.Count <= 0)
             {
                 return null;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Linq;
 using System.IO;
 
@@ -118,9 +119,9 @@ namespace BelbeVia.UI.ViewModel
 
 				viewModel.LoadingMessage = "Searching for valid search terms...";
 
-				// In Analysis mode the modules come from the open session and replace any that
-				// were read from an audit location.
-				if (viewModel.Mode == LoadConfigurationMode.Analysis)
+				// In FollowUpIOC mode (an IOC report on the open session) the modules come from the
+				// open session and replace any that were read from an audit location.
+				if (viewModel.Mode == LoadConfigurationMode.FollowUpIOC)
 				{
 					if (viewModel.Manager.CurrentSession != null)
 					{
@@ -193,6 +194,7 @@ namespace BelbeVia.UI.ViewModel
 					{
 						foreach (IocValidationViewModel result in this.Results)
 						{
+							result.PropertyChanged += viewModel.ValidationResult_PropertyChanged;
 							viewModel.ValidationResults.Add(result);
 						}
 					}
@@ -201,6 +203,7 @@ namespace BelbeVia.UI.ViewModel
 					// results already start selected when valid, this changes nothing if the value
 					// was already true.
 					viewModel.IsSelectAll = true;
+					viewModel.OnSelectionChanged();
 					viewModel.ValidationResultsCount = viewModel.ValidationResults.Count;
 					viewModel.LoadingMessage = "Finished loading indicators";
 					viewModel.Unitialized = false;
@@ -455,6 +458,27 @@ namespace BelbeVia.UI.ViewModel
 					this.hasSelection = value;
 					OnPropertyChanged("HasSelection");
 				}
+			}
+		}
+
+		/// <summary>
+		/// HasSelection follows the ticks of the validated indicators: true while at least one
+		/// valid indicator is ticked (those GetSelectedIndicators hands on). It is raised on every
+		/// change of the ticks, so that a listener reads the new selection.
+		/// </summary>
+		private void OnSelectionChanged()
+		{
+			List<string> selected = this.GetSelectedIndicators();
+			OnPropertyChanging("HasSelection");
+			this.hasSelection = selected != null && selected.Count > 0;
+			OnPropertyChanged("HasSelection");
+		}
+
+		private void ValidationResult_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == "IsSelected")
+			{
+				this.OnSelectionChanged();
 			}
 		}
 

@@ -104,15 +104,17 @@ namespace BelbeVia.UI.ViewModel
         private string folderName = folderTemplate;
 
         /// <summary>
-        /// Only the IOC audit mode revalidates on a selection change, because its validity depends
-        /// on HasSelection alone.
+        /// The ticked indicators are what the wizard hands back (IOCDirectoryLocations). Only the
+        /// IOC follow-up mode revalidates on a selection change, because its validity depends on
+        /// HasSelection alone.
         /// </summary>
         void IndicatorValidationViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             switch (e.PropertyName)
             {
                 case "HasSelection":
-                    if (Mode == LoadConfigurationMode.LoadIOCCollectorAudit)
+                    IOCDirectoryLocations = IndicatorValidationViewModel.GetSelectedIndicators();
+                    if (Mode == LoadConfigurationMode.FollowUpIOC)
                     {
                         CheckValidConfiguration();
                     }
@@ -197,7 +199,7 @@ namespace BelbeVia.UI.ViewModel
         /// </summary>
         protected virtual void OnStateChanged()
         {
-            if (Mode == LoadConfigurationMode.RunIOCPortableCollector && State == LoadConfigurationState.ConfirmConfiguration)
+            if (Mode == LoadConfigurationMode.IOCCollector && State == LoadConfigurationState.ConfirmConfiguration)
             {
                 CreateScript();
             }
@@ -207,14 +209,14 @@ namespace BelbeVia.UI.ViewModel
             // Ok and Next are exclusive. The IOC audit mode finishes on the IOC selection step and
             // never reaches confirmation.
             ShowOk = State == LoadConfigurationState.ConfirmConfiguration
-                || (Mode == LoadConfigurationMode.LoadIOCCollectorAudit && State == LoadConfigurationState.IOCSelection);
+                || (Mode == LoadConfigurationMode.FollowUpIOC && State == LoadConfigurationState.IOCSelection);
             ShowNext = !ShowOk;
             // Modes that start directly on confirmation have no earlier step, so Previous is
             // hidden for them.
             ShowPrevious = State != LoadConfigurationState.IOCSelection &&
-                Mode != LoadConfigurationMode.RunPortableCollector &&
-                Mode != LoadConfigurationMode.RunComprehensivePortableCollector &&
-                Mode != LoadConfigurationMode.CollectAndAnalyzeLocal;
+                Mode != LoadConfigurationMode.StandardCollector &&
+                Mode != LoadConfigurationMode.ComprehensiveCollector &&
+                Mode != LoadConfigurationMode.AnalyzeLocalAudit;
         }
 
         #endregion State
@@ -249,7 +251,7 @@ namespace BelbeVia.UI.ViewModel
         {
             switch (Mode)
             {
-                case LoadConfigurationMode.RunPortableCollector:
+                case LoadConfigurationMode.StandardCollector:
                     {
                         if (ScriptViewModel == null)
                             ScriptViewModel = new ScriptEditorViewModel();
@@ -262,7 +264,7 @@ namespace BelbeVia.UI.ViewModel
                         State = LoadConfigurationState.ConfirmConfiguration;
                         break;
                     }
-                case LoadConfigurationMode.RunComprehensivePortableCollector:
+                case LoadConfigurationMode.ComprehensiveCollector:
                     {
                         if (ScriptViewModel == null)
                             ScriptViewModel = new ScriptEditorViewModel();
@@ -273,7 +275,7 @@ namespace BelbeVia.UI.ViewModel
                         State = LoadConfigurationState.ConfirmConfiguration;
                         break;
                     }
-                case LoadConfigurationMode.RunIOCPortableCollector:
+                case LoadConfigurationMode.IOCCollector:
                     // Setting UseIocs triggers location validation, which then includes the IOC
                     // directory checks.
                     UseIocs = true;
@@ -281,13 +283,13 @@ namespace BelbeVia.UI.ViewModel
                     ConfirmationInstructions = "The IOC based collector will gather only the data necessary to identify the specified Indicators of Compromise (IOCs).";
                     State = LoadConfigurationState.IOCSelection;
                     break;
-                case LoadConfigurationMode.LoadIOCCollectorAudit:
+                case LoadConfigurationMode.FollowUpIOC:
                     UseIocs = true;
                     State = LoadConfigurationState.IOCSelection;
                     NeedsUAC = true;
                     ConfigurationInstructions = "Indicators of Compromise are forensic artifacts left behind by an intrusion. An IOC file describes these artifacts using the OpenIOC format. When configuring an audit, Redline verifies that the correct data exists, or will be acquired, so that these artifacts can be identified.\n\nNote that IOC sets may be run against an audit after collection and analysis. Redline will issue a warning if an IOC is selected which requires data that was not collected in the original audit.";
                     break;
-                case LoadConfigurationMode.CollectAndAnalyzeLocal:
+                case LoadConfigurationMode.AnalyzeLocalAudit:
                     if (ScriptViewModel == null)
                         ScriptViewModel = new ScriptEditorViewModel();
                     ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
@@ -300,7 +302,7 @@ namespace BelbeVia.UI.ViewModel
                     NeedsUAC = true;
                     State = LoadConfigurationState.ConfirmConfiguration;
                     break;
-                case LoadConfigurationMode.RunImageAnalysis:
+                case LoadConfigurationMode.AnalyzeImage:
                     if (ScriptViewModel == null)
                         ScriptViewModel = new ScriptEditorViewModel();
                     ScriptViewModel.Script = AuditScript.GetPreconfiguredScriptByType(AuditScriptType.Standard);
@@ -312,15 +314,16 @@ namespace BelbeVia.UI.ViewModel
 
                     State = LoadConfigurationState.IOCSelection;
                     break;
-                case LoadConfigurationMode.LoadRedlineAudit:
+                case LoadConfigurationMode.AnalyzeAuditDirectory:
                     ConfirmationTitle = "You have chosen to analyze data you have collected";
                     ConfirmationInstructions = "This will import and analyze the data you may have collected using Redline Collector Package.  You may also use this option to import and analyze data which you have exported from Quarizo Intelligent Response.";
                     ConfigurationInstructions = "Select the location of your audit data folder produced by your data collector. Redline will analyze this data to aid in navigation and to assist in the identification of potential issues. Redline can also search for Indicators of Compromise (described below) at this time. If you wish to search for Indicators of Compromise (IOCs) at a later time, this option can be found under the IOC reports tab.\n\n" + IOCDescription;
 
                     State = LoadConfigurationState.IOCSelection;
                     break;
-                // If the constructor passes the session mode, State becomes ConfirmConfiguration.
-                case LoadConfigurationMode.LoadRedlineAuditSession:
+                // A folder given on the command line is the audit already, so only the session
+                // location is asked for: the wizard starts on confirmation.
+                case LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine:
                     {
                         State = LoadConfigurationState.ConfirmConfiguration;
                         break;
@@ -1197,26 +1200,26 @@ namespace BelbeVia.UI.ViewModel
         {
             switch (Mode)
             {
-                case LoadConfigurationMode.LoadRedlineAudit:
+                case LoadConfigurationMode.AnalyzeAuditDirectory:
                     IsConfigurationValid = (String.IsNullOrEmpty(AuditLocation) == false) && IsLocationValid;
                     break;
-                case LoadConfigurationMode.RunImageAnalysis:
+                case LoadConfigurationMode.AnalyzeImage:
                     IsConfigurationValid = (String.IsNullOrEmpty(ImageLocation) == false) && File.Exists(ImageLocation) && IsLocationValid;
                     break;
-                case LoadConfigurationMode.CollectAndAnalyzeLocal:
+                case LoadConfigurationMode.AnalyzeLocalAudit:
                     IsConfigurationValid = ScriptViewModel != null && ScriptViewModel.Script != null;
                     break;
-                case LoadConfigurationMode.RunComprehensivePortableCollector:
-                case LoadConfigurationMode.RunPortableCollector:
+                case LoadConfigurationMode.ComprehensiveCollector:
+                case LoadConfigurationMode.StandardCollector:
                     IsConfigurationValid = (String.IsNullOrEmpty(PortableLocation) == false) && IsLocationValid;
                     break;
-                case LoadConfigurationMode.RunIOCPortableCollector:
+                case LoadConfigurationMode.IOCCollector:
                     // An IOC collector without IOCs is valid at this step; the directory matters
                     // only once UseIocs is set.
                     IsConfigurationValid = UseIocs ? ((String.IsNullOrEmpty(IOCDirectoryLocation) == false) && IsLocationValid) : true;
 
                     break;
-                case LoadConfigurationMode.LoadIOCCollectorAudit:
+                case LoadConfigurationMode.FollowUpIOC:
                     // This mode depends only on the indicator selection, which is why the
                     // HasSelection handler in the constructor region revalidates it.
                     IsConfigurationValid = IndicatorValidationViewModel.HasSelection;
@@ -1227,14 +1230,14 @@ namespace BelbeVia.UI.ViewModel
             {
                 switch (Mode)
                 {
-                    case LoadConfigurationMode.LoadRedlineAudit:
-                    case LoadConfigurationMode.CollectAndAnalyzeLocal:
-                    case LoadConfigurationMode.RunImageAnalysis:
+                    case LoadConfigurationMode.AnalyzeAuditDirectory:
+                    case LoadConfigurationMode.AnalyzeLocalAudit:
+                    case LoadConfigurationMode.AnalyzeImage:
                         IsConfigurationValid = IsConfigurationValid && (String.IsNullOrEmpty(AnalysisLocation) == false) && IsLocationValid;
                         break;
-                    case LoadConfigurationMode.RunIOCPortableCollector:
-                    case LoadConfigurationMode.RunComprehensivePortableCollector:
-                    case LoadConfigurationMode.RunPortableCollector:
+                    case LoadConfigurationMode.IOCCollector:
+                    case LoadConfigurationMode.ComprehensiveCollector:
+                    case LoadConfigurationMode.StandardCollector:
                         IsConfigurationValid = IsConfigurationValid && (String.IsNullOrEmpty(PortableLocation) == false) && IsLocationValid;
                         break;
                 }
@@ -1280,9 +1283,9 @@ namespace BelbeVia.UI.ViewModel
             try
             {
 
-                if (Mode == LoadConfigurationMode.RunComprehensivePortableCollector ||
-                    Mode == LoadConfigurationMode.RunPortableCollector ||
-                    Mode == LoadConfigurationMode.RunIOCPortableCollector)
+                if (Mode == LoadConfigurationMode.ComprehensiveCollector ||
+                    Mode == LoadConfigurationMode.StandardCollector ||
+                    Mode == LoadConfigurationMode.IOCCollector)
                 {
                     if (!String.IsNullOrEmpty(PortableLocation))
                     {
@@ -1298,7 +1301,7 @@ namespace BelbeVia.UI.ViewModel
                     }
                 }
 
-                if (Mode == LoadConfigurationMode.LoadRedlineAudit && !String.IsNullOrEmpty(AuditLocation))
+                if (Mode == LoadConfigurationMode.AnalyzeAuditDirectory && !String.IsNullOrEmpty(AuditLocation))
                 {
                     DirectoryInfo info = new DirectoryInfo(AuditLocation);
                     if (!Path.IsPathRooted(AuditLocation))
@@ -1321,7 +1324,7 @@ namespace BelbeVia.UI.ViewModel
                         IndicatorValidationViewModel.AuditLocation = AuditLocation;
                     }
                 }
-                else if (Mode == LoadConfigurationMode.RunImageAnalysis && !String.IsNullOrEmpty(ImageLocation))
+                else if (Mode == LoadConfigurationMode.AnalyzeImage && !String.IsNullOrEmpty(ImageLocation))
                 {
                     if (!Path.IsPathRooted(ImageLocation))
                     {
@@ -1344,9 +1347,9 @@ namespace BelbeVia.UI.ViewModel
                     // Only modes that create an analysis session check the session path. The path
                     // counts as taken only when it already holds entries; an empty existing folder
                     // is accepted.
-                    if (Mode == LoadConfigurationMode.CollectAndAnalyzeLocal ||
-                        Mode == LoadConfigurationMode.RunImageAnalysis ||
-                        mode == LoadConfigurationMode.LoadRedlineAudit)
+                    if (Mode == LoadConfigurationMode.AnalyzeLocalAudit ||
+                        Mode == LoadConfigurationMode.AnalyzeImage ||
+                        mode == LoadConfigurationMode.AnalyzeAuditDirectory)
                     {
                         if (!Path.IsPathRooted(AnalysisLocation))
                         {
@@ -1698,11 +1701,11 @@ namespace BelbeVia.UI.ViewModel
                 {
                     if (model.State == LoadConfigurationState.IOCSelection)
                     {
-                        if (model.Mode == LoadConfigurationMode.RunIOCPortableCollector
-                            || model.Mode == LoadConfigurationMode.CollectAndAnalyzeLocal
-                            || model.Mode == LoadConfigurationMode.RunImageAnalysis
-                            || model.Mode == LoadConfigurationMode.LoadRedlineAudit
-                            || model.Mode == LoadConfigurationMode.LoadRedlineAuditSession)
+                        if (model.Mode == LoadConfigurationMode.IOCCollector
+                            || model.Mode == LoadConfigurationMode.AnalyzeLocalAudit
+                            || model.Mode == LoadConfigurationMode.AnalyzeImage
+                            || model.Mode == LoadConfigurationMode.AnalyzeAuditDirectory
+                            || model.Mode == LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine)
                         {
 
                             model.State = LoadConfigurationState.ConfirmConfiguration;

@@ -43,7 +43,7 @@ namespace BelbeVia.UI.ViewModel
                 IsManaged = true;
                 IsSilent = true;
                 RunAsynchronously = false;
-                Mode = LoadConfigurationMode.RunScript;
+                Mode = LoadConfigurationMode.AnalyzeLocalAudit;
                 AuditHandling = SourceAuditHandlingMethod.StandardProcess;
             }
             #endregion Constructor
@@ -74,9 +74,9 @@ namespace BelbeVia.UI.ViewModel
                 string sessionLocation = null;
                 // Script modes need an IScriptAdapter parameter and audit-file mode needs a string
                 // path. If it is missing, the user is asked for the settings.
-                if (((Mode == LoadConfigurationMode.RunScript || Mode == LoadConfigurationMode.DisplayCollector) && script == null) ||
-                    ((Mode == LoadConfigurationMode.LoadAuditFile && string.IsNullOrEmpty(auditLocation))) ||
-                    (Mode == LoadConfigurationMode.LoadAuditFileCmdLine))
+                if (((Mode == LoadConfigurationMode.AnalyzeLocalAudit || Mode == LoadConfigurationMode.AnalyzeImage) && script == null) ||
+                    ((Mode == LoadConfigurationMode.AnalyzeAuditDirectory && string.IsNullOrEmpty(auditLocation))) ||
+                    (Mode == LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine))
                 {
                     LoadConfigurationRequestEventArgs e = new LoadConfigurationRequestEventArgs(Mode, this.ViewModel.Manager.DataFactory.GetDataUtility());
                     model.OnLoadConfigurationRequest(e);
@@ -87,7 +87,7 @@ namespace BelbeVia.UI.ViewModel
                     script = e.Script;
                     // In command-line mode the path came from the parameter, so the dialog's value
                     // must not replace it.
-                    if (Mode != LoadConfigurationMode.LoadAuditFileCmdLine)
+                    if (Mode != LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine)
                     {
                         auditLocation = e.AuditLocation;
                     }
@@ -190,9 +190,12 @@ namespace BelbeVia.UI.ViewModel
                 {
                     File.Delete(SessionLocation);
                 }
+                // The wizard proposes a new folder for the session (Location\AnalysisSessionN\),
+                // which the session's script, audits and database are written into.
+                Directory.CreateDirectory(System.IO.Path.GetDirectoryName(System.IO.Path.GetFullPath(SessionLocation)));
                 Session = AnalysisSession.Create(SessionLocation);
                 Session.Progress += OnProgress;
-                if (this.Mode == LoadConfigurationMode.LoadAuditFile || this.Mode == LoadConfigurationMode.LoadAuditFileCmdLine)
+                if (this.Mode == LoadConfigurationMode.AnalyzeAuditDirectory || this.Mode == LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine)
                 {
                     Session.LoadFromAuditLocation(
                         Path,
@@ -200,7 +203,7 @@ namespace BelbeVia.UI.ViewModel
                         this.ViewModel.Manager.DataFactory,
                         AuditHandling);
                 }
-                else if ((this.Mode == LoadConfigurationMode.RunScript) || (this.Mode == LoadConfigurationMode.DisplayCollector))
+                else if ((this.Mode == LoadConfigurationMode.AnalyzeLocalAudit) || (this.Mode == LoadConfigurationMode.AnalyzeImage))
                 {
                     Session.RunScriptAndLoadAudit(
                         Script,
@@ -543,7 +546,7 @@ namespace BelbeVia.UI.ViewModel
 
                 loadCmd = new ProcessLoadSessionViewModelCommand(this.ViewModel)
                 {
-                    Mode = BelbeVia.Data.LoadConfigurationMode.LoadAuditFile,
+                    Mode = BelbeVia.Data.LoadConfigurationMode.AnalyzeAuditDirectory,
                     UseIocs = iocs != null ? true : false,
                     Iocs = iocs,
                     Path = auditPath,
@@ -600,7 +603,7 @@ namespace BelbeVia.UI.ViewModel
 
                             loadCmd = new ProcessLoadSessionViewModelCommand(this.ViewModel)
                             {
-                                Mode = BelbeVia.Data.LoadConfigurationMode.LoadAuditFile,
+                                Mode = BelbeVia.Data.LoadConfigurationMode.AnalyzeAuditDirectory,
                                 UseIocs = false,
                                 Path = unzipInfo.FolderPath,
                                 SessionLocation = sessionLocation
@@ -943,7 +946,7 @@ namespace BelbeVia.UI.ViewModel
 
                 if (string.IsNullOrEmpty(parameterLocation) || parameterScript == null)
                 {
-                    LoadConfigurationRequestEventArgs e = new LoadConfigurationRequestEventArgs(LoadConfigurationMode.Unknown, this.ViewModel.Manager.DataFactory.GetDataUtility());
+                    LoadConfigurationRequestEventArgs e = new LoadConfigurationRequestEventArgs(LoadConfigurationMode.Unitialized, this.ViewModel.Manager.DataFactory.GetDataUtility());
 
                     model.OnLoadConfigurationRequest(e);
                     if (e.Cancel)
@@ -1038,7 +1041,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     loadSessionFromLocalCommand = new LoadSessionViewModelCommand(this)
                     {
-                        Mode = LoadConfigurationMode.RunScript,
+                        Mode = LoadConfigurationMode.AnalyzeLocalAudit,
                     };
                 }
                 return (loadSessionFromLocalCommand);
@@ -1054,7 +1057,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     loadSessionFromImageCommand = new LoadSessionViewModelCommand(this)
                     {
-                        Mode = LoadConfigurationMode.DisplayCollector,
+                        Mode = LoadConfigurationMode.AnalyzeImage,
                     };
                 }
                 return (loadSessionFromImageCommand);
@@ -1070,7 +1073,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     loadSessionFromAuditCommand = new LoadSessionViewModelCommand(this)
                     {
-                        Mode = LoadConfigurationMode.LoadAuditFile,
+                        Mode = LoadConfigurationMode.AnalyzeAuditDirectory,
                     };
                 }
                 return (loadSessionFromAuditCommand);
@@ -1086,7 +1089,7 @@ namespace BelbeVia.UI.ViewModel
                 {
                     loadSessionFromAuditCmdLineCommand = new LoadSessionViewModelCommand(this)
                     {
-                        Mode = LoadConfigurationMode.LoadAuditFileCmdLine,
+                        Mode = LoadConfigurationMode.AnalyzeAuditDirectoryFromCmdLine,
                     };
                 }
                 return (loadSessionFromAuditCmdLineCommand);
@@ -1113,7 +1116,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (generateComprehensiveCollectorCommand == null)
                 {
-                    generateComprehensiveCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.GenerateCollectorComprehensive);
+                    generateComprehensiveCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.ComprehensiveCollector);
                 }
                 return (generateComprehensiveCollectorCommand);
             }
@@ -1125,7 +1128,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (generateStandardCollectorCommand == null)
                 {
-                    generateStandardCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.GenerateCollectorStandard);
+                    generateStandardCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.StandardCollector);
                 }
                 return (generateStandardCollectorCommand);
             }
@@ -1137,7 +1140,7 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (generateIOCCollectorCommand == null)
                 {
-                    generateIOCCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.GenerateCollectorIOC);
+                    generateIOCCollectorCommand = new GenerateCollectorViewModelCommand(this, LoadConfigurationMode.IOCCollector);
                 }
                 return (generateIOCCollectorCommand);
             }

@@ -9,7 +9,7 @@ namespace BelbeVia.UI.ViewModel
     /// Runs an IOC report over the open session's audit with the IOC finder and keeps it in the
     /// session (IOCReportManager). The indicators come as the parameter (a list of IOC locations,
     /// as after a new session with IOCs) or are asked for through the load-configuration wizard
-    /// in its Analysis mode.
+    /// in its FollowUpIOC mode.
     /// </summary>
     public class RunIOCReportViewModelCommand : UserViewModelCommand
     {
@@ -55,7 +55,7 @@ namespace BelbeVia.UI.ViewModel
             List<string> iocs = parameter as List<string>;
             if (iocs == null || iocs.Count == 0)
             {
-                LoadConfigurationRequestEventArgs e = new LoadConfigurationRequestEventArgs(LoadConfigurationMode.Analysis, manager.DataFactory.GetDataUtility());
+                LoadConfigurationRequestEventArgs e = new LoadConfigurationRequestEventArgs(LoadConfigurationMode.FollowUpIOC, manager.DataFactory.GetDataUtility());
                 Invoke(System.Windows.Threading.DispatcherPriority.Normal, new Action(() => ViewModel.OnLoadConfigurationRequest(e)));
                 if (e.Cancel || e.IOCLocations == null || e.IOCLocations.Count == 0)
                 {

@@ -261,7 +261,7 @@ namespace Security.Tests.Loader
             modules.Add(new SessionAuditModule { Generator = "w32apifiles", Configuration = new SessionAuditModuleParameters { new SessionAuditModuleParameter { Name = "MD5", Value = false } } });
 
             IocValidationResult result = new AuditDataFactory().GetDataUtility().GetScriptBuilder()
-                .GetIndicatorValidationResults(iocDir, modules, LoadConfigurationMode.Standard).Single();
+                .GetIndicatorValidationResults(iocDir, modules, LoadConfigurationMode.StandardCollector).Single();
 
             Assert.Equal(new[] { IndicatorTermValidationType.FullMatch, IndicatorTermValidationType.PartialMatch, IndicatorTermValidationType.Invalid, IndicatorTermValidationType.Invalid },
                 result.IndicatorTerms.Select(t => t.ValidationType).ToArray());

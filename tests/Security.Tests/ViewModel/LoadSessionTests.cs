@@ -47,7 +47,7 @@ namespace Security.Tests.ViewModel
             var model = new LoadSessionViewModel();
             var load = new LoadSessionViewModel.ProcessLoadSessionViewModelCommand(model)
             {
-                Mode = LoadConfigurationMode.LoadAuditFile,
+                Mode = LoadConfigurationMode.AnalyzeAuditDirectory,
                 Path = WriteAudit(),
                 SessionLocation = sessionLocation,
                 AuditHandling = SourceAuditHandlingMethod.UseOriginalLocation
@@ -70,7 +70,7 @@ namespace Security.Tests.ViewModel
             string empty = Directory.CreateDirectory(Path.Combine(root, "empty")).FullName;
             var load = new LoadSessionViewModel.ProcessLoadSessionViewModelCommand(new LoadSessionViewModel())
             {
-                Mode = LoadConfigurationMode.LoadAuditFile,
+                Mode = LoadConfigurationMode.AnalyzeAuditDirectory,
                 Path = empty,
                 SessionLocation = Path.Combine(root, "none.mans"),
                 AuditHandling = SourceAuditHandlingMethod.UseOriginalLocation
