@@ -139,7 +139,10 @@ namespace BelbeVia.UI.ViewModel
                     root.ProcessesRootNode = node;
                 }
             }
-            host.Children.Add(new AcquisitionHistoryNodeViewModel() { DisplayName = "Acquisition History", NavigationModel = navigation, Parent = host });
+            // The acquisition history reads the session's saved acquisitions as it is initialized.
+            AcquisitionHistoryNodeViewModel acquisitions = new AcquisitionHistoryNodeViewModel() { DisplayName = "Acquisition History", NavigationModel = navigation, Parent = host };
+            acquisitions.InitializeNode();
+            host.Children.Add(acquisitions);
             root.HostRootNode = host;
 
             // The navigation tree shows the host node's children, so the IOC reports are one of them.

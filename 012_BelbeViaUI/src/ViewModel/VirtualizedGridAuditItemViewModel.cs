@@ -1,3 +1,4 @@
+using BelbeVia.Data;
 
 namespace BelbeVia.UI.ViewModel
 {
@@ -116,11 +117,15 @@ namespace BelbeVia.UI.ViewModel
 				}
 
 				/// <summary>
-				/// SectionFoundIn is a one-to-many relationship, don't filter.
+				/// SectionFoundIn is a one-to-many relationship, so the grid is not filtered by the
+				/// row's ID: the selected section's name is read by its ID and filters the grid.
 				/// </summary>
 				protected override void PassRowID()
 				{
-						
+					if (GridViewModel != null && Manager != null && Manager.Database != null)
+					{
+						SectionName = Manager.Database.ExecuteScalar("SELECT SectionName FROM ProcessSections WHERE ID = @RowID;", new QueryParameter("@RowID", RowID)) as string;
+					}
 				}
 
 		#endregion
