@@ -422,7 +422,8 @@ namespace BelbeVia.Data.SQLite
     )
         {
             long myDNSEntryItemId = ++CurrentDNSEntryItemID;
-            long newsummaryId = InsertItemSummary(myDNSEntryItemId, summary);
+            // The strategy inserts the item summary itself and binds its ID to @itemsummaryid.
+            long newsummaryId = 0;
             InsertDNSEntryItemCommand.Parameters["@id"].Value = myDNSEntryItemId;
             InsertDNSEntryItemCommand.Parameters["@datalength"].Value = datalength;
             InsertDNSEntryItemCommand.Parameters["@datalengthasdisplayed"].Value = datalengthdisplay;

@@ -474,10 +474,10 @@ namespace BelbeVia.Data.SQLite
             string state = null                        
             )
         {
-            // The counter is advanced and a summary inserted before the strategy call, so both
-            // happen even when the strategy reuses an existing row.
+            // The counter is advanced before the strategy call; the strategy inserts the item
+            // summary itself and binds its ID to @itemsummaryid.
             var id = ++CurrentArpEntryID;
-            var itemsummaryid = InsertItemSummary(id, summary);
+            long itemsummaryid = 0;
             
             InsertArpEntryItemCommand.Parameters["@id"].Value = id;
             InsertArpEntryItemCommand.Parameters["@cachetype"].Value = cachetype;
@@ -568,10 +568,10 @@ namespace BelbeVia.Data.SQLite
             TimeSpan? validlifetime = null
             )
         {
-            // The counter is advanced and InsertItemSummary runs before the strategy call,
+            // The counter is advanced before the strategy call, which inserts the item summary,
             // matching InsertArpEntryItem.
             var id = ++CurrentRouteEntryID;
-            var itemsummaryid = InsertItemSummary(id, summary);
+            long itemsummaryid = 0;
             
             InsertRouteEntryItemCommand.Parameters["@id"].Value = id;
             InsertRouteEntryItemCommand.Parameters["@destination"].Value = destination;

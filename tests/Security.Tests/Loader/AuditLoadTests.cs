@@ -199,7 +199,10 @@ namespace Security.Tests.Loader
             }
 
             AnalysisSession session = Load(dir);
+            // One item summary per item: tags, comments and the Tags node go by (ItemID, AuditType).
+            long doubled = Convert.ToInt64(session.Database.ExecuteScalar("SELECT COUNT(*) FROM (SELECT ItemID FROM ItemSummaries GROUP BY ItemID, AuditType HAVING COUNT(*) > 1);"));
             session.Database.Close();
+            Assert.Equal(0L, doubled);
 
             // w32system2 has no item loader: its file is read but nothing is stored.
             Assert.All(session.AuditInformation.AuditModules.Values.SelectMany(m => m).Where(m => m.Generator != "w32system2"),
