@@ -1132,6 +1132,7 @@ namespace BelbeVia.UI.ViewModel
                 if (rowID.HasValue)
                 {
                     DetailsViewModel.Hash = row.Row.Table.Columns.Contains("Hash") ? row["Hash"] as string : null;
+                    SetTagPagesAuditType(GetAuditTypeFromRow(row), rowID.Value);
                     DetailsViewModel.RowID = rowID.Value;
                 }
             }
@@ -1139,6 +1140,29 @@ namespace BelbeVia.UI.ViewModel
             if (handler != null)
             {
                 handler(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>
+        /// Gives the details' Tags and Comments pages the audit type of the selected row, as the tag
+        /// command takes it (a Timeline or Tags row stands for an item of another audit type); a page
+        /// whose item ID stays the same reloads for the new type.
+        /// </summary>
+        private void SetTagPagesAuditType(AuditType auditType, long rowID)
+        {
+            AuditItemViewModelBase details = DetailsViewModel as AuditItemViewModelBase;
+            if (details == null || details.Pages == null)
+            {
+                return;
+            }
+            foreach (TagAndCommentAuditItemViewModel page in details.Pages.OfType<TagAndCommentAuditItemViewModel>())
+            {
+                bool reload = page.AuditType != auditType && page.RowID == rowID;
+                page.AuditType = auditType;
+                if (reload)
+                {
+                    page.UpdateContent();
+                }
             }
         }
 
