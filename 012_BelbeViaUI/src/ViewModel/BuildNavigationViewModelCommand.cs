@@ -92,12 +92,13 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// The audit types of the session's item summaries that a factory can show, in the order
-        /// of the AuditType enumeration; the Timeline is always there, the process tree with the
+        /// of the AuditType enumeration; the Timeline and the Tags (tagged or commented items of every
+        /// type) are always there, the process tree with the
         /// processes.
         /// </summary>
         public static List<AuditType> GetSessionAuditTypes(IDatabaseInterface database)
         {
-            HashSet<AuditType> found = new HashSet<AuditType>() { AuditType.Timeline };
+            HashSet<AuditType> found = new HashSet<AuditType>() { AuditType.Timeline, AuditType.Tags };
             foreach (System.Data.DataRow row in database.ExecuteQueryEnumerable("SELECT DISTINCT AuditType FROM ItemSummaries;"))
             {
                 AuditType auditType;
