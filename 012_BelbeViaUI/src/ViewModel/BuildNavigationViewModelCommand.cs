@@ -132,7 +132,7 @@ namespace BelbeVia.UI.ViewModel
                 node.DisplayName = GetDisplayName(auditType);
                 node.NavigationModel = navigation;
                 node.Parent = host;
-                // Loads the node's own content (the system information, the device tree's details ...).
+                // Loads the node's own content (the system information, the network adapters ...).
                 node.InitializeNode();
                 host.Children.Add(node);
                 if (auditType == AuditType.Processes)
@@ -186,9 +186,9 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// The node of an audit type: the system information, DNS, network adapter and device tree
-        /// (the Drivers grid lists the DeviceTree rows) nodes have their own details; every other
-        /// audit type gets a grid node (the process tree's in its own context).
+        /// The node of an audit type: the system information, DNS and network adapter nodes have
+        /// their own details; every other audit type gets a grid node (the process tree's in its
+        /// own context).
         /// </summary>
         private static NavigationNodeViewModel CreateNode(AuditType auditType)
         {
@@ -200,8 +200,6 @@ namespace BelbeVia.UI.ViewModel
                     return new DnsRecordGridNodeViewModel(auditType, AuditTypeContext.Default);
                 case AuditType.SystemNetworkAdapters:
                     return new NetwokAdaptersNodeViewModel(AuditTypeContext.Default);
-                case AuditType.Drivers:
-                    return new DeviceTreeNodeViewModel(AuditTypeContext.Default);
                 case AuditType.ProcessTree:
                     return new GridNodeViewModel(auditType, AuditTypeContext.ProcessTree);
                 default:

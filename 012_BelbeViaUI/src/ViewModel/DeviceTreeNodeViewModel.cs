@@ -7,14 +7,13 @@ namespace BelbeVia.UI.ViewModel
 {
     /// <summary>
     /// Device grid node that also keeps a details view model in sync with the selected device row.
-    /// The device tree's rows (DeviceTree) are the grid of the Drivers audit type.
     /// </summary>
     public class DeviceTreeNodeViewModel : GridNodeViewModel
     {
         private DeviceFullDetailsViewModel deviceTreeDetailsViewModel;
 
         public DeviceTreeNodeViewModel(AuditTypeContext context)
-            : base(AuditType.Drivers, context)
+            : base(AuditType.Devices, context)
         { }
 
         /// <summary>
