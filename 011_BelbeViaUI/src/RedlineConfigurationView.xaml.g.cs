@@ -40,5 +40,12 @@ namespace BelbeVia.UI {
                 }
             }
         }
+        
+        private void ruleValuesPanel_DataContextChanged(object sender, System.Windows.DependencyPropertyChangedEventArgs e)
+        {
+            // The selected process (or import rule) is a list item, not a view's model: its own
+            // commands warn of a duplicate value through its message requests, so it gets the views' handlers.
+            RequestHandlers.RegisterDefaults(e.NewValue);
+        }
     }
 }
