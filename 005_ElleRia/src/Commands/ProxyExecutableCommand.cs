@@ -95,6 +95,8 @@ namespace ElleRia.Commands
 				stderrWorker.RunWorkerAsync();
 
 				process.WaitForExit();
+				// The host exits with the child's exit code (GetResultAsInt).
+				Result = process.ExitCode;
 				// Exit alone does not mean the readers have drained the trailing output; waiting
 				// on both workers lets the last lines reach the pipe before returning.
 				while (stderrWorker.IsBusy || stdoutWorker.IsBusy)

@@ -76,6 +76,40 @@ namespace Security.Tests.Outside
         }
 
         [Fact]
+        public void AcquireOfAProcessThatNoLongerRunsFailsWithTheAgentsExitCode()
+        {
+            string staging = fixture.Folder("gone-staging");
+            string image = Path.Combine(fixture.Root, "memory.img");
+            File.WriteAllBytes(image, new byte[16]);
+            IDatabaseInterface database = new SQLiteFactory().GetDatabaseInterface();
+            database.Open(Path.Combine(fixture.Root, "gone.mans"), true);
+            MemoryzeDelegator.SetBaseAcquisitionStagingDirectory(staging);
+            AcquisitionManager manager = new AcquisitionManager(new FentaLioUtility())
+            {
+                StagingLocation = staging,
+                DownloadLocation = fixture.Folder("gone-acquisitions"),
+                ImageLocation = image,
+                Database = database,
+            };
+            Process gone = Process.Start(new ProcessStartInfo("true") { UseShellExecute = false });
+            gone.WaitForExit();
+            AcquisitionEntry entry = new AcquisitionEntry { Name = "true", AcquireValue = gone.Id.ToString(), Type = AcquisitionType.Process };
+            try
+            {
+                manager.Acquire(entry);
+            }
+            finally
+            {
+                MemoryzeDelegator.ResetDefaultLocations();
+            }
+
+            Assert.Equal(ProgressState.Failed, entry.State);
+            Assert.Equal("Collector process exited with an Error: Error Code #2", manager.MemoryzeDelegator.ProgressData.Exception.Message);
+            Assert.Null(database.ExecuteQueryFirstRowOnly("SELECT * FROM AcquisitionHistory"));
+            database.Close();
+        }
+
+        [Fact]
         public void AcquireFailsWithoutRunningTheAgentWhenTheTypeIsNotSet()
         {
             AcquisitionManager manager = new AcquisitionManager(new FentaLioUtility())
