@@ -914,7 +914,8 @@ namespace BelbeVia.UI.ViewModel
         {
             string table = GetCacheTableName(query.Sort, query.Filter);
             string pageQuery = QueryUtil.BuildPageQuery(PageQuery, table, "c.rowid", query.Limit, query.Offset + 1);
-            DataTable rows = new DataTable();
+            // An outer-joined table's columns are null in rows without a match, though the reader calls them NOT NULL.
+            DataTable rows = new DataSet { EnforceConstraints = false }.Tables.Add();
             using (IDataReader reader = Database.ExecuteReader(pageQuery))
             {
                 rows.Load(reader);

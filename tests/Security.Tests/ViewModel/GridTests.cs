@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using BelbeVia;
 using BelbeVia.Data;
+using BelbeVia.Data.AuditData;
 using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
 using Xunit;
@@ -151,6 +152,32 @@ namespace Security.Tests.ViewModel
             Assert.True(grid.CountLoaded);
             Assert.Equal(6, grid.Count);
             Assert.True(refreshRequested);
+        }
+
+        [Fact]
+        public void DnsGridPage_WithAnEntryWithoutRecordData_LoadsIt_WithItsRecordFieldsEmpty()
+        {
+            string audit = Directory.CreateDirectory(path + ".dns").FullName;
+            File.WriteAllText(Path.Combine(audit, "dns.xml"), "<itemList generator='w32network-dns' itemSchemaLocation='http://schemas.quarizo.com/2013/11/mir.w32network-dns'>"
+                + "<DnsEntryItem><RecordName>a.example</RecordName><RecordType>A</RecordType><RecordData><IPv4Address>10.0.0.1</IPv4Address></RecordData></DnsEntryItem>"
+                + "<DnsEntryItem><RecordName>b.example</RecordName><RecordType>A</RecordType></DnsEntryItem></itemList>");
+            AnalysisSession session = AnalysisSession.Create(Path.Combine(audit, "dns.mans"));
+            session.LoadFromAuditLocation(audit, new SQLiteFactory(), new AuditDataFactory(), SourceAuditHandlingMethod.UseOriginalLocation);
+            UserViewModel.ApplicationManager.Database = session.Database;
+            // The DNS node's grid with DNSEntryAuditTypeFactory's queries (its type needs WPF, which Mono lacks).
+            var grid = new CachedVirtualizedGridViewModel
+            {
+                BaseQuery = "SELECT DISTINCT(master.ID) as MasterID FROM DNSEntries master LEFT OUTER JOIN DNSEntryRecordData record ON record.DNSEntryID = master.ID LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID %WHERE CLAUSE% %SORT CLAUSE%;",
+                PageQuery = "SELECT DISTINCT(c.rowid) as cachID, master.*, record.*, summary.* FROM %CACHEDTABLENAME% c INNER JOIN DNSEntries master on master.ID = c.MasterID LEFT OUTER JOIN DNSEntryRecordData record ON record.DNSEntryID = master.ID LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID %PAGING CLAUSE%"
+            };
+            var page = new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter, Offset = 0, Limit = 10 };
+
+            grid.QueryPage(page);
+            session.Database.Close();
+            Directory.Delete(audit, true);
+
+            Assert.Equal("10.0.0.1", page.Rows.Single(r => (string)r["RecordName"] == "a.example")["IPv4Address"]);
+            Assert.Equal(DBNull.Value, page.Rows.Single(r => (string)r["RecordName"] == "b.example")["IPv4Address"]);
         }
 
         [Fact]
