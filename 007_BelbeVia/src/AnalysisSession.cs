@@ -423,6 +423,8 @@ namespace BelbeVia
             InitializeProgressData();
             // Temporary total, replaced once the module map is known.
             this.ProgressData.TotalCount = files.Length;
+            // The load is cancellable: Cancel stops it before its next module.
+            this.AllowsCancel = true;
             this.StartProgress();
             
             // Cleared before the database is replaced so observers see the session as unloaded
@@ -1096,7 +1098,7 @@ namespace BelbeVia
         /// </summary>
         public virtual void Cancel()
         {
-            // AllowsCancel defaults to false. Unless a caller sets it, Cancel has no effect.
+            // AllowsCancel is set when a load from an audit location starts; before that, Cancel has no effect.
             if (!this.AllowsCancel)
             {
                 return;
