@@ -1132,7 +1132,7 @@ namespace BelbeVia.UI.ViewModel
                 if (rowID.HasValue)
                 {
                     DetailsViewModel.Hash = row.Row.Table.Columns.Contains("Hash") ? row["Hash"] as string : null;
-                    SetTagPagesAuditType(GetAuditTypeFromRow(row), rowID.Value);
+                    SetPagesAuditType(GetAuditTypeFromRow(row), rowID.Value);
                     DetailsViewModel.RowID = rowID.Value;
                 }
             }
@@ -1145,15 +1145,27 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// Gives the details' Tags and Comments pages the audit type of the selected row, as the tag
-        /// command takes it (a Timeline or Tags row stands for an item of another audit type); a page
-        /// whose item ID stays the same reloads for the new type.
+        /// command takes it (a Timeline or Tags row stands for an item of another audit type); the
+        /// Details page of such a row reads the item by its ID from the master table of its type's
+        /// factory. A page whose item ID stays the same reloads for the new type.
         /// </summary>
-        private void SetTagPagesAuditType(AuditType auditType, long rowID)
+        private void SetPagesAuditType(AuditType auditType, long rowID)
         {
             AuditItemViewModelBase details = DetailsViewModel as AuditItemViewModelBase;
             if (details == null || details.Pages == null)
             {
                 return;
+            }
+            AuditItemViewModel detailsPage = details.Pages.FirstOrDefault() as AuditItemViewModel;
+            AuditTypeFramework.AuditTypeFactoryBase factory = AuditTypeFramework.AuditTypeFactory.GetFactory(auditType) as AuditTypeFramework.AuditTypeFactoryBase;
+            if (auditType != AuditType && detailsPage != null && detailsPage.AuditType != auditType && factory != null)
+            {
+                detailsPage.AuditType = auditType;
+                detailsPage.UpdateQuery = string.Format("SELECT * FROM {0} WHERE ID = @RowID", factory.MasterTableName);
+                if (detailsPage.RowID == rowID)
+                {
+                    detailsPage.UpdateContent();
+                }
             }
             foreach (TagAndCommentAuditItemViewModel page in details.Pages.OfType<TagAndCommentAuditItemViewModel>())
             {
