@@ -121,7 +121,9 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 model.ColumnProfiles = profiles;
             }
 
-            if (model.DetailsViewModel == null)
+            // A duplicates grid (Merge, ItemMerge) is shown inside a details page with its details
+            // off, so it gets none of its own (they would ask for a duplicates grid again).
+            if (model.DetailsViewModel == null && auditContext != AuditTypeContext.Merge && auditContext != AuditTypeContext.ItemMerge)
             {
                 model.DetailsViewModel = factory.GetDetailsViewModel(auditContext);
                 InitializeDetailsTemplates(model.DetailsViewModel, factory);
