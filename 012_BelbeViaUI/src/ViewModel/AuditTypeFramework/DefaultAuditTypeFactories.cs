@@ -164,12 +164,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 												FilterOperator = FilterOperator.Equal
 											});
 			
-			// Port rows are matched to their owning process by ProcessID equality.
-			viewModel.PrimaryFilter  = new SimpleFilterSpec()
-			                           {
-			                           	FilterField    = "ProcessID",
-										FilterOperator = FilterOperator.Equal
-			                           };
+			// Port rows are matched to their owning process by the page's id filter on ParentID,
+			// which the base query takes from the port's ProcessID.
 
 			viewModel.ScrollToolTipBindingPath = "[ProcessName]";
 
