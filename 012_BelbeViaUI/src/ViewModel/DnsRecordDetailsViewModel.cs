@@ -11,6 +11,7 @@ namespace BelbeVia.UI.ViewModel
     public DnsRecordDetailsViewModel(DnsRecordTypeDescription recordDes)
     {
       RecordDescription = recordDes;
+      OnRecordDescriptionChanged();
     }
 
     private DnsRecordTypeDescription recordDescription;
@@ -72,8 +73,8 @@ namespace BelbeVia.UI.ViewModel
     {
       switch (property)
       {
-        // DisplayType is derived from RecordDescription here, so setting the description through
-        // the property is enough to refresh the label.
+        // DisplayType is derived from RecordDescription here whenever it changes; the constructor
+        // derives it itself, since a null description there is no change.
         case "RecordDescription":
           OnRecordDescriptionChanged();
           break;

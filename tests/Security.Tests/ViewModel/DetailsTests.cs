@@ -6,7 +6,7 @@ namespace Security.Tests.ViewModel
 {
     /// <summary>
     /// D6 browse audit data: the DNS node's side panel describes the selected row's record type
-    /// from the shipped Configuration/DnsRecordTypes.xml.
+    /// from the shipped Configuration/DnsRecordTypes.xml, or as unknown when the file lacks it.
     /// </summary>
     [Collection("ApplicationManager")]
     public class DetailsTests
@@ -19,6 +19,16 @@ namespace Security.Tests.ViewModel
 
             Assert.Equal("DNS Record Type: CNAME", details.DisplayType);
             Assert.Contains("alias", details.RecordDescription.RecordTypeDescription);
+        }
+
+        [Fact]
+        public void ARecordTypeMissingFromTheShippedDescriptions_IsShownAsUnknown()
+        {
+            // What the DNS node shows for a selected row whose RecordType (TYPE65) the file lacks.
+            var details = new DnsRecordDetailsViewModel(DnsRecordTypes.GetDnsRecordTypes().DnsRecordTypeDescriptions["TYPE65"]);
+
+            Assert.Null(details.RecordDescription);
+            Assert.Equal("DNS Record Type: [Unknown]", details.DisplayType);
         }
     }
 }
