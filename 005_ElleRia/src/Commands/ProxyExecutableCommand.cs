@@ -149,7 +149,12 @@ namespace ElleRia.Commands
 		{
 			if (OutputStream == null) throw new ApplicationException("StreamWriter is not properly initialized");
 
-			OutputStream.WriteLine(str);
+			// Both reader workers write here at once; a StreamWriter is not thread safe, so each line
+			// and its flush (AutoFlush) are written under one lock.
+			lock (OutputStream)
+			{
+				OutputStream.WriteLine(str);
+			}
 		}
 	}
 }
