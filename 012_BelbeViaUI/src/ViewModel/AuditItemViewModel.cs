@@ -191,8 +191,8 @@ namespace BelbeVia.UI.ViewModel
                 try
                 {
                     // Only the first row is used; RowID is passed as the @RowID parameter, which
-                    // UpdateQuery is expected to reference.
-                    DataRow tempresult = database.ExecuteQueryFirstRowOnly(model.UpdateQuery, new QueryParameter("@RowID", model.RowID));
+                    // UpdateQuery is expected to reference, and the page's AuditType as @AuditType.
+                    DataRow tempresult = database.ExecuteQueryFirstRowOnly(model.UpdateQuery, new QueryParameter("@RowID", model.RowID), new QueryParameter("@AuditType", model.AuditType.ToString()));
 
                     this.Invoke(DispatcherPriority.Normal,
                         new Action(() =>

@@ -1148,7 +1148,8 @@ namespace BelbeVia.UI.ViewModel
         /// Gives the details' Tags and Comments pages the audit type of the selected row, as the tag
         /// command takes it (a Timeline or Tags row stands for an item of another audit type); the
         /// Details page of such a row reads the item by its ID from the master table of its type's
-        /// factory. A page whose item ID stays the same reloads for the new type.
+        /// factory, or, for an agent event or a type without a factory, through its item summary
+        /// (ItemID and AuditType). A page whose item ID stays the same reloads for the new type.
         /// </summary>
         private void SetPagesAuditType(AuditType auditType, long rowID)
         {
@@ -1159,10 +1160,13 @@ namespace BelbeVia.UI.ViewModel
             }
             AuditItemViewModel detailsPage = details.Pages.FirstOrDefault() as AuditItemViewModel;
             AuditTypeFramework.AuditTypeFactoryBase factory = AuditTypeFramework.AuditTypeFactory.GetFactory(auditType) as AuditTypeFramework.AuditTypeFactoryBase;
-            if (auditType != AuditType && detailsPage != null && detailsPage.AuditType != auditType && factory != null)
+            if ((AuditType == AuditType.Timeline || AuditType == AuditType.Tags) && auditType != AuditType && detailsPage != null && detailsPage.AuditType != auditType)
             {
                 detailsPage.AuditType = auditType;
-                detailsPage.UpdateQuery = string.Format("SELECT * FROM {0} WHERE ID = @RowID", factory.MasterTableName);
+                // The item ID of an agent event counts the events of its kind, not the AgentEvents rows.
+                detailsPage.UpdateQuery = factory == null || factory is AuditTypeFramework.AgentEventAuditTypeFactoryBase
+                    ? "SELECT * FROM ItemSummaries summary LEFT OUTER JOIN AgentEvents ae ON ae.ItemSummaryID = summary.ID WHERE summary.ItemID = @RowID AND summary.AuditType = @AuditType"
+                    : string.Format("SELECT * FROM {0} WHERE ID = @RowID", factory.MasterTableName);
                 if (detailsPage.RowID == rowID)
                 {
                     detailsPage.UpdateContent();
