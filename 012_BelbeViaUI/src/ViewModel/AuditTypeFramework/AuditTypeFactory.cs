@@ -92,7 +92,13 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 return null;
             }
 
-            IVirtualizedGridViewModel model = factory.GetVirtualizedGridViewModel(auditContext);
+            // A duplicates page (Merge) gets the base class's merge grid, whose ParentID is the item
+            // (the factories' own grids ignore the context); it lists the item once for each item
+            // that shares its summary hash.
+            AuditTypeFactoryBase factoryBase = factory as AuditTypeFactoryBase;
+            IVirtualizedGridViewModel model = auditContext == AuditTypeContext.Merge && factoryBase != null
+                ? factoryBase.GetGenericMergeVirtualizedGridViewModel(auditType)
+                : factory.GetVirtualizedGridViewModel(auditContext);
             if (model == null)
             {
                 return null;

@@ -160,8 +160,11 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                 // without a grid.
                 duplicateGridViewModel.GridViewModel = AuditTypeFactory.GetVirtualizedGridViewModel(AuditType, AuditTypeContext.Merge) as CachedVirtualizedGridViewModel; 
                 CachedVirtualizedGridViewModel cachedGridViewModel = duplicateGridViewModel.GridViewModel as CachedVirtualizedGridViewModel;
-                // Details are switched off for the grid nested inside a details view.
+                // Details are switched off for the grid nested inside a details view. Its rows are
+                // the selected item, so it keeps no default sort (the type's sort column, such as
+                // the processes' MRI Score, is not in the merge query).
                 if (cachedGridViewModel != null) cachedGridViewModel.IsDetailsEnabled = false;
+                if (cachedGridViewModel != null && cachedGridViewModel.ColumnProfiles != null) cachedGridViewModel.ColumnProfiles.SortField = null;
                 result.Add(duplicateGridViewModel);
             }
 
@@ -406,7 +409,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         /// start with a comma. additionalTableJoin is followed directly by "INNER JOIN", so it must
         /// end with a space.
         /// </summary>
-        protected IVirtualizedGridViewModel GetGenericMergeVirtualizedGridViewModel(AuditType _at, bool analysisCompleted = true, string additionalTableJoin = null, string additionalValues = null)
+        protected internal IVirtualizedGridViewModel GetGenericMergeVirtualizedGridViewModel(AuditType _at, bool analysisCompleted = true, string additionalTableJoin = null, string additionalValues = null)
         {
             return new CachedVirtualizedGridViewModel
                        {
