@@ -412,7 +412,6 @@ namespace Quarizo.Apollo
         /// declaration order. Reordering or inserting members changes every later value, and
         /// XmlSerializer reads and writes the member names, so renaming one breaks existing XML.
         /// </summary>
-        [Flags()]
         public enum ServiceMode {
             
             SERVICE_AUTO_START,
@@ -430,7 +429,6 @@ namespace Quarizo.Apollo
         /// Values count up from 0 in declaration order, which makes SERVICE_CONTINUE_PENDING 0. The
         /// XML holds the member name, so a rename changes the format.
         /// </summary>
-        [Flags()]
         public enum ServiceStatus {
             
             SERVICE_CONTINUE_PENDING,
@@ -451,7 +449,6 @@ namespace Quarizo.Apollo
         /// <summary>
         /// Values count up from 0 in declaration order. XML uses the member names as written.
         /// </summary>
-        [Flags()]
         public enum ServiceType {
             
             SERVICE_KERNEL_DRIVER,
