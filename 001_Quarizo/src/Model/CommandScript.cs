@@ -119,8 +119,7 @@ namespace Quarizo.Model
 
 		public override int GetHashCode()
 		{
-			if (id == null) return 0;
-			return this.id.GetHashCode();
+			return (input == null ? 0 : input.GetHashCode()) ^ (result == null ? 0 : result.GetHashCode());
 		}
 
 
@@ -205,7 +204,7 @@ namespace Quarizo.Model
 			foreach (var command in script.CommandList)
 			{
 				var impl = command as T;
-				if (impl != null)
+				if (impl != null && !(command is Script))
 				{
 					apply(impl);
 				}				
@@ -284,7 +283,7 @@ namespace Quarizo.Model
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return this.chaining.GetHashCode();
 		}
 
 		/// <summary>
