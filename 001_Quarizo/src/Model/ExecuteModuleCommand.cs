@@ -300,7 +300,14 @@ namespace Quarizo.Model
         /// <returns>An integer suitable for hashing</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                // Configuration is left out: a ParameterListModuleConfig hashes by reference, so
+                // equal configurations would give different hashes.
+                int hash = 17;
+                hash = (hash * 31) + (this.Module == null ? 0 : this.Module.GetHashCode());
+                return hash;
+            }
         }
         #endregion
 
