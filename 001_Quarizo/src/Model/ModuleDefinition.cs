@@ -179,7 +179,7 @@ namespace Quarizo.Model
         /// <summary>
         /// Matches the name exactly and case-sensitively, sorts only the copy returned by FindAll,
         /// and returns its last entry; returns null when nothing matches. Versions compare
-        /// numerically, so 1.10 ranks above 1.9. If either side fails to parse, x is placed first.
+        /// numerically, so 1.10 ranks above 1.9. Versions that fail to parse are placed before those that parse.
         /// </summary>
         public ModuleDefinition FindNewest(string name)
         {
@@ -191,17 +191,31 @@ namespace Quarizo.Model
             {
                 try
                 {
-                    Version vx = new Version(x.Module.Version);
-                    Version vy = new Version(y.Module.Version);
+                    Version vx = ParseVersionOrNull(x.Module.Version);
+                    Version vy = ParseVersionOrNull(y.Module.Version);
+                    if (vx == null || vy == null)
+                        return (vx == null ? 0 : 1) - (vy == null ? 0 : 1);
                     return vx.CompareTo(vy);
                 }
                 catch (Exception)
                 {
-                    return -1;
+                    return 0;
                 }
             });
 
             return found[found.Count - 1];
+        }
+
+        private static Version ParseVersionOrNull(string version)
+        {
+            try
+            {
+                return new Version(version);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
         }
 
         /// <summary>
