@@ -170,7 +170,7 @@ namespace Quarizo.Model
             bool valuesEqual = false;
             // Lists compare by their items regardless of order; the other value is cast with as,
             // so a non-list other value passes null to the comparison.
-            if (this.Value is IEnumerable)
+            if (this.Value is IEnumerable && !(this.Value is string))
             {
                 // as of right now, let's consider lists to be equal if they have the same items,
                 // regardless of whether they are in the same order
