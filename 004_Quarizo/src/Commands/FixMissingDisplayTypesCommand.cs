@@ -111,10 +111,9 @@ namespace Quarizo.Commands
                                 if (intext == null)
                                 {
                                     // Without a search context there is nothing to look up. The
-                                    // indicator is marked failed, but badterms stays zero, so an
-                                    // indicator whose other items were all repaired still reaches
-                                    // the save branch and ends up in both the failed and fixed
-                                    // lists.
+                                    // indicator is marked failed and counted as a bad term, so it
+                                    // does not reach the save branch.
+                                    badterms++;
                                     AddToFailedIndicators(indicatorUri.ToString());
                                 }
                                 //context available look for term
@@ -468,8 +467,7 @@ namespace Quarizo.Commands
             WriteLine("");
             WriteLine("Indicator Fixing Completed");
             WriteLine("======================================");
-            // The scanned total sums three lists of distinct URIs. An indicator in both the failed
-            // and fixed lists is counted twice.
+            // The scanned total sums three lists of distinct URIs.
             WriteLine("Indicators Scanned: {0}", SkippedIndicators.Count + FailedIndicators.Count + FixedIndicators.Count);
             WriteLine("Fixed: {0}", FixedIndicators.Count);
             WriteLine("Failed: {0}", FailedIndicators.Count);
