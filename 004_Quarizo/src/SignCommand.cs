@@ -238,7 +238,7 @@ namespace Quarizo
             {
                 // Only the file name is kept, so "d/sub/x.ioc" is written to OutDir as
                 // "x.signed.ioc" and the subfolder layout is dropped.
-                var output = Path.Combine(OutDir, Path.ChangeExtension(Path.GetFileName(target), SignedIocExtension));
+                var output = String.IsNullOrEmpty(OutDir) ? null : Path.Combine(OutDir, Path.ChangeExtension(Path.GetFileName(target), SignedIocExtension));
 
                 SignIocFile(target, output);
             }
