@@ -155,7 +155,7 @@ namespace ElleRia.Controls
 
         void asyncLoader_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
-            ObservableCollection<object> items = e.Result as ObservableCollection<object>;
+            ObservableCollection<object> items = e.Error == null ? e.Result as ObservableCollection<object> : null;
             // A null or empty result shows a single empty entry instead of a blank menu.
             if (items == null || items.Count <= 0)
             {
