@@ -167,7 +167,7 @@ namespace ElleRia.Controls
         /// </summary>
         private void TryEdit()
         {
-            if (IsEditing)
+            if (IsEditing || IsReadOnly)
                 return;
 
             if (!RequireFocusForClickToEdit)
