@@ -231,8 +231,7 @@ namespace ElleRia.Utils
 				return false;
 			}
 			
-			// Different counts are rejected here because the enumerator comparison alone stops at
-			// the shorter sequence.
+			// Different counts are rejected here before any items are enumerated.
 			if (colA.Count != colB.Count)
 			{
 				return false;
@@ -278,9 +277,9 @@ namespace ElleRia.Utils
 				return false;
 			}
 			
-			// Stops when either side runs out, so one sequence that is a prefix of the other still
-			// compares equal.
-			while (ea.MoveNext() && eb.MoveNext())
+			// Both sides advance together; if one runs out before the other the sequences differ.
+			bool movedA, movedB;
+			while ((movedA = ea.MoveNext()) & (movedB = eb.MoveNext()))
 			{
 				if (ea.Current == null)
 				{
@@ -300,7 +299,7 @@ namespace ElleRia.Utils
 				}
 			}
 			
-			return true;
+			return movedA == movedB;
 		}
 
 		/// <summary>
