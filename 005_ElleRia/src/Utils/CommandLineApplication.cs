@@ -830,19 +830,16 @@ namespace ElleRia.Utils
                 // Splitting on a leading "-", "--" or "/" and on "=" or ":" gives 1 part for a
                 // bare value, 2 for "-name" and 3 for "-name:value". With a limit of 3,
                 // "-out:c:\x" becomes "", "out" and "c:\x", so colons in the value are kept.
-                String[] strArray = spliter.Split(arg, 3);
+                String[] strArray = (arg.StartsWith("-") || arg.StartsWith("/")) ? spliter.Split(arg, 3) : new String[] { arg };
                 switch (strArray.Length)
                 {
                     case 1:
-                        // A bare value right after "-name" becomes that switch's value, unless the
-                        // switch already has one, in which case it only counts as positional.
+                        // A bare value right after "-name" becomes that switch's value, and a
+                        // repeated switch collects one more value each time.
                         if (currentParamName != null)
                         {
-                            if (!this.parameters.ContainsKey(currentParamName))
-                            {
-                                strArray[0] = remover.Replace(strArray[0], "$1");
-                                this.parameters.Add(currentParamName, strArray[0]);
-                            }
+                            strArray[0] = remover.Replace(strArray[0], "$1");
+                            this.parameters.Add(currentParamName, strArray[0]);
                             currentParamName = null;
                         }
                         // The empty key holds only the last positional value, because each one
