@@ -91,7 +91,7 @@ namespace ElleRia.Utils.Commands {
             // paths work from any working directory.
             string dir = Path.GetDirectoryName(HistoryFile) + "\\";
             dir = Path.GetFullPath(dir);
-            string fullpath = new Uri(new Uri(dir), link.Location).AbsolutePath;
+            string fullpath = new Uri(new Uri(dir), link.Location).LocalPath;
 
             // A missing or empty linked history is skipped quietly so that one bad link does not
             // stop the report.
