@@ -105,6 +105,7 @@ namespace ElleRia.Utils.Commands
         { 
           //set our new version to be what is entered at the command at command line
           vers = new Version(Version);
+          vers = new Version(vers.Major, vers.Minor, Math.Max(vers.Build, 0), Math.Max(vers.Revision, 0));
         }
         
         if (!string.IsNullOrEmpty(InfoVersion))
@@ -115,8 +116,6 @@ namespace ElleRia.Utils.Commands
 
         //replace our file version and our assembly version
         content = FileVersionRegex.Replace(content, string.Format(@"[assembly: AssemblyFileVersion( ""{0}"" )]", vers.ToString(4)));
-        // ToString(4) throws when the version has fewer than four parts, such as a given "1.2",
-        // and this happens before anything is written.
         content = VersionRegex.Replace(content, string.Format(@"[assembly: AssemblyVersion( ""{0}"" )]", vers.ToString(4)));
 
       }
