@@ -36,6 +36,8 @@ namespace ElleRia.Utils.Commands {
                     useVersion = new Version(Version);                   
                 }
 
+                useVersion = new Version(useVersion.Major, useVersion.Minor, Math.Max(useVersion.Build, 0), Math.Max(useVersion.Revision, 0));
+
                 // test if we already have one for this version
                 HistoryFileEntry testHistory = history.History.Find(hist => new Version(hist.Version).ToString(3) == useVersion.ToString(3));
 
