@@ -407,9 +407,6 @@ namespace BelbeVia
         /// </summary>
         private void MergeWhitelistFromFile(string whitelistFile)
         {
-            // This 64K-char buffer is shared by both read loops.
-            char[] buffer = new char[65536];
-
             // The temp file is deleted in finally, whether the merge succeeds or throws.
             string tempFile = Path.GetTempFileName();
 
@@ -427,9 +424,11 @@ namespace BelbeVia
 
                             while (!sr.EndOfStream)
                             {
-                                bytes = sr.ReadBlock(buffer, 0, 65536);
+                                string line = sr.ReadLine();
                                 // Cleanup any whitespace-only lines
-                                contents = Regex.Replace(new string(buffer, 0, bytes), @"^\s*$[\r\n]*", "", RegexOptions.Multiline);
+                                if (string.IsNullOrWhiteSpace(line)) continue;
+                                contents = line + Environment.NewLine;
+                                bytes = contents.Length;
                                 sw.Write(contents);
                             }
 
@@ -446,8 +445,9 @@ namespace BelbeVia
                     {
                         while (!sr.EndOfStream)
                         {
-                            int bytes = sr.ReadBlock(buffer, 0, 65536);
-                            string contents = Regex.Replace(new string(buffer, 0, bytes), @"^\s*$[\r\n]*", "", RegexOptions.Multiline);
+                            string line = sr.ReadLine();
+                            if (string.IsNullOrWhiteSpace(line)) continue;
+                            string contents = line + Environment.NewLine;
                             sw.Write(contents);
                         }
                     }
