@@ -58,7 +58,7 @@ namespace BelbeVia
             RIPEMD160 rip = RIPEMD160.Create();
             foreach (FileInfo fil in files)
             {
-                FileStream file = fil.Open(FileMode.Open);
+                FileStream file = fil.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 file.Position = 0;
                 byte[] hashValue = rip.ComputeHash(file);
                 Console.Write(fil.Name + ": ");
