@@ -273,9 +273,9 @@ namespace BelbeVia
 			File.WriteAllText(byHosts.FullName + ".bak", byHostsText);
 			File.WriteAllText(byHosts.FullName, bywashost);
 
-			// File.Copy without overwrite throws IOException if index.html.bak already exists, so
-			// a folder can be converted only once.
-			File.Copy(index.FullName, string.Format("{0}.bak", index.FullName));
+			// An index.html.bak left by an earlier report in the same folder is replaced, like
+			// ByHost.html.bak, so a folder can be converted again.
+			File.Copy(index.FullName, string.Format("{0}.bak", index.FullName), true);
 			//Do a string replace to fix any issues there
 
 			string indexReplace = @"
