@@ -52,7 +52,11 @@ namespace BelbeVia
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                return (((hostname ?? "").GetHashCode() * 31 + (iocPath ?? "").GetHashCode()) * 31 +
+                        (datestring ?? "").GetHashCode()) * 31 + (countString ?? "").GetHashCode();
+            }
         }
 
         #endregion
