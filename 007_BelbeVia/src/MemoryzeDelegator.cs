@@ -328,6 +328,7 @@ namespace BelbeVia
             {
 
                 Cancelled = false;
+                RunFinished = false;
                 OutputDirectory = null;
                 string auditExec = null;
                 string string_CollectorErrLocation = null;
