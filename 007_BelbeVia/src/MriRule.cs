@@ -53,7 +53,7 @@ namespace BelbeVia
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Uid == null ? 0 : Uid.GetHashCode();
         }
         [XmlAttribute("uid")]
         public string Uid {
