@@ -528,7 +528,8 @@ namespace BelbeVia
         public override bool Equals(object obj)
         {
             var compareMe = obj as ExpectedUsersForProcessRule;
-            // If either list is null the rules are unequal, even to a rule with identical content.
+            if (ReferenceEquals(this, obj)) return true;
+            // Otherwise, if either list is null the rules are unequal, even to a rule with identical content.
             // Two empty lists pass the loops and fall through to the name and base checks.
             if (compareMe == null || compareMe.ExpectedUsers == null || this.ExpectedUsers == null) return false;
 #pragma warning disable 219
@@ -578,7 +579,7 @@ namespace BelbeVia
         }
 
         /// <summary>
-        /// This starts null. A rule must have a list assigned before it can equal anything.
+        /// This starts null. A rule must have a list assigned before it can equal another rule.
         /// </summary>
         private List<string> expectedPaths;
         [XmlArray("ExpectedPaths")]
@@ -604,7 +605,8 @@ namespace BelbeVia
         public override bool Equals(object obj)
         {
             var compareMe = obj as ExpectedPathsForProcessRule;
-            // If either list is null the rules are unequal. This keeps the loops from
+            if (ReferenceEquals(this, obj)) return true;
+            // Otherwise, if either list is null the rules are unequal. This keeps the loops from
             // dereferencing null.
             if (compareMe == null || compareMe.ExpectedPaths == null || this.ExpectedPaths == null) return false;
 #pragma warning disable 219
@@ -681,8 +683,8 @@ namespace BelbeVia
         public override bool Equals(object obj)
         {
             var compareMe = obj as ExpectedArgumentsForProcessRule;
-            // If either list is null the rules are unequal, so a rule with a null list is not
-            // equal even to itself.
+            if (ReferenceEquals(this, obj)) return true;
+            // Otherwise, if either list is null the rules are unequal.
             if (compareMe == null || compareMe.ExpectedArguments == null || this.ExpectedArguments == null) return false;
 #pragma warning disable 219
             // Membership is tested both ways. ["-x","-y"] equals ["-y","-x"] but not ["-x"].
