@@ -375,7 +375,7 @@ namespace BelbeVia.Data {
             private bool enumerateImports = true;
             public bool EnumerateImports { 
                   get { return this.enumerateImports; }
-                  set { if (value != this.enumerateImports) { OnPropertyChanging("FileEnumerateImports"); this.enumerateImports = value; OnPropertyChanged("FileEnumerateImports"); } }
+                  set { if (value != this.enumerateImports) { OnPropertyChanging("EnumerateImports"); this.enumerateImports = value; OnPropertyChanged("EnumerateImports"); } }
             }
 
             private bool enumerateExports = true;
