@@ -58,7 +58,13 @@ namespace BelbeVia.Data {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                int hash = 17;
+                hash = hash * 31 + (Term == null ? 0 : Term.GetHashCode());
+                hash = hash * 31 + (Context == null ? 0 : Context.GetHashCode());
+                hash = hash * 31 + ValidationType.GetHashCode();
+                return hash;
+            }
         }
 
         public override string ToString() {
