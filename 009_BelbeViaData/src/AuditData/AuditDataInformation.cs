@@ -751,7 +751,7 @@ namespace BelbeVia.Data.AuditData
                     condition.Id = row["ID"] as string;
                     condition.Uuid = row["UUID"] as string;
                     condition.HashVersion = row["HashVersion"] as string;
-                    if (row["Enabled"] != null)
+                    if (row["Enabled"] != null && !String.IsNullOrEmpty(row["Enabled"].ToString()))
                     {
                         condition.Enabled = bool.Parse(row["Enabled"].ToString());
                     }
@@ -1008,15 +1008,15 @@ namespace BelbeVia.Data.AuditData
             AuditIssues issues = new AuditIssues();
             if (list != null)
             {
-                foreach (AuditIssue issue in issues)
+                foreach (Issue issue in list)
                 {
-                    if (issue.Level == AuditIssueLevel.Critical)
+                    if (issue.Level == IssueLevel.Critical)
                     {
-                        issues.Add(new AuditIssue(issue.Level, issue.Summary, issue.Number) { Reference = issue.Reference, Context = issue.Context, Code = issue.Code });
+                        issues.Add(new AuditIssue(AuditIssueLevel.Critical, issue.Summary, issue.Number) { Reference = issue.Reference, Context = issue.Context, Code = issue.Code });
                     }
-                    else if (issue.Level == AuditIssueLevel.Info)
+                    else if (issue.Level == IssueLevel.Info)
                     {
-                        issues.Add(new AuditIssue(issue.Level, issue.Summary, issue.Number)
+                        issues.Add(new AuditIssue(AuditIssueLevel.Info, issue.Summary, issue.Number)
                         {
                             Reference = issue.Reference,
                             Context = issue.Context,
