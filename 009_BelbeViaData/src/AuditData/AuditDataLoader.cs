@@ -176,23 +176,26 @@ namespace BelbeVia.Data.AuditData
                 var apolloReader = new Quarizo.FentaLioReader();
                 // The reader sees the file as a stream of items, and DetectSchema must run before
                 // ReadItemList so the items are read with the right schema.
-                var reader = XmlReader.Create(new StreamReader(file));
-                reader.MoveToContent();
-                apolloReader.DetectSchema(reader);
-                foreach(var item in apolloReader.ReadItemList(reader))
+                using(var streamReader = new StreamReader(file))
+                using(var reader = XmlReader.Create(streamReader))
                 {
-                    // After cancellation the loop stops and everything in the transaction is
-                    // rolled back. The partial count is still returned as a positive number, even
-                    // though none of those rows remain.
-                    if(Cancelled)
-                        break;
-                    // Don't use reflection to invoke the item loaders; a delegate is used instead
-                    loadAuditItemDelegate.Invoke(item);
-                    // Counts top-level items read from the file, not database rows. A process that
-                    // has 40 handles and 3 sections adds 1. Items a loader declines, such as agent
-                    // events without details (which return -1), are still counted here because the
-                    // loader's return value is ignored.
-                    ++rowsAdded;
+                    reader.MoveToContent();
+                    apolloReader.DetectSchema(reader);
+                    foreach(var item in apolloReader.ReadItemList(reader))
+                    {
+                        // After cancellation the loop stops and everything in the transaction is
+                        // rolled back. The partial count is still returned as a positive number, even
+                        // though none of those rows remain.
+                        if(Cancelled)
+                            break;
+                        // Don't use reflection to invoke the item loaders; a delegate is used instead
+                        loadAuditItemDelegate.Invoke(item);
+                        // Counts top-level items read from the file, not database rows. A process that
+                        // has 40 handles and 3 sections adds 1. Items a loader declines, such as agent
+                        // events without details (which return -1), are still counted here because the
+                        // loader's return value is ignored.
+                        ++rowsAdded;
+                    }
                 }
                 if(!Cancelled)
                     Database.CommitTransaction();
@@ -233,16 +236,19 @@ namespace BelbeVia.Data.AuditData
             {
                 Database.BeginTransaction(false);
                 var apolloReader = new Quarizo.FentaLioReader();
-                var reader = XmlReader.Create(new StreamReader(file));
-                reader.MoveToContent();
-                apolloReader.DetectSchema(reader);
-                foreach(var item in apolloReader.ReadItemList(reader))
+                using(var streamReader = new StreamReader(file))
+                using(var reader = XmlReader.Create(streamReader))
                 {
-                    if(Cancelled)
-                        break;
-                    // Each item must be an issue. Any other item throws, and the whole issues file
-                    // is rolled back.
-                    auditIssues.Add(LoadIssueItem(item, generator));
+                    reader.MoveToContent();
+                    apolloReader.DetectSchema(reader);
+                    foreach(var item in apolloReader.ReadItemList(reader))
+                    {
+                        if(Cancelled)
+                            break;
+                        // Each item must be an issue. Any other item throws, and the whole issues file
+                        // is rolled back.
+                        auditIssues.Add(LoadIssueItem(item, generator));
+                    }
                 }
                 if(!Cancelled)
                     Database.CommitTransaction();
@@ -796,7 +802,7 @@ namespace BelbeVia.Data.AuditData
                 Summary1 = auditRegistryItem.KeyPath,
                 Summary2 = auditRegistryItem.Type.ToString(),
                 Summary3 =
-                    auditRegistryItem.TextValues.Count > 0 ? auditRegistryItem.TextValues[0] : null,
+                    auditRegistryItem.TextValues != null && auditRegistryItem.TextValues.Count > 0 ? auditRegistryItem.TextValues[0] : null,
                 Username = auditRegistryItem.Username,
                 Path = normalizedPath
             };
@@ -811,7 +817,7 @@ namespace BelbeVia.Data.AuditData
                 ByteConverter.Convert(auditRegistryItem.ReportedLength, null, null, null) as string,
                 auditRegistryItem.Type.ToString(), auditRegistryItem.Username, auditRegistryItem.SID,
                 auditRegistryItem.ValueName, auditRegistryItem.Value,
-                auditRegistryItem.TextValues.Count > 0 ? auditRegistryItem.TextValues[0] : "",
+                auditRegistryItem.TextValues != null && auditRegistryItem.TextValues.Count > 0 ? auditRegistryItem.TextValues[0] : "",
                 frompersistence);
             // Every text value, including the first, is also stored as a child row of the key.
             if((auditRegistryItem.TextValues != null) && (auditRegistryItem.TextValues.Count > 0))
