@@ -4597,11 +4597,12 @@ namespace BelbeVia.Data.FentaLio
             foreach(var module in scriptModules)
             {
                 // update params with IOC
-                if (requiredModules.Keys.Contains(module.Module.Name, StringComparer.InvariantCultureIgnoreCase) &&
-                    requiredModules[module.Module.Name] != null && 
-                    requiredModules[module.Module.Name].Count > 0)
+                string moduleKey = requiredModules.Keys.FirstOrDefault(k => string.Equals(k, module.Module.Name, StringComparison.InvariantCultureIgnoreCase));
+                if (moduleKey != null &&
+                    requiredModules[moduleKey] != null && 
+                    requiredModules[moduleKey].Count > 0)
                 {
-                    foreach (OpenIOCMapModuleParam param in requiredModules[module.Module.Name])
+                    foreach (OpenIOCMapModuleParam param in requiredModules[moduleKey])
                     {
                         ParameterDefinition parameterDefinition = module.ParameterDefinitions[param.ParamName];
                         if (parameterDefinition != null)
