@@ -292,34 +292,42 @@ namespace BelbeVia.Data.FentaLio
             {
                 throw new ApplicationException(string.Format("This database {0} is not open", db.ConnectionString));
             }
-            // The transaction starts before deserialization, so an empty or unreadable result
-            // still ends in a commit that changes nothing.
-            db.BeginTransaction();
-            int count = 1;
-            Quarizo.Model.BatchResult result = Quarizo.Xml.Deserialize<Quarizo.Model.BatchResult>(batchResultPath);
-            if(result == null || result.ModuleResults == null || result.ModuleResults.Count <= 0)
+            // The transaction starts before deserialization, so an empty result still ends in a
+            // commit that changes nothing, and an unreadable one is rolled back.
+            try
             {
-                db.CommitTransaction();
-                return;
-            }
-            // Batch information is read from the folder that holds the batch result file.
-            IBatchResultInformation batchResultInfo = DataFactory.GetUnitializedBatchResultInformation();
-            batchResultInfo.LoadBatchResultInformationFromAuditLocation(Path.GetDirectoryName(batchResultPath));
-
-            foreach (Quarizo.Model.ModuleResult modResult in result.ModuleResults)
-            {
-                // Count only advances for modules that were actually inserted. With three modules
-                // where the second is skipped, the stored ones get 1 and 2.
-                if(LoadModuleResult(modResult, db, batchResultInfo, count))
+                db.BeginTransaction();
+                int count = 1;
+                Quarizo.Model.BatchResult result = Quarizo.Xml.Deserialize<Quarizo.Model.BatchResult>(batchResultPath);
+                if(result == null || result.ModuleResults == null || result.ModuleResults.Count <= 0)
                 {
-                    count++;
+                    db.CommitTransaction();
+                    return;
                 }
+                // Batch information is read from the folder that holds the batch result file.
+                IBatchResultInformation batchResultInfo = DataFactory.GetUnitializedBatchResultInformation();
+                batchResultInfo.LoadBatchResultInformationFromAuditLocation(Path.GetDirectoryName(batchResultPath));
+
+                foreach (Quarizo.Model.ModuleResult modResult in result.ModuleResults)
+                {
+                    // Count only advances for modules that were actually inserted. With three modules
+                    // where the second is skipped, the stored ones get 1 and 2.
+                    if(LoadModuleResult(modResult, db, batchResultInfo, count))
+                    {
+                        count++;
+                    }
+                }
+                // The signature flag and the batch path are written after all module rows, in the same
+                // transaction.
+                db.SetDigSigsAvailable(batchResultInfo.IsDigitalSignatureAvailable);
+                db.SetBatchResultPath(batchResultPath, true);
+                db.CommitTransaction();
             }
-            // The signature flag and the batch path are written after all module rows, in the same
-            // transaction.
-            db.SetDigSigsAvailable(batchResultInfo.IsDigitalSignatureAvailable);
-            db.SetBatchResultPath(batchResultPath, true);
-            db.CommitTransaction();
+            catch (Exception)
+            {
+                db.RollBackTransaction();
+                throw;
+            }
         }
 
         /// <summary>
@@ -396,26 +404,34 @@ namespace BelbeVia.Data.FentaLio
             {
                 throw new ApplicationException(string.Format("This database {0} is not open", db.ConnectionString));
             }
-            db.BeginTransaction();
-            int count = 1;
-            // The generator name is derived from the issue file's name, not from its content.
-            string generator = DataUtility.GetGeneratorFromFileName(issueDocPath);
-
-            Quarizo.Model.IssueList issues = Quarizo.Xml.Deserialize<Quarizo.Model.IssueList>(issueDocPath);
-            if(issues != null && issues.Count > 0)
+            try
             {
-                foreach(Quarizo.Model.Issue issue in issues)
-                {
-                    // We'll extract issues with log levels info or debug
-                    if (issue.Level == Quarizo.Model.IssueLevel.Info || issue.Level == Quarizo.Model.IssueLevel.Debug)
-                    {
-                        LoadIssue(issue, generator, db, count);
-                        count++;
-                    }
+                db.BeginTransaction();
+                int count = 1;
+                // The generator name is derived from the issue file's name, not from its content.
+                string generator = DataUtility.GetGeneratorFromFileName(issueDocPath);
 
+                Quarizo.Model.IssueList issues = Quarizo.Xml.Deserialize<Quarizo.Model.IssueList>(issueDocPath);
+                if(issues != null && issues.Count > 0)
+                {
+                    foreach(Quarizo.Model.Issue issue in issues)
+                    {
+                        // We'll extract issues with log levels info or debug
+                        if (issue.Level == Quarizo.Model.IssueLevel.Info || issue.Level == Quarizo.Model.IssueLevel.Debug)
+                        {
+                            LoadIssue(issue, generator, db, count);
+                            count++;
+                        }
+
+                    }
                 }
+                db.CommitTransaction();
             }
-            db.CommitTransaction();
+            catch (Exception)
+            {
+                db.RollBackTransaction();
+                throw;
+            }
         }
 
         /// <summary>
