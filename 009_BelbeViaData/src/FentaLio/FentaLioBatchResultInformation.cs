@@ -578,24 +578,37 @@ namespace BelbeVia.Data.FentaLio
                     {
                         // The priority of the generator being tested is read from the group's own
                         // generator table, keyed by the full generator name.
-                        var priority = priorityGrouping.Generators[moduleGenerator].Priority;
-
-                        // The generator counts as overridden when any other available generator
-                        // whose name contains the same group name has a strictly higher priority;
-                        // equal priorities never override each other.
-                        var countGenerators = AvailableGenerators.Count(gen =>
-                                                 {
-                                                     if (string.IsNullOrEmpty(gen) || !gen.ToLower().Contains(priorityGrouping.Name.ToLower())){
-                                                         return false;
-                                                     }
-                                                     var genPriority = priorityGrouping.Generators[gen].Priority;
-                                                     return genPriority > priority;
-                                                 });
-
-                        // Module collides with another module in the same priority grouping
-                        if (countGenerators > 0)
+                        try
                         {
-                            isOverriden = true;
+                            var priority = priorityGrouping.Generators[moduleGenerator].Priority;
+
+                            // The generator counts as overridden when any other available generator
+                            // whose name contains the same group name has a strictly higher priority;
+                            // equal priorities never override each other.
+                            var countGenerators = AvailableGenerators.Count(gen =>
+                                                     {
+                                                         if (string.IsNullOrEmpty(gen) || !gen.ToLower().Contains(priorityGrouping.Name.ToLower())){
+                                                             return false;
+                                                         }
+                                                         try
+                                                         {
+                                                             var genPriority = priorityGrouping.Generators[gen].Priority;
+                                                             return genPriority > priority;
+                                                         }
+                                                         catch (Exception)
+                                                         {
+                                                             return false;
+                                                         }
+                                                     });
+
+                            // Module collides with another module in the same priority grouping
+                            if (countGenerators > 0)
+                            {
+                                isOverriden = true;
+                            }
+                        }
+                        catch (Exception)
+                        {
                         }
                     }
                 }
