@@ -258,6 +258,7 @@ namespace BelbeVia.Data.SQLite
                     this.resetItemCommand = InsertCommand.Connection.CreateCommand();
                 }
                 this.resetItemCommand.CommandText = ResetFirstExistingDataBasedOnCurrentRulesandvalues(InsertCommand.Parameters);
+                this.resetItemCommand.Parameters.Clear();
                 foreach (var rule in MergeComparisons)
                 {
                     this.resetItemCommand.Parameters.Add(new SQLiteParameter(rule.sourceVariable.Value));
@@ -352,14 +353,16 @@ namespace BelbeVia.Data.SQLite
                         }
                     }
                     thecounter = 0;
-                    updateTxt += "WHERE ItemSummaryID = @";
+                    updateTxt += " WHERE ItemSummaryID = @summaryID";
                     updateTxt += " AND Constituents > 0;";
                     this.updateItemCommand.CommandText = updateTxt;
                     addParams(updateItemCommand);
+                    if (!updateItemCommand.Parameters.Contains("@summaryID")) updateItemCommand.Parameters.Add(new SQLiteParameter("@summaryID"));
+                    if (!updateItemCommand.Parameters.Contains("@constituents")) updateItemCommand.Parameters.Add(new SQLiteParameter("@constituents"));
                 }
                 foreach (SQLiteParameter parameter in updateItemCommand.Parameters)
                 {
-                    parameter.Value = InsertCommand.Parameters[parameter.ParameterName].Value;
+                    if (InsertCommand.Parameters.Contains(parameter.ParameterName)) parameter.Value = InsertCommand.Parameters[parameter.ParameterName].Value;
                 }
                 updateItemCommand.Parameters["@summaryID"].Value = summmaryid;
                 updateItemCommand.Parameters["@constituents"].Value = existingcount+1;
@@ -390,7 +393,7 @@ namespace BelbeVia.Data.SQLite
                 }
                 // The last character of the insert text, its trailing semicolon, is cut off so the
                 // NOT EXISTS clause can be appended before a new closing semicolon.
-                TheWhere = oldString.Substring(0, oldString.Length - 1) + TheWhere + " as proginetor);";
+                TheWhere = oldString.Substring(0, oldString.Length - 1) + TheWhere + ");";
                 return TheWhere;
             }
             public void Init(SQLiteConnection connection = null)
@@ -666,9 +669,10 @@ namespace BelbeVia.Data.SQLite
                     }
                     var arr = results.ToArray();
                     thesum = db.ExecuteQueryFirstRowOnly(resultsQuery,arr);
-                    // An empty result means no stored row matches on the merge columns, so this
+                    // An empty result or a zero count means no stored row matches on the merge columns, so this
                     // record starts a new group as its own summary entry with Constituents = 1.
-                    if (thesum == null || thesum.Table == null || thesum.Table.Rows == null || thesum.Table.Rows.Count == 0)
+                    if (thesum == null || thesum.Table == null || thesum.Table.Rows == null || thesum.Table.Rows.Count == 0
+                        || (long?)thesum.Table.Rows[0]["TotalCountFromMaster"] == 0)
                     {
                         TheSummaryID = insertSummaryCommand.Invoke(NewId, _summary);
                         insertCommand.Parameters["@constituents"].Value = 1;
