@@ -206,9 +206,10 @@ namespace BelbeVia.Data.SQLite
                         //its a second - make the progenitor score, and increment it.
                         ResetProgenitor(insertCommand);
                         insertCommand.Parameters["@constituents"].Value = 1;
+                        insertCommand.ExecuteNonQuery();
+                        insertCommand.Parameters["@constituents"].Value = 0;
                     }
 
-                    insertCommand.ExecuteNonQuery();
                     //increment the count on the property object to match.
                     increaseSummaryCount(insertCommand.Parameters);
 
