@@ -85,6 +85,8 @@ namespace BelbeVia.Data.SQLite
                     if (Connection != null)
                     {
                         Connection.Close();
+                        Connection.Dispose();
+                        Connection = null;
                     }
                 }
             }
