@@ -222,8 +222,8 @@ namespace BelbeVia.Data.SQLite
             }
 
             // This connection is made only when the create branch did not already open one. If a
-            // connection is still set from earlier, it is reused as it is.
-            if(this.Connection == null)
+            // connection is still open from earlier, it is reused as it is; a closed one is replaced.
+            if(this.Connection == null || this.Connection.State == ConnectionState.Closed)
             {
                 this.Connection = new SQLiteConnection(localConnectionString);
                 this.Connection.Open();
