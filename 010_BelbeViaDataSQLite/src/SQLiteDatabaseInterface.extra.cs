@@ -418,7 +418,9 @@ namespace BelbeVia.Data.SQLite
 			foreach (var process in processes)
 			{
 				// Both sides are long?, so a null ParentPid never equals the root value 0.
-				if (process.ParentPid == parentPid)
+				// A process that is its own parent gets no children here, so it does not match
+				// itself again and ParentPid-0 processes stay at the root only.
+				if (process.ParentPid == parentPid && (parent == null || parent.Pid != parent.ParentPid))
 				{
 					// The row is inserted before the recursion, so its children get later IDs and
 					// HasChildren can be set on it afterwards.
