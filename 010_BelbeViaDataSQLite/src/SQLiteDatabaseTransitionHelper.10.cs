@@ -53,10 +53,11 @@ namespace BelbeVia.Data.SQLite
 			this.Database.ExecuteNonQuery( @"INSERT INTO Users
 					(ID, Description, Disabled, FullName, GroupNames, HomeDirectory, LastLogin, LockedOut, PasswordRequired, ScriptPath, SID, SIDType, Username, UserPasswordAge, ItemSummaryID)
 					SELECT
-					DISTINCT( user.ID), user.Description, user.Disabled, user.FullName, user.GroupNames, user.HomeDirectory, user.LastLogin, user.LockedOut, user.PasswordRequired, user.ScriptPath, user.SID, user.SIDType, user.Username, user.UserPasswordAge, sum.ID
+					user.ID, user.Description, user.Disabled, user.FullName, user.GroupNames, user.HomeDirectory, user.LastLogin, user.LockedOut, user.PasswordRequired, user.ScriptPath, user.SID, user.SIDType, user.Username, user.UserPasswordAge, MIN(sum.ID)
 					FROM UserAccounts user 
 					LEFT OUTER JOIN ItemSummaries sum ON user.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType
+					GROUP BY user.ID;",
 				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// Timeline entries attach to the summary row, not to the user. If a user has more than
