@@ -30,8 +30,8 @@ namespace BelbeVia.Data.SQLite
 						FOREIGN KEY(ItemSummaryID) REFERENCES ItemSummaries(ID) ON DELETE SET NULL
 					);");
 			
-			// The LEFT JOIN keeps processes with no tag relation; the WHERE drops only tag rows
-			// tied to a timeline entry. A process with several such tag rows yields one summary
+			// The LEFT JOIN keeps processes with no tag relation; its condition leaves out tag rows
+			// tied to a timeline entry. A process with several plain tag rows yields one summary
 			// per row, so later joins on ItemID can match more than once.
 			Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, UniqueUsername, UniquePID1, UniquePID2, NormalizedPath )
@@ -39,7 +39,7 @@ namespace BelbeVia.Data.SQLite
 					proc.ID, @auditType, proc.RowId, tag.Tag, tag.Comment, proc.Name, proc.Path, proc.Arguments, proc.Username, proc.Username, proc.PID, proc.ParentPID, MAKENORMALIZEDPATH(proc.Path, proc.Name)
 					FROM Processes proc
 					LEFT OUTER JOIN TagRelations tag ON proc.ID = tag.ProcessId 
-					WHERE tag.TimelineId IS NULL;"
+					AND tag.TimelineId IS NULL;"
 					, 
 					new QueryParameter("@auditType", AuditType.Processes.ToString())
 					);
@@ -62,10 +62,10 @@ namespace BelbeVia.Data.SQLite
 			Database.ExecuteNonQuery(@"INSERT INTO Processes_Temp
 					( ID,  PID, ParentPID, Username, Path, ProcessName, Arguments, StartTime, KernelTimeElapsed, UserTimeElapsed, Hidden, SID, SIDType, ItemSummaryID)
 					SELECT 
-					DISTINCT(proc.ID), proc.Pid, proc.ParentPid, proc.Username, proc.Path, proc.Name, proc.Arguments, proc.StartTime, proc.KernelTimeElapsed, proc.UserTimeElapsed, proc.Hidden, proc.Sid, proc.SidType, sum.ID
+					DISTINCT(proc.ID), proc.Pid, proc.ParentPid, proc.Username, proc.Path, proc.Name, proc.Arguments, proc.StartTime, proc.KernelTimeElapsed, proc.UserTimeElapsed, proc.Hidden, proc.Sid, proc.SidType, MIN(sum.ID)
 					FROM Processes proc
-					LEFT OUTER JOIN ItemSummaries sum ON proc.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;"
+					LEFT OUTER JOIN ItemSummaries sum ON proc.ID = sum.ItemID AND sum.AuditType = @auditType
+					GROUP BY proc.ID;"
 					, 
 					new 	QueryParameter("@auditType", AuditType.Processes.ToString())				
 					);
