@@ -50,7 +50,7 @@ namespace BelbeVia.Data.SQLite
 						FOREIGN KEY(ItemSummaryID) REFERENCES ItemSummaries(ID) ON DELETE SET NULL
 					);" );
 
-			// A left join keeps records that have no tag, because tag.TimelineId is then NULL. Tag
+			// A left join keeps records that have no tag, with NULL for Tag and Comment. Tag
 			// rows that belong to a timeline entry are left out, so only item-level tags and
 			// comments move onto the summary.
 			this.Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
@@ -58,8 +58,8 @@ namespace BelbeVia.Data.SQLite
 					SELECT 
 					restore.ID, @auditType, restore.RowId, tag.Tag, tag.Comment, restore.RestorePointName, restore.RestorePointDescription, restore.AclChangeUsername, restore.DebugInfoProcessID
 					FROM SystemRestores restore
-					LEFT OUTER JOIN TagRelations tag ON restore.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;", 
+					LEFT OUTER JOIN TagRelations tag ON restore.ID = tag.RestoreId 
+					AND tag.TimelineId IS NULL;", 
 					new QueryParameter( "@auditType", AuditType.SystemRestore.ToString() ) );
 
 			// The AuditType filter is needed because ItemID values are per-table IDs and can
@@ -143,7 +143,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT 
 					prefetch.ID, @auditType, prefetch.RowId, tag.Tag, tag.Comment, prefetch.ApplicationFileName, prefetch.ApplicationFullPath, prefetch.TimesExecuted
 					FROM Prefetch prefetch
-					LEFT OUTER JOIN TagRelations tag ON prefetch.ID = tag.ArpEntryId 
+					LEFT OUTER JOIN TagRelations tag ON prefetch.ID = tag.PrefetchId 
 					WHERE tag.TimelineId IS NULL;",
 					new QueryParameter( "@auditType", AuditType.Prefetch.ToString() ) );
 
