@@ -340,13 +340,13 @@ namespace BelbeVia.Data.SQLite
             // back to the row with ID 1, so this assumes the single session row carries that ID.
             DataRow row = Database.ExecuteQueryFirstRowOnly(qry);
 
-            string sTimelineConf = row["TimelineConfiguration"] as string;
+            string sTimelineConf = row == null ? null : row["TimelineConfiguration"] as string;
 
 			// Each replacement matches the full element, including its tags, so only exact old
 			// values are renamed. Text that merely contains an old name, such as a longer field
 			// name, is left untouched. Replace is case-sensitive, so differently cased old values
 			// are not changed.
-			string sNewTimelineConf = sTimelineConf.Replace( @"<FieldType>Events</FieldType>", @"<FieldType>EventLogs</FieldType>" );
+			string sNewTimelineConf = (sTimelineConf ?? string.Empty).Replace( @"<FieldType>Events</FieldType>", @"<FieldType>EventLogs</FieldType>" );
 			sNewTimelineConf = sNewTimelineConf.Replace( @"<FieldType>SystemInfo</FieldType>", @"<FieldType>SystemInformation</FieldType>" );	
 			sNewTimelineConf = sNewTimelineConf.Replace( @"<FieldType>UrlHistory</FieldType>", @"<FieldType>URLHistory</FieldType>" );
 			sNewTimelineConf = sNewTimelineConf.Replace( @"<FieldType>DnsEntries</FieldType>", @"<FieldType>DNSEntries</FieldType>" );
@@ -375,7 +375,8 @@ namespace BelbeVia.Data.SQLite
 			string qry2 = "Update SessionInformation SET TimelineConfiguration = @newconfig WHERE ID = 1;";
             // The new settings are passed as a parameter rather than spliced into the SQL, so
             // quotes inside the XML do not break the statement.
-            Database.ExecuteNonQuery(qry2, new QueryParameter( "@newconfig", sNewTimelineConf ) );
+            if (sTimelineConf != null)
+                Database.ExecuteNonQuery(qry2, new QueryParameter( "@newconfig", sNewTimelineConf ) );
 
             Database.ExecuteNonQuery("DROP TABLE AnalysisSessionInfo;" );
 
