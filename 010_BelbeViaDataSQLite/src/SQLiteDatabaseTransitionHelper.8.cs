@@ -90,7 +90,7 @@ namespace BelbeVia.Data.SQLite
 					pers.ID, @auditType, pers.RowId, tag.Tag, tag.Comment, pers.PersistenceType, pers.RegPath, pers.FilePath, pers.ServiceName, pers.ServicePath
 					FROM Persistence pers
 					LEFT OUTER JOIN TagRelations tag ON pers.ID = tag.PersistenceId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.Persistence.ToString()));
+					AND tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.Persistence.ToString()));
 			
 			// The WHERE on sum.AuditType drops rows with no matching summary, so only Persistence
 			// rows that got a summary at the previous step are copied. HasFile, HasRegistry and
@@ -102,7 +102,8 @@ namespace BelbeVia.Data.SQLite
 					FROM Persistence pers
 					LEFT OUTER JOIN ItemSummaries sum ON pers.ID = sum.ItemID
 					LEFT OUTER JOIN PersistenceRelations rel ON rel.PersistenceId = pers.ID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Persistence.ToString()));
+					WHERE sum.AuditType = @auditType
+					GROUP BY pers.ID;", new QueryParameter("@auditType", AuditType.Persistence.ToString()));
 		}
 
 		public void TransitionPersisenceRelations()
