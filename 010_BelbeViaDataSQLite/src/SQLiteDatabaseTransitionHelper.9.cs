@@ -67,7 +67,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(frae.ID), frae.FullPath, frae.FilePath, frae.FileName, frae.FileExt, frae.Drive, frae.Device, frae.Size, TOBYTES(frae.Size), frae.Md5Sum, frae.IsMD5InWhitelist, frae.NumWrites, TONUMERIC(frae.NumWrites), frae.BytesWritten, TOBYTES(frae.BytesWritten), frae.DataOffset, TOHEX(frae.DataOffset), frae.Data, frae.TextData, frae.IsClosed, frae.AgentEventID, sum.ID\r\n" +
 					"					FROM FileWriteAgentEvents frae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON frae.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY frae.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE ImageLoadAgentEvents_Temp\r\n" +
@@ -101,7 +101,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(ilae.ID), ilae.FullPath, ilae.FilePath, ilae.FileName, ilae.FileExt, ilae.Username, ilae.ImageType, ilae.AgentEventID, sum.ID\r\n" +
 					"					FROM ImageLoadAgentEvents ilae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON ilae.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY ilae.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE AddressNotificationAgentEvents_Temp\r\n" +
@@ -129,7 +129,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(anae.ID), anae.Address, anae.AgentEventID, sum.ID \r\n" +
 					"					FROM AddressNotificationAgentEvents anae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON anae.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY anae.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE NetworkAgentEvents_Temp\r\n" +
@@ -161,7 +161,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(nae.ID), nae.LocalAddress, nae.LocalPort, nae.RemoteAddress, nae.RemotePort, nae.Protocol, nae.AgentEventID, sum.ID \r\n" +
 					"					FROM NetworkAgentEvents nae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON nae.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY nae.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkAgentEvents)));
 
             // Registry events get a new table name, so this table is created under its final name.
@@ -198,7 +198,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(rkae.ID), rkae.Hive, rkae.Path, rkae.Key, rkae.NotificationType, rkae.ValueName, rkae.ValueType, rkae.Data, rkae.TextValue, rkae.AgentEventID,  sum.ID \r\n" +
 					"					FROM RegKeyAgentEvents rkae\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON rkae.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY rkae.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryKeyAgentEvents)));
 
             Database.ExecuteNonQuery("CREATE TABLE DNSLookupAgentEvents_Temp\r\n" +
@@ -226,7 +226,7 @@ namespace BelbeVia.Data.SQLite
 					"					DISTINCT(dla.ID), dla.Hostname, dla.AgentEventId, sum.ID \r\n" +
 					"					FROM DNSLookupAgentEvents dla\r\n" +
 					"					LEFT OUTER JOIN ItemSummaries sum ON dla.ID = sum.ItemID\r\n" +
-					"					WHERE sum.AuditType = @auditType;",
+					"					WHERE sum.AuditType = @auditType GROUP BY dla.ID;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupAgentEvents)));
 
 
