@@ -1299,31 +1299,31 @@ namespace BelbeVia.Data.SQLite {
                 if (!fileWriteEvents.Tables[0].Columns.Contains("FilePath"))
                 {
                     asqLiteDatabase.ExecuteNonQuery(("ALTER TABLE " +
-                                "ImageLoadAgentEvents " +
+                                "FileWriteAgentEvents " +
                                 "ADD COLUMN [FilePath] TEXT NULL"));
                 }
                 if (!fileWriteEvents.Tables[0].Columns.Contains("FileName"))
                 {
                     asqLiteDatabase.ExecuteNonQuery(("ALTER TABLE " +
-                                "ImageLoadAgentEvents " +
+                                "FileWriteAgentEvents " +
                                 "ADD COLUMN [FileName] TEXT NULL"));
                 }
                 if (!fileWriteEvents.Tables[0].Columns.Contains("FileExt"))
                 {
                     asqLiteDatabase.ExecuteNonQuery(("ALTER TABLE " +
-                                "ImageLoadAgentEvents " +
+                                "FileWriteAgentEvents " +
                                 "ADD COLUMN [FileExt] TEXT NULL"));
                 }
                 if (!fileWriteEvents.Tables[0].Columns.Contains("Drive"))
                 {
                     asqLiteDatabase.ExecuteNonQuery(("ALTER TABLE " +
-                                "ImageLoadAgentEvents " +
+                                "FileWriteAgentEvents " +
                                 "ADD COLUMN [Drive] TEXT NULL"));
                 }
                 if (!fileWriteEvents.Tables[0].Columns.Contains("Device"))
                 {
                     asqLiteDatabase.ExecuteNonQuery(("ALTER TABLE " +
-                                "ImageLoadAgentEvents " +
+                                "FileWriteAgentEvents " +
                                 "ADD COLUMN [Device] TEXT NULL"));
                 }
             }
