@@ -338,9 +338,9 @@ namespace BelbeVia.Data.SQLite
             for (int paramIndex = 0; paramIndex < queryParams.Length; paramIndex++)
             {
                 // Returns either the first empty slot or a slot whose value has the same text,
-                // letting equal values share one parameter. value must not be null, since ToString
-                // is called on it.
-                if (queryParams[paramIndex] == null || queryParams[paramIndex].ParamValue.ToString() == value.ToString())
+                // letting equal values share one parameter. A null value or slot value only takes
+                // an empty slot.
+                if (queryParams[paramIndex] == null || (value != null && queryParams[paramIndex].ParamValue != null && queryParams[paramIndex].ParamValue.ToString() == value.ToString()))
                 {
                     return paramIndex;
                 }
