@@ -120,6 +120,8 @@ namespace BelbeVia.UI.Commands
                 }
             }
 
+            total = model.Count;
+
             ProgressData.CompletedCount = 1;
             // Progress then becomes one tick per row plus the four steps; for 1000 rows the total
             // is 1004.
