@@ -19,7 +19,7 @@ namespace BelbeVia.UI.ValueConverters
             {
                 if (val > maxWidth)
                 {
-                    return maxWidth;
+                    return (double)maxWidth;
                 }
             }
             return val;
