@@ -47,7 +47,7 @@ namespace BelbeVia.UI.View
                 // null, and the default template is then used.
                 string key = item as string;
 
-                var dt = Dictionary[ key ] as DataTemplate;
+                var dt = key != null ? Dictionary[ key ] as DataTemplate : null;
                 return dt ?? null;
             } 
             catch( Exception )
