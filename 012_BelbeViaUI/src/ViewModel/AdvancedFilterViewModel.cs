@@ -88,12 +88,15 @@ namespace BelbeVia.UI.ViewModel
         #endregion
 
         /// <summary>
-        /// MemberwiseClone copies references only, so the copy shares the parent, the cached
-        /// commands and any collections with the original.
+        /// MemberwiseClone copies references only, so the copy shares the parent and any
+        /// collections with the original. The cached commands are dropped so the copy builds its own.
         /// </summary>
         public virtual AdvancedFilterViewModel ShallowCopy()
         {
-            return (AdvancedFilterViewModel)MemberwiseClone();
+            AdvancedFilterViewModel copy = (AdvancedFilterViewModel)MemberwiseClone();
+            copy.selectAllCommand = null;
+            copy.selectNoneCommand = null;
+            return copy;
         }
 
         /// <summary>
