@@ -78,9 +78,9 @@ namespace BelbeVia.UI.ViewModel
 				{
 					if ( value != eventfields)
 					{
-						OnPropertyChanging("Details");
+						OnPropertyChanging("EventFields");
 						eventfields = value;
-						OnPropertyChanged("Details");
+						OnPropertyChanged("EventFields");
 					}
 				}
 			}
