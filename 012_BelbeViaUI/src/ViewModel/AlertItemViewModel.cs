@@ -254,7 +254,7 @@ namespace BelbeVia.UI.ViewModel
                         viewModel.Alerts = resultAlerts;
 
                         // With no group found, the list falls back to the matched alert alone.
-                        if (resultAlerts.Count == 0)
+                        if (resultAlerts.Count == 0 && foundAlert != null)
                         {
                             viewModel.Alerts.Add(foundAlert);
                         }
@@ -374,7 +374,9 @@ namespace BelbeVia.UI.ViewModel
             {
                 bool result = true;
 
-                string baseuri = ViewModel.Manager.CurrentSession.AuditInformation.ApplianceUri;
+                string baseuri = ((ViewModel.Manager == null) || (ViewModel.Manager.CurrentSession == null))
+                    ? null
+                    : ViewModel.Manager.CurrentSession.AuditInformation.ApplianceUri;
                 string param = parameter as string;
                 if (!string.IsNullOrEmpty(param) && !string.IsNullOrEmpty(baseuri))
                 {
