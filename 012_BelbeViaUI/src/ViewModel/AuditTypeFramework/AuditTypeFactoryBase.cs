@@ -440,11 +440,11 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             // caller needs no trailing space. The brace and leading-comma rules still apply.
             smallmodel.BaseQuery = String.Format(
                                                     "SELECT DISTINCT(master.ID) as MasterID, summary.ID as Hash " + additionalValues + " FROM {0} master " +
-                                                    "LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID LEFT OUTER JOIN {0} parent ON parent.ItemSummaryID = dupesums.ID " + additionalTableJoin + " " +
+                                                    "LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID LEFT OUTER JOIN ItemSummaries dupesums ON dupesums.Hash = summary.Hash LEFT OUTER JOIN {0} parent ON parent.ItemSummaryID = dupesums.ID " + additionalTableJoin + " " +
                                                     "%WHERE CLAUSE% %SORT CLAUSE%;", MasterTableName);
             smallmodel.PageQuery = String.Format(
                                                     "SELECT DISTINCT(c.rowid) as cachID, master.*, summary.*, summary.ID as Summary " + additionalValues + " FROM %CACHEDTABLENAME% c " +
-                                                    "INNER JOIN {0} oldmaster ON oldmaster.ID = c.MasterID LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID " +
+                                                    "INNER JOIN {0} oldmaster ON oldmaster.ID = c.MasterID LEFT OUTER JOIN ItemSummaries summary ON summary.ID = oldmaster.ItemSummaryID " +
                                                     "LEFT OUTER JOIN ItemSummaries dupesums ON dupesums.Hash = summary.Hash LEFT OUTER JOIN " +
                                                     "{0} master ON master.ItemSummaryID = dupesums.ID " + additionalTableJoin + " %PAGING CLAUSE%", MasterTableName);
             smallmodel.CheckAnalysisDependencies();
