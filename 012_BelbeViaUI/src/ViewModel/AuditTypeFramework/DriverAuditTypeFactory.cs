@@ -132,11 +132,11 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
 			vm.IsDetailsEnabled = false;
 			vm.BaseQuery =
-				string.Format("SELECT DISTINCT(master.ID) as MasterID, master.DriverID, master.DeviceID,  master.ID as ParentID, driver.*  FROM {0} master INNER JOIN Drivers driver ON driver.MasterItemID = master.DriverID %WHERE CLAUSE% %SORT CLAUSE%;", this.MasterTableName);
-			// c.DriverID comes from the cached BaseQuery result, so BaseQuery must keep selecting
-			// master.DriverID.
+				string.Format("SELECT DISTINCT(master.ID) as MasterID, master.DriverID, master.DeviceID,  master.ID as ParentID, driver.ID as DuplicateDriverID, driver.*  FROM {0} master INNER JOIN Drivers driver ON driver.MasterItemID = master.DriverID %WHERE CLAUSE% %SORT CLAUSE%;", this.MasterTableName);
+			// c.DuplicateDriverID comes from the cached BaseQuery result, so BaseQuery must keep selecting
+			// driver.ID as DuplicateDriverID.
 			vm.PageQuery =
-				string.Format("SELECT DISTINCT(c.rowid) as cachID,  driver.* FROM %CACHEDTABLENAME% c INNER JOIN Drivers driver ON driver.ID = c.DriverID %PAGING CLAUSE%", this.MasterTableName);
+				string.Format("SELECT DISTINCT(c.rowid) as cachID,  driver.* FROM %CACHEDTABLENAME% c INNER JOIN Drivers driver ON driver.ID = c.DuplicateDriverID %PAGING CLAUSE%", this.MasterTableName);
 
 			// The completion state is read once here, and RefreshOnAnalysisCompletion is off, so a
 			// later merge completion does not reload this grid.
