@@ -44,7 +44,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 				"SELECT DISTINCT(master.ID) as MasterID, parent.ID as ParentID FROM DriverStrings master LEFT OUTER JOIN Drivers driver ON driver.ID = master.DriverID INNER JOIN DeviceTree parent on Driver.ID = parent.DriverID %WHERE CLAUSE% %SORT CLAUSE%;";
 			vm.PageQuery =
 				"SELECT DISTINCT(c.rowid) as cachID, master.*, parent.Name, parent.DeviceType FROM %CACHEDTABLENAME% c INNER JOIN DriverStrings master ON master.ID = c.MasterID LEFT OUTER JOIN Drivers driver ON driver.ID = master.DriverID INNER JOIN DeviceTree parent on Driver.ID = parent.DriverID %PAGING CLAUSE%";
-			vm.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(vm) {Field = "StringValue", FieldName="String"});
+			vm.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(vm) {Field = "String", FieldName="String"});
 
 			vm.ScrollToolTipBindingPath = "[String]";
 
