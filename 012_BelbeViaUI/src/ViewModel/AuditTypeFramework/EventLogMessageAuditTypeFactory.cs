@@ -26,7 +26,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
       // context, which is the context the event log details grid uses.
       if (auditContext != AuditTypeContext.DataGrid)
       {
-        returnValue.AddColumn(new NumericColumnProfile("Index", "Event Log Index"));
+        returnValue.AddColumn(new NumericColumnProfile("EventLogIndex", "Event Log Index"));
         returnValue.AddColumn(new NumericColumnProfile("EID", "EID"));
       }
 
