@@ -47,9 +47,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             model.ScrollToolTipBindingPath = "[TextValue]";
 
             model.ConstituentsFiltered = false; // Filtering occurs automatically through join
-            // This command searches the StringValue field, while the only column shown is
-            // TextValue.
-            model.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(model) { Field = "StringValue", FieldName = "Text Value" });
+            // This command searches the TextValue field, which is the only column shown.
+            model.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(model) { Field = "TextValue", FieldName = "Text Value" });
 
             return model;
         }
