@@ -39,20 +39,20 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             var gridVM = new TagsVirtualizedGridViewModel();
 
             // Both alert tables are left-joined so an item appears whether it has an IOC alert, an
-            // EXD alert or none; coalesce prefers the IOC alert type when both exist. DISTINCT
-            // keeps one row per item even when several alerts match.
+            // EXD alert or none; coalesce prefers the IOC alert type when both exist. Each alert
+            // table joins at most one alert per item, so there is one row per item.
             gridVM.BaseQuery = string.Format(
-                "SELECT DISTINCT(master.ID) as MasterID, coalesce(a.Type, e.Type) as AlertType FROM {0} master LEFT OUTER JOIN IOCAlerts h " +
-                "ON h.EventId = master.RowGUID LEFT OUTER JOIN Alerts a ON a.ID = h.Id LEFT OUTER JOIN EXDAlertAgentEvents exd " +
-                "ON exd.ItemSummaryID = master.ID LEFT OUTER JOIN Alerts e ON e.ID = exd.ID %WHERE CLAUSE% %SORT CLAUSE%;", MasterTableName);
+                "SELECT DISTINCT(master.ID) as MasterID, coalesce(a.Type, e.Type) as AlertType FROM {0} master LEFT OUTER JOIN Alerts a " +
+                "ON a.ID = (SELECT MIN(h.Id) FROM IOCAlerts h WHERE h.EventId = master.RowGUID) LEFT OUTER JOIN Alerts e " +
+                "ON e.ID = (SELECT MIN(exd.ID) FROM EXDAlertAgentEvents exd WHERE exd.ItemSummaryID = master.ID) %WHERE CLAUSE% %SORT CLAUSE%;", MasterTableName);
 
             // Alert columns must be rejoined here because the cache only stores MasterID; AlertId
             // falls back to an empty string so the column is never null.
             gridVM.PageQuery = string.Format(
                 "SELECT DISTINCT(c.rowid) as cachID, coalesce(a.RawId, e.RawId, '') as AlertId, coalesce(a.Type, e.Type) as AlertType, master.*, master.ID as Summary FROM %CACHEDTABLENAME% c " +
-                "INNER JOIN {0} master ON master.ID = c.MasterID LEFT OUTER JOIN IOCAlerts h ON h.EventId = master.RowGUID LEFT OUTER JOIN Alerts a " +
-                "ON a.ID = h.Id LEFT OUTER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = master.ID LEFT OUTER JOIN Alerts e " +
-                "ON e.ID = exd.ID %PAGING CLAUSE%", MasterTableName);
+                "INNER JOIN {0} master ON master.ID = c.MasterID LEFT OUTER JOIN Alerts a " +
+                "ON a.ID = (SELECT MIN(h.Id) FROM IOCAlerts h WHERE h.EventId = master.RowGUID) LEFT OUTER JOIN Alerts e " +
+                "ON e.ID = (SELECT MIN(exd.ID) FROM EXDAlertAgentEvents exd WHERE exd.ItemSummaryID = master.ID) %PAGING CLAUSE%", MasterTableName);
 
             gridVM.ItemSummaryIDField = "ID";
             gridVM.ConstituentsFiltered = false;
