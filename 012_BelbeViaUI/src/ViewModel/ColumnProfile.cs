@@ -423,8 +423,8 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Two profiles are equal when both ColumnAlias and LogicalType match. Both must be
-        /// non-null on this instance, because Equals is called on them directly.
+        /// Two profiles are equal when both ColumnAlias and LogicalType match. ColumnAlias may be
+        /// null (the parameterless constructor leaves it unset), and two null values match.
         /// </summary>
         public override bool Equals(object obj)
         {
@@ -432,7 +432,7 @@ namespace BelbeVia.UI.ViewModel
             if (cp == null)
                 return false;
             else
-                return this.ColumnAlias.Equals(cp.ColumnAlias) && this.LogicalType.Equals(cp.LogicalType);
+                return string.Equals(this.ColumnAlias, cp.ColumnAlias) && this.LogicalType.Equals(cp.LogicalType);
 
 
         }
