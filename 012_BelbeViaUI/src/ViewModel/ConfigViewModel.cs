@@ -1488,10 +1488,10 @@ namespace BelbeVia.UI.ViewModel
                 if (historyurlRaw == null) { pluginUrl.ModuleParams.Add(new BaseModuleParam { ParamName = "PathToHistoryFiles", ParamValue = PathToHistoryFiles }); }
                 else { historyurlRaw.ParamValue = PathToHistoryFiles; }
                 var historyurlBrowser = pluginUrl.ModuleParams["TargetBrowser"];
-                // "All" is written as an empty TargetBrowser only when the parameter is first
-                // added. An existing parameter receives the option text as it is.
+                // "All" is written as an empty TargetBrowser, both when the parameter is added
+                // and when an existing one is updated.
                 if (historyurlBrowser == null) { pluginUrl.ModuleParams.Add(new BaseModuleParam { ParamName = "TargetBrowser", ParamValue = (TargetBrowser == "All")?"":TargetBrowser }); }
-                else { historyurlBrowser.ParamValue = TargetBrowser; }
+                else { historyurlBrowser.ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser; }
 
                 var CookieConfig = ScriptConfiguration.AuditConfigurations["CookieHistoryItem"];
                 if (CookieConfig == null || CookieConfig.Modules == null)
@@ -1505,7 +1505,7 @@ namespace BelbeVia.UI.ViewModel
                 else { historyCookieRaw.ParamValue = PathToHistoryFiles; }
                 var historyCookieBrowser = pluginCookie.ModuleParams["TargetBrowser"];
                 if (historyCookieBrowser == null) { pluginCookie.ModuleParams.Add(new BaseModuleParam { ParamName = "TargetBrowser", ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser }); }
-                else { historyCookieBrowser.ParamValue = TargetBrowser; }
+                else { historyCookieBrowser.ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser; }
 
                 var fileDownloadConfig = ScriptConfiguration.AuditConfigurations["FileDownloadHistoryItem"];
                 if (fileDownloadConfig == null || fileDownloadConfig.Modules == null)
@@ -1519,7 +1519,7 @@ namespace BelbeVia.UI.ViewModel
                 else { historyFileDownloadRaw.ParamValue = PathToHistoryFiles; }
                 var historyFileDownloadBrowser = pluginFileDownloadHistory.ModuleParams["TargetBrowser"];
                 if (historyFileDownloadBrowser == null) { pluginFileDownloadHistory.ModuleParams.Add(new BaseModuleParam { ParamName = "TargetBrowser", ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser }); }
-                else { historyFileDownloadBrowser.ParamValue = TargetBrowser; }
+                else { historyFileDownloadBrowser.ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser; }
 
                 var formConfig = ScriptConfiguration.AuditConfigurations["FormHistoryItem"];
                 if (formConfig == null || formConfig.Modules == null)
@@ -1533,7 +1533,7 @@ namespace BelbeVia.UI.ViewModel
                 else { historyFormRaw.ParamValue = PathToHistoryFiles; }
                 var historyFormBrowser = pluginFormHistory.ModuleParams["TargetBrowser"];
                 if (historyFormBrowser == null) { pluginFormHistory.ModuleParams.Add(new BaseModuleParam { ParamName = "TargetBrowser", ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser }); }
-                else { historyFormBrowser.ParamValue = TargetBrowser; }
+                else { historyFormBrowser.ParamValue = (TargetBrowser == "All") ? "" : TargetBrowser; }
 
                 // Writing the file is serialized on the shared settings mutex.
                 lock (SettingsUpgradeUtil.SettingsMutex)
@@ -2913,17 +2913,16 @@ namespace BelbeVia.UI.ViewModel
             }
         }
         /// <summary>
-        /// Reading TagOptions here builds the list if it was never built, which again needs
-        /// Manager.
+        /// Only a list that was already built is walked, so Manager is not needed here.
         /// </summary>
         private void UnInitializeTagOptions()
         {
-            if (TagOptions == null)
+            if (tagOptions == null)
             {
                 return;
             }
 
-            foreach (var tag in TagOptions)
+            foreach (var tag in tagOptions)
             {
                 tag.EditingStarted -= new EventHandler(tagOption_EditingStarted);
                 tag.EditingFinished -= new EventHandler(tagOption_EditingFinished);
@@ -2989,6 +2988,7 @@ namespace BelbeVia.UI.ViewModel
 
             ShowGeneralPage = true;
             ShowScriptPage = false;
+            ShowWhitelistPage = false;
             ShowExpectedArgsPage = false;
             ShowExpectedUsersPage = false;
             ShowExpectedPathsPage = false;
@@ -3021,6 +3021,7 @@ namespace BelbeVia.UI.ViewModel
 
             ShowScriptPage = true;
             ShowGeneralPage = false;
+            ShowWhitelistPage = false;
             ShowExpectedArgsPage = false;
             ShowExpectedUsersPage = false;
             ShowExpectedPathsPage = false;
@@ -3155,13 +3156,14 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Also leaves ShowGeneralPage as it is.
+        /// Sets this page true and every other flag false.
         /// </summary>
         private void ShowFileLocationsPageChangedCommand()
         {
             //This is activated when this viewmodel changes
 
             ShowFileLocationsPage = true;
+            ShowGeneralPage = false;
             ShowScriptPage = false;
             ShowExpectedArgsPage = false;
             ShowExpectedUsersPage = false;
