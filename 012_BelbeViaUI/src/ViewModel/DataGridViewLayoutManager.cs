@@ -103,8 +103,8 @@ namespace BelbeVia.UI.ViewModel
         }
 
         /// <summary>
-        /// Returns null if the file is absent, and an empty map if it exists but cannot be read or
-        /// deserialized, so a bad file yields "not found" errors later rather than a load failure.
+        /// Returns null if the file is absent or cannot be read or deserialized; read errors are
+        /// logged, and nothing is cached, so a later run tries the file again.
         /// </summary>
         public ViewLayoutInfoMap LoadDefaultViewLayoutSettings()
         {
@@ -127,9 +127,10 @@ namespace BelbeVia.UI.ViewModel
                         viewInfoMap = serializer.Deserialize(reader) as ViewLayoutInfoMap;
                     }
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
-                    viewInfoMap = new ViewLayoutInfoMap();
+                    log.ErrorFormat("Error attempting to load the Default View Layout Settings from {0}:\n{1}", layoutFile, ex.Message);
+                    viewInfoMap = null;
                 }
             }
 
