@@ -148,7 +148,7 @@ namespace BelbeVia.UI.ViewModel
             string contextString = EnumUtils.GetEnumStringValue(context);
             // The key is the name, an underscore, then the context, e.g. name "Files" gives
             // "Files_" followed by the context text.
-            string keyName = string.Format("{0}_{1}", name, context.ToString());
+            string keyName = string.Format("{0}_{1}", name, contextString);
 
             // Get the ViewLayout
             GridViewLayoutInfo viewLayout = null;
@@ -246,6 +246,7 @@ namespace BelbeVia.UI.ViewModel
                     // missing, null is stored, and the next Initialize reads the file again.
                     Settings.Default.DefaultViewLayOutSettings = LoadDefaultViewLayoutSettings();
                     Settings.Default.Save();
+                    ViewLayouts = Settings.Default.DefaultViewLayOutSettings;
                 }
 
             }
