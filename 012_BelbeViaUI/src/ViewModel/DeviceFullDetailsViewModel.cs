@@ -171,12 +171,16 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// Detaching first keeps the handler count at one, because OnDeviceTreeIDChanged attaches
-        /// it again for the queued run. An exception thrown in DoWork ends up in e.Error, and
-        /// nothing here reads it, so a failed load leaves the previous values on screen.
+        /// it again for the queued run. An exception thrown in DoWork ends up in e.Error, which
+        /// is logged here; a failed load leaves the previous values on screen.
         /// </summary>
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             worker.RunWorkerCompleted -= worker_RunWorkerCompleted;
+            if (e.Error != null)
+            {
+                log.Error("Failed to load device tree entry details", e.Error);
+            }
             if (workerQueued)
             {
                 // The flag is cleared before the restart so a change that arrives during the next
