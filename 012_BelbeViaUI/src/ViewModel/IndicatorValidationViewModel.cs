@@ -224,9 +224,8 @@ namespace BelbeVia.UI.ViewModel
                 {
                     IndicatorValidationIssueViewModel issue = new IndicatorValidationIssueViewModel();
                     issue.IssueType = IndicatorIssueType.Error;
-                    // The message comes from the result's ValidationException, not from
-                    // terms.Error.
-                    issue.IssueMessage = this.Result.ValidationException.Message;
+                    // The message comes from terms.Error.
+                    issue.IssueMessage = terms.Error.Message;
                     this.Issues.Add(issue);
                 }
 
