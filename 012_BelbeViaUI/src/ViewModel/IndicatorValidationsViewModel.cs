@@ -143,10 +143,14 @@ namespace BelbeVia.UI.ViewModel
 					viewModel.AuditModules,
 					viewModel.mode);
 
-				// With no results the previous Results list is kept unchanged, so the completion
-				// step shows the earlier list again.
+				// With no results the previous Results list is emptied, so the completion
+				// step shows an empty list.
 				if (results == null || results.Count <= 0)
 				{
+					if (this.Results != null)
+					{
+						this.Results.Clear();
+					}
 					return;
 				}
 
