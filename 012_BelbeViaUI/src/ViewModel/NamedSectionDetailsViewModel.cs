@@ -196,6 +196,10 @@ namespace BelbeVia.UI.ViewModel
         void worker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
+            if (e.Error != null)
+            {
+                log.Error("Failed to load section details for section " + SectionId, e.Error);
+            }
             if (workerQueued == true)
             {
                 workerQueued = false;
