@@ -287,15 +287,14 @@ namespace BelbeVia.UI.ViewModel {
 		}
 
 		/// <summary>
-		/// No equality guard: every set raises notifications. The raised name "HasIssue" differs
-		/// from the property name.
+		/// No equality guard: every set raises notifications.
 		/// </summary>
 		public bool HasIssues {
 			get { return this.hasIssues; }
 			set {
-				OnPropertyChanging("HasIssue");
+				OnPropertyChanging("HasIssues");
 				this.hasIssues = value;
-				OnPropertyChanged("HasIssue");
+				OnPropertyChanged("HasIssues");
 			}
 		}
 
@@ -436,6 +435,9 @@ namespace BelbeVia.UI.ViewModel {
 		protected virtual void InitializeIssues() {
 			// Initialize local variables
 			this.Issues = new AuditIssues();
+			this.HasLoadingProblemsCount = 0;
+			this.HasNoLoadingProblemsCount = 0;
+			this.HasLoadingProblems = false;
 
 			// Run a series of basic null checks and abort if it fails
 			if (this.Manager == null || this.Manager.CurrentSession == null || this.Manager.CurrentSession.AuditInformation == null || this.Manager.CurrentSession.AuditInformation.AuditModules == null) {
@@ -542,8 +544,8 @@ namespace BelbeVia.UI.ViewModel {
 				foreach (var sessionModule in sessionModules) {
 					if (sessionModule.Issues != null) {
 						this.Issues.AddRange(sessionModule.Issues);
-						// HasLoadingProblemsCount and HasNoLoadingProblemsCount are never reset
-						// here, so a refresh adds to the previous totals.
+						// HasLoadingProblemsCount and HasNoLoadingProblemsCount are reset at the
+						// start of InitializeIssues, so a refresh starts from zero.
 						HasLoadingProblemsCount++;
 					}
 
