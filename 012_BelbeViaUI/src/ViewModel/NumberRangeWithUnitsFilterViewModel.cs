@@ -67,14 +67,17 @@ namespace BelbeVia.UI.ViewModel
                 new SimpleFilterSpec { FilterField = Field, FilterValue = ConvertToBytes(ValueTo, Unit), FilterOperator = FilterOperator.LessThanOrEqual };
 
             filter.Filters.Add(fromFilter);
-            filter.Filters.Add(toFilter);
+            if (!string.IsNullOrWhiteSpace(ValueTo))
+            {
+                filter.Filters.Add(toFilter);
+            }
 
             return filter;
         }
 
         /// <summary>
-        /// Unparseable or empty input becomes 0, so a blank upper bound turns into "less than or
-        /// equal to 0" instead of no limit.
+        /// Unparseable or empty input becomes 0; a blank upper bound is left out of the filter
+        /// so that it imposes no limit.
         /// </summary>
         private float ConvertToBytes(string value, RangeUnits unit)
         {
