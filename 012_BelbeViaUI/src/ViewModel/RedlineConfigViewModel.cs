@@ -89,9 +89,9 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (value != arguments)
                 {
-                    this.OnPropertyChanging("ArgumentNames");
+                    this.OnPropertyChanging("Arguments");
                     arguments = value;
-                    this.OnPropertyChanged("ArgumentNames");
+                    this.OnPropertyChanged("Arguments");
                 }
             }
         }
@@ -314,9 +314,9 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (value != users)
                 {
-                    this.OnPropertyChanging("ArgumentNames");
+                    this.OnPropertyChanging("Users");
                     users = value;
-                    this.OnPropertyChanged("ArgumentNames");
+                    this.OnPropertyChanged("Users");
                 }
             }
         }
@@ -530,9 +530,9 @@ namespace BelbeVia.UI.ViewModel
             {
                 if (value != paths)
                 {
-                    this.OnPropertyChanging("ArgumentNames");
+                    this.OnPropertyChanging("Paths");
                     paths = value;
-                    this.OnPropertyChanged("ArgumentNames");
+                    this.OnPropertyChanged("Paths");
                 }
             }
         }
