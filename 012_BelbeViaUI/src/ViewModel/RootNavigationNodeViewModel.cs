@@ -45,9 +45,9 @@ namespace BelbeVia.UI.ViewModel
                     return;
 
                 SortableObservableCollection<INavigationNodeViewModel> children = node.NavigationModel.RootNode.HostRootNode.Children;
-                // First throws if no child is named exactly "System Information", so the display
+                // FirstOrDefault yields null if no child is named exactly "System Information", so the display
                 // name must match this literal.
-                Node = children.First(node2 => node2.DisplayName == "System Information");
+                Node = children.FirstOrDefault(node2 => node2.DisplayName == "System Information");
             }
 
             protected override void ExecuteCommandCompleted()
