@@ -57,11 +57,26 @@ namespace BelbeVia.UI.ViewModel
       }
     }
 
+    private bool populateRequested;
+
     public void UpdateContent()
     {
       if (PopulateCommand.CanExecute(null))
       {
+        populateRequested = false;
         PopulateCommand.Execute(null);
+      }
+      else
+      {
+        populateRequested = true;
+      }
+    }
+
+    void populateCommand_ExecuteCompleted(object sender, EventArgs e)
+    {
+      if (populateRequested)
+      {
+        UpdateContent();
       }
     }
 
@@ -206,17 +221,30 @@ namespace BelbeVia.UI.ViewModel
       {
         TagAndCommentAuditItemViewModel viewModel = this.ViewModel as TagAndCommentAuditItemViewModel;
 
-        viewModel.LoadInProgress = true;
-
-        if (viewModel.Manager == null || viewModel.Manager.TagManager == null)
+        Invoke(DispatcherPriority.Normal, new Action(() =>
         {
-          throw new ApplicationException("Unable to update comment without a properly initialized Tag Manager");
-        }
+          viewModel.LoadInProgress = true;
+        }));
 
-        string comment = parameter as string;
-        // Passing null for the tag and the other value leaves those to CreateOrUpdateTagRelation;
-        // only the comment is supplied here.
-        viewModel.Manager.TagManager.CreateOrUpdateTagRelation(viewModel.RowID, viewModel.AuditType, null, comment, null);
+        try
+        {
+          if (viewModel.Manager == null || viewModel.Manager.TagManager == null)
+          {
+            throw new ApplicationException("Unable to update comment without a properly initialized Tag Manager");
+          }
+
+          string comment = parameter as string;
+          // Passing null for the tag and the other value leaves those to CreateOrUpdateTagRelation;
+          // only the comment is supplied here.
+          viewModel.Manager.TagManager.CreateOrUpdateTagRelation(viewModel.RowID, viewModel.AuditType, null, comment, null);
+        }
+        finally
+        {
+          Invoke(DispatcherPriority.Normal, new Action(() =>
+          {
+            viewModel.LoadInProgress = false;
+          }));
+        }
       }
 
       protected override void ExecuteCommandCompleted()
@@ -236,8 +264,8 @@ namespace BelbeVia.UI.ViewModel
 
       public override bool CanExecute(object parameter)
       {
-        // Refuses to start while the background worker is still busy, so a fast series of row
-        // changes drops the requests made meanwhile rather than queuing them.
+        // Refuses to start while the background worker is still busy; UpdateContent then queues
+        // one reload to run when the current load completes.
         if (this.IsBusy || this.Worker.IsBusy) return false;
         return base.CanExecute(parameter);
       }
@@ -349,6 +377,7 @@ namespace BelbeVia.UI.ViewModel
         if (populateCommand == null)
         {
           populateCommand = new PopulateViewModelCommand(this);
+          populateCommand.ExecuteCompleted += new EventHandler(populateCommand_ExecuteCompleted);
         }
         return populateCommand;
       }
