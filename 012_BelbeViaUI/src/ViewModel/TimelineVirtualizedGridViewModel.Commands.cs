@@ -103,9 +103,10 @@ namespace BelbeVia.UI.ViewModel
                 {
                     var eventType = row["EventType"] as string;
                     wrinkle.WrinkleDataPoints[0].FieldName = eventType;
-                    // The indexer is read with no presence check, so an event type missing from
-                    // FieldSettings fails here rather than falling back to disabled.
-                    wrinkle.WrinkleDataPoints[0].Enabled = showAll || UserViewModel.ApplicationManager.TimelineConfiguration.FieldSettings[eventType].FieldValue;
+                    // An event type missing from FieldSettings, or no reachable timeline
+                    // configuration, falls back to disabled.
+                    var timelineConfig = UserViewModel.ApplicationManager != null ? UserViewModel.ApplicationManager.TimelineConfiguration : null;
+                    wrinkle.WrinkleDataPoints[0].Enabled = showAll || (timelineConfig != null && timelineConfig.FieldSettings != null && eventType != null && timelineConfig.FieldSettings.Exists(f => f.FieldName == eventType) && timelineConfig.FieldSettings[eventType].FieldValue);
                 }
 
                 // When no timeline configuration is reachable the wrinkle is built but silently
