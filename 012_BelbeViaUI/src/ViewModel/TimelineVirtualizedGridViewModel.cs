@@ -1501,7 +1501,7 @@ namespace BelbeVia.UI.ViewModel {
 				// bulk toggle, rebuilds the filter once for all the flags.
 				case "UpdateFilter":
 					this.OnFilterOptionChanged();
-					this.@SelectInProgress = true;
+					this.@SelectInProgress = false;
 					break;
 				case "ColumnFilter":
 					this.OnFiltersChanged();
@@ -1538,7 +1538,7 @@ namespace BelbeVia.UI.ViewModel {
 					findResults.Add(cachID);
 					this.FindResults = findResults;
 
-					this.SelectedIndex = (int)cachID + 1;
+					this.SelectedIndex = (int)cachID - 1;
 					this.OnNavigateToIndex(cachID - 1);
 					this.HasFindResults = false;
 					this.FindStatusText = string.Empty;
