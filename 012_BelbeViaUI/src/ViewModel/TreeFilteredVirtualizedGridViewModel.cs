@@ -500,6 +500,9 @@ namespace BelbeVia.UI.ViewModel
                 catch (Exception)
                 {
                     model.Database.RollBackTransaction();
+                    // Reload the tree so the shown selection matches the rolled back database
+                    model.ReconstructTree();
+                    throw;
                 }
 
 
