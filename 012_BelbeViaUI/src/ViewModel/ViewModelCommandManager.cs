@@ -404,14 +404,14 @@ namespace BelbeVia.UI.ViewModel
       private void ModalWorker_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
       {
          QueuedCommand queued = e.Result as QueuedCommand;
-         // Only commands with ProgressData are finished here and have ModalCommand cleared.
-         if (queued != null && queued.Command != null && queued.Command.ProgressData != null)
+         // Every completed command is finished here and has ModalCommand cleared.
+         if (queued != null && queued.Command != null)
          {
             queued.Command.ExecuteFinish();
             ModalCommand = null;
             log.DebugFormat("Finished running {0} modally", queued.Command.GetType());
             // throw the exception when we are able to, after closing the modal progress screen
-            if (queued.Command.ProgressData.Exception != null)
+            if (queued.Command.ProgressData != null && queued.Command.ProgressData.Exception != null)
             {
                // Throwing here leaves the handler before DequeueModalCommand, so modal commands
                // waiting in ModalQueue are not started by this completion, and
@@ -420,12 +420,16 @@ namespace BelbeVia.UI.ViewModel
                throw new ApplicationException(queued.Command.ProgressData.Exception.Message, queued.Command.ProgressData.Exception);
             }
             //if cancelled, don't run a queue of commands
-            if (queued.Command.ProgressData.State != ProgressState.Cancelled)
+            if (queued.Command.ProgressData == null || queued.Command.ProgressData.State != ProgressState.Cancelled)
             {
                queued.Command.ExecuteQueuedCommands();
             }
          }
          QueuedCommand modal = DequeueModalCommand();
+         while (modal != null && !modal.Command.CanExecute(modal.Parameter))
+         {
+            modal = DequeueModalCommand();
+         }
          if (modal != null)
          {
             RunModal(modal.Command, modal.Parameter);
