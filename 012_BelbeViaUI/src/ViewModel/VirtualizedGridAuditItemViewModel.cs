@@ -30,6 +30,7 @@ namespace BelbeVia.UI.ViewModel
 					OnPropertyChanging("GridViewModel");
 					gridViewModel = value;
 					OnPropertyChanged("GridViewModel");
+					OnGridViewModelChanged();
 				}
 			}
 		}
@@ -40,6 +41,7 @@ namespace BelbeVia.UI.ViewModel
 
 		protected virtual void OnGridViewModelChanged()
 		{
+			PassHash();
 			PassRowID();
 		}
 
