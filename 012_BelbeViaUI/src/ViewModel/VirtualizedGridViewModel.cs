@@ -663,8 +663,12 @@ namespace BelbeVia.UI.ViewModel
                     {
                         topFilter.FilterSpecs.Add(whitelistMemoryFilter);
                     }
-                    // Each hide call appends a new top node without removing an earlier one. The
+                    // Any earlier top node with this name is removed before the new one is appended. The
                     // show branch removes only the first node it finds with this name.
+                    foreach (FilterSpec existing in this.Filter.FilterSpecs.Cast<FilterSpec>().Where(f => "Whitelist".Equals(f.FilterName)).ToList())
+                    {
+                        this.Filter.FilterSpecs.Remove(existing);
+                    }
                     this.Filter.FilterSpecs.Add(topFilter);
                 }
                 else
