@@ -745,9 +745,8 @@ namespace BelbeVia.UI.ViewModel
             model.LayoutManager.Name                    = "DiskItemsListingView";
             model.LayoutManager.NavigationContext       = context;
             model.IsIdFilterAProcess                    = false;
-            // This count query reads PartitionInfos alone, while the page query also inner joins
-            // DiskItems.
-            model.QueryBuilder.DefaultCountQuery        = "SELECT COUNT( * ) FROM  PartitionInfos partition %WHERE CLAUSE%";
+            // This count query inner joins DiskItems, as the page query does.
+            model.QueryBuilder.DefaultCountQuery        = "SELECT COUNT( * ) FROM  PartitionInfos partition INNER JOIN DiskItems disk ON disk.ID = partition.DiskItemID %WHERE CLAUSE%";
             model.QueryBuilder.DefaultSortFilterQuery   = "SELECT disk.DiskName, disk.DiskSize, partition.* FROM PartitionInfos partition INNER JOIN DiskItems disk ON disk.ID = partition.DiskItemID %WHERE CLAUSE% %SORT CLAUSE% LIMIT %LIMIT% OFFSET %OFFSET%";
         }
 
