@@ -26,7 +26,7 @@ namespace BelbeVia.UI.ViewModel
             }
 
             // figure out if by default, we hide whitelisted items
-            BloomFilterWhitelistingEngine engine = Manager.WhitelistingAnalysisEngine.Whitelist as BloomFilterWhitelistingEngine;
+            BloomFilterWhitelistingEngine engine = (Manager != null && Manager.WhitelistingAnalysisEngine != null) ? Manager.WhitelistingAnalysisEngine.Whitelist as BloomFilterWhitelistingEngine : null;
             if (engine != null)
             {
                 // FilterByWhitelist true means whitelisted rows stay visible; the exclusion filter
