@@ -81,6 +81,7 @@ namespace ElleRia.Utils.Commands
                 if (!String.IsNullOrEmpty(Version))
                 {
                     Version updateVersion = new Version(Version);
+                    updateVersion = new Version(updateVersion.Major, updateVersion.Minor, Math.Max(updateVersion.Build, 0));
 
                     HistoryFileEntry version = history.History.Find(hist => new Version(hist.Version).ToString(3) == updateVersion.ToString(3));
                     if (version == null)

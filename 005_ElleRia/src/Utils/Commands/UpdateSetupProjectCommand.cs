@@ -49,13 +49,13 @@ namespace ElleRia.Utils.Commands
         else
         {
           vers = new Version(Version);
+          vers = new Version(vers.Major, vers.Minor, Math.Max(vers.Build, 0));
         }
 
         //replace our product code, package code and product version
 				content = ProductCodeRegex.Replace(content, string.Format("\"ProductCode\" = \"8:{{{0}}}\"", Guid.NewGuid().ToString("D").ToUpper()));
 				// Each code gets its own new GUID, written uppercase inside braces.
 				content = PackageCodeRegex.Replace(content, string.Format("\"PackageCode\" = \"8:{{{0}}}\"", Guid.NewGuid().ToString("D").ToUpper()));
-        // ToString(3) throws if a given version has only two parts.
         content = VersionRegex.Replace(content, string.Format("\"ProductVersion\" = \"8:{0}\"", vers.ToString(3)));
 
       }
