@@ -136,6 +136,14 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void U8_UpdateAssembly_TakesATwoPartVersion()
+        {
+            File.WriteAllText(InDir("AssemblyInfo.cs"), "[assembly: AssemblyVersion(\"1.2.3.4\")]\n");
+            Assert.Equal(0, Run("updateassembly", "-filename:" + InDir("AssemblyInfo.cs"), "-version:1.3"));
+            Assert.Contains("AssemblyVersion( \"1.3.0.0\" )", File.ReadAllText(InDir("AssemblyInfo.cs")));
+        }
+
+        [Fact]
         public void U9_UpdateSetup_GivesNewCodesAndTheNextVersion()
         {
             const string setup = "\"ProductCode\" = \"8:{11111111-2222-3333-4444-555555555555}\"\n" +

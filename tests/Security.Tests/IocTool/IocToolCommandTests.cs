@@ -154,5 +154,22 @@ namespace Security.Tests.IocTool
                 Assert.Throws<CommandLineException>(() => run.Run("sign", "-ioc:" + ioc, "-iocdir:" + run.Dir));
             }
         }
+
+
+        /// <summary>C6: -iocdir without -outdir signs each file beside itself.</summary>
+        [Fact]
+        public void Sign_IocDirWithoutOutDirWritesBesideEachFile()
+        {
+            using (var run = new IocToolRun())
+            {
+                Directory.CreateDirectory(run.PathOf("in"));
+                run.WriteIoc("in/a.ioc", "sig-a", IocToolRun.Item("FileItem/Md5sum", "00ff"));
+
+                run.Run("sign", "-iocdir:" + run.PathOf("in"));
+
+                Assert.Contains("Signed #sig-a", run.Output);
+                Assert.True(File.Exists(run.PathOf("in/a.signed.ioc")));
+            }
+        }
     }
 }

@@ -33,6 +33,28 @@ namespace Security.Tests.IocTool
             }
         }
 
+        /// <summary>C4: an item without a search context fails its indicator, which is then neither posted nor counted as fixed.</summary>
+        [Fact]
+        public void FixIndicators_LeavesAnIndicatorWithAnItemWithoutSearchContext()
+        {
+            using (var run = new IocToolRun())
+            {
+                Directory.CreateDirectory(run.PathOf("ctl"));
+                run.WriteIoc("ctl/mixed.ioc", "mixed", IocToolRun.Item("FileItem/Md5sum", "00ff", type: null) +
+                    "<IndicatorItem id='n' condition='is'><Context document='FileItem' type='mir'/><Content>11aa</Content></IndicatorItem>");
+                string terms = run.WriteTerms("mir.iocterms", "FileItem/Md5sum", "md5");
+                string uri;
+                using (run.StartController("ctl", null, out uri))
+                {
+                    run.Run("fixindicators", "-controller:" + uri, "-user:admin", "-pass:pw", "-terms:" + terms, "-backupdir:" + run.PathOf("backup"));
+                }
+
+                Assert.DoesNotContain("type=\"md5\"", File.ReadAllText(run.PathOf("ctl/mixed.ioc")));
+                Assert.Contains("Indicators Scanned: 1", run.Output);
+                Assert.Contains("Fixed: 0", run.Output);
+            }
+        }
+
         /// <summary>C5: new indicators are posted (wrapped in a resource), one already on the controller is a collision, newer ones replace with -replace.</summary>
         [Fact]
         public void Upload_SendsNewIocsAndReportsCollisions()
