@@ -57,6 +57,30 @@ namespace Security.Tests.BelbeVia
             Assert.False(reloaded.MatchItem("notepad.exe"));
         }
 
+        /// <summary>D11: a merged list over 64K characters keeps the hashes apart around a line ending at character
+        /// 65536.</summary>
+        [Fact]
+        public void Merge_OfListWithLineEndingAt64K_KeepsBothHashes()
+        {
+            BloomFilterWhitelistingEngine engine = new BloomFilterWhitelistingEngine();
+            engine.Initialize();
+            engine.ResetToDefaults();
+            string list = Path.Combine(this.dir, "merge.txt");
+            string[] lines = new string[1929];
+            lines[0] = new string('x', 18);
+            for (int i = 1; i < 1928; i++)
+            {
+                lines[i] = Md5A;
+            }
+            lines[1928] = Md5B;
+            File.WriteAllText(list, string.Join("\r\n", lines) + "\r\n");
+            Assert.Equal(65536, string.Join("\r\n", lines).IndexOf(Md5B) - 2);
+
+            engine.ImportWhitelistFromFile(list, false);
+            Assert.True(engine.MatchItem(Md5B));
+            Assert.Equal(1929, engine.TotalCount);
+        }
+
         [Fact]
         public void Import_OfMissingFile_AndMatchBeforeInitialize_Throw()
         {
