@@ -56,6 +56,23 @@ namespace Security.Tests.Outside
         }
 
         [Fact]
+        public void RunReportGenerationIntoTheSameFolderAgainConvertsTheNewReport()
+        {
+            string iocs = fixture.Folder("iocs-again");
+            List<string> selected = new List<string> { fixture.WriteIoc(iocs, "any", "OR", "FileItem|FileItem/FileName|is|x") };
+            string audit = fixture.Folder("again-audit");
+            File.WriteAllText(Path.Combine(audit, "w32system.xml"), "<itemList generator='w32system'><SystemInfoItem><hostname>host02</hostname></SystemInfoItem></itemList>");
+            string reports = fixture.Folder("again-reports");
+
+            IOCFinderDelegator delegator = new IOCFinderDelegator();
+            delegator.RunReportGeneration(selected, audit, reports, "report");
+            delegator.RunReportGeneration(selected, audit, reports, "report");
+
+            Assert.Equal(ProgressState.Completed, delegator.ProgressData.State);
+            Assert.Contains("<h1>IOC Report by host</h1>", File.ReadAllText(Path.Combine(reports, "IOCReport", "ByHost.html.bak")));
+        }
+
+        [Fact]
         public void RunReportGenerationFailsWhenTheFinderWritesNoReport()
         {
             string iocs = fixture.Folder("iocs-alone");
