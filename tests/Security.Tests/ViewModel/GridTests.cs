@@ -6,6 +6,7 @@ using BelbeVia;
 using BelbeVia.Data;
 using BelbeVia.Data.AuditData;
 using BelbeVia.Data.SQLite;
+using BelbeVia.UI.Commands;
 using BelbeVia.UI.ViewModel;
 using Xunit;
 
@@ -200,6 +201,28 @@ namespace Security.Tests.ViewModel
             grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
 
             Assert.Equal(4, grid.Count);
+        }
+
+        [Fact]
+        public void ExportAfterTheCountWentStale_WritesEveryRow()
+        {
+            // D14: 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
+            database.ExecuteNonQuery("WITH RECURSIVE n(i) AS (SELECT 7 UNION ALL SELECT i + 1 FROM n WHERE i < 1010) INSERT INTO Files (ID, FileName) SELECT i, 'x' || i FROM n;");
+            var grid = NewGrid();
+            grid.ColumnProfiles = new ColumnProfiles();
+            grid.ColumnProfiles.Profiles.Add(new ColumnProfile("FileName", "File Name"));
+            grid.IdFilterField = "MasterID";
+            grid.IDFilterEnabled = true;
+            grid.IdFilter = 5;
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.Filter });
+            grid.IDFilterEnabled = false;
+            string csv = path + ".csv";
+
+            new ProcessExportViewModelCommand(grid).ExecuteSynchronously(csv);
+
+            string[] lines = File.ReadAllLines(csv);
+            File.Delete(csv);
+            Assert.Equal(1011, lines.Length);
         }
     }
 }
