@@ -499,6 +499,16 @@ namespace BelbeVia.UI.ViewModel
             this.FirstResultItem = null;
         }
 
+        /// <summary>
+        /// The copy builds its own GoToCommand, so going to the first match uses the copy's value.
+        /// </summary>
+        public override AdvancedFilterViewModel ShallowCopy()
+        {
+            DateTimeFilterViewModel copy = (DateTimeFilterViewModel)base.ShallowCopy();
+            copy.goToCommand = null;
+            return copy;
+        }
+
         public GoToViewModelCommand GoToCommand
         {
             get
