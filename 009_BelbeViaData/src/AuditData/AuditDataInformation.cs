@@ -1394,11 +1394,13 @@ namespace BelbeVia.Data.AuditData
                 }
 
                 Quarizo.FentaLioReader reader = new Quarizo.FentaLioReader();
-                System.Xml.XmlReader xreader = System.Xml.XmlReader.Create(new StreamReader(file));
+                using (StreamReader streamReader = new StreamReader(file))
+                using (System.Xml.XmlReader xreader = System.Xml.XmlReader.Create(streamReader))
+                {
+                    xreader.MoveToContent();
 
-                xreader.MoveToContent();
-
-                reader.DetectSchema(xreader);
+                    reader.DetectSchema(xreader);
+                }
 
                 if (!String.IsNullOrEmpty(reader.Generator))
                 {
