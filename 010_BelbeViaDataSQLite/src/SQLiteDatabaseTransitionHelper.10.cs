@@ -44,7 +44,7 @@ namespace BelbeVia.Data.SQLite
 					user.ID, @auditType, user.RowId, tag.Tag, tag.Comment, user.Username, user.GroupNames, user.Disabled, user.PasswordRequired, user.LockedOut, user.FullName 
 					FROM UserAccounts user
 					LEFT OUTER JOIN TagRelations tag ON user.ID = tag.UserId
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// The join is on ItemID alone, and ItemIDs from different audit types can be equal, so
@@ -114,7 +114,7 @@ namespace BelbeVia.Data.SQLite
 					log.ID, @auditType, log.RowId, tag.Tag, tag.Comment, log.Message, log.Type, log.Log, log.Source, log.User, log.ExecutionProcessId 
 					FROM EventLogItems log
 					LEFT OUTER JOIN TagRelations tag ON log.ID = tag.EventsId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			// Old columns are renamed on the way in: Log to SystemLog, Source to EventLogSource,
@@ -208,7 +208,7 @@ namespace BelbeVia.Data.SQLite
 					task.ID, @auditType, task.RowId, tag.Tag, tag.Comment, task.Name, task.Status, task.Md5Sum, task.Creator
 					FROM TaskItems task
 					LEFT OUTER JOIN TagRelations tag ON task.ID = tag.TaskId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.Tasks.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO Tasks( ID, AccountLogonType, AccountName, AccountRunLevel, ApplicationName, TaskComment, Creator, Flags, MD5, SHA1, SHA256, IsMD5InWhitelist, Name, TaskParameters, TaskPriority, TaskStatus, VirtualPath, WorkingDirectory, MostRecentRunTime, CreationDate, NextRunTime, MaxRunTime, ExitCode, WorkItemData, SignatureExists, SignatureVerified, SignatureDescription, CertificateIssuer, CertificateSubject, ItemSummaryID )

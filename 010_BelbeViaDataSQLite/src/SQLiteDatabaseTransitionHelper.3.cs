@@ -36,16 +36,16 @@ namespace BelbeVia.Data.SQLite
 				);");
 
 			// Driver summaries are written first so the Modules copy below can find its
-			// ItemSummaryID by joining on ItemID. Untagged modules pass the filter because the
-			// left join leaves TimelineId NULL. A module with several qualifying tag rows gets one
-			// summary per tag row.
+			// ItemSummaryID by joining on ItemID. Untagged modules keep a row through the left
+			// join, which leaves out tag rows with a TimelineId. A module with several qualifying
+			// tag rows gets one summary per tag row.
 			Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3 )
 					SELECT 
 					item.ID, @auditType, item.RowId, tag.Tag, tag.Comment, item.ModuleName, item.ModulePath, item.ModuleSize
 					FROM ModuleItems item
 					LEFT OUTER JOIN TagRelations tag ON item.ID = tag.ModuleItemId
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
 
 			// The AuditType filter is needed because ItemID values from different item tables can
 			// be equal; it also drops modules that have no driver summary. DISTINCT applies to the
@@ -279,7 +279,7 @@ namespace BelbeVia.Data.SQLite
 					file.ID, @auditType, file.RowId, tag.Tag, tag.Comment, file.FullPath, file.Hashes_MD5Sum, file.Username, GETNORMALIZEDPATH(file.FullPath), file.Username
 					FROM FileItems file
 					LEFT OUTER JOIN TagRelations tag ON file.ID = tag.FileItemId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.Files.ToString()));
+					AND tag.TimelineId IS NULL;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// Each TimeRelations row becomes a timeline event: the related column name becomes
 			// EventType and its value becomes EventTimestamp. Rows whose file has no file summary

@@ -36,7 +36,7 @@ namespace BelbeVia.Data.SQLite
 
             // This must run before the copy into Hooks_Temp, because that copy finds each hook's
             // summary by joining on ItemID and AuditType. The outer join keeps hooks that have no
-            // tag row, since tag.TimelineId is then NULL. Tag rows that belong to a timeline entry
+            // tag row, with NULL Tag and Comment. Tag rows that belong to a timeline entry
             // are left out. A hook with several plain tag rows gets one summary per tag.
             this.Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4)
@@ -44,7 +44,7 @@ namespace BelbeVia.Data.SQLite
 					hook.ID, @auditType, hook.RowId, tag.Tag, tag.Comment, hook.HookedFunction, hook.HookedModule, hook.HookingModule, hook.HookDescription 
 					FROM Hooks hook
 					LEFT OUTER JOIN TagRelations tag ON hook.ID = tag.HookId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The WHERE on sum.AuditType makes the outer join act like an inner join, so a hook
@@ -108,7 +108,7 @@ namespace BelbeVia.Data.SQLite
 					dns.ID, @auditType, dns.RowId, tag.Tag, tag.Comment, dns.Host, dns.RecordName, dns.RecordType
 					FROM DNSEntries dns
 					LEFT OUTER JOIN TagRelations tag ON dns.ID = tag.DnsId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             // DNS entries that have no summary under AuditType.DNSEntries are dropped, because the
@@ -295,7 +295,7 @@ namespace BelbeVia.Data.SQLite
 					disk.ID, @auditType, disk.RowId, tag.Tag, tag.Comment, disk.DiskName, TOBYTES(disk.disksize)
 					FROM DiskItems disk
 					LEFT OUTER JOIN TagRelations tag ON disk.ID = tag.DiskId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
             // Disks that have no summary under AuditType.Disks are not copied. DiskItems is dropped
@@ -370,7 +370,7 @@ namespace BelbeVia.Data.SQLite
 					vol.ID, @auditType, vol.RowId, tag.Tag, tag.Comment, vol.DriveLetter, vol.Name, vol.FileSystemName, vol.VolumeType, vol.DevicePath, vol.IsMounted
 					FROM VolumeItems vol
 					LEFT OUTER JOIN TagRelations tag ON vol.ID = tag.VolumeId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Volumes.ToString()));
 
             // Time relations for volumes become TimelineItems that are tied to the volume's

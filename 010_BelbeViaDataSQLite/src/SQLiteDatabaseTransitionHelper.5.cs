@@ -173,16 +173,16 @@ namespace BelbeVia.Data.SQLite
 					);" );
 
             // Each Systems row gets one summary first, because the SystemInformation copy below
-            // reads ItemSummaryID from these rows. A row joined to a TagRelations row with a
-            // non-null TimelineId gets no summary here; an untagged row passes because the left
-            // join yields a NULL TimelineId.
+            // reads ItemSummaryID from these rows. TagRelations rows with a non-null TimelineId
+            // are left out of the join, so an untagged row or one tagged only on the timeline
+            // still gets a summary.
             Database.ExecuteNonQuery(  @"INSERT INTO ItemSummaries
 					(ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, UniqueUsername)
 					SELECT 
 					sys.ID, @auditType, sys.RowId, tag.Tag, tag.Comment, sys.MachineName, sys.Domain, sys.OsString, sys.OsBitness, sys.LoggedInUser
 					FROM Systems sys
 					LEFT OUTER JOIN TagRelations tag ON sys.ID = tag.SystemId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.SystemInformation.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.SystemInformation.ToString() ) );
 
             // This must run after the summary insert, since TimeRelations.SystemId is mapped to
             // the new summary through ItemID. The AuditType filter keeps system IDs from matching
@@ -318,7 +318,7 @@ namespace BelbeVia.Data.SQLite
 					arp.ID, @auditType, arp.RowId, tag.Tag, tag.Comment, arp.IPv4Address, arp.PhysicalAddress, arp.CacheType
 					FROM ARPEntries arp
 					LEFT OUTER JOIN TagRelations tag ON arp.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.ARPEntries.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.ARPEntries.ToString() ) );
 
             // ItemID values overlap between item types, so the AuditType filter is what ties each
             // ARP row to its own summary and not to a system, route or port summary.
@@ -364,7 +364,7 @@ namespace BelbeVia.Data.SQLite
 					route.ID, @auditType, route.RowId, tag.Tag, tag.Comment, route.Destination, route.RouteInterface, route.Gateway, route.RouteType
 					FROM RouteEntries route
 					LEFT OUTER JOIN TagRelations tag ON route.ID = tag.RouteEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RouteEntries.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RouteEntries.ToString() ) );
 
             // Metric keeps its raw value, and the formatted text from TONUMERIC goes into
             // MetricAsDisplayed.
@@ -404,7 +404,7 @@ namespace BelbeVia.Data.SQLite
 					port.ID, @auditType, port.RowId, tag.Tag, tag.Comment, ( CAST(port.RemoteIP AS VARCHAR)) || ':' || (CAST(port.RemotePort AS VARCHAR)), (CAST(port.LocalIP AS VARCHAR)) || ':' || (CAST(port.LocalPort AS VARCHAR)),  port.Protocol, port.State, port.Pid, port.ProcessName, port.Path
 					FROM Ports port
 					LEFT OUTER JOIN TagRelations tag ON port.ID = tag.PortsId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Ports.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Ports.ToString() ) );
 
             // ProcessID is copied as is. The row's link to its summary comes only through the
             // Ports AuditType match.

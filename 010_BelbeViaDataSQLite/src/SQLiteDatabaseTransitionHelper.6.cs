@@ -144,7 +144,7 @@ namespace BelbeVia.Data.SQLite
 					prefetch.ID, @auditType, prefetch.RowId, tag.Tag, tag.Comment, prefetch.ApplicationFileName, prefetch.ApplicationFullPath, prefetch.TimesExecuted
 					FROM Prefetch prefetch
 					LEFT OUTER JOIN TagRelations tag ON prefetch.ID = tag.PrefetchId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 					new QueryParameter( "@auditType", AuditType.Prefetch.ToString() ) );
 
 			// Timeline rows are joined through PrefetchId and limited to Prefetch summaries, so a
@@ -266,7 +266,7 @@ namespace BelbeVia.Data.SQLite
 					service.ID, @auditType, service.RowId, tag.Tag, tag.Comment, service.Name, service.DescriptiveName, service.Path, service.Arguments, service.Status 
 					FROM ServiceItems service
 					LEFT OUTER JOIN TagRelations tag ON service.ID = tag.ServiceItemId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 					new QueryParameter( "@auditType", AuditType.Services.ToString() ) );
 
 			// Description comes from the split-out table rather than the old strings table.

@@ -45,7 +45,7 @@ namespace BelbeVia.Data.SQLite
 									"						FOREIGN KEY(AgentEventID) REFERENCES AgentEvents(ID) ON DELETE SET NULL,\r\n" +
 									"						FOREIGN KEY(ItemSummaryID) REFERENCES ItemSummaries(ID) ON DELETE SET NULL\r\n" +
 									"					);");
-            // Keeps events that have no tag relation, or whose tag relation has a null TimelineId.
+            // Keeps every event; tag relations with a TimelineId are left out of the join.
             // Each qualifying tag row produces its own summary row for the same event. AuditType
             // holds the enum member's name as text, not its number.
             Database.ExecuteNonQuery("INSERT INTO ItemSummaries\r\n" +
@@ -54,7 +54,7 @@ namespace BelbeVia.Data.SQLite
 					"					frae.ID, @auditType, frae.RowId, tag.Tag, tag.Comment, frae.FullPath, frae.TextData, TONUMERIC(frae.NumWrites), TOBYTES(frae.BytesWritten), frae.Md5Sum, frae.Pid, GETNORMALIZEDPATH(frae.FullPath)\r\n" +
 					"					FROM FileWriteAgentEvents frae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON frae.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;", 
+					"					AND tag.TimelineId IS NULL;", 
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.FileWriteAgentEvents)));
 
             // Runs after the summary insert for this type, because the summary rows must already
@@ -91,7 +91,7 @@ namespace BelbeVia.Data.SQLite
 					"					ilae.ID, @auditType, ilae.RowId, tag.Tag, tag.Comment, ilae.FullPath, ilae.ImageType, ilae.ProcessName, ilae.Username, ilae.Pid, GETNORMALIZEDPATH(ilae.FullPath)\r\n" +
 					"					FROM ImageLoadAgentEvents ilae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON ilae.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;",
+					"					AND tag.TimelineId IS NULL;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.ImageLoadAgentEvents)));
 
             // Same ordering as the file write copy: this needs the image load summaries inserted
@@ -119,7 +119,7 @@ namespace BelbeVia.Data.SQLite
 					"					anae.ID, @auditType, anae.RowId, tag.Tag, tag.Comment, anae.Address\r\n" +
 					"					FROM AddressNotificationAgentEvents anae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON anae.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;",
+					"					AND tag.TimelineId IS NULL;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.AddressNotificationAgentEvents)));
 
             // Needs the address notification summaries from the previous statement, matched by
@@ -151,7 +151,7 @@ namespace BelbeVia.Data.SQLite
 					"					nae.ID, @auditType, nae.RowId, tag.Tag, tag.Comment, (nae.RemoteAddress || ':' || CAST(nae.RemotePort AS VARCHAR)), (nae.LocalAddress || ':' || CAST(nae.LocalPort AS VARCHAR)), nae.Protocol, nae.ProcessName, nae.Pid\r\n" +
 					"					FROM NetworkAgentEvents nae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON nae.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;",
+					"					AND tag.TimelineId IS NULL;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.NetworkAgentEvents)));
 
             // Needs the network summaries from the previous statement. Pid and ProcessName are
@@ -189,7 +189,7 @@ namespace BelbeVia.Data.SQLite
 					"					rkae.ID, @auditType, rkae.RowId, tag.Tag, tag.Comment, rkae.Path, rkae.ValueType, rkae.TextValue, GETNORMALIZEDPATHIFVALID(rkae.TextValue)\r\n" +
 					"					FROM RegKeyAgentEvents rkae\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON rkae.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;",
+					"					AND tag.TimelineId IS NULL;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.RegistryKeyAgentEvents)));
 
             // Old column Key becomes RegistryKey, and old TextValue becomes TextData.
@@ -216,7 +216,7 @@ namespace BelbeVia.Data.SQLite
 					"					dla.ID, @auditType, dla.RowId, tag.Tag, tag.Comment, dla.Hostname, dla.ProcessName, dla.Pid\r\n" +
 					"					FROM DNSLookupAgentEvents dla\r\n" +
 					"					LEFT OUTER JOIN TagRelations tag ON dla.AgentEventID = tag.AgentEventID \r\n" +
-					"					WHERE tag.TimelineId IS NULL;",
+					"					AND tag.TimelineId IS NULL;",
 					new QueryParameter("@auditType", Enum.GetName(typeof(BelbeVia.AuditType), BelbeVia.AuditType.DNSLookupAgentEvents)));
 
             // Needs the DNS summaries from the previous statement. Pid and ProcessName move to

@@ -68,16 +68,16 @@ namespace BelbeVia.Data.SQLite
 
             // This must run before the copy into RegistryKeys_Temp and before the timeline copy,
             // because both of those find their summary by joining on ItemSummaries. A record with
-            // no TagRelations row still passes the filter, since the outer join gives it a NULL
-            // TimelineId. A record with two tag rows that both have a NULL TimelineId gets two
-            // summaries.
+            // no TagRelations row still gets a summary through the outer join, which leaves out
+            // tag rows with a TimelineId. A record with two tag rows that both have a NULL
+            // TimelineId gets two summaries.
             Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, NormalizedPath, UniqueUsername )
 					SELECT 
 					reg.ID, @auditType, reg.RowId, tag.Tag, tag.Comment, reg.KeyPath, reg.RegistryType, reg.TextValue, reg.Username , GETNORMALIZEDPATHIFVALID(TextValue), reg.Username
 					FROM RegistryItems reg
 					LEFT OUTER JOIN TagRelations tag ON reg.ID = tag.RegistryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // ItemSummaries is joined on ItemID alone, and IDs from different source tables can
             // overlap. The AuditType filter is what keeps a registry key from picking up a hive's
@@ -155,7 +155,7 @@ namespace BelbeVia.Data.SQLite
 					hive.ID, @auditType, hive.RowId, tag.Tag, tag.Comment, hive.HiveName, hive.HiveKey
 					FROM RegistryHives hive
 					LEFT OUTER JOIN TagRelations tag ON hive.ID = tag.RegistryHiveId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
 
             // This depends on the hive summaries inserted just above. Hives without a summary are
@@ -230,15 +230,14 @@ namespace BelbeVia.Data.SQLite
 					);" );
 
             // Summary1 to Summary5 hold URL, title, visit type, browser name and browser version,
-            // in that order. Records whose tag rows all carry a TimelineId get no summary, so they
-            // drop out of every later step.
+            // in that order. Tag rows that carry a TimelineId are left out of the join.
             Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, Summary5, UniqueUsername)
 					SELECT 
 					url.ID, @auditType, url.RowId, tag.Tag, tag.Comment, url.URL, url.PageTitle, url.VisitType, url.BrowserName, url.BrowserVersion, url.Username
 					FROM URLHistory url
 					LEFT OUTER JOIN TagRelations tag ON url.ID = tag.UrlHistoryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The UrlHistory audit type separates URL summaries from other families that share the
             // same ItemID values.
@@ -307,7 +306,7 @@ namespace BelbeVia.Data.SQLite
 				cookie.ID, @auditType, cookie.RowId, tag.Tag, tag.Comment, cookie.CookieName, cookie.CookieValue, cookie.CookiePath, cookie.BrowserName, cookie.BrowserVersion, cookie.Username
 				FROM CookieHistory cookie
 				LEFT OUTER JOIN TagRelations tag ON cookie.ID = tag.CookieHistoryId 
-				WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
+				AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
 
             // This needs the cookie summaries above. The CookieHistory audit type keeps cookie IDs
             // from matching summaries of other families.
@@ -369,7 +368,7 @@ namespace BelbeVia.Data.SQLite
 					form.ID, @auditType, form.RowId, tag.Tag, tag.Comment, form.FormFieldName, form.FormFieldValue, form.FormType, form.BrowserName, form.BrowserVersion, form.Username
 					FROM FormHistory form
 					LEFT OUTER JOIN TagRelations tag ON form.ID = tag.FormHistoryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
 
             // This needs the form summaries above, and it is filtered to the FormHistory audit
             // type.
@@ -437,7 +436,7 @@ namespace BelbeVia.Data.SQLite
 					download.ID, @auditType, download.RowId, tag.Tag, tag.Comment, download.SourceURL, download.TargetDirectory, download.DownloadType, download.BrowserName, download.BrowserVersion,  download.Username
 					FROM FileDownloadHistory download
 					LEFT OUTER JOIN TagRelations tag ON download.ID = tag.FileDownloadId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
 
             // This needs the download summaries above, and it is filtered to the
             // FileDownloadHistory audit type.
