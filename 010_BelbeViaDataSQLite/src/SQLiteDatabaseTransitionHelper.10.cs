@@ -124,7 +124,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(log.ID), log.Blob, log.Category, log.CategoryNum, log.CorrelationActivityID, log.CorrelationRelatedActivityID, log.EID, log.ExecutionProcessId, log.ExecutionThreadId, log.GenTime, log.EventLogIndex, log.Log, log.Machine, log.Message, log.Reserved, log.Source, log.Type, log.User, log.WriteTime, sum.ID
 					FROM EventLogItems log
 					LEFT OUTER JOIN ItemSummaries sum ON log.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY log.ID;",
 				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO TimelineItems
@@ -216,7 +216,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(task.ID), task.AccountLogonType, task.AccountName, task.AccountRunLevel, task.ApplicationName, task.Comment, task.Creator, task.Flags, task.Md5Sum, task.Sha1Sum, task.Sha256Sum, task.IsMD5InWhitelist, task.Name, task.Parameters, task.Priority, task.Status, task.VirtualPath, task.WorkingDirectory, task.MostRecentRunTime, task.CreationDate, task.NextRunTime, task.MaxRunTime, task.ExitCode, task.WorkItemData, task.SignatureExists, task.SignatureVerified, task.SignatureDescription, task.CertificateIssuer, task.CertificateSubject, sum.ID 
 					FROM TaskItems task
 					LEFT OUTER JOIN ItemSummaries sum ON task.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY task.ID;",
 				new QueryParameter( "@auditType", AuditType.Tasks.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO TimelineItems

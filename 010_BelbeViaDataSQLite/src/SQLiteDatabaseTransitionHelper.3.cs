@@ -48,15 +48,14 @@ namespace BelbeVia.Data.SQLite
 					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
 
 			// The AuditType filter is needed because ItemID values from different item tables can
-			// be equal; it also drops modules that have no driver summary. DISTINCT applies to the
-			// whole selected row, not only to ID. Since ID is the primary key, each module must
-			// match at most one driver summary, or the insert fails.
+			// be equal; it also drops modules that have no driver summary. ID is the primary key,
+			// so GROUP BY keeps one row for a module that has several driver summaries.
 			Database.ExecuteNonQuery(@"INSERT INTO Modules ( ID, ModuleName, ModulePath, ModuleSize, ModuleSizeAsDisplayed, ModuleAddress, ModuleAddressAsDisplayed, ModuleBase, ModuleBaseAsDisplayed, ModuleInit, ModuleInitAsDisplayed, ItemSummaryID ) 
 					SELECT
 					DISTINCT(module.ID), module.ModuleName, module.ModulePath, module.ModuleSize, TOBYTES(module.ModuleSize), module.ModuleAddress, TOHEX(module.ModuleAddress), module.ModuleBase, TOHEX(module.ModuleBase), module.ModuleInit, TOHEX(module.ModuleInit), sum.ID 
 					FROM ModuleItems module
 					LEFT OUTER JOIN ItemSummaries sum ON module.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
+					WHERE sum.AuditType = @auditType GROUP BY module.ID;", new QueryParameter( "@auditType", AuditType.Drivers.ToString()));
 			
 			// Drop only after both the summary and the Modules copies have read ModuleItems.
 			Database.ExecuteNonQuery(@"DROP TABLE ModuleItems;");
@@ -293,9 +292,9 @@ namespace BelbeVia.Data.SQLite
 					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// per.RegistryId NOT NULL yields 1 when the file has a persistence relation and 0 when
-			// the left join finds none. A file with two persistence rows, or two PE rows, produces
-			// differing rows for one ID. DISTINCT cannot merge those rows, and the primary key
-			// rejects the second one.
+			// the left join finds none. A file with two persistence rows, two PE rows or two
+			// summaries produces differing rows for one ID; GROUP BY keeps one of them for the
+			// primary key.
 			Database.ExecuteNonQuery(@"INSERT INTO Files
 					(ID, FullPath, FilePath, FileName, FileExt, Drive, Device, Size, SizeAsDisplayed, Created, Modified, Accessed, Changed, FilenameCreated, FilenameModified, FilenameAccessed,
 					FilenameChanged, FileAttributes, INode, INodeAsDisplayed, PeakEntropy, PeakCodeEntropy, Username, SID, SIDType, MD5, SHA1, SHA256, IsMD5InWhitelist, PEInfoTimestamp, PEInfoExportsTimestamp, FromPersistence, ItemSummaryID)
@@ -306,7 +305,7 @@ namespace BelbeVia.Data.SQLite
 					LEFT OUTER JOIN PersistenceRelations per ON per.FileId = file.ID
 					LEFT OUTER JOIN PEInfos pe ON pe.FileId = file.ID
 					LEFT OUTER JOIN ItemSummaries sum ON file.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Files.ToString()));
+					WHERE sum.AuditType = @auditType GROUP BY file.ID;", new QueryParameter("@auditType", AuditType.Files.ToString()));
 
 			// FileItems is still read by the three statements above, so this drop must stay after
 			// them.

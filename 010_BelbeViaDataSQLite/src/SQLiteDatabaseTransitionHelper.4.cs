@@ -55,7 +55,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(hook.ID), hook.HookDescription, hook.HookedFunction, hook.HookedModule, hook.HookingModule, hook.HookingAddress, TOBYTES(hook.HookingAddress), hook.HookedSignatureExists, hook.HookedSignatureVerified, hook.HookedDescription, hook.HookedCertificateIssuer, hook.HookedCertificateSubject, hook.HookingSignatureExists, hook.HookingSignatureVerified, hook.HookingDescription, hook.HookingCertificateIssuer, hook.HookingCertificateSubject, sum.ID 
 					FROM Hooks hook
 					LEFT OUTER JOIN ItemSummaries sum ON hook.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY hook.ID;",
                 new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The old table has to be dropped first so its name is free for the rename on the next
@@ -119,7 +119,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(dns.ID), dns.DataLength, TOBYTES(dns.DataLength), dns.Flags, dns.Host, dns.RecordName, dns.RecordType, dns.TimeToLive, sum.ID 
 					FROM DnsEntries dns
 					LEFT OUTER JOIN ItemSummaries sum ON dns.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY dns.ID;",
                 new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DNSEntries;");
@@ -305,7 +305,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(disk.ID), disk.DiskName, disk.DiskSize, TOBYTES(disk.DiskSize), sum.ID
 					FROM DiskItems disk
 					LEFT OUTER JOIN ItemSummaries sum ON disk.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY disk.ID;",
                 new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DiskItems;");
@@ -392,7 +392,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(vol.ID), vol.ActualAvailableAllocationUnits, TONUMERIC(vol.ActualAvailableAllocationUnits), vol.TotalAllocationUnits, TONUMERIC(vol.TotalAllocationUnits), vol.VolumeSerialNumber, vol.BytesPerSector, TOBYTES(vol.BytesPerSector), vol.SectorsPerAllocationUnit, TONUMERIC(vol.SectorsPerAllocationUnit), vol.CreationTime, vol.IsMounted, vol.DevicePath, vol.DriveLetter, vol.FileSystemFlags, vol.FileSystemName, vol.Name, vol.VolumeName, vol.VolumeType, vol.PrefetchID, sum.Id
 					FROM VolumeItems vol
 					LEFT OUTER JOIN ItemSummaries sum ON vol.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY vol.ID;",
                 new QueryParameter("@auditType", AuditType.Volumes.ToString()));
         }
 

@@ -203,7 +203,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(sys.ID), sys.AvailablePhysicalMemory, TOBYTES(sys.AvailablePhysicalMemory), sys.BiosDate, sys.BiosVersion, sys.Domain, sys.Hostname, sys.InstallDate, sys.LoggedInUser, sys.MachineName, sys.OsBitness, sys.OsBuild, sys.OsString, sys.PatchLevel, sys.NetworkAdapter, sys.ProcessorIdentity, sys.ProcessorType, sys.ProductID, sys.ProductName, sys.Organization, sys.Owner, sys.SystemDate, sys.SystemDirectory, sys.TimeZoneDST, sys.TimeZoneStandard, sys.TotalPhysicalMemory, TOBYTES(sys.TotalPhysicalMemory), sys.Uptime, sys.LitmusScriptID, sys.ContainmentState, sys.ClockSkew, sys.StateAgentStatus, sys.PrimaryIPAddress, sys.ApplicationVersion, sys.ApplicationConfigHash, sum.ID
 					FROM Systems sys
 					LEFT OUTER JOIN ItemSummaries sum ON sys.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.SystemInformation.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY sys.ID;", new QueryParameter("@auditType", AuditType.SystemInformation.ToString() ) );
 
             // Systems can only be dropped once the timeline and SystemInformation copies that read
             // it have finished.
@@ -327,7 +327,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(arp.ID), CacheType, arp.ARPInterface, arp.InterfaceType, arp.IPv4Address, arp.IPv6Address, arp.IsRouter, arp.LastReachable, arp.LastUnreachable, arp.PhysicalAddress, arp.State, sum.ID
 					FROM ARPEntries arp 
 					LEFT OUTER JOIN ItemSummaries sum ON arp.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.ARPEntries.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY arp.ID;", new QueryParameter("@auditType", AuditType.ARPEntries.ToString() ) );
             Database.ExecuteNonQuery(  @"DROP TABLE ARPEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE ARPEntries_Temp RENAME TO ARPEntries;" );
 
@@ -373,7 +373,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(route.ID), route.Destination, route.Gateway, route.RouteInterface, route.IsAutoconfigureAddress, route.IsImmortal, route.IsIPv6, route.IsLoopback, route.IsPublish, route.Metric, TONUMERIC(route.Metric), route.Netmask, route.Origin, route.PreferredLifetime, route.Protocol, route.RouteAge, route.RouteType, route.ValidLifetime, sum.ID
 					FROM RouteEntries route
 					LEFT OUTER JOIN ItemSummaries sum ON route.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.RouteEntries.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY route.ID;", new QueryParameter("@auditType", AuditType.RouteEntries.ToString() ) );
 
             Database.ExecuteNonQuery(  @"DROP TABLE RouteEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE RouteEntries_Temp RENAME TO RouteEntries;" );
@@ -412,7 +412,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(port.ID), port.LocalIP, port.LocalPort, port.RemoteIP, port.RemotePort, port.Protocol, port.State, port.CreationTime, port.Pid, port.ProcessName, port.Path, port.ProcessID, sum.ID
 					FROM Ports port 
 					LEFT OUTER JOIN ItemSummaries sum ON port.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Ports.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY port.ID;", new QueryParameter("@auditType", AuditType.Ports.ToString() ) );
             Database.ExecuteNonQuery(  @"DROP TABLE Ports;" );
             // SQLite matches table names without regard to case, so Ports_Temp finds the table
             // created as Ports_temp.

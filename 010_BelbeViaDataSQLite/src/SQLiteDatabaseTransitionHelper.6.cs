@@ -81,7 +81,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(restore.ID), restore.AclChangeSecurityID, restore.AclChangeUsername, restore.BackupFileName, restore.ChangeEvent, restore.ChangeLogEntryFlags, restore.ChangeLogEntrySequenceNumber, TONUMERIC(restore.ChangeLogEntrySequenceNumber), restore.ChangeLogEntryType, restore.ChangeLogFileName, restore.Created, restore.DebugInfoProcessID, restore.DebugInfoProcessName, restore.DebugInfoThreadId, restore.DebugInfoTimeStamp, restore.FileAttributes, restore.NewFileName, restore.OriginalFileName, restore.OriginalShortFileName, restore.OriginalVolumePath, restore.ProcessName, restore.RestorePointDescription, restore.RestorePointFullPath, restore.RestorePointName, restore.RestorePointType, sum.ID
 					FROM SystemRestores restore 
 					LEFT OUTER JOIN ItemSummaries sum ON restore.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY restore.ID;",
 					new QueryParameter( "@auditType", AuditType.SystemRestore.ToString() ) );
 
 			// The old table must be dropped before the rename, since the new name is still in use
@@ -165,7 +165,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(prefetch.ID), prefetch.FullPath, prefetch.ApplicationFileName, prefetch.ApplicationFullPath, prefetch.LastRun, prefetch.Created, prefetch.PrefetchHash, prefetch.SizeInBytes, TOBYTES(prefetch.SizeInBytes), prefetch.ReportedSizeInBytes, TOBYTES(prefetch.ReportedSizeInBytes), prefetch.TimesExecuted, TONUMERIC(prefetch.TimesExecuted), sum.ID
 					FROM Prefetch prefetch 
 					LEFT OUTER JOIN ItemSummaries sum ON prefetch.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY prefetch.ID;",
 					new QueryParameter( "@auditType", AuditType.Prefetch.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"DROP TABLE Prefetch;" );
@@ -281,7 +281,7 @@ namespace BelbeVia.Data.SQLite
 					LEFT OUTER JOIN ServiceDescriptions desc ON service.ID = desc.ServiceID
 					LEFT OUTER JOIN PersistenceRelations per ON service.ID = per.ServiceID
 					LEFT OUTER JOIN ItemSummaries sum ON service.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY service.ID;",
 					new QueryParameter( "@auditType", AuditType.Services.ToString() ) );
 
 			// The ServiceItems table is removed only after both the summaries and the Services

@@ -83,8 +83,8 @@ namespace BelbeVia.Data.SQLite
             // overlap. The AuditType filter is what keeps a registry key from picking up a hive's
             // or a URL's summary. Because that filter is in WHERE, only keys that have a matching
             // summary are copied. FromPersistence is 1 when the key has at least one
-            // PersistenceRelations row and 0 otherwise. DISTINCT removes the duplicate rows that
-            // several persistence relations would give for one key.
+            // PersistenceRelations row and 0 otherwise. GROUP BY keeps one row for a key that
+            // several persistence relations or summaries would repeat.
             Database.ExecuteNonQuery( @"INSERT INTO RegistryKeys_Temp
 					( ID,  Hive, KeyPath, Modified, SubKeyCount, SubKeyCountAsDisplayed, ValuesCount, ValuesCountAsDisplayed, Path, ReportedLength, ReportedLengthAsDisplayed, RegistryType, Username, SID, ValueName, Value, TextValue, FromPersistence, ItemSummaryID )
 					SELECT 
@@ -92,7 +92,7 @@ namespace BelbeVia.Data.SQLite
 					FROM RegistryItems reg
 					LEFT OUTER JOIN PersistenceRelations per ON per.RegistryId = reg.ID
 					LEFT OUTER JOIN ItemSummaries sum ON reg.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY reg.ID;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // Only TimeRelations rows whose RegistryId matches a registry summary are carried
             // over. EventType keeps the old RelatedColumn text unchanged.
@@ -166,7 +166,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(hive.ID), hive.HiveName, hive.HiveKey, sum.ID
 					FROM RegistryHives hive
 					LEFT OUTER JOIN ItemSummaries sum ON hive.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY hive.ID;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
             // Hive data that was not copied into Hives is lost here.
             Database.ExecuteNonQuery( "DROP TABLE RegistryHives;" );
@@ -256,7 +256,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(url.ID), url.BrowserName, url.BrowserVersion, url.FirstBookmarkDate, url.FirstVisitDate, url.Hidden, url.Hostname, url.IndexedContent, url.LastVisitDate, url.LastVisitDateLocal, url.PageTitle, url.Profile, url.Thumbnail, url.Typed, url.URL, url.Username, url.VisitCount, TONUMERIC(url.VisitCount), url.VisitFrom, url.VisitType, sum.ID
 					FROM URLHistory url
 					LEFT OUTER JOIN ItemSummaries sum ON url.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY url.ID;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The temp table is going to take the old table's name, so the old table must be
             // dropped first, or the rename would fail on the name clash.
@@ -324,7 +324,7 @@ namespace BelbeVia.Data.SQLite
 				DISTINCT(cookie.ID), cookie.BrowserName, cookie.BrowserVersion, cookie.CookieFlags, cookie.CookieName, cookie.CookiePath, cookie.CookieValue, cookie.CreationDate, cookie.ExpirationDate, cookie.FileName, cookie.FilePath, cookie.Hostname, cookie.IsHTTPOnly, cookie.IsSecure, cookie.LastAccessedDate, cookie.LastModifiedDate, cookie.Profile, cookie.Username, sum.ID
 				FROM CookieHistory cookie
 				LEFT OUTER JOIN ItemSummaries sum ON cookie.ID = sum.ItemID 
-				WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
+				WHERE sum.AuditType = @auditType GROUP BY cookie.ID;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
 
             // The old table is dropped before the rename for the same name-clash reason as
             // URLHistory.
@@ -387,7 +387,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(form.ID), form.BrowserName, form.BrowserVersion, form.CreationDate, form.EncryptedPassword, form.EncryptionType, form.FirstUsedDate, form.FormFieldName, form.FormFieldValue, form.FormSubmitURL, form.FormType, form.Guid, form.Hostname, form.HTTPRealm, form.LastUsedDate, form.PasswordFieldName, form.Profile, form.TimesUsed, TONUMERIC(form.TimesUsed), form.Username, form.UsernameFieldName, form.UsernameFieldValue, sum.ID
 					FROM FormHistory form
 					LEFT OUTER JOIN ItemSummaries sum ON form.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY form.ID;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
 
             // The old table is dropped before the rename because the temp table takes this name.
             Database.ExecuteNonQuery( "DROP TABLE FormHistory;" );
@@ -455,7 +455,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(download.ID), download.AutoResume, download.BrowserName, download.BrowserVersion, download.BytesDownloaded, TOBYTES(download.BytesDownloaded), download.CacheFlags, download.CacheHitCount, TONUMERIC(download.CacheHitCount), download.DownloadType, download.EndDate, download.FileName, download.FullHTTPHeader, download.LastAccessedDate, download.LastCacheSynchDate,	download.LastCheckedDate, download.LastModifiedDate,	download.MaxBytes, TOBYTES(download.MaxBytes), download.MIMEType, download.Profile, download.Referrer, download.SourceURL, download.StartDate, download.State, download.TargetDirectory, download.TemporaryPath, download.Username, sum.ID
 					FROM FileDownloadHistory download
 					LEFT OUTER JOIN ItemSummaries sum ON download.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY download.ID;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
 
             // The old table is dropped before the rename because the temp table takes this name.
             Database.ExecuteNonQuery( "DROP TABLE FileDownloadHistory;" );
