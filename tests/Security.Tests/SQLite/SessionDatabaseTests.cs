@@ -240,6 +240,27 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void OldUsers_AreAllMovedToTheNewSchema()
+        {
+            // a 1.1.9 session's users: alice has two item tags, bob only a tag on a timeline entry
+            using (var db = NewDatabase())
+            {
+                db.Open(location, true);
+                db.ExecuteNonQuery("DROP TABLE Users");
+                db.ExecuteNonQuery("CREATE TABLE UserAccounts (ID INTEGER PRIMARY KEY, RowId TEXT, Description TEXT, Disabled BOOLEAN, FullName TEXT, " +
+                    "GroupNames TEXT, HomeDirectory TEXT, LastLogin TIMESTAMP, LockedOut BOOLEAN, PasswordRequired BOOLEAN, ScriptPath TEXT, SID TEXT, " +
+                    "SIDType TEXT, Username TEXT, UserPasswordAge TEXT)");
+                db.ExecuteNonQuery("CREATE TABLE TagRelations (ID INTEGER PRIMARY KEY, Tag INTEGER, Comment TEXT, UserId INTEGER, TimelineId INTEGER)");
+                db.ExecuteNonQuery("CREATE TABLE TimeRelations (ID INTEGER PRIMARY KEY, RelatedColumn TEXT, RelatedValue TIMESTAMP, UserId INTEGER)");
+                db.ExecuteNonQuery("INSERT INTO UserAccounts (ID, Username) VALUES (1, 'alice'), (2, 'bob')");
+                db.ExecuteNonQuery("INSERT INTO TagRelations (Tag, Comment, UserId, TimelineId) VALUES (1, 'seen', 1, NULL), (2, 'again', 1, NULL), (3, 'late', 2, 7)");
+
+                new SQLiteDatabaseTransitionHelper(db).TransitionUsers();
+                Assert.Equal("alice bob", db.ExecuteScalar("SELECT group_concat(Username, ' ') FROM (SELECT Username FROM Users ORDER BY ID)"));
+            }
+        }
+
+        [Fact]
         public void FailedUpgrade_RestoresTheBackup()
         {
             // ParentPID already there: the 2.0.3 to 2.0.4 step fails and rolls back
