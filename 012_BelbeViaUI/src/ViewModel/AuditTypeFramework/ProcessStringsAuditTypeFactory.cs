@@ -48,9 +48,8 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 				"SELECT DISTINCT(c.rowid) as cachID, master.*, parent.ProcessName, parent.PID FROM %CACHEDTABLENAME% c INNER JOIN ProcessStrings master ON master.ID = c.MasterID LEFT OUTER JOIN Processes parent ON parent.ID = master.ProcessID %PAGING CLAUSE%";
 			vm.ScrollToolTipBindingPath = "[String]";
 			vm.ConstituentsFiltered = false;
-			// The search reads the StringValue field, not the String column used for display and
-			// the tooltip.
-			vm.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(vm) { Field = "StringValue", FieldName = "String" });
+			// The search reads the String column, the one used for display and the tooltip.
+			vm.ContextCommands.Add(new WebSearchSelectedItemUserViewModelCommand(vm) { Field = "String", FieldName = "String" });
 
 			return vm;
 		}
