@@ -86,20 +86,21 @@ namespace BelbeVia.UI.ViewModel
             // Check for existance and load default settings if there.
             if (File.Exists(filePath))
             {
-                // An existing but unreadable or malformed file yields an empty map instead of
-                // null, so initialization succeeds and lookups later fail with "not found".
+                // An existing but unreadable or malformed file is logged and yields null, as a
+                // missing one does, so nothing is stored and the next Initialize reads it again.
                 try
                 {
                     XmlSerializer settingsSeriallizer = new XmlSerializer(typeof(ViewLayoutInfoMap));
                     viewLayoutSettings = settingsSeriallizer.Deserialize(File.OpenRead(filePath)) as ViewLayoutInfoMap;
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
-                    viewLayoutSettings = new ViewLayoutInfoMap();
+                    log.ErrorFormat("Error attempting to load the Default View Layout Settings from {0}:\n{1}", filePath, e.Message);
+                    viewLayoutSettings = null;
                 }
             }
 
-            // Null only when the file does not exist.
+            // Null when the file does not exist or cannot be read.
             return viewLayoutSettings;
         }
 
