@@ -496,23 +496,23 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
         protected virtual string GetGenericBaseQuery()
         {
-            // DISTINCT covers the whole selected row, not only the parenthesised ID. An item that
-            // links to alerts of several types therefore yields one row per type. coalesce prefers
-            // the IOC alert type over the EXD one, and the outer joins keep items with no alert,
-            // whose AlertType is null.
+            // GROUP BY keeps one row per item, also when the item links to several alerts; its
+            // AlertType is then one of theirs. coalesce prefers the IOC alert type over the EXD
+            // one, and the outer joins keep items with no alert, whose AlertType is null.
             return string.Format(@"SELECT DISTINCT(master.ID) as MasterID, summary.Hash as Hash, coalesce(a.Type, e.Type) as AlertType FROM {0} master LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID " +
                                     "LEFT OUTER JOIN IOCAlerts h ON h.EventId = summary.RowGUID LEFT OUTER JOIN Alerts a ON a.ID = h.Id " +
-                                    "LEFT OUTER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = summary.ID LEFT OUTER JOIN Alerts e ON e.ID = exd.ID %WHERE CLAUSE% %SORT CLAUSE%;", MasterTableName);
+                                    "LEFT OUTER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = summary.ID LEFT OUTER JOIN Alerts e ON e.ID = exd.ID %WHERE CLAUSE% GROUP BY master.ID %SORT CLAUSE%;", MasterTableName);
         }
 
         protected virtual string GetGenericPageQuery()
         {
-            // AlertId falls back to '' rather than null when neither alert join matches.
+            // AlertId falls back to '' rather than null when neither alert join matches. GROUP BY
+            // gives one row per cached row, whose AlertId and AlertType come from one alert.
             return string.Format(@"SELECT DISTINCT(c.rowid) as cachID, coalesce(a.RawId, e.RawId, '') as AlertId, coalesce(a.Type, e.Type) as AlertType, master.*, summary.*, summary.ID " +
                                  "as Summary FROM %CACHEDTABLENAME% c INNER JOIN " + "{0} master ON master.ID = c.MasterID LEFT OUTER JOIN ItemSummaries summary " +
                                  "ON summary.ID = master.ItemSummaryID " +
                                  "LEFT OUTER JOIN IOCAlerts h ON h.EventId = summary.RowGUID LEFT OUTER JOIN Alerts a ON a.ID = h.Id " +
-                                 "LEFT OUTER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = summary.ID LEFT OUTER JOIN Alerts e ON e.ID = exd.ID %PAGING CLAUSE%", MasterTableName);
+                                 "LEFT OUTER JOIN EXDAlertAgentEvents exd ON exd.ItemSummaryID = summary.ID LEFT OUTER JOIN Alerts e ON e.ID = exd.ID %PAGING CLAUSE% GROUP BY c.rowid", MasterTableName);
         }
         #endregion Merge Methods
 
