@@ -35,5 +35,19 @@ namespace Security.Tests.ViewModel
                 model.SaveConfiguration();
             }
         }
+
+        [Fact]
+        public void ChoosingAPage_HidesThePageShownBefore()
+        {
+            var model = new RedlineConfigViewModel();
+
+            model.SetPage(OptionsPage.WhitelistPage);
+            model.SetPage(OptionsPage.GeneralPage);
+            Assert.False(model.ShowWhitelistPage);
+
+            model.SetPage(OptionsPage.FileLocationsPage);
+            Assert.False(model.ShowGeneralPage);
+            Assert.True(model.ShowFileLocationsPage);
+        }
     }
 }
