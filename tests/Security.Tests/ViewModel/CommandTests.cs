@@ -127,6 +127,33 @@ namespace Security.Tests.ViewModel
         }
 
         [Fact]
+        public void CommandManager_ModalQueue_GoesOnPastACommandThatCannotRunWhenItsTurnComes()
+        {
+            var log = new List<string>();
+            var manager = new ViewModelCommandManager();
+            var first = new RecordingCommand(log, "first", true) { WorkUntilCancelled = true };
+            var stale = new RecordingCommand(log, "stale", true);
+            var next = new RecordingCommand(log, "next", true);
+            manager.RunModal(first, 1);
+            manager.RunModal(stale, 1);
+            manager.RunModal(next, 1);
+            // Its view model is gone by the time its turn comes.
+            stale.ViewModel = null;
+            for (DateTime deadline = DateTime.Now.AddSeconds(20); DateTime.Now < deadline && (first.ProgressData == null || first.ProgressData.State != ProgressState.Running); )
+            {
+                Thread.Sleep(10);
+            }
+
+            first.Cancel();
+            for (DateTime deadline = DateTime.Now.AddSeconds(10); DateTime.Now < deadline && !log.Contains("next completed"); )
+            {
+                Thread.Sleep(20);
+            }
+
+            Assert.Equal(new[] { "first:1", "first completed", "next:1", "next completed" }, log);
+        }
+
+        [Fact]
         public void CancelOfTheProgressScreens_ReachesARunningTaskThatAllowsIt()
         {
             var manager = new ViewModelCommandManager();
