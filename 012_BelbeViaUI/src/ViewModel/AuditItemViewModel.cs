@@ -79,11 +79,26 @@ namespace BelbeVia.UI.ViewModel
             }
         }
 
+        private bool updateRequested;
+
         public void UpdateContent()
         {
             if (this.PopulateDetailsRowCommand.CanExecute(null))
             {
+                this.updateRequested = false;
                 this.PopulateDetailsRowCommand.Execute(null);
+            }
+            else
+            {
+                this.updateRequested = true;
+            }
+        }
+
+        void populateDetailsRowCommand_ExecuteCompleted(object sender, EventArgs e)
+        {
+            if (this.updateRequested)
+            {
+                this.UpdateContent();
             }
         }
 
@@ -127,6 +142,7 @@ namespace BelbeVia.UI.ViewModel
                 if (this.populateDetailsRowCommand == null)
                 {
                     this.populateDetailsRowCommand = new PopulateDetailsRowViewModelCommand(this);
+                    this.populateDetailsRowCommand.ExecuteCompleted += new EventHandler(populateDetailsRowCommand_ExecuteCompleted);
                 }
                 return populateDetailsRowCommand;
             }
