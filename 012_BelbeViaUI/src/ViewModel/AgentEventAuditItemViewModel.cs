@@ -35,6 +35,22 @@ namespace BelbeVia.UI.ViewModel
 
 				if (PopulateEventDetailsRowCommand.CanExecute(null))
 				{
+					eventFieldsRequested = false;
+					PopulateEventDetailsRowCommand.Execute(null);
+				}
+				else
+				{
+					eventFieldsRequested = true;
+				}
+			}
+
+			private bool eventFieldsRequested;
+
+			void populateEventDetailsRowCommand_ExecuteCompleted(object sender, EventArgs e)
+			{
+				if (eventFieldsRequested && PopulateEventDetailsRowCommand.CanExecute(null))
+				{
+					eventFieldsRequested = false;
 					PopulateEventDetailsRowCommand.Execute(null);
 				}
 			}
@@ -97,6 +113,7 @@ namespace BelbeVia.UI.ViewModel
 					if(populateEventDetailsRowCommand == null)
 					{
 						populateEventDetailsRowCommand = new PopulateEventDetailsRowViewModelCommand(this);
+						populateEventDetailsRowCommand.ExecuteCompleted += new EventHandler(populateEventDetailsRowCommand_ExecuteCompleted);
 					}
 					return populateEventDetailsRowCommand;
 				}
