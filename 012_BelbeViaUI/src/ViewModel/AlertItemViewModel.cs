@@ -106,15 +106,29 @@ namespace BelbeVia.UI.ViewModel
             UpdateContent();
         }
 
+        private bool populateRequested;
+
         /// <summary>
-        /// The load is skipped, not queued, while a previous one is still running. A row change
-        /// during a load therefore keeps the earlier results.
+        /// A row change while a previous load is still running is loaded once that load completes.
         /// </summary>
         public void UpdateContent()
         {
             if (PopulateCommand.CanExecute(null))
             {
+                populateRequested = false;
                 PopulateCommand.Execute(null);
+            }
+            else
+            {
+                populateRequested = true;
+            }
+        }
+
+        void populateCommand_ExecuteCompleted(object sender, EventArgs e)
+        {
+            if (populateRequested)
+            {
+                UpdateContent();
             }
         }
 
@@ -128,6 +142,7 @@ namespace BelbeVia.UI.ViewModel
                 if (populateCommand == null)
                 {
                     populateCommand = new PopulateViewModelCommand(this);
+                    populateCommand.ExecuteCompleted += new EventHandler(populateCommand_ExecuteCompleted);
                 }
                 return populateCommand;
             }
