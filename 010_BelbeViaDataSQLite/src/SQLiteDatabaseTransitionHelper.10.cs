@@ -44,7 +44,7 @@ namespace BelbeVia.Data.SQLite
 					user.ID, @auditType, user.RowId, tag.Tag, tag.Comment, user.Username, user.GroupNames, user.Disabled, user.PasswordRequired, user.LockedOut, user.FullName 
 					FROM UserAccounts user
 					LEFT OUTER JOIN TagRelations tag ON user.ID = tag.UserId
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// The join is on ItemID alone, and ItemIDs from different audit types can be equal, so
@@ -53,10 +53,11 @@ namespace BelbeVia.Data.SQLite
 			this.Database.ExecuteNonQuery( @"INSERT INTO Users
 					(ID, Description, Disabled, FullName, GroupNames, HomeDirectory, LastLogin, LockedOut, PasswordRequired, ScriptPath, SID, SIDType, Username, UserPasswordAge, ItemSummaryID)
 					SELECT
-					DISTINCT( user.ID), user.Description, user.Disabled, user.FullName, user.GroupNames, user.HomeDirectory, user.LastLogin, user.LockedOut, user.PasswordRequired, user.ScriptPath, user.SID, user.SIDType, user.Username, user.UserPasswordAge, sum.ID
+					user.ID, user.Description, user.Disabled, user.FullName, user.GroupNames, user.HomeDirectory, user.LastLogin, user.LockedOut, user.PasswordRequired, user.ScriptPath, user.SID, user.SIDType, user.Username, user.UserPasswordAge, MIN(sum.ID)
 					FROM UserAccounts user 
 					LEFT OUTER JOIN ItemSummaries sum ON user.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType
+					GROUP BY user.ID;",
 				new QueryParameter( "@auditType", AuditType.Users.ToString() ) );
 
 			// Timeline entries attach to the summary row, not to the user. If a user has more than
@@ -113,7 +114,7 @@ namespace BelbeVia.Data.SQLite
 					log.ID, @auditType, log.RowId, tag.Tag, tag.Comment, log.Message, log.Type, log.Log, log.Source, log.User, log.ExecutionProcessId 
 					FROM EventLogItems log
 					LEFT OUTER JOIN TagRelations tag ON log.ID = tag.EventsId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			// Old columns are renamed on the way in: Log to SystemLog, Source to EventLogSource,
@@ -123,7 +124,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(log.ID), log.Blob, log.Category, log.CategoryNum, log.CorrelationActivityID, log.CorrelationRelatedActivityID, log.EID, log.ExecutionProcessId, log.ExecutionThreadId, log.GenTime, log.EventLogIndex, log.Log, log.Machine, log.Message, log.Reserved, log.Source, log.Type, log.User, log.WriteTime, sum.ID
 					FROM EventLogItems log
 					LEFT OUTER JOIN ItemSummaries sum ON log.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY log.ID;",
 				new QueryParameter( "@auditType", AuditType.EventLogs.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO TimelineItems
@@ -207,7 +208,7 @@ namespace BelbeVia.Data.SQLite
 					task.ID, @auditType, task.RowId, tag.Tag, tag.Comment, task.Name, task.Status, task.Md5Sum, task.Creator
 					FROM TaskItems task
 					LEFT OUTER JOIN TagRelations tag ON task.ID = tag.TaskId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 				new QueryParameter( "@auditType", AuditType.Tasks.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO Tasks( ID, AccountLogonType, AccountName, AccountRunLevel, ApplicationName, TaskComment, Creator, Flags, MD5, SHA1, SHA256, IsMD5InWhitelist, Name, TaskParameters, TaskPriority, TaskStatus, VirtualPath, WorkingDirectory, MostRecentRunTime, CreationDate, NextRunTime, MaxRunTime, ExitCode, WorkItemData, SignatureExists, SignatureVerified, SignatureDescription, CertificateIssuer, CertificateSubject, ItemSummaryID )
@@ -215,7 +216,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(task.ID), task.AccountLogonType, task.AccountName, task.AccountRunLevel, task.ApplicationName, task.Comment, task.Creator, task.Flags, task.Md5Sum, task.Sha1Sum, task.Sha256Sum, task.IsMD5InWhitelist, task.Name, task.Parameters, task.Priority, task.Status, task.VirtualPath, task.WorkingDirectory, task.MostRecentRunTime, task.CreationDate, task.NextRunTime, task.MaxRunTime, task.ExitCode, task.WorkItemData, task.SignatureExists, task.SignatureVerified, task.SignatureDescription, task.CertificateIssuer, task.CertificateSubject, sum.ID 
 					FROM TaskItems task
 					LEFT OUTER JOIN ItemSummaries sum ON task.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY task.ID;",
 				new QueryParameter( "@auditType", AuditType.Tasks.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"INSERT INTO TimelineItems

@@ -36,7 +36,7 @@ namespace BelbeVia.Data.SQLite
 
             // This must run before the copy into Hooks_Temp, because that copy finds each hook's
             // summary by joining on ItemID and AuditType. The outer join keeps hooks that have no
-            // tag row, since tag.TimelineId is then NULL. Tag rows that belong to a timeline entry
+            // tag row, with NULL Tag and Comment. Tag rows that belong to a timeline entry
             // are left out. A hook with several plain tag rows gets one summary per tag.
             this.Database.ExecuteNonQuery(@"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4)
@@ -44,7 +44,7 @@ namespace BelbeVia.Data.SQLite
 					hook.ID, @auditType, hook.RowId, tag.Tag, tag.Comment, hook.HookedFunction, hook.HookedModule, hook.HookingModule, hook.HookDescription 
 					FROM Hooks hook
 					LEFT OUTER JOIN TagRelations tag ON hook.ID = tag.HookId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The WHERE on sum.AuditType makes the outer join act like an inner join, so a hook
@@ -55,7 +55,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(hook.ID), hook.HookDescription, hook.HookedFunction, hook.HookedModule, hook.HookingModule, hook.HookingAddress, TOBYTES(hook.HookingAddress), hook.HookedSignatureExists, hook.HookedSignatureVerified, hook.HookedDescription, hook.HookedCertificateIssuer, hook.HookedCertificateSubject, hook.HookingSignatureExists, hook.HookingSignatureVerified, hook.HookingDescription, hook.HookingCertificateIssuer, hook.HookingCertificateSubject, sum.ID 
 					FROM Hooks hook
 					LEFT OUTER JOIN ItemSummaries sum ON hook.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY hook.ID;",
                 new QueryParameter("@auditType", AuditType.Processes.ToString()));
 
             // The old table has to be dropped first so its name is free for the rename on the next
@@ -108,7 +108,7 @@ namespace BelbeVia.Data.SQLite
 					dns.ID, @auditType, dns.RowId, tag.Tag, tag.Comment, dns.Host, dns.RecordName, dns.RecordType
 					FROM DNSEntries dns
 					LEFT OUTER JOIN TagRelations tag ON dns.ID = tag.DnsId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             // DNS entries that have no summary under AuditType.DNSEntries are dropped, because the
@@ -119,7 +119,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(dns.ID), dns.DataLength, TOBYTES(dns.DataLength), dns.Flags, dns.Host, dns.RecordName, dns.RecordType, dns.TimeToLive, sum.ID 
 					FROM DnsEntries dns
 					LEFT OUTER JOIN ItemSummaries sum ON dns.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY dns.ID;",
                 new QueryParameter("@auditType", AuditType.DNSEntries.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DNSEntries;");
@@ -295,7 +295,7 @@ namespace BelbeVia.Data.SQLite
 					disk.ID, @auditType, disk.RowId, tag.Tag, tag.Comment, disk.DiskName, TOBYTES(disk.disksize)
 					FROM DiskItems disk
 					LEFT OUTER JOIN TagRelations tag ON disk.ID = tag.DiskId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
             // Disks that have no summary under AuditType.Disks are not copied. DiskItems is dropped
@@ -305,7 +305,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(disk.ID), disk.DiskName, disk.DiskSize, TOBYTES(disk.DiskSize), sum.ID
 					FROM DiskItems disk
 					LEFT OUTER JOIN ItemSummaries sum ON disk.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY disk.ID;",
                 new QueryParameter("@auditType", AuditType.Disks.ToString()));
 
             this.Database.ExecuteNonQuery(@"DROP TABLE DiskItems;");
@@ -370,7 +370,7 @@ namespace BelbeVia.Data.SQLite
 					vol.ID, @auditType, vol.RowId, tag.Tag, tag.Comment, vol.DriveLetter, vol.Name, vol.FileSystemName, vol.VolumeType, vol.DevicePath, vol.IsMounted
 					FROM VolumeItems vol
 					LEFT OUTER JOIN TagRelations tag ON vol.ID = tag.VolumeId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
                 new QueryParameter("@auditType", AuditType.Volumes.ToString()));
 
             // Time relations for volumes become TimelineItems that are tied to the volume's
@@ -392,7 +392,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(vol.ID), vol.ActualAvailableAllocationUnits, TONUMERIC(vol.ActualAvailableAllocationUnits), vol.TotalAllocationUnits, TONUMERIC(vol.TotalAllocationUnits), vol.VolumeSerialNumber, vol.BytesPerSector, TOBYTES(vol.BytesPerSector), vol.SectorsPerAllocationUnit, TONUMERIC(vol.SectorsPerAllocationUnit), vol.CreationTime, vol.IsMounted, vol.DevicePath, vol.DriveLetter, vol.FileSystemFlags, vol.FileSystemName, vol.Name, vol.VolumeName, vol.VolumeType, vol.PrefetchID, sum.Id
 					FROM VolumeItems vol
 					LEFT OUTER JOIN ItemSummaries sum ON vol.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY vol.ID;",
                 new QueryParameter("@auditType", AuditType.Volumes.ToString()));
         }
 

@@ -173,16 +173,16 @@ namespace BelbeVia.Data.SQLite
 					);" );
 
             // Each Systems row gets one summary first, because the SystemInformation copy below
-            // reads ItemSummaryID from these rows. A row joined to a TagRelations row with a
-            // non-null TimelineId gets no summary here; an untagged row passes because the left
-            // join yields a NULL TimelineId.
+            // reads ItemSummaryID from these rows. TagRelations rows with a non-null TimelineId
+            // are left out of the join, so an untagged row or one tagged only on the timeline
+            // still gets a summary.
             Database.ExecuteNonQuery(  @"INSERT INTO ItemSummaries
 					(ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, UniqueUsername)
 					SELECT 
 					sys.ID, @auditType, sys.RowId, tag.Tag, tag.Comment, sys.MachineName, sys.Domain, sys.OsString, sys.OsBitness, sys.LoggedInUser
 					FROM Systems sys
 					LEFT OUTER JOIN TagRelations tag ON sys.ID = tag.SystemId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.SystemInformation.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.SystemInformation.ToString() ) );
 
             // This must run after the summary insert, since TimeRelations.SystemId is mapped to
             // the new summary through ItemID. The AuditType filter keeps system IDs from matching
@@ -203,7 +203,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(sys.ID), sys.AvailablePhysicalMemory, TOBYTES(sys.AvailablePhysicalMemory), sys.BiosDate, sys.BiosVersion, sys.Domain, sys.Hostname, sys.InstallDate, sys.LoggedInUser, sys.MachineName, sys.OsBitness, sys.OsBuild, sys.OsString, sys.PatchLevel, sys.NetworkAdapter, sys.ProcessorIdentity, sys.ProcessorType, sys.ProductID, sys.ProductName, sys.Organization, sys.Owner, sys.SystemDate, sys.SystemDirectory, sys.TimeZoneDST, sys.TimeZoneStandard, sys.TotalPhysicalMemory, TOBYTES(sys.TotalPhysicalMemory), sys.Uptime, sys.LitmusScriptID, sys.ContainmentState, sys.ClockSkew, sys.StateAgentStatus, sys.PrimaryIPAddress, sys.ApplicationVersion, sys.ApplicationConfigHash, sum.ID
 					FROM Systems sys
 					LEFT OUTER JOIN ItemSummaries sum ON sys.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.SystemInformation.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY sys.ID;", new QueryParameter("@auditType", AuditType.SystemInformation.ToString() ) );
 
             // Systems can only be dropped once the timeline and SystemInformation copies that read
             // it have finished.
@@ -318,7 +318,7 @@ namespace BelbeVia.Data.SQLite
 					arp.ID, @auditType, arp.RowId, tag.Tag, tag.Comment, arp.IPv4Address, arp.PhysicalAddress, arp.CacheType
 					FROM ARPEntries arp
 					LEFT OUTER JOIN TagRelations tag ON arp.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.ARPEntries.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.ARPEntries.ToString() ) );
 
             // ItemID values overlap between item types, so the AuditType filter is what ties each
             // ARP row to its own summary and not to a system, route or port summary.
@@ -327,7 +327,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(arp.ID), CacheType, arp.ARPInterface, arp.InterfaceType, arp.IPv4Address, arp.IPv6Address, arp.IsRouter, arp.LastReachable, arp.LastUnreachable, arp.PhysicalAddress, arp.State, sum.ID
 					FROM ARPEntries arp 
 					LEFT OUTER JOIN ItemSummaries sum ON arp.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.ARPEntries.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY arp.ID;", new QueryParameter("@auditType", AuditType.ARPEntries.ToString() ) );
             Database.ExecuteNonQuery(  @"DROP TABLE ARPEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE ARPEntries_Temp RENAME TO ARPEntries;" );
 
@@ -364,7 +364,7 @@ namespace BelbeVia.Data.SQLite
 					route.ID, @auditType, route.RowId, tag.Tag, tag.Comment, route.Destination, route.RouteInterface, route.Gateway, route.RouteType
 					FROM RouteEntries route
 					LEFT OUTER JOIN TagRelations tag ON route.ID = tag.RouteEntryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RouteEntries.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.RouteEntries.ToString() ) );
 
             // Metric keeps its raw value, and the formatted text from TONUMERIC goes into
             // MetricAsDisplayed.
@@ -373,7 +373,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(route.ID), route.Destination, route.Gateway, route.RouteInterface, route.IsAutoconfigureAddress, route.IsImmortal, route.IsIPv6, route.IsLoopback, route.IsPublish, route.Metric, TONUMERIC(route.Metric), route.Netmask, route.Origin, route.PreferredLifetime, route.Protocol, route.RouteAge, route.RouteType, route.ValidLifetime, sum.ID
 					FROM RouteEntries route
 					LEFT OUTER JOIN ItemSummaries sum ON route.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.RouteEntries.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY route.ID;", new QueryParameter("@auditType", AuditType.RouteEntries.ToString() ) );
 
             Database.ExecuteNonQuery(  @"DROP TABLE RouteEntries;" );
             Database.ExecuteNonQuery(  @"ALTER TABLE RouteEntries_Temp RENAME TO RouteEntries;" );
@@ -404,7 +404,7 @@ namespace BelbeVia.Data.SQLite
 					port.ID, @auditType, port.RowId, tag.Tag, tag.Comment, ( CAST(port.RemoteIP AS VARCHAR)) || ':' || (CAST(port.RemotePort AS VARCHAR)), (CAST(port.LocalIP AS VARCHAR)) || ':' || (CAST(port.LocalPort AS VARCHAR)),  port.Protocol, port.State, port.Pid, port.ProcessName, port.Path
 					FROM Ports port
 					LEFT OUTER JOIN TagRelations tag ON port.ID = tag.PortsId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Ports.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Ports.ToString() ) );
 
             // ProcessID is copied as is. The row's link to its summary comes only through the
             // Ports AuditType match.
@@ -412,7 +412,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(port.ID), port.LocalIP, port.LocalPort, port.RemoteIP, port.RemotePort, port.Protocol, port.State, port.CreationTime, port.Pid, port.ProcessName, port.Path, port.ProcessID, sum.ID
 					FROM Ports port 
 					LEFT OUTER JOIN ItemSummaries sum ON port.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;", new QueryParameter("@auditType", AuditType.Ports.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY port.ID;", new QueryParameter("@auditType", AuditType.Ports.ToString() ) );
             Database.ExecuteNonQuery(  @"DROP TABLE Ports;" );
             // SQLite matches table names without regard to case, so Ports_Temp finds the table
             // created as Ports_temp.

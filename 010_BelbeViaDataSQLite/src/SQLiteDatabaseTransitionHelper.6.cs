@@ -50,7 +50,7 @@ namespace BelbeVia.Data.SQLite
 						FOREIGN KEY(ItemSummaryID) REFERENCES ItemSummaries(ID) ON DELETE SET NULL
 					);" );
 
-			// A left join keeps records that have no tag, because tag.TimelineId is then NULL. Tag
+			// A left join keeps records that have no tag, with NULL for Tag and Comment. Tag
 			// rows that belong to a timeline entry are left out, so only item-level tags and
 			// comments move onto the summary.
 			this.Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
@@ -58,8 +58,8 @@ namespace BelbeVia.Data.SQLite
 					SELECT 
 					restore.ID, @auditType, restore.RowId, tag.Tag, tag.Comment, restore.RestorePointName, restore.RestorePointDescription, restore.AclChangeUsername, restore.DebugInfoProcessID
 					FROM SystemRestores restore
-					LEFT OUTER JOIN TagRelations tag ON restore.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;", 
+					LEFT OUTER JOIN TagRelations tag ON restore.ID = tag.RestoreId 
+					AND tag.TimelineId IS NULL;", 
 					new QueryParameter( "@auditType", AuditType.SystemRestore.ToString() ) );
 
 			// The AuditType filter is needed because ItemID values are per-table IDs and can
@@ -81,7 +81,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(restore.ID), restore.AclChangeSecurityID, restore.AclChangeUsername, restore.BackupFileName, restore.ChangeEvent, restore.ChangeLogEntryFlags, restore.ChangeLogEntrySequenceNumber, TONUMERIC(restore.ChangeLogEntrySequenceNumber), restore.ChangeLogEntryType, restore.ChangeLogFileName, restore.Created, restore.DebugInfoProcessID, restore.DebugInfoProcessName, restore.DebugInfoThreadId, restore.DebugInfoTimeStamp, restore.FileAttributes, restore.NewFileName, restore.OriginalFileName, restore.OriginalShortFileName, restore.OriginalVolumePath, restore.ProcessName, restore.RestorePointDescription, restore.RestorePointFullPath, restore.RestorePointName, restore.RestorePointType, sum.ID
 					FROM SystemRestores restore 
 					LEFT OUTER JOIN ItemSummaries sum ON restore.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY restore.ID;",
 					new QueryParameter( "@auditType", AuditType.SystemRestore.ToString() ) );
 
 			// The old table must be dropped before the rename, since the new name is still in use
@@ -143,8 +143,8 @@ namespace BelbeVia.Data.SQLite
 					SELECT 
 					prefetch.ID, @auditType, prefetch.RowId, tag.Tag, tag.Comment, prefetch.ApplicationFileName, prefetch.ApplicationFullPath, prefetch.TimesExecuted
 					FROM Prefetch prefetch
-					LEFT OUTER JOIN TagRelations tag ON prefetch.ID = tag.ArpEntryId 
-					WHERE tag.TimelineId IS NULL;",
+					LEFT OUTER JOIN TagRelations tag ON prefetch.ID = tag.PrefetchId 
+					AND tag.TimelineId IS NULL;",
 					new QueryParameter( "@auditType", AuditType.Prefetch.ToString() ) );
 
 			// Timeline rows are joined through PrefetchId and limited to Prefetch summaries, so a
@@ -165,7 +165,7 @@ namespace BelbeVia.Data.SQLite
 					SELECT DISTINCT(prefetch.ID), prefetch.FullPath, prefetch.ApplicationFileName, prefetch.ApplicationFullPath, prefetch.LastRun, prefetch.Created, prefetch.PrefetchHash, prefetch.SizeInBytes, TOBYTES(prefetch.SizeInBytes), prefetch.ReportedSizeInBytes, TOBYTES(prefetch.ReportedSizeInBytes), prefetch.TimesExecuted, TONUMERIC(prefetch.TimesExecuted), sum.ID
 					FROM Prefetch prefetch 
 					LEFT OUTER JOIN ItemSummaries sum ON prefetch.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY prefetch.ID;",
 					new QueryParameter( "@auditType", AuditType.Prefetch.ToString() ) );
 
 			this.Database.ExecuteNonQuery( @"DROP TABLE Prefetch;" );
@@ -266,7 +266,7 @@ namespace BelbeVia.Data.SQLite
 					service.ID, @auditType, service.RowId, tag.Tag, tag.Comment, service.Name, service.DescriptiveName, service.Path, service.Arguments, service.Status 
 					FROM ServiceItems service
 					LEFT OUTER JOIN TagRelations tag ON service.ID = tag.ServiceItemId 
-					WHERE tag.TimelineId IS NULL;",
+					AND tag.TimelineId IS NULL;",
 					new QueryParameter( "@auditType", AuditType.Services.ToString() ) );
 
 			// Description comes from the split-out table rather than the old strings table.
@@ -281,7 +281,7 @@ namespace BelbeVia.Data.SQLite
 					LEFT OUTER JOIN ServiceDescriptions desc ON service.ID = desc.ServiceID
 					LEFT OUTER JOIN PersistenceRelations per ON service.ID = per.ServiceID
 					LEFT OUTER JOIN ItemSummaries sum ON service.ID = sum.ItemID
-					WHERE sum.AuditType = @auditType;",
+					WHERE sum.AuditType = @auditType GROUP BY service.ID;",
 					new QueryParameter( "@auditType", AuditType.Services.ToString() ) );
 
 			// The ServiceItems table is removed only after both the summaries and the Services

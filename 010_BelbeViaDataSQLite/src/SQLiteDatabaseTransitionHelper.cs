@@ -68,23 +68,23 @@ namespace BelbeVia.Data.SQLite
 
             // This must run before the copy into RegistryKeys_Temp and before the timeline copy,
             // because both of those find their summary by joining on ItemSummaries. A record with
-            // no TagRelations row still passes the filter, since the outer join gives it a NULL
-            // TimelineId. A record with two tag rows that both have a NULL TimelineId gets two
-            // summaries.
+            // no TagRelations row still gets a summary through the outer join, which leaves out
+            // tag rows with a TimelineId. A record with two tag rows that both have a NULL
+            // TimelineId gets two summaries.
             Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, NormalizedPath, UniqueUsername )
 					SELECT 
 					reg.ID, @auditType, reg.RowId, tag.Tag, tag.Comment, reg.KeyPath, reg.RegistryType, reg.TextValue, reg.Username , GETNORMALIZEDPATHIFVALID(TextValue), reg.Username
 					FROM RegistryItems reg
 					LEFT OUTER JOIN TagRelations tag ON reg.ID = tag.RegistryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // ItemSummaries is joined on ItemID alone, and IDs from different source tables can
             // overlap. The AuditType filter is what keeps a registry key from picking up a hive's
             // or a URL's summary. Because that filter is in WHERE, only keys that have a matching
             // summary are copied. FromPersistence is 1 when the key has at least one
-            // PersistenceRelations row and 0 otherwise. DISTINCT removes the duplicate rows that
-            // several persistence relations would give for one key.
+            // PersistenceRelations row and 0 otherwise. GROUP BY keeps one row for a key that
+            // several persistence relations or summaries would repeat.
             Database.ExecuteNonQuery( @"INSERT INTO RegistryKeys_Temp
 					( ID,  Hive, KeyPath, Modified, SubKeyCount, SubKeyCountAsDisplayed, ValuesCount, ValuesCountAsDisplayed, Path, ReportedLength, ReportedLengthAsDisplayed, RegistryType, Username, SID, ValueName, Value, TextValue, FromPersistence, ItemSummaryID )
 					SELECT 
@@ -92,7 +92,7 @@ namespace BelbeVia.Data.SQLite
 					FROM RegistryItems reg
 					LEFT OUTER JOIN PersistenceRelations per ON per.RegistryId = reg.ID
 					LEFT OUTER JOIN ItemSummaries sum ON reg.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY reg.ID;", new QueryParameter( "@auditType", AuditType.Registry.ToString() ) );
 
             // Only TimeRelations rows whose RegistryId matches a registry summary are carried
             // over. EventType keeps the old RelatedColumn text unchanged.
@@ -155,7 +155,7 @@ namespace BelbeVia.Data.SQLite
 					hive.ID, @auditType, hive.RowId, tag.Tag, tag.Comment, hive.HiveName, hive.HiveKey
 					FROM RegistryHives hive
 					LEFT OUTER JOIN TagRelations tag ON hive.ID = tag.RegistryHiveId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
 
             // This depends on the hive summaries inserted just above. Hives without a summary are
@@ -166,7 +166,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(hive.ID), hive.HiveName, hive.HiveKey, sum.ID
 					FROM RegistryHives hive
 					LEFT OUTER JOIN ItemSummaries sum ON hive.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY hive.ID;", new QueryParameter( "@auditType", AuditType.Hives.ToString() ) );
 
             // Hive data that was not copied into Hives is lost here.
             Database.ExecuteNonQuery( "DROP TABLE RegistryHives;" );
@@ -230,15 +230,14 @@ namespace BelbeVia.Data.SQLite
 					);" );
 
             // Summary1 to Summary5 hold URL, title, visit type, browser name and browser version,
-            // in that order. Records whose tag rows all carry a TimelineId get no summary, so they
-            // drop out of every later step.
+            // in that order. Tag rows that carry a TimelineId are left out of the join.
             Database.ExecuteNonQuery( @"INSERT INTO ItemSummaries
 					( ItemID, AuditType, RowGUID, Tag, Comment, Summary1, Summary2, Summary3, Summary4, Summary5, UniqueUsername)
 					SELECT 
 					url.ID, @auditType, url.RowId, tag.Tag, tag.Comment, url.URL, url.PageTitle, url.VisitType, url.BrowserName, url.BrowserVersion, url.Username
 					FROM URLHistory url
 					LEFT OUTER JOIN TagRelations tag ON url.ID = tag.UrlHistoryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The UrlHistory audit type separates URL summaries from other families that share the
             // same ItemID values.
@@ -257,7 +256,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(url.ID), url.BrowserName, url.BrowserVersion, url.FirstBookmarkDate, url.FirstVisitDate, url.Hidden, url.Hostname, url.IndexedContent, url.LastVisitDate, url.LastVisitDateLocal, url.PageTitle, url.Profile, url.Thumbnail, url.Typed, url.URL, url.Username, url.VisitCount, TONUMERIC(url.VisitCount), url.VisitFrom, url.VisitType, sum.ID
 					FROM URLHistory url
 					LEFT OUTER JOIN ItemSummaries sum ON url.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY url.ID;", new QueryParameter( "@auditType", AuditType.URLHistory.ToString() ) );
 
             // The temp table is going to take the old table's name, so the old table must be
             // dropped first, or the rename would fail on the name clash.
@@ -307,7 +306,7 @@ namespace BelbeVia.Data.SQLite
 				cookie.ID, @auditType, cookie.RowId, tag.Tag, tag.Comment, cookie.CookieName, cookie.CookieValue, cookie.CookiePath, cookie.BrowserName, cookie.BrowserVersion, cookie.Username
 				FROM CookieHistory cookie
 				LEFT OUTER JOIN TagRelations tag ON cookie.ID = tag.CookieHistoryId 
-				WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
+				AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
 
             // This needs the cookie summaries above. The CookieHistory audit type keeps cookie IDs
             // from matching summaries of other families.
@@ -325,7 +324,7 @@ namespace BelbeVia.Data.SQLite
 				DISTINCT(cookie.ID), cookie.BrowserName, cookie.BrowserVersion, cookie.CookieFlags, cookie.CookieName, cookie.CookiePath, cookie.CookieValue, cookie.CreationDate, cookie.ExpirationDate, cookie.FileName, cookie.FilePath, cookie.Hostname, cookie.IsHTTPOnly, cookie.IsSecure, cookie.LastAccessedDate, cookie.LastModifiedDate, cookie.Profile, cookie.Username, sum.ID
 				FROM CookieHistory cookie
 				LEFT OUTER JOIN ItemSummaries sum ON cookie.ID = sum.ItemID 
-				WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
+				WHERE sum.AuditType = @auditType GROUP BY cookie.ID;", new QueryParameter( "@auditType", AuditType.CookieHistory.ToString() ) );
 
             // The old table is dropped before the rename for the same name-clash reason as
             // URLHistory.
@@ -369,7 +368,7 @@ namespace BelbeVia.Data.SQLite
 					form.ID, @auditType, form.RowId, tag.Tag, tag.Comment, form.FormFieldName, form.FormFieldValue, form.FormType, form.BrowserName, form.BrowserVersion, form.Username
 					FROM FormHistory form
 					LEFT OUTER JOIN TagRelations tag ON form.ID = tag.FormHistoryId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
 
             // This needs the form summaries above, and it is filtered to the FormHistory audit
             // type.
@@ -388,7 +387,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(form.ID), form.BrowserName, form.BrowserVersion, form.CreationDate, form.EncryptedPassword, form.EncryptionType, form.FirstUsedDate, form.FormFieldName, form.FormFieldValue, form.FormSubmitURL, form.FormType, form.Guid, form.Hostname, form.HTTPRealm, form.LastUsedDate, form.PasswordFieldName, form.Profile, form.TimesUsed, TONUMERIC(form.TimesUsed), form.Username, form.UsernameFieldName, form.UsernameFieldValue, sum.ID
 					FROM FormHistory form
 					LEFT OUTER JOIN ItemSummaries sum ON form.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY form.ID;", new QueryParameter( "@auditType", AuditType.FormHistory.ToString() ) );
 
             // The old table is dropped before the rename because the temp table takes this name.
             Database.ExecuteNonQuery( "DROP TABLE FormHistory;" );
@@ -437,7 +436,7 @@ namespace BelbeVia.Data.SQLite
 					download.ID, @auditType, download.RowId, tag.Tag, tag.Comment, download.SourceURL, download.TargetDirectory, download.DownloadType, download.BrowserName, download.BrowserVersion,  download.Username
 					FROM FileDownloadHistory download
 					LEFT OUTER JOIN TagRelations tag ON download.ID = tag.FileDownloadId 
-					WHERE tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
+					AND tag.TimelineId IS NULL;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
 
             // This needs the download summaries above, and it is filtered to the
             // FileDownloadHistory audit type.
@@ -456,7 +455,7 @@ namespace BelbeVia.Data.SQLite
 					DISTINCT(download.ID), download.AutoResume, download.BrowserName, download.BrowserVersion, download.BytesDownloaded, TOBYTES(download.BytesDownloaded), download.CacheFlags, download.CacheHitCount, TONUMERIC(download.CacheHitCount), download.DownloadType, download.EndDate, download.FileName, download.FullHTTPHeader, download.LastAccessedDate, download.LastCacheSynchDate,	download.LastCheckedDate, download.LastModifiedDate,	download.MaxBytes, TOBYTES(download.MaxBytes), download.MIMEType, download.Profile, download.Referrer, download.SourceURL, download.StartDate, download.State, download.TargetDirectory, download.TemporaryPath, download.Username, sum.ID
 					FROM FileDownloadHistory download
 					LEFT OUTER JOIN ItemSummaries sum ON download.ID = sum.ItemID 
-					WHERE sum.AuditType = @auditType;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
+					WHERE sum.AuditType = @auditType GROUP BY download.ID;", new QueryParameter( "@auditType", AuditType.FileDownloadHistory.ToString() ) );
 
             // The old table is dropped before the rename because the temp table takes this name.
             Database.ExecuteNonQuery( "DROP TABLE FileDownloadHistory;" );
