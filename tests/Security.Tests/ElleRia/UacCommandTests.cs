@@ -16,7 +16,7 @@ namespace Security.Tests.ElleRia
     {
     }
 
-    /// <summary>U1-U9: ElleRia's commands run as `ElleRia.Utils.Uac.exe command -switch:value`.</summary>
+    /// <summary>ElleRia's commands run as `ElleRia.Utils.Uac.exe command -switch:value`.</summary>
     [Collection("ElleRia commands")]
     public class UacCommandTests
     {
@@ -48,7 +48,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U2_FullHistory_WritesEveryReleaseAsWikiText()
+        public void FullHistory_WritesEveryReleaseAsWikiText()
         {
             Assert.Equal(0, Run("fullhistory", "-historylocation:" + InDir("history.xml"), "-resultlocation:" + InDir("out.txt")));
             string text = File.ReadAllText(InDir("out.txt"));
@@ -58,7 +58,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U3_RecentHistory_AddsTheLinkedComponentReleasesSinceThePreviousRelease()
+        public void RecentHistory_AddsTheLinkedComponentReleasesSinceThePreviousRelease()
         {
             File.WriteAllText(InDir("comp.xml"), "<ReleaseHistory ProductName='Comp' ProductTitle='The Component'>" +
                 "<Release Version='2.0.2' /><Release Version='2.0.1'><FixedIssues><FixedIssue ID='21'><Description>Comp fix</Description></FixedIssue></FixedIssues></Release>" +
@@ -73,7 +73,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U4_BuildNotes_AppliesTheShippedXsltToTheNewestRelease()
+        public void BuildNotes_AppliesTheShippedXsltToTheNewestRelease()
         {
             Assert.Equal(0, Run("buildnotes", "-historylocation:" + InDir("history.xml"), "-resultlocation:" + InDir("notes.txt")));
             string text = File.ReadAllText(InDir("notes.txt"));
@@ -83,7 +83,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U5_BuildEntity_FindsTheBuildOfTheNewestRelease()
+        public void BuildEntity_FindsTheBuildOfTheNewestRelease()
         {
             File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.1' Id='800' /></Builds>");
             File.WriteAllText(InDir("other.xml"), "<Builds><Build Name='Tool-1.0.0' Id='700' /></Builds>");
@@ -92,7 +92,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U6_AutoUpdate_FillsTheReleaseFromTaggedExports()
+        public void AutoUpdate_FillsTheReleaseFromTaggedExports()
         {
             File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.2' Id='900' /></Builds>");
             File.WriteAllText(InDir("bugs.xml"), "<Bugs>" +
@@ -117,7 +117,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U7_UpdateHistory_AddsTheNextReleaseWithTheKnownIssues()
+        public void UpdateHistory_AddsTheNextReleaseWithTheKnownIssues()
         {
             Assert.Equal(0, Run("updatehistory", "-filename:" + InDir("history.xml")));
             HistoryFileEntry release = XmlUtils.Deserialize<HistoryFile>(InDir("history.xml"), HistoryUtils.GetExtraTypes()).History[0];
@@ -126,7 +126,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U8_UpdateAssembly_StepsTheBuildOfBothVersions()
+        public void UpdateAssembly_StepsTheBuildOfBothVersions()
         {
             File.WriteAllText(InDir("AssemblyInfo.cs"), "[assembly: AssemblyVersion(\"1.2.3.4\")]\n[assembly: AssemblyFileVersion(\"1.2.3.4\")]\n");
             Assert.Equal(0, Run("updateassembly", "-filename:" + InDir("AssemblyInfo.cs")));
@@ -136,7 +136,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U8_UpdateAssembly_TakesATwoPartVersion()
+        public void UpdateAssembly_TakesATwoPartVersion()
         {
             File.WriteAllText(InDir("AssemblyInfo.cs"), "[assembly: AssemblyVersion(\"1.2.3.4\")]\n");
             Assert.Equal(0, Run("updateassembly", "-filename:" + InDir("AssemblyInfo.cs"), "-version:1.3"));
@@ -144,7 +144,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U9_UpdateSetup_GivesNewCodesAndTheNextVersion()
+        public void UpdateSetup_GivesNewCodesAndTheNextVersion()
         {
             const string setup = "\"ProductCode\" = \"8:{11111111-2222-3333-4444-555555555555}\"\n" +
                 "\"PackageCode\" = \"8:{66666666-7777-8888-9999-000000000000}\"\n\"ProductVersion\" = \"8:1.2.3\"\n";
@@ -186,7 +186,7 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
-        public void U1_ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
+        public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
             File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");

@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.Engines
 {
     /// <summary>
-    /// D10, D11, D12: the analysis engines over a session database the test fills, reached as the
+    /// The analysis engines over a session database the test fills, reached as the
     /// program reaches them: SQLiteFactory's analysis engine bound to the session database. The
     /// engine loads the per-user whitelist, which the whitelist test replaces and resets.
     /// </summary>

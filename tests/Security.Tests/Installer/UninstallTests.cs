@@ -7,7 +7,7 @@ namespace Security.Tests.Installer
 {
     public class UninstallTests
     {
-        /// <summary>I1: the uninstall clean-up deletes the agent folder under INSTALL_DIR.</summary>
+        /// <summary>The uninstall clean-up deletes the agent folder under INSTALL_DIR.</summary>
         [Fact]
         public void Uninstall_DeletesAgentFolderOfInstallDir()
         {

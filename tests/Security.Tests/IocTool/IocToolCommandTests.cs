@@ -10,7 +10,7 @@ using Xunit;
 
 namespace Security.Tests.IocTool
 {
-    /// <summary>C1-C7: each command of the IOC toolset, run as its Main runs it, on files the test writes.</summary>
+    /// <summary>Each command of the IOC toolset, run as its Main runs it, on files the test writes.</summary>
     public class IocToolCommandTests
     {
         private static readonly string Schemas = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schemas");
@@ -29,7 +29,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C1: schema errors, unknown terms and unreadable files; the result is the count of failed files.</summary>
+        /// <summary>Schema errors, unknown terms and unreadable files; the result is the count of failed files.</summary>
         [Fact]
         public void Check_CountsFailedFilesAndListsUnknownTerms()
         {
@@ -55,7 +55,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C2: each file's layout.</summary>
+        /// <summary>Each file's layout.</summary>
         [Fact]
         public void CheckFormat_NamesTheFormatOfEachFile()
         {
@@ -76,7 +76,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C3: copies keep only mir, non-Network items, drop emptied indicators and keep APT threat group links;
+        /// <summary>Copies keep only mir, non-Network items, drop emptied indicators and keep APT threat group links;
         /// the count names the written and failed files, and a copy without an authored date passes check.</summary>
         [Fact]
         public void ConvertIoc14_KeepsMirItemsAndAptLinks()
@@ -111,7 +111,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C7: the first file wins a shared text (the last with -replace); duplicates within a file are reported; output is sorted.</summary>
+        /// <summary>The first file wins a shared text (the last with -replace); duplicates within a file are reported; output is sorted.</summary>
         [Fact]
         public void MergeTerms_KeepsPriorityAndReportsDuplicates()
         {
@@ -131,7 +131,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C6: -ioc signs the one file into -out; the signature references the ioc by id and verifies.</summary>
+        /// <summary>-ioc signs the one file into -out; the signature references the ioc by id and verifies.</summary>
         [Fact]
         public void Sign_SignsTheIocFileToOut()
         {

@@ -5,10 +5,10 @@ using Xunit;
 
 namespace Security.Tests.IocTool
 {
-    /// <summary>C4 and C5 against the stand-in controller, started in-process on a free loopback port.</summary>
+    /// <summary>Fixing display types and uploading against the stand-in controller, started in-process on a free loopback port.</summary>
     public class IocToolControllerTests
     {
-        /// <summary>C4: missing content types are filled from the terms file and posted back; an unknown term fails its indicator.</summary>
+        /// <summary>Missing content types are filled from the terms file and posted back; an unknown term fails its indicator.</summary>
         [Fact]
         public void FixIndicators_PostsFixedIndicatorsBack()
         {
@@ -33,7 +33,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C4: an item without a search context fails its indicator, which is then neither posted nor counted as fixed.</summary>
+        /// <summary>An item without a search context fails its indicator, which is then neither posted nor counted as fixed.</summary>
         [Fact]
         public void FixIndicators_LeavesAnIndicatorWithAnItemWithoutSearchContext()
         {
@@ -55,7 +55,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C5: new indicators are posted (wrapped in a resource), one already on the controller is a collision, newer ones replace with -replace.</summary>
+        /// <summary>New indicators are posted (wrapped in a resource), one already on the controller is a collision, newer ones replace with -replace.</summary>
         [Fact]
         public void Upload_SendsNewIocsAndReportsCollisions()
         {
@@ -81,7 +81,7 @@ namespace Security.Tests.IocTool
             }
         }
 
-        /// <summary>C5: a controller below -minversion stops the upload before anything is sent.</summary>
+        /// <summary>A controller below -minversion stops the upload before anything is sent.</summary>
         [Fact]
         public void Upload_StopsOnAnOldController()
         {

@@ -17,8 +17,8 @@ using Xunit;
 namespace Security.Tests.Loader
 {
     /// <summary>
-    /// D2/D3 below the screen: an audit results folder is imported into a new session database through
-    /// AnalysisSession with the real SQLite and audit data factories, and read back. D5/D10: collector
+    /// Below the screen: an audit results folder is imported into a new session database through
+    /// AnalysisSession with the real SQLite and audit data factories, and read back. Also collector
     /// scripts written from session modules and from IOCs, and indicator validation.
     /// </summary>
     [Collection("BelbeVia user data")]

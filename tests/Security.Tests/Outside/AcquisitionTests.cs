@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.Outside
 {
     /// <summary>
-    /// D13: acquire a process's memory with the collector agent (its stand-in), zipped with the acquisition
+    /// Acquire a process's memory with the collector agent (its stand-in), zipped with the acquisition
     /// password, and its history row stored in the session database.
     /// </summary>
     [Collection("Outside")]

@@ -10,7 +10,7 @@ using Xunit;
 namespace Security.Tests.Outside
 {
     /// <summary>
-    /// D4: collect from this computer with the collector agent (its stand-in), started through the proxy host,
+    /// Collect from this computer with the collector agent (its stand-in), started through the proxy host,
     /// and load its result folder into the session.
     /// </summary>
     [Collection("Outside")]

@@ -8,7 +8,7 @@ using Xunit;
 namespace Security.Tests.Outside
 {
     /// <summary>
-    /// D10: an IOC report run with the IOC finder (its stand-in), read back and converted.
+    /// An IOC report run with the IOC finder (its stand-in), read back and converted.
     /// </summary>
     [Collection("Outside")]
     public class IocReportTests : IClassFixture<OutsideFixture>

@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.SQLite
 {
     /// <summary>
-    /// The session database (D2, D3, D6, D7, D8): created from the shipped schema, filled through the inserts the loader
+    /// The session database: created from the shipped schema, filled through the inserts the loader
     /// calls, queried through the filter builders, reopened and upgraded, as AnalysisSession and the grids use it.
     /// </summary>
     public class SessionDatabaseTests : IDisposable
@@ -65,7 +65,7 @@ namespace Security.Tests.SQLite
                 Assert.Equal("URLHistory/LastVisitDate", db.ExecuteScalar(
                     "SELECT t.EventType FROM TimelineItems t JOIN ItemSummaries s ON s.ID = t.ItemSummaryID WHERE s.AuditType = 'URLHistory'"));
 
-                // a grid's filter (D7) through the query util, into a cached query table (D6)
+                // a grid's filter through the query util, into a cached query table
                 QueryParameter[] parameters;
                 var filter = new SimpleFilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.Like, FilterValue = "evil" };
                 var query = new SQLiteQueryUtil().BuildCacheQuery("SELECT * FROM Processes %WHERE CLAUSE% %SORT CLAUSE%", null, filter, out parameters);

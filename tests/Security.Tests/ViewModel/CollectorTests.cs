@@ -11,7 +11,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D5 generate a portable collector: the collector folder gets the audit script, the agents, the
+    /// Generate a portable collector: the collector folder gets the audit script, the agents, the
     /// scripts that run them and the IOCs.
     /// </summary>
     [Collection("ApplicationManager")]

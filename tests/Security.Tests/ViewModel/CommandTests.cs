@@ -8,7 +8,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D16 background tasks and progress: how UserViewModelCommand runs a command's work, its
+    /// Background tasks and progress: how UserViewModelCommand runs a command's work, its
     /// completion and the commands it queued, and how the ViewModelCommandManager runs managed
     /// background commands.
     /// </summary>

@@ -5,7 +5,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D6 browse audit data: the DNS node's side panel describes the selected row's record type
+    /// Browse audit data: the DNS node's side panel describes the selected row's record type
     /// from the shipped Configuration/DnsRecordTypes.xml, or as unknown when the file lacks it.
     /// </summary>
     [Collection("ApplicationManager")]

@@ -13,7 +13,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D6 browse audit data: a cached grid view model counts and pages the rows of a filled
+    /// Browse audit data: a cached grid view model counts and pages the rows of a filled
     /// session database through the application's session (ApplicationManager).
     /// </summary>
     [Collection("ApplicationManager")]
@@ -184,7 +184,7 @@ namespace Security.Tests.ViewModel
         [Fact]
         public void ColumnFilterAddedInItsPopup_FiltersTheGridOfItsColumn()
         {
-            // D7: a File column's filter as AdvancedColumnFilterFactory makes it; the grid is handed its columns.
+            // A File column's filter as AdvancedColumnFilterFactory makes it; the grid is handed its columns.
             var profile = new ColumnProfile("FileName", "File Name") { LogicalType = LogicalType.File };
             var columnFilter = new AdvancedColumnFilterMultipleViewModel(profile, AdvancedColumnFilterViewModel.ColumnFilterType.String);
             var editor = new StringFilterViewModel(columnFilter.Field, columnFilter);

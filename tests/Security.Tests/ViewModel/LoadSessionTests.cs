@@ -9,7 +9,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D2 new session from an audit results folder: LoadSessionViewModel's load command creates the
+    /// New session from an audit results folder: LoadSessionViewModel's load command creates the
     /// session database from a made-up audit and makes it the application's current session.
     /// </summary>
     [Collection("ApplicationManager")]
@@ -69,7 +69,7 @@ namespace Security.Tests.ViewModel
         }
 
         /// <summary>
-        /// D16: Cancel of the running load (as Background Tasks calls it) reaches the session, whose load stops
+        /// Cancel of the running load (as Background Tasks calls it) reaches the session, whose load stops
         /// before its next module and ends Cancelled, as the command does.
         /// </summary>
         [Fact]

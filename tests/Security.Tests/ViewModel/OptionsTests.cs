@@ -4,7 +4,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D15 options dialog: the options load the saved configuration as the dialog opens, and OK saves
+    /// Options dialog: the options load the saved configuration as the dialog opens, and OK saves
     /// a changed option so that the next opening shows it.
     /// </summary>
     [Collection("ApplicationManager")]

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace Security.Tests.ViewModel
 {
-    /// <summary>D8 tag and comment items: the TagManager writes the session's item summaries.</summary>
+    /// <summary>Tag and comment items: the TagManager writes the session's item summaries.</summary>
     [Collection("ApplicationManager")]
     public class TagManagerTests : IDisposable
     {

@@ -18,7 +18,7 @@ using Xunit;
 namespace Security.Tests.ViewModel
 {
     /// <summary>
-    /// D2, D4, D5 and D10 through the load-configuration wizard: each entry point raises its request, the
+    /// New sessions, collection, portable collectors and IOC reports through the load-configuration wizard: each entry point raises its request, the
     /// wizard (LoadConfigurationViewModel) is answered as RequestHandlers.ShowLoadConfigurationDialog answers
     /// it, and the caller goes on with what the wizard handed back.
     /// </summary>
