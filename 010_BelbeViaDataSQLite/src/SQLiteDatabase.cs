@@ -1153,7 +1153,7 @@ namespace BelbeVia.Data.SQLite
 
         #region "PropertyChanged and PropertyChanging"
 
-        // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.9.cs.
+        // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.MriTreesAndLifetime.cs.
         private PropertyChangingEventHandler j;
         private PropertyChangedEventHandler k;
 
