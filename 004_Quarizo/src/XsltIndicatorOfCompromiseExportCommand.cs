@@ -95,30 +95,28 @@ namespace Quarizo
         {
             add
             {
-                PropertyChangedEventHandler changedEventHandler1 = this.propertyChangedHandler;
-                PropertyChangedEventHandler changedEventHandler2;
+                PropertyChangedEventHandler current = this.propertyChangedHandler;
+                PropertyChangedEventHandler previous;
                 // Lock-free subscribe: delegates are immutable, so a combined copy is built and
                 // swapped in only if no other thread changed the field meanwhile. Otherwise it
                 // retries with the newer value.
                 do
                 {
-                    changedEventHandler2 = changedEventHandler1;
-                    PropertyChangedEventHandler changedEventHandler3 = (PropertyChangedEventHandler)Delegate.Combine((Delegate)changedEventHandler2, (Delegate)value);
-                    changedEventHandler1 = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, changedEventHandler3, changedEventHandler2);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.propertyChangedHandler, (PropertyChangedEventHandler)Delegate.Combine(previous, value), previous);
                 }
-                while (changedEventHandler1 != changedEventHandler2);
+                while (current != previous);
             }
             remove
             {
-                PropertyChangedEventHandler changedEventHandler1 = this.propertyChangedHandler;
-                PropertyChangedEventHandler changedEventHandler2;
+                PropertyChangedEventHandler current = this.propertyChangedHandler;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    changedEventHandler2 = changedEventHandler1;
-                    PropertyChangedEventHandler changedEventHandler3 = (PropertyChangedEventHandler)Delegate.Remove((Delegate)changedEventHandler2, (Delegate)value);
-                    changedEventHandler1 = Interlocked.CompareExchange<PropertyChangedEventHandler>(ref this.propertyChangedHandler, changedEventHandler3, changedEventHandler2);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.propertyChangedHandler, (PropertyChangedEventHandler)Delegate.Remove(previous, value), previous);
                 }
-                while (changedEventHandler1 != changedEventHandler2);
+                while (current != previous);
             }
         }
 
@@ -136,27 +134,25 @@ namespace Quarizo
         {
             add
             {
-                EventHandler eventHandler1 = this.runCompletedHandler;
-                EventHandler eventHandler2;
+                EventHandler current = this.runCompletedHandler;
+                EventHandler previous;
                 do
                 {
-                    eventHandler2 = eventHandler1;
-                    EventHandler eventHandler3 = (EventHandler)Delegate.Combine((Delegate)eventHandler2, (Delegate)value);
-                    eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.runCompletedHandler, eventHandler3, eventHandler2);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.runCompletedHandler, (EventHandler)Delegate.Combine(previous, value), previous);
                 }
-                while (eventHandler1 != eventHandler2);
+                while (current != previous);
             }
             remove
             {
-                EventHandler eventHandler1 = this.runCompletedHandler;
-                EventHandler eventHandler2;
+                EventHandler current = this.runCompletedHandler;
+                EventHandler previous;
                 do
                 {
-                    eventHandler2 = eventHandler1;
-                    EventHandler eventHandler3 = (EventHandler)Delegate.Remove((Delegate)eventHandler2, (Delegate)value);
-                    eventHandler1 = Interlocked.CompareExchange<EventHandler>(ref this.runCompletedHandler, eventHandler3, eventHandler2);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.runCompletedHandler, (EventHandler)Delegate.Remove(previous, value), previous);
                 }
-                while (eventHandler1 != eventHandler2);
+                while (current != previous);
             }
         }
 

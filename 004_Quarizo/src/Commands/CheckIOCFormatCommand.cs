@@ -45,27 +45,25 @@ namespace Quarizo.Commands
         {
             add
             {
-                ProgressChangedEventHandler handler = this.progressChangedHandler;
-                ProgressChangedEventHandler changedEventHandler;
+                ProgressChangedEventHandler current = this.progressChangedHandler;
+                ProgressChangedEventHandler previous;
                 do
                 {
-                    changedEventHandler = handler;
-                    ProgressChangedEventHandler handler2 = (ProgressChangedEventHandler)Delegate.Combine((Delegate)changedEventHandler, (Delegate)value);
-                    handler = Interlocked.CompareExchange<ProgressChangedEventHandler>(ref this.progressChangedHandler, handler2, changedEventHandler);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.progressChangedHandler, (ProgressChangedEventHandler)Delegate.Combine(previous, value), previous);
                 }
-                while (handler != changedEventHandler);
+                while (current != previous);
             }
             remove
             {
-                ProgressChangedEventHandler handler = this.progressChangedHandler;
-                ProgressChangedEventHandler changedEventHandler;
+                ProgressChangedEventHandler current = this.progressChangedHandler;
+                ProgressChangedEventHandler previous;
                 do
                 {
-                    changedEventHandler = handler;
-                    ProgressChangedEventHandler handler2 = (ProgressChangedEventHandler)Delegate.Remove((Delegate)changedEventHandler, (Delegate)value);
-                    handler = Interlocked.CompareExchange<ProgressChangedEventHandler>(ref this.progressChangedHandler, handler2, changedEventHandler);
+                    previous = current;
+                    current = Interlocked.CompareExchange(ref this.progressChangedHandler, (ProgressChangedEventHandler)Delegate.Remove(previous, value), previous);
                 }
-                while (handler != changedEventHandler);
+                while (current != previous);
             }
         }
 
