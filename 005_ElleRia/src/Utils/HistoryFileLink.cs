@@ -35,28 +35,26 @@ namespace ElleRia.Utils {
         /// </summary>
         public event PropertyChangingEventHandler PropertyChanging {
             add {
-                PropertyChangingEventHandler handler;
-                handler = this.propertyChanging;
-                PropertyChangingEventHandler handler2;
+                PropertyChangingEventHandler current;
+                current = this.propertyChanging;
+                PropertyChangingEventHandler previous;
                 do  {
-                    handler2 = handler;
-                    PropertyChangingEventHandler handler3 = ((PropertyChangingEventHandler)(Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, handler3, handler2);
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, ((PropertyChangingEventHandler)(Delegate.Combine(previous, value))), previous);
                 }
-                    while ((object.ReferenceEquals(handler, handler2) != true));
+                    while ((object.ReferenceEquals(current, previous) != true));
             }
             // Remove uses the same loop. Removing a handler that is not present leaves the list as
             // it was.
             remove {
-                PropertyChangingEventHandler handler;
-                handler = this.propertyChanging;
-                PropertyChangingEventHandler handler2;
+                PropertyChangingEventHandler current;
+                current = this.propertyChanging;
+                PropertyChangingEventHandler previous;
                 do  {
-                    handler2 = handler;
-                    PropertyChangingEventHandler handler3 = ((PropertyChangingEventHandler)(Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, handler3, handler2);
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanging, ((PropertyChangingEventHandler)(Delegate.Remove(previous, value))), previous);
                 }
-                    while ((object.ReferenceEquals(handler, handler2) != true));
+                    while ((object.ReferenceEquals(current, previous) != true));
             }
         }
         
@@ -74,26 +72,24 @@ namespace ElleRia.Utils {
         
         public event PropertyChangedEventHandler PropertyChanged {
             add {
-                PropertyChangedEventHandler handler;
-                handler = this.propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current;
+                current = this.propertyChanged;
+                PropertyChangedEventHandler previous;
                 do  {
-                    handler2 = handler;
-                    PropertyChangedEventHandler handler3 = ((PropertyChangedEventHandler)(Delegate.Combine(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, handler3, handler2);
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, ((PropertyChangedEventHandler)(Delegate.Combine(previous, value))), previous);
                 }
-                    while ((object.ReferenceEquals(handler, handler2) != true));
+                    while ((object.ReferenceEquals(current, previous) != true));
             }
             remove {
-                PropertyChangedEventHandler handler;
-                handler = this.propertyChanged;
-                PropertyChangedEventHandler handler2;
+                PropertyChangedEventHandler current;
+                current = this.propertyChanged;
+                PropertyChangedEventHandler previous;
                 do  {
-                    handler2 = handler;
-                    PropertyChangedEventHandler handler3 = ((PropertyChangedEventHandler)(Delegate.Remove(handler2, value)));
-                    handler = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, handler3, handler2);
+                    previous = current;
+                    current = System.Threading.Interlocked.CompareExchange(ref this.propertyChanged, ((PropertyChangedEventHandler)(Delegate.Remove(previous, value))), previous);
                 }
-                    while ((object.ReferenceEquals(handler, handler2) != true));
+                    while ((object.ReferenceEquals(current, previous) != true));
             }
         }
         
