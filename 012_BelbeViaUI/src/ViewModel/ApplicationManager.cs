@@ -397,26 +397,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 EventHandler<ValueEventArgs> handler = currentSessionChanged;
-                EventHandler<ValueEventArgs> tmpHandler;
+                EventHandler<ValueEventArgs> previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref currentSessionChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref currentSessionChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 EventHandler<ValueEventArgs> handler = currentSessionChanged;
-                EventHandler<ValueEventArgs> tmpHandler;
+                EventHandler<ValueEventArgs> previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref currentSessionChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref currentSessionChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
         
@@ -462,26 +462,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 EventHandler<ValueEventArgs> handler = navigationViewModelLoaded;
-                EventHandler<ValueEventArgs> tmpHandler;
+                EventHandler<ValueEventArgs> previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref navigationViewModelLoaded, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref navigationViewModelLoaded, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 EventHandler<ValueEventArgs> handler = navigationViewModelLoaded;
-                EventHandler<ValueEventArgs> tmpHandler;
+                EventHandler<ValueEventArgs> previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref navigationViewModelLoaded, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler<ValueEventArgs> newHandler = (EventHandler<ValueEventArgs>)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler<ValueEventArgs>>(ref navigationViewModelLoaded, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
         /// <summary>
@@ -506,26 +506,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 EventHandler handler = recentSessionChanged;
-                EventHandler tmpHandler;
+                EventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler newHandler = (EventHandler)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref recentSessionChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref recentSessionChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 EventHandler handler = recentSessionChanged;
-                EventHandler tmpHandler;
+                EventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler newHandler = (EventHandler)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref recentSessionChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref recentSessionChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
 
@@ -643,26 +643,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 PropertyChangingEventHandler handler = propertyChanging;
-                PropertyChangingEventHandler tmpHandler;
+                PropertyChangingEventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChanging, newHandler, tmpHandler);
+                    previous = handler;
+                    PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChanging, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 PropertyChangingEventHandler handler = propertyChanging;
-                PropertyChangingEventHandler tmpHandler;
+                PropertyChangingEventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChanging, newHandler, tmpHandler);
+                    previous = handler;
+                    PropertyChangingEventHandler newHandler = (PropertyChangingEventHandler)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangingEventHandler>(ref propertyChanging, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
         /// <summary>
@@ -683,26 +683,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 PropertyChangedEventHandler handler = propertyChanged;
-                PropertyChangedEventHandler tmpHandler;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 PropertyChangedEventHandler handler = propertyChanged;
-                PropertyChangedEventHandler tmpHandler;
+                PropertyChangedEventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    PropertyChangedEventHandler newHandler = (PropertyChangedEventHandler)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<PropertyChangedEventHandler>(ref propertyChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
         /// <summary>
@@ -765,26 +765,26 @@ namespace BelbeVia.UI.ViewModel
             add
             {
                 EventHandler handler = menuOpenChanged;
-                EventHandler tmpHandler;
+                EventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler newHandler = (EventHandler)Delegate.Combine(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref menuOpenChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Combine(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref menuOpenChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
             remove
             {
                 EventHandler handler = menuOpenChanged;
-                EventHandler tmpHandler;
+                EventHandler previous;
                 do
                 {
-                    tmpHandler = handler;
-                    EventHandler newHandler = (EventHandler)Delegate.Remove(tmpHandler, value);
-                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref menuOpenChanged, newHandler, tmpHandler);
+                    previous = handler;
+                    EventHandler newHandler = (EventHandler)Delegate.Remove(previous, value);
+                    handler = System.Threading.Interlocked.CompareExchange<EventHandler>(ref menuOpenChanged, newHandler, previous);
                 }
-                while (handler != tmpHandler);
+                while (handler != previous);
             }
         }
         protected virtual void OnMenuOpenChanged()
