@@ -49,7 +49,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._SettingsMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._SettingsMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._SettingsMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -68,7 +68,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._OutputStreamMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._OutputStreamMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._OutputStreamMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -87,7 +87,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._IocsToExportMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._IocsToExportMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._IocsToExportMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -182,7 +182,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._ResultMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._ResultMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._ResultMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -201,7 +201,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._XsltPathMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._XsltPathMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._XsltPathMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -220,7 +220,7 @@ namespace Quarizo
                 if (XsltIndicatorOfCompromiseExportCommand._XsltParametersMemberName == null)
                     XsltIndicatorOfCompromiseExportCommand._XsltParametersMemberName = MethodBase.GetCurrentMethod().Name.Remove(0, 4);
                 PropertyChangedEventArgs e = new PropertyChangedEventArgs(XsltIndicatorOfCompromiseExportCommand._XsltParametersMemberName);
-                propertyChangedEventHandler((object)this, e);
+                propertyChangedEventHandler(this, e);
             }
         }
 
@@ -251,7 +251,7 @@ namespace Quarizo
             EventHandler eventHandler = this.runCompletedHandler;
             if (eventHandler == null)
                 return;
-            eventHandler((object)this, EventArgs.Empty);
+            eventHandler(this, EventArgs.Empty);
         }
     }
 }
