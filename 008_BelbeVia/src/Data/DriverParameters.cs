@@ -130,8 +130,8 @@ namespace BelbeVia.Data
             {
                 return null;
             }
-            DriverParameters that2 = that as DriverParameters;
-            if (that2 == null)
+            DriverParameters other = that as DriverParameters;
+            if (other == null)
             {
                 return null;
             }
@@ -142,87 +142,87 @@ namespace BelbeVia.Data
 
             // A difference is reported only when the actual set has the option on and this one has
             // it off; an option the actual set turns off is never listed.
-            if (that2.EnumerateImports && this.EnumerateImports != that2.EnumerateImports)
+            if (other.EnumerateImports && this.EnumerateImports != other.EnumerateImports)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "enumerate imports";
                 sct.ExpectedParameterVale = this.EnumerateImports;
-                sct.ActualParameterVale = that2.EnumerateImports;
+                sct.ActualParameterVale = other.EnumerateImports;
                 p.Add(sct);
             }
-            if (that2.EnumerateExports && this.EnumerateExports != that2.EnumerateExports)
+            if (other.EnumerateExports && this.EnumerateExports != other.EnumerateExports)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "enumerate exports";
                 sct.ExpectedParameterVale = this.EnumerateExports;
-                sct.ActualParameterVale = that2.EnumerateExports;
+                sct.ActualParameterVale = other.EnumerateExports;
                 p.Add(sct);
             }
             // ShortestMatchedString is not compared here, so a change in the minimum length never
             // shows up in the diff.
-            if (that2.GetStrings && this.GetStrings != that2.GetStrings)
+            if (other.GetStrings && this.GetStrings != other.GetStrings)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "strings";
                 sct.ExpectedParameterVale = this.GetStrings;
-                sct.ActualParameterVale = that2.GetStrings;
+                sct.ActualParameterVale = other.GetStrings;
                 p.Add(sct);
             }
-            if (that2.PreserveTimes && this.PreserveTimes != that2.PreserveTimes)
+            if (other.PreserveTimes && this.PreserveTimes != other.PreserveTimes)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "Preserve Times";
                 sct.ExpectedParameterVale = this.PreserveTimes;
-                sct.ActualParameterVale = that2.PreserveTimes;
+                sct.ActualParameterVale = other.PreserveTimes;
                 p.Add(sct);
             }
-            if (that2.MD5 && this.MD5 != that2.MD5)
+            if (other.MD5 && this.MD5 != other.MD5)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "MD5";
                 sct.ExpectedParameterVale = this.MD5;
-                sct.ActualParameterVale = that2.MD5;
+                sct.ActualParameterVale = other.MD5;
                 p.Add(sct);
             }
-            if (that2.SHA1 && this.SHA1 != that2.SHA1)
+            if (other.SHA1 && this.SHA1 != other.SHA1)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "SHA1";
                 sct.ExpectedParameterVale = this.SHA1;
-                sct.ActualParameterVale = that2.SHA1;
+                sct.ActualParameterVale = other.SHA1;
                 p.Add(sct);
             }
-            if (that2.SHA256 && this.SHA256 != that2.SHA256)
+            if (other.SHA256 && this.SHA256 != other.SHA256)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "SHA256";
                 sct.ExpectedParameterVale = this.SHA256;
-                sct.ActualParameterVale = that2.SHA256;
+                sct.ActualParameterVale = other.SHA256;
                 p.Add(sct);
             }
-            if (that2.VerifyDigitalSignatures && this.VerifyDigitalSignatures != that2.VerifyDigitalSignatures)
+            if (other.VerifyDigitalSignatures && this.VerifyDigitalSignatures != other.VerifyDigitalSignatures)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "Verify Digital Signatures";
                 sct.ExpectedParameterVale = this.VerifyDigitalSignatures;
-                sct.ActualParameterVale = that2.VerifyDigitalSignatures;
+                sct.ActualParameterVale = other.VerifyDigitalSignatures;
                 p.Add(sct);
             }
-            if (that2.RawMode && this.RawMode != that2.RawMode)
+            if (other.RawMode && this.RawMode != other.RawMode)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "raw mode";
                 sct.ExpectedParameterVale = this.RawMode;
-                sct.ActualParameterVale = that2.RawMode;
+                sct.ActualParameterVale = other.RawMode;
                 p.Add(sct);
             }
 
             // The base differences are appended after this class's entries, so the list keeps that
             // order.
-            var r2 = base.GetDiff(that2);
-            if (r2 != null && r2.ConfigParamters != null && r2.ConfigParamters.Count > 0)
+            var baseResult = base.GetDiff(other);
+            if (baseResult != null && baseResult.ConfigParamters != null && baseResult.ConfigParamters.Count > 0)
             {
-                foreach (var item in r2.ConfigParamters)
+                foreach (var item in baseResult.ConfigParamters)
                 {
                     p.Add(item);
                 }

@@ -90,8 +90,8 @@ namespace BelbeVia.Data
             {
                 return null;
             }
-            KernelHookDetectionParameters that2 = that as KernelHookDetectionParameters;
-            if (that2 == null)
+            KernelHookDetectionParameters other = that as KernelHookDetectionParameters;
+            if (other == null)
             {
                 return null;
             }
@@ -102,52 +102,52 @@ namespace BelbeVia.Data
 
             // Reported only when the actual set enables an option this one does not; options the
             // actual set disables are not listed.
-            if (that2.Idt && this.Idt != that2.Idt)
+            if (other.Idt && this.Idt != other.Idt)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "idt";
                 sct.ExpectedParameterVale = this.Idt;
-                sct.ActualParameterVale = that2.Idt;
+                sct.ActualParameterVale = other.Idt;
                 p.Add(sct);
             }
-            if (that2.SsdtIndex && this.SsdtIndex != that2.SsdtIndex)
+            if (other.SsdtIndex && this.SsdtIndex != other.SsdtIndex)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "ssdt_index";
                 sct.ExpectedParameterVale = this.SsdtIndex;
-                sct.ActualParameterVale = that2.SsdtIndex;
+                sct.ActualParameterVale = other.SsdtIndex;
                 p.Add(sct);
             }
-            if (that2.SsdtInline && this.SsdtInline != that2.SsdtInline)
+            if (other.SsdtInline && this.SsdtInline != other.SsdtInline)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "ssdt_inline";
                 sct.ExpectedParameterVale = this.SsdtInline;
-                sct.ActualParameterVale = that2.SsdtInline;
+                sct.ActualParameterVale = other.SsdtInline;
                 p.Add(sct);
             }
-            if (that2.Drivers && this.Drivers != that2.Drivers)
+            if (other.Drivers && this.Drivers != other.Drivers)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "drivers";
                 sct.ExpectedParameterVale = this.Drivers;
-                sct.ActualParameterVale = that2.Drivers;
+                sct.ActualParameterVale = other.Drivers;
                 p.Add(sct);
             }
-            if (that2.VerifyDigitalSignatures && this.VerifyDigitalSignatures != that2.VerifyDigitalSignatures)
+            if (other.VerifyDigitalSignatures && this.VerifyDigitalSignatures != other.VerifyDigitalSignatures)
             {
                 sct = new ScriptConfigParamter();
                 sct.ParamterName = "Verify Digital Signatures";
                 sct.ExpectedParameterVale = this.VerifyDigitalSignatures;
-                sct.ActualParameterVale = that2.VerifyDigitalSignatures;
+                sct.ActualParameterVale = other.VerifyDigitalSignatures;
                 p.Add(sct);
             }
 
             // Base differences are added after the entries built here.
-            var r2 = base.GetDiff(that2);
-            if (r2 != null && r2.ConfigParamters != null && r2.ConfigParamters.Count > 0)
+            var baseResult = base.GetDiff(other);
+            if (baseResult != null && baseResult.ConfigParamters != null && baseResult.ConfigParamters.Count > 0)
             {
-                foreach (var item in r2.ConfigParamters)
+                foreach (var item in baseResult.ConfigParamters)
                 {
                     p.Add(item);
                 }
