@@ -93,12 +93,12 @@ namespace ElleRia.Controls
 					MARGINS margins;
 
 					// get the dpi values of the system.
-					Graphics g1 = Graphics.FromHwnd(hWndSrc.Handle);
+					Graphics graphics = Graphics.FromHwnd(hWndSrc.Handle);
 					// WPF thickness is in device-independent units of 1/96 inch, while DWM margins
 					// are in physical pixels. At 144 DPI the factor is 1.5, so a Left of 10
 					// becomes 15 pixels.
-					float dpix = g1.DpiX / 96f;
-					float dpiy = g1.DpiY / 96f;
+					float dpix = graphics.DpiX / 96f;
+					float dpiy = graphics.DpiY / 96f;
 
 					// The cast truncates, so a thickness of 3 at a factor of 1.5 gives 4 pixels,
 					// not 5.
@@ -146,9 +146,9 @@ namespace ElleRia.Controls
 					MARGINS margins;
 
 					// get the dpi values of the system.
-					Graphics g1 = Graphics.FromHwnd(hWndSrc.Handle);
-					float dpix = g1.DpiX / 96f;
-					float dpiy = g1.DpiY / 96f;
+					Graphics graphics = Graphics.FromHwnd(hWndSrc.Handle);
+					float dpix = graphics.DpiX / 96f;
+					float dpiy = graphics.DpiY / 96f;
 
 					// A margin of -1 makes DWM extend the glass over the whole client area, so the
 					// DPI factors play no part here.
