@@ -1321,18 +1321,18 @@ namespace BelbeVia.Data.SQLite
                     // siblings can be told apart.
                     var name = string.IsNullOrEmpty(devname) ? String.Format("(unnamed) - {0}", attdrivername) : devname;
                     long? devaddress = dataRow["DeviceObject"] as long?;
-                    string attdevname = dataRow["AttachedToDeviceName"] as string;
-                    string attdrivername2 = dataRow["AttachedToDriverName"] as string;
-                    string attdevname2 = dataRow["AttachedDeviceName"] as string;
-                    long? attdevaddress2 = dataRow["AttachedDeviceObject"] as long?;
-                    string attdrivername3 = dataRow["AttachedDriverName"] as string;
-                    bool attdevs = !String.IsNullOrEmpty(attdevname2) || !String.IsNullOrEmpty(attdrivername3);
+                    string attachedToDeviceName = dataRow["AttachedToDeviceName"] as string;
+                    string attachedToDriverName = dataRow["AttachedToDriverName"] as string;
+                    string attachedDeviceName = dataRow["AttachedDeviceName"] as string;
+                    long? attachedDeviceAddress = dataRow["AttachedDeviceObject"] as long?;
+                    string attachedDriverName = dataRow["AttachedDriverName"] as string;
+                    bool attdevs = !String.IsNullOrEmpty(attachedDeviceName) || !String.IsNullOrEmpty(attachedDriverName);
                     if (devaddress.HasValue && attdeviceAddress.HasValue && devaddress.Value == attdeviceAddress.Value)
                     {
                         InsertDeviceTree(depth, attdevs, DeviceType.ATT.ToString(), name, drivername, trust.ToString(), driverid, id, null);
                         if (attdevs)
                         {
-                            RecurseDevices(attdrivername3, attdevaddress2, depth + 1);
+                            RecurseDevices(attachedDriverName, attachedDeviceAddress, depth + 1);
                         }
                     }
                 }
