@@ -71,7 +71,7 @@ namespace BelbeVia.Data.SQLite
         }
 
         /// <summary>
-        /// Public so MyNormalizedPathB can reuse it; there the single argument goes straight in,
+        /// Public so MyNormalizedPathGetter can reuse it; there the single argument goes straight in,
         /// without any Combine step.
         /// </summary>
         public string GetNormalizedPath(string path)
@@ -117,7 +117,7 @@ namespace BelbeVia.Data.SQLite
     /// </summary>
     [SQLiteFunction(Name = "GETNORMALIZEDPATH", FuncType = FunctionType.Scalar, Arguments = 1)]
     [SuppressMessage("Microsoft.Design", "CA1063:ImplementIDisposableCorrectly", Justification = "Inherited from SQLiteFunction - no point in reimplementing something that was not correct in the first place. See http://msdn.microsoft.com/en-us/library/system.idisposable(v=vs.80).aspx", Scope = "type")]
-    public class MyNormalizedPathB : MyNormalizedPathCreator
+    public class MyNormalizedPathGetter : MyNormalizedPathCreator
     {
         /// <summary>
         /// <see cref="T:System.Data.SQLite.SQLiteFunction"/>
