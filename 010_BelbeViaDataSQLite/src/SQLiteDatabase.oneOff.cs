@@ -57,11 +57,11 @@ public partial class SQLiteDatabase : IDatabaseInterface, INotifyPropertyChangin
         // The prepared command is reused across calls and keeps its parameter values, so every
         // parameter is set on every call. The collection type is stored as its enum name, not its
         // number.
-        UpdateAuditInformationCommand.Parameters["@type"].Value = (object)collectionType.ToString();
-        UpdateAuditInformationCommand.Parameters["@audit"].Value = (object)audit;
-        UpdateAuditInformationCommand.Parameters["@image"].Value = (object)image;
-        UpdateAuditInformationCommand.Parameters["@acquisitions"].Value = (object)acquisitions;
-        UpdateAuditInformationCommand.Parameters["@applianceuri"].Value = (object)applianceuri;
+        UpdateAuditInformationCommand.Parameters["@type"].Value = collectionType.ToString();
+        UpdateAuditInformationCommand.Parameters["@audit"].Value = audit;
+        UpdateAuditInformationCommand.Parameters["@image"].Value = image;
+        UpdateAuditInformationCommand.Parameters["@acquisitions"].Value = acquisitions;
+        UpdateAuditInformationCommand.Parameters["@applianceuri"].Value = applianceuri;
 
         // Only the session row with ID '1' is touched. If that row does not exist, nothing is
         // updated and no error is raised.
@@ -125,15 +125,15 @@ public partial class SQLiteDatabase : IDatabaseInterface, INotifyPropertyChangin
         // the insert throws, that ID is skipped rather than reused.
         long newID = ++CurrentAuditModuleID;
 
-        InsertAuditModuleCommand.Parameters["@id"].Value = (object)newID;
-        InsertAuditModuleCommand.Parameters["@generator"].Value = (object)generator;
+        InsertAuditModuleCommand.Parameters["@id"].Value = newID;
+        InsertAuditModuleCommand.Parameters["@generator"].Value = generator;
         // A null nullable is boxed as a null reference, which is bound as SQL NULL. HasIssues and
         // SuppressAudit get NULL in the same way.
-        InsertAuditModuleCommand.Parameters["@count"].Value = (object)count;
-        InsertAuditModuleCommand.Parameters["@auditlocation"].Value = (object)auditlocation;
-        InsertAuditModuleCommand.Parameters["@issueslocation"].Value = (object)issueslocation;
-        InsertAuditModuleCommand.Parameters["@hasissues"].Value = (object)hasissues;
-        InsertAuditModuleCommand.Parameters["@suppress"].Value = (object)suppress;
+        InsertAuditModuleCommand.Parameters["@count"].Value = count;
+        InsertAuditModuleCommand.Parameters["@auditlocation"].Value = auditlocation;
+        InsertAuditModuleCommand.Parameters["@issueslocation"].Value = issueslocation;
+        InsertAuditModuleCommand.Parameters["@hasissues"].Value = hasissues;
+        InsertAuditModuleCommand.Parameters["@suppress"].Value = suppress;
 
         InsertAuditModuleCommand.ExecuteNonQuery();
 
@@ -193,12 +193,12 @@ VALUES (
         // Same rule as the module counter: the value advances even if the insert fails.
         long newID = ++CurrentAuditModuleConfigurationID;
 
-        InsertAuditModuleConfigurationCommand.Parameters["@id"].Value = (object)newID;
-        InsertAuditModuleConfigurationCommand.Parameters["@name"].Value = (object)name;
+        InsertAuditModuleConfigurationCommand.Parameters["@id"].Value = newID;
+        InsertAuditModuleConfigurationCommand.Parameters["@name"].Value = name;
         // val is passed through without a cast, because the parameter is typed DbType.Object and
         // can take any value SQLite can bind.
         InsertAuditModuleConfigurationCommand.Parameters["@val"].Value = val;
-        InsertAuditModuleConfigurationCommand.Parameters["@moduleid"].Value = (object)moduleid;
+        InsertAuditModuleConfigurationCommand.Parameters["@moduleid"].Value = moduleid;
 
         InsertAuditModuleConfigurationCommand.ExecuteNonQuery();
 
@@ -257,8 +257,8 @@ VALUES (
         // The timeline configuration lives on session row 1, the same row UpdateAuditInformation
         // writes. Here the ID is bound as a number, while the other command compares against the
         // string '1'.
-        SetTimelineConfigurationCommand.Parameters["@id"].Value = (object)1;
-        SetTimelineConfigurationCommand.Parameters["@timelineconfiguration"].Value = (object)serializedConfiguration;
+        SetTimelineConfigurationCommand.Parameters["@id"].Value = 1;
+        SetTimelineConfigurationCommand.Parameters["@timelineconfiguration"].Value = serializedConfiguration;
 
         // Nothing is updated and no error is raised if session row 1 does not exist.
         SetTimelineConfigurationCommand.ExecuteNonQuery();
@@ -619,15 +619,15 @@ WHERE ID = @id;";
         // The timeline items use that value, not 0.
         long newItemSummaryID = 0;
 
-        InsertSystemInformationItemCommand.Parameters["@availablephysicalmemory"].Value = (object)availablephysicalmemory;
-        InsertSystemInformationItemCommand.Parameters["@availablephysicalmemoryasdisplayed"].Value = (object)availablephysicalmemorydisplay;
+        InsertSystemInformationItemCommand.Parameters["@availablephysicalmemory"].Value = availablephysicalmemory;
+        InsertSystemInformationItemCommand.Parameters["@availablephysicalmemoryasdisplayed"].Value = availablephysicalmemorydisplay;
         InsertSystemInformationItemCommand.Parameters["@biosdate"].Value = biosdate;
         InsertSystemInformationItemCommand.Parameters["@biosversion"].Value = biosversion;
         InsertSystemInformationItemCommand.Parameters["@domain"].Value = domain;
         InsertSystemInformationItemCommand.Parameters["@hostname"].Value = hostname;
         InsertSystemInformationItemCommand.Parameters["@installdate"].Value = installdate;
         InsertSystemInformationItemCommand.Parameters["@loggedinuser"].Value = loggedinuser;
-        InsertSystemInformationItemCommand.Parameters["@machinename"].Value = (object)machineName;
+        InsertSystemInformationItemCommand.Parameters["@machinename"].Value = machineName;
         InsertSystemInformationItemCommand.Parameters["@osbitness"].Value = osbitness;
         InsertSystemInformationItemCommand.Parameters["@osbuild"].Value = osbuild;
         InsertSystemInformationItemCommand.Parameters["@osstring"].Value = osstring;
@@ -643,21 +643,21 @@ WHERE ID = @id;";
         InsertSystemInformationItemCommand.Parameters["@systemdirectory"].Value = systemdirectory;
         InsertSystemInformationItemCommand.Parameters["@timezonedst"].Value = timezonedst;
         InsertSystemInformationItemCommand.Parameters["@timezonestandard"].Value = timezonestandard;
-        InsertSystemInformationItemCommand.Parameters["@totalphysicalmemory"].Value = (object)totalphysicalmemory;
-        InsertSystemInformationItemCommand.Parameters["@totalphysicalmemoryasdisplayed"].Value = (object)totalphysicalmemorydisplay;
-        InsertSystemInformationItemCommand.Parameters["@uptime"].Value = (object)uptime;
-        InsertSystemInformationItemCommand.Parameters["@litmusscriptid"].Value = (object)litmusscriptid;
-        InsertSystemInformationItemCommand.Parameters["@containmentstate"].Value = (object)containmentstate;
-        InsertSystemInformationItemCommand.Parameters["@clockskew"].Value = (object)clockskew;
-        InsertSystemInformationItemCommand.Parameters["@stateagentstatus"].Value = (object)stateagentstatus;
-        InsertSystemInformationItemCommand.Parameters["@primaryipaddress"].Value = (object)primaryipaddress;
-        InsertSystemInformationItemCommand.Parameters["@applicationversion"].Value = (object)appversion;
-        InsertSystemInformationItemCommand.Parameters["@applicationconfighash"].Value = (object)appconfighash;
+        InsertSystemInformationItemCommand.Parameters["@totalphysicalmemory"].Value = totalphysicalmemory;
+        InsertSystemInformationItemCommand.Parameters["@totalphysicalmemoryasdisplayed"].Value = totalphysicalmemorydisplay;
+        InsertSystemInformationItemCommand.Parameters["@uptime"].Value = uptime;
+        InsertSystemInformationItemCommand.Parameters["@litmusscriptid"].Value = litmusscriptid;
+        InsertSystemInformationItemCommand.Parameters["@containmentstate"].Value = containmentstate;
+        InsertSystemInformationItemCommand.Parameters["@clockskew"].Value = clockskew;
+        InsertSystemInformationItemCommand.Parameters["@stateagentstatus"].Value = stateagentstatus;
+        InsertSystemInformationItemCommand.Parameters["@primaryipaddress"].Value = primaryipaddress;
+        InsertSystemInformationItemCommand.Parameters["@applicationversion"].Value = appversion;
+        InsertSystemInformationItemCommand.Parameters["@applicationconfighash"].Value = appconfighash;
         // Set to 0 here. The value actually stored is decided inside InsertWithBloomFilter, which
         // receives InsertItemSummary and the summary.
-        InsertSystemInformationItemCommand.Parameters["@itemsummaryid"].Value = (object)newItemSummaryID;
-        InsertSystemInformationItemCommand.Parameters["@drives"].Value = (object)drives;
-        InsertSystemInformationItemCommand.Parameters["@loggedonuser"].Value = (object)loggedonuser;
+        InsertSystemInformationItemCommand.Parameters["@itemsummaryid"].Value = newItemSummaryID;
+        InsertSystemInformationItemCommand.Parameters["@drives"].Value = drives;
+        InsertSystemInformationItemCommand.Parameters["@loggedonuser"].Value = loggedonuser;
 
 
 
@@ -763,13 +763,13 @@ WHERE ID = @id;";
         long newID = ++CurrentNetworkAdapterID;
         long newItemSummaryID = CurrentItemSummaryID;
 
-        InsertNetworkAdapterCommand.Parameters["@id"].Value = (object)newID;
-        InsertNetworkAdapterCommand.Parameters["@adapter"].Value = (object)adapter;
-        InsertNetworkAdapterCommand.Parameters["@description"].Value = (object)description;
-        InsertNetworkAdapterCommand.Parameters["@dhcpleaseexpires"].Value = (object)dhcpleaseexpires;
-        InsertNetworkAdapterCommand.Parameters["@dhcpleaseobtained"].Value = (object)dhcpleaseobtained;
-        InsertNetworkAdapterCommand.Parameters["@macaddress"].Value = (object)macaddress;
-        InsertNetworkAdapterCommand.Parameters["@systemid"].Value = (object)systemid;
+        InsertNetworkAdapterCommand.Parameters["@id"].Value = newID;
+        InsertNetworkAdapterCommand.Parameters["@adapter"].Value = adapter;
+        InsertNetworkAdapterCommand.Parameters["@description"].Value = description;
+        InsertNetworkAdapterCommand.Parameters["@dhcpleaseexpires"].Value = dhcpleaseexpires;
+        InsertNetworkAdapterCommand.Parameters["@dhcpleaseobtained"].Value = dhcpleaseobtained;
+        InsertNetworkAdapterCommand.Parameters["@macaddress"].Value = macaddress;
+        InsertNetworkAdapterCommand.Parameters["@systemid"].Value = systemid;
 
         // The adapter row is always inserted as given. NetworkAdapterStrat is registered but not
         // used here.
@@ -845,10 +845,10 @@ WHERE ID = @id;";
         // Advanced before the insert, so a failed insert skips this ID.
         long newID = ++CurrentNetworkAdapterIPAddressID;
 
-        InsertNetworkAdapterIPAddressCommand.Parameters["@id"].Value = (object)newID;
-        InsertNetworkAdapterIPAddressCommand.Parameters["@ipaddress"].Value = (object)ipaddress;
-        InsertNetworkAdapterIPAddressCommand.Parameters["@subnetmask"].Value = (object)subnetmask;
-        InsertNetworkAdapterIPAddressCommand.Parameters["@networkid"].Value = (object)networkid;
+        InsertNetworkAdapterIPAddressCommand.Parameters["@id"].Value = newID;
+        InsertNetworkAdapterIPAddressCommand.Parameters["@ipaddress"].Value = ipaddress;
+        InsertNetworkAdapterIPAddressCommand.Parameters["@subnetmask"].Value = subnetmask;
+        InsertNetworkAdapterIPAddressCommand.Parameters["@networkid"].Value = networkid;
 
         InsertNetworkAdapterIPAddressCommand.ExecuteNonQuery();
 
@@ -900,9 +900,9 @@ VALUES (
     {
         long newID = ++CurrentNetworkAdapterDHCPServerID;
 
-        InsertNetworkAdapterDHCPServerCommand.Parameters["@id"].Value = (object)newID;
-        InsertNetworkAdapterDHCPServerCommand.Parameters["@address"].Value = (object)address;
-        InsertNetworkAdapterDHCPServerCommand.Parameters["@networkid"].Value = (object)networkid;
+        InsertNetworkAdapterDHCPServerCommand.Parameters["@id"].Value = newID;
+        InsertNetworkAdapterDHCPServerCommand.Parameters["@address"].Value = address;
+        InsertNetworkAdapterDHCPServerCommand.Parameters["@networkid"].Value = networkid;
 
         InsertNetworkAdapterDHCPServerCommand.ExecuteNonQuery();
 
@@ -956,9 +956,9 @@ VALUES (
     {
         long newID = ++CurrentNetworkAdapterIPGatewayID;
 
-        InsertNetworkAdapterIPGatewayCommand.Parameters["@id"].Value = (object)newID;
-        InsertNetworkAdapterIPGatewayCommand.Parameters["@address"].Value = (object)address;
-        InsertNetworkAdapterIPGatewayCommand.Parameters["@networkid"].Value = (object)networkid;
+        InsertNetworkAdapterIPGatewayCommand.Parameters["@id"].Value = newID;
+        InsertNetworkAdapterIPGatewayCommand.Parameters["@address"].Value = address;
+        InsertNetworkAdapterIPGatewayCommand.Parameters["@networkid"].Value = networkid;
 
         InsertNetworkAdapterIPGatewayCommand.ExecuteNonQuery();
 
