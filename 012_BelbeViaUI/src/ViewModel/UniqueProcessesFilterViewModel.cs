@@ -38,12 +38,9 @@ namespace BelbeVia.UI.ViewModel
 			}
 			set
 			{
-				var r1 = value;
-				var r2 = _pid;
-
 				// Value and HasValue are both compared, so null and 0 differ. From null to 0 both
 				// defaults are 0, but HasValue goes from false to true, so it notifies.
-				if (r1.GetValueOrDefault() != r2.GetValueOrDefault() || (r1.HasValue != r2.HasValue))
+				if (value.GetValueOrDefault() != _pid.GetValueOrDefault() || (value.HasValue != _pid.HasValue))
 				{
 					OnPropertyChanging("Pid");
 					_pid = value;
@@ -116,11 +113,8 @@ namespace BelbeVia.UI.ViewModel
 			}
 			set
 			{
-				var r1 = value;
-				var r2 = _score;
-
 				// Same null-aware check as Pid.
-				if (r1.GetValueOrDefault() != r2.GetValueOrDefault() || (r1.HasValue != r2.HasValue))
+				if (value.GetValueOrDefault() != _score.GetValueOrDefault() || (value.HasValue != _score.HasValue))
 				{
 					OnPropertyChanging("Score");
 					_score = value;
