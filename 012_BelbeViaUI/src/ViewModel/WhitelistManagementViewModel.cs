@@ -243,14 +243,14 @@ namespace BelbeVia.UI.ViewModel
                         }
 
                         // make sure it conforms to the correct format standards
-                        long val1 = 0;
-                        long val2 = 0;
+                        long firstHalf = 0;
+                        long secondHalf = 0;
                         // A line is accepted when it is exactly 32 characters and each
                         // 16-character half parses as hex into a long; for example
                         // "0123456789abcdef0123456789abcdef" splits into two 16-digit hex halves.
                         if(nextLine.Length != 32 || 
-                            !Int64.TryParse(nextLine.Substring(0, 16), System.Globalization.NumberStyles.HexNumber, null, out val1) ||
-                            !Int64.TryParse(nextLine.Substring(16, 16), System.Globalization.NumberStyles.HexNumber, null, out val2))
+                            !Int64.TryParse(nextLine.Substring(0, 16), System.Globalization.NumberStyles.HexNumber, null, out firstHalf) ||
+                            !Int64.TryParse(nextLine.Substring(16, 16), System.Globalization.NumberStyles.HexNumber, null, out secondHalf))
                         {
                             this.LocationException = "File does not appear to be the correct format";
                             this.IsImportLocationValid = false;
