@@ -125,24 +125,24 @@ namespace BelbeVia.UI.ViewModel
 
             // Only a GridNodeViewModel parent can receive the filter; any other parent, or none,
             // leaves the grid untouched.
-            GridNodeViewModel gndvm = this.ParentNode as GridNodeViewModel;
+            GridNodeViewModel gridNode = this.ParentNode as GridNodeViewModel;
 
-            if (gndvm == null || gndvm.VirtualizedGridViewModel == null)
+            if (gridNode == null || gridNode.VirtualizedGridViewModel == null)
             {
                 return;
             }
 
-            IVirtualizedGridViewModel vgvm = gndvm.VirtualizedGridViewModel;
+            IVirtualizedGridViewModel virtualizedGrid = gridNode.VirtualizedGridViewModel;
 
-            if (vgvm.SecondaryFilter == null)
+            if (virtualizedGrid.SecondaryFilter == null)
             {
-                vgvm.SecondaryFilter = new SimpleFilterSpec();
+                virtualizedGrid.SecondaryFilter = new SimpleFilterSpec();
             }
 
             // The selected filter's spec replaces the secondary filter outright and is not merged
             // with it; Refresh then reloads the rows.
-            vgvm.SecondaryFilter = this.SelectedFilter.Filter;
-            vgvm.Refresh();
+            virtualizedGrid.SecondaryFilter = this.SelectedFilter.Filter;
+            virtualizedGrid.Refresh();
         }
         #endregion
 
