@@ -139,11 +139,11 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
                                                 "LEFT OUTER JOIN RegistryTree tree ON tree.RegistryKeyID = master.ID " +
                                                 "LEFT OUTER JOIN ItemSummaries summary ON summary.ID = master.ItemSummaryID " +
                                                 "%PAGING CLAUSE%", this.MasterTableName);
-                TreeFilteredVirtualizedGridViewModel tfgvm = model as TreeFilteredVirtualizedGridViewModel;
-                tfgvm.ShowWhitelistFilterOptions = false;
-                tfgvm.TreeTableName = "RegistryTree";
-                tfgvm.TreeHeader = "Registry Tree";
-                tfgvm.HasChildrenField = "HasChildren";
+                TreeFilteredVirtualizedGridViewModel treeFilteredModel = model as TreeFilteredVirtualizedGridViewModel;
+                treeFilteredModel.ShowWhitelistFilterOptions = false;
+                treeFilteredModel.TreeTableName = "RegistryTree";
+                treeFilteredModel.TreeHeader = "Registry Tree";
+                treeFilteredModel.HasChildrenField = "HasChildren";
 
                 // Set up the drillin UI
                 model.ConstituentsFiltered = true;
