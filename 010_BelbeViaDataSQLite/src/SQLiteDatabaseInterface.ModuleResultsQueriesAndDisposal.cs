@@ -551,14 +551,14 @@ namespace BelbeVia.Data.SQLite
         #region INotifyPropertyChanging Members
         public event System.ComponentModel.PropertyChangingEventHandler PropertyChanging
         {
-            add { c += value; }
-            remove { c -= value; }
+            add { propertyChanging += value; }
+            remove { propertyChanging -= value; }
         }
 		protected virtual void OnPropertyChanging(string property)
 		{
             // The handler is copied to a local first, so an unsubscribe on another thread between
             // the null check and the call cannot leave a null delegate to invoke.
-            System.ComponentModel.PropertyChangingEventHandler evt = c;
+            System.ComponentModel.PropertyChangingEventHandler evt = propertyChanging;
 			if (evt == null)
 			{
 				return;
@@ -570,8 +570,8 @@ namespace BelbeVia.Data.SQLite
 		#region INotifyPropertyChanged Members
 		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged
         {
-            add { d += value; }
-            remove { d -= value; }
+            add { propertyChanged += value; }
+            remove { propertyChanged -= value; }
         }
 		/// <summary>
 		/// The Connection hook runs before subscribers are notified, so handlers see state that has
@@ -587,7 +587,7 @@ namespace BelbeVia.Data.SQLite
             }
 
             // The handler is copied to a local for the same reason as in OnPropertyChanging.
-            System.ComponentModel.PropertyChangedEventHandler evt = d;
+            System.ComponentModel.PropertyChangedEventHandler evt = propertyChanged;
 			if (evt == null)
 			{
 				return;
