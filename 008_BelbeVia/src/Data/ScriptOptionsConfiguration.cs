@@ -195,8 +195,7 @@ namespace BelbeVia.Data
         /// </summary>
         public void ResetToDefaults()
         {
-            ScriptOptionsConfiguration tmpConfig = OpenDefaultScriptOptionsConfiguration();
-            AuditConfigurations = tmpConfig.AuditConfigurations;
+            AuditConfigurations = OpenDefaultScriptOptionsConfiguration().AuditConfigurations;
             OnResetOccured();
         }
 
