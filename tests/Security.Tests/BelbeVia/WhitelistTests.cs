@@ -57,7 +57,7 @@ namespace Security.Tests.BelbeVia
             Assert.False(reloaded.MatchItem("notepad.exe"));
         }
 
-        /// <summary>D11: a merged list over 64K characters keeps the hashes apart around a line ending at character
+        /// <summary>A merged list over 64K characters keeps the hashes apart around a line ending at character
         /// 65536.</summary>
         [Fact]
         public void Merge_OfListWithLineEndingAt64K_KeepsBothHashes()

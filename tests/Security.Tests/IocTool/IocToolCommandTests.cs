@@ -156,7 +156,7 @@ namespace Security.Tests.IocTool
         }
 
 
-        /// <summary>C6: -iocdir without -outdir signs each file beside itself.</summary>
+        /// <summary>-iocdir without -outdir signs each file beside itself.</summary>
         [Fact]
         public void Sign_IocDirWithoutOutDirWritesBesideEachFile()
         {

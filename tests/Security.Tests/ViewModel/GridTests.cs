@@ -206,7 +206,7 @@ namespace Security.Tests.ViewModel
         [Fact]
         public void ExportAfterTheCountWentStale_WritesEveryRow()
         {
-            // D14: 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
+            // 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
             database.ExecuteNonQuery("WITH RECURSIVE n(i) AS (SELECT 7 UNION ALL SELECT i + 1 FROM n WHERE i < 1010) INSERT INTO Files (ID, FileName) SELECT i, 'x' || i FROM n;");
             var grid = NewGrid();
             grid.ColumnProfiles = new ColumnProfiles();
