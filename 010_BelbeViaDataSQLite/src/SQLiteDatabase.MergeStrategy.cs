@@ -328,7 +328,7 @@ namespace BelbeVia.Data.SQLite
                 updateItemCommand.ExecuteNonQuery();
                 return true;
             }
-            public bool UpdateRow(SQLiteCommand InsertCommand, long existingcount,long? summmaryid, long? masteritemid , bool excludeNulls = true)
+            public bool UpdateRow(SQLiteCommand InsertCommand, long existingcount,long? summaryid, long? masteritemid , bool excludeNulls = true)
             {
                 if (this.updateItemCommand == null)
                 {
@@ -364,12 +364,12 @@ namespace BelbeVia.Data.SQLite
                 {
                     if (InsertCommand.Parameters.Contains(parameter.ParameterName)) parameter.Value = InsertCommand.Parameters[parameter.ParameterName].Value;
                 }
-                updateItemCommand.Parameters["@summaryID"].Value = summmaryid;
+                updateItemCommand.Parameters["@summaryID"].Value = summaryid;
                 updateItemCommand.Parameters["@constituents"].Value = existingcount+1;
                 updateItemCommand.ExecuteNonQuery();
                 return true;
             }
-            public bool UpdateRowB(SQLiteCommand InsertCommand, long existingcount, long? summmaryid)
+            public bool SkipRowUpdate(SQLiteCommand InsertCommand, long existingcount, long? summaryid)
             {
                 return true;
             }
@@ -660,11 +660,11 @@ namespace BelbeVia.Data.SQLite
                     results = new List<QueryParameter>();
                     resultsQuery = MakeGetSummaryIDCommandText(insertCommand);
                     insertCommand.Parameters["@constituents"].Value = 0;
-                    foreach (SQLiteParameter tmptmp in insertCommand.Parameters)
+                    foreach (SQLiteParameter parameter in insertCommand.Parameters)
                     {
-                        if (tmptmp.Value != null)
+                        if (parameter.Value != null)
                         {
-                            results.Add(new QueryParameter(tmptmp.ParameterName, tmptmp.Value));
+                            results.Add(new QueryParameter(parameter.ParameterName, parameter.Value));
                         }
                     }
                     var arr = results.ToArray();
@@ -705,7 +705,7 @@ namespace BelbeVia.Data.SQLite
                         insertCommand.Parameters["@constituents"].Value = 0;
                         insertCommand.Parameters["@id"].Value = NewId;
                         insertCommand.ExecuteNonQuery();
-                        this.UpdateRowB(insertCommand, (masterID==null)?0:(long)masterID, TheSummaryID);
+                        this.SkipRowUpdate(insertCommand, (masterID==null)?0:(long)masterID, TheSummaryID);
                     }
                     SummaryID = TheSummaryID;
                     return currentID;
@@ -759,7 +759,7 @@ namespace BelbeVia.Data.SQLite
                     }
                     if (skipUpgrade==false)
                     {
-                    this.UpdateRowB(insertCommand, count, TheSummaryID);
+                    this.SkipRowUpdate(insertCommand, count, TheSummaryID);
                     }
                 }
                 SummaryID = TheSummaryID;
@@ -829,11 +829,11 @@ namespace BelbeVia.Data.SQLite
                     List<QueryParameter> results = new List<QueryParameter>();
                     string resultsQuery = MakeGetSummaryIDCommandText(insertCommand);
                     insertCommand.Parameters["@constituents"].Value = 0;
-                    foreach (SQLiteParameter tmptmp in insertCommand.Parameters)
+                    foreach (SQLiteParameter parameter in insertCommand.Parameters)
                     {
-                        if (tmptmp.Value != null)
+                        if (parameter.Value != null)
                         {
-                            results.Add(new QueryParameter(tmptmp.ParameterName, tmptmp.Value));
+                            results.Add(new QueryParameter(parameter.ParameterName, parameter.Value));
                         }
                     }
                     var arr = results.ToArray();
@@ -874,7 +874,7 @@ namespace BelbeVia.Data.SQLite
                         insertCommand.Parameters["@constituents"].Value = 0;
                         insertCommand.Parameters["@id"].Value = NewId;
                         insertCommand.ExecuteNonQuery();
-                        this.UpdateRowB(insertCommand, (masterID==null)?0:(long)masterID, TheSummaryID);
+                        this.SkipRowUpdate(insertCommand, (masterID==null)?0:(long)masterID, TheSummaryID);
                     }
                 }
                 SummaryID = TheSummaryID;

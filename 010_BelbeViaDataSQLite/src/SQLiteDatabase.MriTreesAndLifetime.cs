@@ -480,15 +480,15 @@ namespace BelbeVia.Data.SQLite
         #region INotifyPropertyChanging
         public event PropertyChangingEventHandler PropertyChanging
         {
-            add { this.j += value; }
-            remove { this.j -= value; }
+            add { this.propertyChanging += value; }
+            remove { this.propertyChanging -= value; }
         }
 
         protected virtual void OnPropertyChanging(string property)
         {
             // The delegate is copied to a local first, so a subscriber removed between the null
             // check and the call cannot cause a NullReferenceException.
-            var handler = this.j;
+            var handler = this.propertyChanging;
             if (handler != null)
             {
                 handler(this, new PropertyChangingEventArgs(property));
@@ -499,8 +499,8 @@ namespace BelbeVia.Data.SQLite
         #region INotifyPropertyChanged
         public event PropertyChangedEventHandler PropertyChanged
         {
-            add { this.k += value; }
-            remove { this.k -= value; }
+            add { this.propertyChanged += value; }
+            remove { this.propertyChanged -= value; }
         }
 
         protected virtual void OnPropertyChanged(string property)
@@ -516,7 +516,7 @@ namespace BelbeVia.Data.SQLite
                     this.OnVersionChanged();
                     break;
             }
-            var handler = this.k;
+            var handler = this.propertyChanged;
             if (handler != null)
             {
                 handler(this, new PropertyChangedEventArgs(property));

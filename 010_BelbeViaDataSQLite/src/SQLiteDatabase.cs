@@ -1154,8 +1154,8 @@ namespace BelbeVia.Data.SQLite
         #region "PropertyChanged and PropertyChanging"
 
         // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.MriTreesAndLifetime.cs.
-        private PropertyChangingEventHandler j;
-        private PropertyChangedEventHandler k;
+        private PropertyChangingEventHandler propertyChanging;
+        private PropertyChangedEventHandler propertyChanged;
 
         #endregion
     }
