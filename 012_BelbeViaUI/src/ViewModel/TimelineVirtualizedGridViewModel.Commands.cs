@@ -322,7 +322,7 @@ namespace BelbeVia.UI.ViewModel
                     return;
 
                 //set the tab to the unique process tab
-                vm.SelectedPageIndex = 4;
+                vm.SelectedPageIndex = TimelineVirtualizedGridViewModel.ProcessesTabIndex;
 
                 //get the all checkbox selected
                 vm.ShowAllUniqueProcesses = true;
@@ -445,7 +445,7 @@ namespace BelbeVia.UI.ViewModel
                     return;
 
                 //set the tab to the unique username tab
-                vm.SelectedPageIndex = 3;
+                vm.SelectedPageIndex = TimelineVirtualizedGridViewModel.UsersTabIndex;
 
                 //get the all checkbox selected
                 vm.ShowAllUniqueUsernames = true;

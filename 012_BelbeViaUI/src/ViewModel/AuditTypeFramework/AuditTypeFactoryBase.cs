@@ -462,15 +462,15 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         /// come from virtual methods, so a subclass can change the SQL without rebuilding the
         /// model.
         /// </summary>
-        protected IVirtualizedGridViewModel GetGenericMergeVirtualizedGridViewModelB(AuditType _at)
+        protected IVirtualizedGridViewModel GetGenericQueryMergeVirtualizedGridViewModel(AuditType _at)
         {
-            CachedVirtualizedGridViewModel cvgvm = new CachedVirtualizedGridViewModel();
-            cvgvm.IsDetailsEnabled = false;
-            cvgvm.BaseQuery = GetGenericBaseQuery();
-            cvgvm.PageQuery = GetGenericPageQuery();
-            cvgvm.RefreshOnAnalysisCompletion = false;
-            cvgvm.Context = AuditTypeContext.Merge;
-            cvgvm.AuditType = _at;
+            CachedVirtualizedGridViewModel gridVM = new CachedVirtualizedGridViewModel();
+            gridVM.IsDetailsEnabled = false;
+            gridVM.BaseQuery = GetGenericBaseQuery();
+            gridVM.PageQuery = GetGenericPageQuery();
+            gridVM.RefreshOnAnalysisCompletion = false;
+            gridVM.Context = AuditTypeContext.Merge;
+            gridVM.AuditType = _at;
 
             
             ComplexFilterSpec fspec = new ComplexFilterSpec
@@ -480,18 +480,18 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             fspec.Filters.Add(new SimpleFilterSpec
                                   {
-                                      FilterField = cvgvm.ItemSummaryIDField,
+                                      FilterField = gridVM.ItemSummaryIDField,
                                       FilterOperator = FilterOperator.Equal,
                                       FilterValue = "master.ItemSummaryID"
                                   });
 
             fspec.Filters.Add(new SimpleFilterSpec
             {
-                FilterField = cvgvm.ItemSummaryIDField,
+                FilterField = gridVM.ItemSummaryIDField,
                 FilterOperator = FilterOperator.Equal,
                 FilterValue = "master.ItemSummaryID"
             });
-            return cvgvm;
+            return gridVM;
         }
 
         protected virtual string GetGenericBaseQuery()

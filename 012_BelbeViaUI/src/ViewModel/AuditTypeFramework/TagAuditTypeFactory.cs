@@ -59,15 +59,15 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
             // Rows pass when they carry a comment OR (Tag greater than 0 AND a tag is set), so
             // untagged, uncommented items are hidden.
-            ComplexFilterSpec cf = new ComplexFilterSpec() { FilterCondition = FilterCondition.OR };
+            ComplexFilterSpec commentedOrTagged = new ComplexFilterSpec() { FilterCondition = FilterCondition.OR };
 
-            ComplexFilterSpec cf2 = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
-            cf2.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.GreaterThan, FilterValue = 0 });
-            cf2.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.NotNull });
+            ComplexFilterSpec tagged = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
+            tagged.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.GreaterThan, FilterValue = 0 });
+            tagged.Filters.Add(new SimpleFilterSpec() { FilterField = "Tag", FilterOperator = FilterOperator.NotNull });
 
-            cf.Filters.Add(new SimpleFilterSpec() { FilterField = "Comment", FilterOperator = FilterOperator.NotNull });
-            cf.Filters.Add(cf2);
-            gridVM.PrimaryFilter = cf;
+            commentedOrTagged.Filters.Add(new SimpleFilterSpec() { FilterField = "Comment", FilterOperator = FilterOperator.NotNull });
+            commentedOrTagged.Filters.Add(tagged);
+            gridVM.PrimaryFilter = commentedOrTagged;
 
             gridVM.ScrollToolTipBindingPath = "[Tag]";
 
