@@ -297,7 +297,7 @@ namespace ElleRia.Utils
       
                     return Usage(null, args);
                 }
-                List<string> args1 = new List<string>(args);
+                List<string> commandArgs = new List<string>(args);
 
                 // The command name is the first argument. If -nobanner came first, the name is
                 // taken from the list after that switch is removed.
@@ -307,13 +307,13 @@ namespace ElleRia.Utils
                 {
                     // Only the exact spelling "-nobanner" is removed. Forms such as "/nobanner"
                     // are still detected by the parser but stay in the argument list.
-                    args1.Remove("-nobanner");
-                    if (args1.Count == 0)
+                    commandArgs.Remove("-nobanner");
+                    if (commandArgs.Count == 0)
                     {
                         return Usage(null, args);
                         
                     }
-                    text = args1[0];
+                    text = commandArgs[0];
                 }
 
                 if (!this.CLICommandTypes.ContainsKey(text))
@@ -328,7 +328,7 @@ namespace ElleRia.Utils
                
                 // Runs on the console streams, not on Out and Error, so redirecting those fields
                 // affects only banners and usage text.
-                int rc = ExecuteCommand(Console.In, Console.Out, Console.Error, command, args1.ToArray());
+                int rc = ExecuteCommand(Console.In, Console.Out, Console.Error, command, commandArgs.ToArray());
                
                 return rc;
             }
@@ -634,10 +634,10 @@ namespace ElleRia.Utils
                 {
                     object val = pd.GetValue(obj);
                     var vals = new List<String>();
-                    string[] vals2 = val as string[];
-                    if (vals2 != null)
+                    string[] valueArray = val as string[];
+                    if (valueArray != null)
                     {
-                        vals = new List<string>(vals2);                        
+                        vals = new List<string>(valueArray);                        
                     }
                     else
                     {
