@@ -1,6 +1,5 @@
 using System.IO;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using System.ComponentModel;
 using System;
 using ElleRia.Utils;
