@@ -1153,9 +1153,9 @@ namespace BelbeVia.Data.SQLite
 
         #region "PropertyChanged and PropertyChanging"
 
-        // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.9.cs.
-        private PropertyChangingEventHandler j;
-        private PropertyChangedEventHandler k;
+        // Backing delegates of the PropertyChanging and PropertyChanged events declared in SQLiteDatabase.MriTreesAndLifetime.cs.
+        private PropertyChangingEventHandler propertyChanging;
+        private PropertyChangedEventHandler propertyChanged;
 
         #endregion
     }
