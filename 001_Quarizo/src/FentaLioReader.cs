@@ -190,7 +190,8 @@ namespace Quarizo
 
             // Without itemSchemaLocation, only an IssueList container gets a schema, and that
             // schema has a null location. Any other container leaves DetectedSchema null, and the
-            // legacy and resource checks decide what it is.
+            // legacy and resource checks decide what it is; a registered legacy container gets its
+            // item types from the legacy map.
             if (String.IsNullOrEmpty(ItemSchemaLocation))
             {
                 if (ContainerName == "IssueList") // IssueList doesn't set itemSchemaLocation
@@ -203,6 +204,8 @@ namespace Quarizo
                 else
                 {
                     DetectedSchema = null;
+                    if (LegacyTypesByContainer.ContainsKey(ContainerName))
+                        DetectedItemTypes = DetectItemTypes(reader);
                 }
             }
             else // itemSchemaLocation is present. We have an item list. See if we have a runtime type to deserialize it into.

@@ -84,6 +84,21 @@ namespace Security.Tests.Quarizo
             Assert.Equal("15001", issue.Code);
         }
 
+        /// <summary>A legacy container registered with its item types, naming no schema, is read as those items.</summary>
+        [Fact]
+        public void ReadItemList_RegisteredLegacyContainer_YieldsItsItems()
+        {
+            var reader = new FentaLioReader();
+            reader.LegacyTypesByContainer = new Dictionary<string, Type[]> { { "ProcessList", new[] { typeof(ProcessItem) } } };
+            using (XmlReader xr = XmlReader.Create(new StringReader("<ProcessList><ProcessItem><pid>4</pid></ProcessItem></ProcessList>")))
+            {
+                xr.MoveToContent();
+                reader.DetectSchema(xr);
+                ProcessItem process = Assert.IsType<ProcessItem>(Assert.Single(reader.ReadItemList(xr).Cast<object>()));
+                Assert.Equal(4u, process.Pid);
+            }
+        }
+
         /// <summary>A data formats file adds a schema location for a known MIME type.</summary>
         [Fact]
         public void DataFormatsFile_AddsSchemaLocationForKnownMimeType()
