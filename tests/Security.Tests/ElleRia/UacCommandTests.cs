@@ -117,6 +117,24 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void AutoUpdate_FillsTheOlderReleaseThatTheVersionNames()
+        {
+            File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.0' Id='700' /></Builds>");
+            File.WriteAllText(InDir("bugs.xml"), "<Bugs><Bug Name='Grid loses sort' Id='31'><Tags>BuildNotes</Tags><EntityState Name='Fixed' />" +
+                "<CustomFields><Field><Name>Fixed in Build</Name><Value Name='Tool-1.0.0' /></Field></CustomFields></Bug></Bugs>");
+            File.WriteAllText(InDir("stories.xml"), "<UserStories />");
+            File.WriteAllText(InDir("tasks.xml"), "<Tasks />");
+
+            Assert.Equal(0, Run("autoupdate", "-filename:" + InDir("history.xml"), "-version:1.0.0", "-bugsfile:" + InDir("bugs.xml"),
+                "-storiesfile:" + InDir("stories.xml"), "-tasksfile:" + InDir("tasks.xml"), "-buildsfile:" + InDir("builds.xml")));
+
+            List<HistoryFileEntry> releases = XmlUtils.Deserialize<HistoryFile>(InDir("history.xml"), HistoryUtils.GetExtraTypes()).History;
+            Assert.Equal("12", Assert.Single(releases[0].FixedIssues).ID);
+            Assert.Equal("700", releases[1].ID);
+            Assert.Equal("31", Assert.Single(releases[1].FixedIssues).ID);
+        }
+
+        [Fact]
         public void UpdateHistory_AddsTheNextReleaseWithTheKnownIssues()
         {
             Assert.Equal(0, Run("updatehistory", "-filename:" + InDir("history.xml")));

@@ -103,9 +103,9 @@ namespace ElleRia.Utils.Commands
                         // Inserted at index 0 so the list stays newest first, given that it is the
                         // highest version.
                         history.History.Insert(0, version);
-
-                        latest = version;
                     }
+
+                    latest = version;
                 }
 
                 if (latest == null)
