@@ -12,7 +12,7 @@ namespace ElleRia.Utils
         /// Captures everything from the first dot of the last backslash-separated segment, e.g.
         /// "C:\\a\\b.tar.gz" gives ".tar.gz"; a path with no backslash does not match.
         /// </summary>
-        static Regex extRegex = new Regex("\\\\[^\\.]*(?<ext>\\..+)$");
+        static Regex extRegex = new Regex("\\\\[^\\.\\\\]*(?<ext>\\.[^\\\\]+)$");
 
         /// <summary>
         /// maxExts is not used; null means no match.

@@ -194,6 +194,12 @@ namespace Security.Tests.ElleRia
             Assert.Contains("Usage:" + Environment.NewLine + "updateassembly", output.ToString());
         }
 
+        [Fact]
+        public void GetExtension_TakesTheDotsOfTheFileNameOnly()
+        {
+            Assert.Equal(".tar.gz", PathUtils.GetExtension(@"C:\tools-1.2\bin\report.tar.gz", 0));
+        }
+
         /// <summary>The reading side of ProxyExecutableUtil, fed with the lines of the pipe.</summary>
         private class PipeReader : ProxyExecutableUtil
         {
