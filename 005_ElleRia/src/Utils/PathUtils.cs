@@ -106,12 +106,12 @@ namespace ElleRia.Utils
         public static string GetPathFromUri(string path)
         {
             // Only absolute well-formed file URIs are converted; anything else comes back
-            // unchanged. AbsolutePath keeps percent escapes such as "%20".
+            // unchanged. LocalPath unescapes "%20" and keeps the host of a network share.
             if (Uri.IsWellFormedUriString(path, UriKind.Absolute))
             {
                 Uri newUri = new Uri(path);
                 if (newUri.IsFile)
-                    return newUri.AbsolutePath;
+                    return newUri.LocalPath;
             }
             return path;
         }

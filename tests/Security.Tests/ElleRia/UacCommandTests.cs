@@ -200,6 +200,12 @@ namespace Security.Tests.ElleRia
             Assert.Equal(".tar.gz", PathUtils.GetExtension(@"C:\tools-1.2\bin\report.tar.gz", 0));
         }
 
+        [Fact]
+        public void GetPathFromUri_UnescapesTheFileUri()
+        {
+            Assert.Equal(Path.Combine(dir, "a b.xml"), PathUtils.GetPathFromUri(new Uri(Path.Combine(dir, "a b.xml")).AbsoluteUri));
+        }
+
         /// <summary>The reading side of ProxyExecutableUtil, fed with the lines of the pipe.</summary>
         private class PipeReader : ProxyExecutableUtil
         {
