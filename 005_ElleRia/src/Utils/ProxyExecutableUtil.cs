@@ -461,6 +461,9 @@ namespace ElleRia.Utils {
         {
             if (!worker.IsBusy)
             {
+                // The handlers of an earlier run are taken off first, so each run calls them once.
+                worker.DoWork -= new DoWorkEventHandler(worker_DoWork);
+                worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
                 worker.RunWorkerAsync();

@@ -216,6 +216,20 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void BeginProxyRun_FinishesOnceOnASecondRun()
+        {
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = InDir("missing.exe") };
+            int finished = 0;
+            util.ProxyRunFinished += (s, e) => Interlocked.Increment(ref finished);
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished == 1, 10000));
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished >= 2, 10000));
+            Thread.Sleep(200);
+            Assert.Equal(2, finished);
+        }
+
+        [Fact]
         public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
