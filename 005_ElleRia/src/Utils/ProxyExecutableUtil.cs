@@ -566,6 +566,8 @@ namespace ElleRia.Utils {
                     }
                     ExitCode = proxyProcess.ExitCode;
                 }
+                // Closing the pipe frees its name for the next run.
+                InputStream.Dispose();
 
                 // Only reached on the normal path. After an exception RunningProcess still refers
                 // to the process.

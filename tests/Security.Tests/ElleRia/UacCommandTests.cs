@@ -230,6 +230,21 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void ProxyRun_RunsAgainOnTheSamePipeName()
+        {
+            string script = InDir("hello.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = script, Arguments = "again" };
+            List<object> relayed = new List<object>();
+            util.InputReceived += (s, e) => relayed.Add(((ValueEventArgs)e).Value);
+            util.ProxyRun();
+            util.ProxyRun();
+            Assert.Null(util.Exception);
+            Assert.Equal(new object[] { "hello again", "hello again" }, relayed);
+        }
+
+        [Fact]
         public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
