@@ -68,9 +68,9 @@ namespace BelbeVia
         [Description("not empty")]
         NotNull,
         /// <summary>
-        /// Wraps the pattern in percent signs like Like, which a regex engine reads literally.
+        /// The pattern is bound as given; the REGEXP function registered with SQLite matches it.
         /// </summary>
-        [StringValue("REGEXP %{value}%")]
+        [StringValue("REGEXP {value}")]
         [Description("regex")]
         Regex,
         /// <summary>

@@ -184,6 +184,19 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void RegexFilter_ThroughTheGridsQueryBuilder_MatchesThePattern()
+        {
+            using (var db = CreateFilledSession())
+            {
+                var builder = new SQLiteFactory().GetQueryBuilder();
+                builder.DefaultCountQuery = "SELECT COUNT(*) FROM Processes %WHERE CLAUSE%";
+                QueryParameter[] parameters;
+                var count = builder.BuildCountQuery(new FilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.Regex, FilterValue = @"^ev.l\.exe$" }, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(count, parameters));
+            }
+        }
+
+        [Fact]
         public void SavedSession_ReopensWithoutUpgrade_AndKeepsAddingRows()
         {
             CreateFilledSession().Close();
