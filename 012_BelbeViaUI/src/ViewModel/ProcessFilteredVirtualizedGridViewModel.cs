@@ -128,11 +128,10 @@ namespace BelbeVia.UI.ViewModel
             }
 
             ComplexFilterSpec processFilter = null;
-            // The selected Pids are joined with And, so selecting two different processes requires
-            // a row to match both Pids.
+            // The selected Pids are joined with Or, so a row of any selected process matches.
             processFilter = new ComplexFilterSpec
             {
-                FilterCondition = FilterCondition.AND
+                FilterCondition = FilterCondition.OR
             };
             // The cast in foreach throws InvalidCastException if the collection holds any item
             // that is not a UniqueProcessesFilterViewModel.

@@ -204,6 +204,31 @@ namespace Security.Tests.ViewModel
         }
 
         [Fact]
+        public void TwoProcessesSelectedInTheProcessFilter_ShowTheRowsOfBoth()
+        {
+            foreach (int pid in new[] { 100, 200, 300 })
+            {
+                database.ExecuteNonQuery("INSERT INTO Processes (ID, PID, ProcessName) VALUES (@pid, @pid, 'p');", new QueryParameter("@pid", pid));
+            }
+            var grid = new ProcessFilteredVirtualizedGridViewModel
+            {
+                BaseQuery = "SELECT DISTINCT(proc.ID) as MasterID FROM Processes proc %WHERE CLAUSE% %SORT CLAUSE%;",
+                Sort = new SortDescriptionCollection { new SortDescription("MasterID", ListSortDirection.Ascending) },
+                FilterByWhitelist = true,
+                UniqueProcesses = new System.Collections.ObjectModel.ObservableCollection<UniqueFieldFilterViewModel>
+                {
+                    new UniqueProcessesFilterViewModel(100, "p", null, null) { Selected = true },
+                    new UniqueProcessesFilterViewModel(200, "p", null, null) { Selected = true },
+                    new UniqueProcessesFilterViewModel(300, "p", null, null)
+                }
+            };
+
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.GetFilters() });
+
+            Assert.Equal(2, grid.Count);
+        }
+
+        [Fact]
         public void ExportAfterTheCountWentStale_WritesEveryRow()
         {
             // 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
