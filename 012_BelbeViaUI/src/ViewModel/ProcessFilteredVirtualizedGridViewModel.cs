@@ -174,9 +174,9 @@ namespace BelbeVia.UI.ViewModel
 
             foreach (DataRow row in this.Database.ExecuteQueryEnumerable(query))
             {
-                string processName = row["Process"] as string;
+                string processName = row["ProcessName"] as string;
                 string processPath = row["Path"] as string;
-                string args = row["Args"] as string;
+                string args = row["Arguments"] as string;
                 // The "as long?" cast yields null unless the column holds a boxed long, so a Pid
                 // stored in any other numeric type is read as null.
                 long? pid = row["Pid"] as long?;

@@ -229,6 +229,17 @@ namespace Security.Tests.ViewModel
         }
 
         [Fact]
+        public void ProcessFilterList_IsReadFromTheSessionsUniqueProcesses()
+        {
+            database.ExecuteNonQuery("INSERT INTO UniqueProcesses (PID, Path, ProcessName, Arguments) VALUES (100, 'C:\\w', 'a.exe', '-x');");
+
+            var grid = new ProcessFilteredVirtualizedGridViewModel();
+
+            var process = (UniqueProcessesFilterViewModel)grid.UniqueProcesses.Single();
+            Assert.Equal(new object[] { 100L, "a.exe", "-x", true }, new object[] { process.Pid, process.ProcessName, process.Arguments, process.Selected });
+        }
+
+        [Fact]
         public void ExportAfterTheCountWentStale_WritesEveryRow()
         {
             // 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
