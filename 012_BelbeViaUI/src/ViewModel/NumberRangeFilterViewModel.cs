@@ -55,7 +55,7 @@ namespace BelbeVia.UI.ViewModel
         public override bool HasValue()
         {
             // Empty From or To gives no error. The result follows whether From is a valid
-            // non-negative whole number, except when both values parse.
+            // non-negative whole number, except when both values parse or To shows an error.
             bool hasFirst = false;
 
             int valFrom = 0;
@@ -105,7 +105,7 @@ namespace BelbeVia.UI.ViewModel
                 hasFirst = (intArg) ? hasToValue : false;
             }
 
-            return hasFirst;
+            return hasFirst && ErrorToText == null;
         }
 
         /// <summary>

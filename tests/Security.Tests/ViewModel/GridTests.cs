@@ -240,6 +240,19 @@ namespace Security.Tests.ViewModel
         }
 
         [Fact]
+        public void RangeColumnFilterWithAnInvalidTo_CannotBeAdded()
+        {
+            // An IntegerRange column's filter as AdvancedColumnFilterFactory makes it.
+            var profile = new ColumnProfile("Size", "Size") { LogicalType = LogicalType.IntegerRange };
+            var columnFilter = new AdvancedColumnFilterMultipleViewModel(profile, AdvancedColumnFilterViewModel.ColumnFilterType.NumberRange);
+            var editor = new NumberRangeFilterViewModel(columnFilter.Field, columnFilter) { Value = "5", ValueTo = "ten" };
+            columnFilter.ColumnFilterViewModel = editor;
+
+            Assert.False(columnFilter.AddFilterCommand.CanExecute(null));
+            Assert.True(editor.HasToError);
+        }
+
+        [Fact]
         public void ExportAfterTheCountWentStale_WritesEveryRow()
         {
             // 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
