@@ -55,19 +55,19 @@ namespace BelbeVia.UI.ViewModel
 
         protected virtual void OnRowInfoChanged()
         {
-        }
-
-        /// <summary>
-        /// Each new RowID starts a reload. The load runs asynchronously, so RowInfo read here may
-        /// still be the previous row and Hash can come from it.
-        /// </summary>
-        protected override void OnRowIDChanged()
-        {            
-            this.UpdateContent();
             if (this.RowInfo != null && this.RowInfo.Table.Columns.Contains("Hash"))
             {
                 this.Hash = this.RowInfo["Hash"].ToString();
             }
+        }
+
+        /// <summary>
+        /// Each new RowID starts a reload. The load runs asynchronously; Hash is set when its row
+        /// arrives.
+        /// </summary>
+        protected override void OnRowIDChanged()
+        {            
+            this.UpdateContent();
         }
         #endregion
         
