@@ -176,17 +176,17 @@ namespace BelbeVia.UI.ViewModel
             {
                 AlertItemViewModel viewModel = ViewModel as AlertItemViewModel;
 
-                // State bound to the UI is only touched through Invoke onto the dispatcher.
-                Invoke(DispatcherPriority.Normal, new Action(() =>
-                {
-                    viewModel.LoadInProgress = true;
-                }));
-
                 // A missing manager or session aborts the load with an ApplicationException.
                 if ((viewModel.Manager == null) || (viewModel.Manager.CurrentSession == null))
                 {
                     throw new ApplicationException("Manager not available");
                 }
+
+                // State bound to the UI is only touched through Invoke onto the dispatcher.
+                Invoke(DispatcherPriority.Normal, new Action(() =>
+                {
+                    viewModel.LoadInProgress = true;
+                }));
 
                 try
                 {

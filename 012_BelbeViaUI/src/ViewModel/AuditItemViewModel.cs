@@ -175,18 +175,11 @@ namespace BelbeVia.UI.ViewModel
 
             /// <summary>
             /// Runs off the UI thread, so every property set on the model goes through Invoke.
-            /// Missing session, closed database or empty query throw before the query, leaving
-            /// LoadInProgress true.
+            /// Missing session, closed database or empty query throw before LoadInProgress is set.
             /// </summary>
             protected override void ExecuteCommand(object parameter)
             {
                 AuditItemViewModel model = this.ViewModel as AuditItemViewModel;
-
-                this.Invoke(DispatcherPriority.Normal,
-                    new Action(() =>
-                        {
-                            model.LoadInProgress = true;
-                        }));
 
                 if (model.Manager == null || model.Manager.CurrentSession == null)
                 {
@@ -203,6 +196,12 @@ namespace BelbeVia.UI.ViewModel
                 {
                     throw new ApplicationException("Can not update, query is empty.");
                 }
+
+                this.Invoke(DispatcherPriority.Normal,
+                    new Action(() =>
+                        {
+                            model.LoadInProgress = true;
+                        }));
 
                 try
                 {

@@ -279,13 +279,6 @@ namespace BelbeVia.UI.ViewModel
 
         TagAndCommentAuditItemViewModel viewModel = this.ViewModel as TagAndCommentAuditItemViewModel;
 
-        // The command body runs off the UI thread, so every view-model property it touches is set
-        // through Invoke on the dispatcher.
-        Invoke(DispatcherPriority.Normal, new Action(() =>
-        {
-          viewModel.LoadInProgress = true;
-        }));
-
         if (viewModel.Manager == null || viewModel.Manager.CurrentSession == null)
         {
           throw new ApplicationException("Database not available");
@@ -297,6 +290,13 @@ namespace BelbeVia.UI.ViewModel
         {
           throw new ApplicationException("Can not update, database not yet opened.");
         }
+
+        // The command body runs off the UI thread, so every view-model property it touches is set
+        // through Invoke on the dispatcher.
+        Invoke(DispatcherPriority.Normal, new Action(() =>
+        {
+          viewModel.LoadInProgress = true;
+        }));
 
         try
         {
