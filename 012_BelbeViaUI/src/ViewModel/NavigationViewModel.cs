@@ -185,9 +185,8 @@ namespace BelbeVia.UI.ViewModel
 
 		private void ProcessSelectedHostTab()
 		{
-			// Requires a non-null SelectedItem, so clearing the selection throws here. Names that
-			// are not listed leave the tab unchanged.
-			switch (SelectedItem.DisplayName)
+			// A cleared selection, like names that are not listed, leaves the tab unchanged.
+			switch (SelectedItem != null ? SelectedItem.DisplayName : null)
 			{
 				case HomeTab_Host:
 					SelectedHostTab = HomeTabNames.Host;
