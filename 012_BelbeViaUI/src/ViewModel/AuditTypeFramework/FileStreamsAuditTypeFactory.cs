@@ -57,14 +57,14 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
 
       returnValue.ScrollToolTipBindingPath = "[Name]";
 
-      // The whitelist filter is an And of two conditions: IsMD5InWhitelist is true and streamMD5
-      // is null or blank.
+      // The whitelist filter keeps a stream whose MD5 is not flagged as whitelisted and is not
+      // null, as the grid's own default filter does, under this grid's names.
       ComplexFilterSpec fs = new ComplexFilterSpec() { FilterCondition = FilterCondition.AND };
       fs.Filters.Add(
         new SimpleFilterSpec()
         {
           FilterField = "master.IsMD5InWhitelist",
-          FilterOperator = FilterOperator.Equal,
+          FilterOperator = FilterOperator.NotEqual,
           FilterValue = true
         });
 
@@ -72,7 +72,7 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
         new SimpleFilterSpec()
         {
           FilterField = "streamMD5",
-          FilterOperator = FilterOperator.IsNull
+          FilterOperator = FilterOperator.NotNull
         });
 
       returnValue.WhitelistFilter = fs;
