@@ -151,14 +151,14 @@ namespace BelbeVia.UI.ViewModel.AuditTypeFramework
             whitelistFilter.Filters.Add(new SimpleFilterSpec()
             {
                 FilterField = "PathIsMD5InWhitelist",
-                FilterOperator = FilterOperator.Equal,
+                FilterOperator = FilterOperator.NotEqual,
                 FilterValue = true
             });
 
             whitelistFilter.Filters.Add(new SimpleFilterSpec()
             {
                 FilterField = "ServiceDLLIsMD5InWhitelist",
-                FilterOperator = FilterOperator.Equal,
+                FilterOperator = FilterOperator.NotEqual,
                 FilterValue = true
             });
 
