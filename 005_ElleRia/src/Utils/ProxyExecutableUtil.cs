@@ -461,6 +461,9 @@ namespace ElleRia.Utils {
         {
             if (!worker.IsBusy)
             {
+                // The handlers of an earlier run are taken off first, so each run calls them once.
+                worker.DoWork -= new DoWorkEventHandler(worker_DoWork);
+                worker.RunWorkerCompleted -= new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
                 worker.DoWork += new DoWorkEventHandler(worker_DoWork);
                 worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(worker_RunWorkerCompleted);
                 worker.RunWorkerAsync();
@@ -563,6 +566,8 @@ namespace ElleRia.Utils {
                     }
                     ExitCode = proxyProcess.ExitCode;
                 }
+                // Closing the pipe frees its name for the next run.
+                InputStream.Dispose();
 
                 // Only reached on the normal path. After an exception RunningProcess still refers
                 // to the process.

@@ -55,19 +55,19 @@ namespace BelbeVia.UI.ViewModel
 
         protected virtual void OnRowInfoChanged()
         {
-        }
-
-        /// <summary>
-        /// Each new RowID starts a reload. The load runs asynchronously, so RowInfo read here may
-        /// still be the previous row and Hash can come from it.
-        /// </summary>
-        protected override void OnRowIDChanged()
-        {            
-            this.UpdateContent();
             if (this.RowInfo != null && this.RowInfo.Table.Columns.Contains("Hash"))
             {
                 this.Hash = this.RowInfo["Hash"].ToString();
             }
+        }
+
+        /// <summary>
+        /// Each new RowID starts a reload. The load runs asynchronously; Hash is set when its row
+        /// arrives.
+        /// </summary>
+        protected override void OnRowIDChanged()
+        {            
+            this.UpdateContent();
         }
         #endregion
         
@@ -175,18 +175,11 @@ namespace BelbeVia.UI.ViewModel
 
             /// <summary>
             /// Runs off the UI thread, so every property set on the model goes through Invoke.
-            /// Missing session, closed database or empty query throw before the query, leaving
-            /// LoadInProgress true.
+            /// Missing session, closed database or empty query throw before LoadInProgress is set.
             /// </summary>
             protected override void ExecuteCommand(object parameter)
             {
                 AuditItemViewModel model = this.ViewModel as AuditItemViewModel;
-
-                this.Invoke(DispatcherPriority.Normal,
-                    new Action(() =>
-                        {
-                            model.LoadInProgress = true;
-                        }));
 
                 if (model.Manager == null || model.Manager.CurrentSession == null)
                 {
@@ -203,6 +196,12 @@ namespace BelbeVia.UI.ViewModel
                 {
                     throw new ApplicationException("Can not update, query is empty.");
                 }
+
+                this.Invoke(DispatcherPriority.Normal,
+                    new Action(() =>
+                        {
+                            model.LoadInProgress = true;
+                        }));
 
                 try
                 {

@@ -128,11 +128,10 @@ namespace BelbeVia.UI.ViewModel
             }
 
             ComplexFilterSpec processFilter = null;
-            // The selected Pids are joined with And, so selecting two different processes requires
-            // a row to match both Pids.
+            // The selected Pids are joined with Or, so a row of any selected process matches.
             processFilter = new ComplexFilterSpec
             {
-                FilterCondition = FilterCondition.AND
+                FilterCondition = FilterCondition.OR
             };
             // The cast in foreach throws InvalidCastException if the collection holds any item
             // that is not a UniqueProcessesFilterViewModel.
@@ -175,9 +174,9 @@ namespace BelbeVia.UI.ViewModel
 
             foreach (DataRow row in this.Database.ExecuteQueryEnumerable(query))
             {
-                string processName = row["Process"] as string;
+                string processName = row["ProcessName"] as string;
                 string processPath = row["Path"] as string;
-                string args = row["Args"] as string;
+                string args = row["Arguments"] as string;
                 // The "as long?" cast yields null unless the column holds a boxed long, so a Pid
                 // stored in any other numeric type is read as null.
                 long? pid = row["Pid"] as long?;

@@ -117,6 +117,24 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void AutoUpdate_FillsTheOlderReleaseThatTheVersionNames()
+        {
+            File.WriteAllText(InDir("builds.xml"), "<Builds><Build Name='Tool-1.0.0' Id='700' /></Builds>");
+            File.WriteAllText(InDir("bugs.xml"), "<Bugs><Bug Name='Grid loses sort' Id='31'><Tags>BuildNotes</Tags><EntityState Name='Fixed' />" +
+                "<CustomFields><Field><Name>Fixed in Build</Name><Value Name='Tool-1.0.0' /></Field></CustomFields></Bug></Bugs>");
+            File.WriteAllText(InDir("stories.xml"), "<UserStories />");
+            File.WriteAllText(InDir("tasks.xml"), "<Tasks />");
+
+            Assert.Equal(0, Run("autoupdate", "-filename:" + InDir("history.xml"), "-version:1.0.0", "-bugsfile:" + InDir("bugs.xml"),
+                "-storiesfile:" + InDir("stories.xml"), "-tasksfile:" + InDir("tasks.xml"), "-buildsfile:" + InDir("builds.xml")));
+
+            List<HistoryFileEntry> releases = XmlUtils.Deserialize<HistoryFile>(InDir("history.xml"), HistoryUtils.GetExtraTypes()).History;
+            Assert.Equal("12", Assert.Single(releases[0].FixedIssues).ID);
+            Assert.Equal("700", releases[1].ID);
+            Assert.Equal("31", Assert.Single(releases[1].FixedIssues).ID);
+        }
+
+        [Fact]
         public void UpdateHistory_AddsTheNextReleaseWithTheKnownIssues()
         {
             Assert.Equal(0, Run("updatehistory", "-filename:" + InDir("history.xml")));
@@ -176,6 +194,18 @@ namespace Security.Tests.ElleRia
             Assert.Contains("Usage:" + Environment.NewLine + "updateassembly", output.ToString());
         }
 
+        [Fact]
+        public void GetExtension_TakesTheDotsOfTheFileNameOnly()
+        {
+            Assert.Equal(".tar.gz", PathUtils.GetExtension(@"C:\tools-1.2\bin\report.tar.gz", 0));
+        }
+
+        [Fact]
+        public void GetPathFromUri_UnescapesTheFileUri()
+        {
+            Assert.Equal(Path.Combine(dir, "a b.xml"), PathUtils.GetPathFromUri(new Uri(Path.Combine(dir, "a b.xml")).AbsoluteUri));
+        }
+
         /// <summary>The reading side of ProxyExecutableUtil, fed with the lines of the pipe.</summary>
         private class PipeReader : ProxyExecutableUtil
         {
@@ -183,6 +213,35 @@ namespace Security.Tests.ElleRia
             {
                 OnInputReceived(line);
             }
+        }
+
+        [Fact]
+        public void BeginProxyRun_FinishesOnceOnASecondRun()
+        {
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = InDir("missing.exe") };
+            int finished = 0;
+            util.ProxyRunFinished += (s, e) => Interlocked.Increment(ref finished);
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished == 1, 10000));
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished >= 2, 10000));
+            Thread.Sleep(200);
+            Assert.Equal(2, finished);
+        }
+
+        [Fact]
+        public void ProxyRun_RunsAgainOnTheSamePipeName()
+        {
+            string script = InDir("hello.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = script, Arguments = "again" };
+            List<object> relayed = new List<object>();
+            util.InputReceived += (s, e) => relayed.Add(((ValueEventArgs)e).Value);
+            util.ProxyRun();
+            util.ProxyRun();
+            Assert.Null(util.Exception);
+            Assert.Equal(new object[] { "hello again", "hello again" }, relayed);
         }
 
         [Fact]

@@ -204,6 +204,55 @@ namespace Security.Tests.ViewModel
         }
 
         [Fact]
+        public void TwoProcessesSelectedInTheProcessFilter_ShowTheRowsOfBoth()
+        {
+            foreach (int pid in new[] { 100, 200, 300 })
+            {
+                database.ExecuteNonQuery("INSERT INTO Processes (ID, PID, ProcessName) VALUES (@pid, @pid, 'p');", new QueryParameter("@pid", pid));
+            }
+            var grid = new ProcessFilteredVirtualizedGridViewModel
+            {
+                BaseQuery = "SELECT DISTINCT(proc.ID) as MasterID FROM Processes proc %WHERE CLAUSE% %SORT CLAUSE%;",
+                Sort = new SortDescriptionCollection { new SortDescription("MasterID", ListSortDirection.Ascending) },
+                FilterByWhitelist = true,
+                UniqueProcesses = new System.Collections.ObjectModel.ObservableCollection<UniqueFieldFilterViewModel>
+                {
+                    new UniqueProcessesFilterViewModel(100, "p", null, null) { Selected = true },
+                    new UniqueProcessesFilterViewModel(200, "p", null, null) { Selected = true },
+                    new UniqueProcessesFilterViewModel(300, "p", null, null)
+                }
+            };
+
+            grid.QueryItemCountCommand.ExecuteSynchronously(new CachedVirtualizedGridViewModel.QueryInfo { Sort = grid.Sort, Filter = grid.GetFilters() });
+
+            Assert.Equal(2, grid.Count);
+        }
+
+        [Fact]
+        public void ProcessFilterList_IsReadFromTheSessionsUniqueProcesses()
+        {
+            database.ExecuteNonQuery("INSERT INTO UniqueProcesses (PID, Path, ProcessName, Arguments) VALUES (100, 'C:\\w', 'a.exe', '-x');");
+
+            var grid = new ProcessFilteredVirtualizedGridViewModel();
+
+            var process = (UniqueProcessesFilterViewModel)grid.UniqueProcesses.Single();
+            Assert.Equal(new object[] { 100L, "a.exe", "-x", true }, new object[] { process.Pid, process.ProcessName, process.Arguments, process.Selected });
+        }
+
+        [Fact]
+        public void RangeColumnFilterWithAnInvalidTo_CannotBeAdded()
+        {
+            // An IntegerRange column's filter as AdvancedColumnFilterFactory makes it.
+            var profile = new ColumnProfile("Size", "Size") { LogicalType = LogicalType.IntegerRange };
+            var columnFilter = new AdvancedColumnFilterMultipleViewModel(profile, AdvancedColumnFilterViewModel.ColumnFilterType.NumberRange);
+            var editor = new NumberRangeFilterViewModel(columnFilter.Field, columnFilter) { Value = "5", ValueTo = "ten" };
+            columnFilter.ColumnFilterViewModel = editor;
+
+            Assert.False(columnFilter.AddFilterCommand.CanExecute(null));
+            Assert.True(editor.HasToError);
+        }
+
+        [Fact]
         public void ExportAfterTheCountWentStale_WritesEveryRow()
         {
             // 1010 rows, more than one export page; the grid still holds the count of its earlier id filter.
