@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Threading;
 using BelbeVia;
+using BelbeVia.Data;
+using BelbeVia.Data.SQLite;
 using BelbeVia.UI.ViewModel;
+using BelbeVia.UI.ViewModel.Commands;
 using Xunit;
 
 namespace Security.Tests.ViewModel
@@ -175,6 +179,48 @@ namespace Security.Tests.ViewModel
 
             Assert.Equal(ProgressState.Cancelled, task.ProgressData.State);
             Assert.False(cancel.CanExecute(task));
+        }
+
+        /// <summary>
+        /// Recalculating the MRI scores after a rule change (as saving the MRI rules does) with an
+        /// ignored-section rule marked as a pattern but written as a plain path: the run fails.
+        /// </summary>
+        [Fact]
+        public void FailedMriRecalculation_KeepsTheEarlierScores_AndNoLongerFollowsTheEngine()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "vm-mri-" + Guid.NewGuid().ToString("n") + ".mans");
+            IDatabaseInterface database = new SQLiteFactory().GetDatabaseInterface();
+            database.Open(path, true);
+            database.ExecuteNonQuery(@"INSERT INTO Processes (ID, PID, Path, ProcessName) VALUES (1, 100, 'C:\Tools', 'tool.exe');");
+            database.ExecuteNonQuery(@"INSERT INTO ProcessSections (ID, SectionName, Mapped, ProcessID) VALUES (1, 'C:\Tools\tool.exe', 1, 1);");
+            database.ExecuteNonQuery("INSERT INTO MRIScores (Score, ProcessID) VALUES (40, 1);");
+            MalwareRatingIndexEngine engine = UserViewModel.ApplicationManager.MriEngine;
+            MalwareRatingIndexRulesConfiguration saved = engine.Configuration;
+            MalwareRatingIndexRulesConfiguration rules = MalwareRatingIndexRulesConfiguration.OpenDefaultMalwareRatingIndexConfiguration();
+            rules.Rules.Clear();
+            rules.Rules.Add(new IgnoredSectionRule() { IgnoredSection = @"C:\Program Files (x86)\*", IsRegex = true });
+            UserViewModel.ApplicationManager.Database = database;
+            engine.Configuration = rules;
+            try
+            {
+                var command = new RecalculateMRIViewModelCommand(new UserViewModel());
+                Assert.Throws<ApplicationException>(() => command.ExecuteSynchronously(null));
+
+                Assert.Equal(40L, Convert.ToInt64(database.ExecuteScalar("SELECT Score FROM MRIScores WHERE ProcessID = 1;")));
+                int reports = 0;
+                command.Progress += (sender, args) => reports++;
+                rules.Rules.Clear();
+                engine.CalculateMalwareRatingIndex(true);
+                Assert.Equal(0, reports);
+            }
+            finally
+            {
+                engine.Configuration = saved;
+                UserViewModel.ApplicationManager.Database = null;
+                database.Close();
+                File.Delete(path);
+                File.Delete(path + ".cache");
+            }
         }
     }
 }

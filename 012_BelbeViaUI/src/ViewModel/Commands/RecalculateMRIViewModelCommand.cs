@@ -73,24 +73,37 @@ namespace BelbeVia.UI.ViewModel.Commands
                 throw new ApplicationException("MRI engine not available and ready");
             }
 
-            // Progress is subscribed before the transaction opens and unsubscribed after commit,
-            // so every progress report from the calculation reaches this command.
+            // Progress is subscribed before the transaction opens and unsubscribed once the run
+            // ends, committed or failed, so every progress report from the calculation reaches
+            // this command and later runs of the engine do not.
             MalwareRatingIndexEngine mriEngine = viewModel.Manager.MriEngine;
             
             // monitor progress from engine, it is a synchronous engine so we are ok.
             mriEngine.Progress += new ProgressEventHandler(this.OnProgress);
+            try
+            {
+                // ensure we can persist the new scores
+                mriEngine.Database.BeginTransaction(false);
+                try
+                {
+                    // calculate the malware rating index scores
+                    mriEngine.CalculateMalwareRatingIndex(true);
 
-            // ensure we can persist the new scores
-            mriEngine.Database.BeginTransaction(false);
-
-            // calculate the malware rating index scores
-            mriEngine.CalculateMalwareRatingIndex(true);
-
-            // commit transaction to persist the new scores
-            mriEngine.Database.CommitTransaction();
-
-            // remove progress from engine 
-            mriEngine.Progress -= new ProgressEventHandler(this.OnProgress);
+                    // commit transaction to persist the new scores
+                    mriEngine.Database.CommitTransaction();
+                }
+                catch
+                {
+                    // a failed calculation is rolled back, so the earlier scores stay as they were
+                    mriEngine.Database.RollBackTransaction();
+                    throw;
+                }
+            }
+            finally
+            {
+                // remove progress from engine 
+                mriEngine.Progress -= new ProgressEventHandler(this.OnProgress);
+            }
         }
 
         /// <summary>
