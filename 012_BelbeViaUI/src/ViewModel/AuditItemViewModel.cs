@@ -27,11 +27,24 @@ namespace BelbeVia.UI.ViewModel
 
         /// <summary>
         /// Subscribes before the base setup; Manager and its MriEngine must already exist when the
-        /// item is constructed, or this throws.
+        /// item is constructed, or this throws. The handler holds the item weakly, so the long-lived
+        /// engine does not keep a discarded item alive; once the item is collected the handler removes
+        /// itself.
         /// </summary>
         protected override void InitializeViewModel()
         {
-            this.Manager.MriEngine.CalculatingFinished += new EventHandler(Engine_CalculatingFinished);
+            MalwareRatingIndexEngine engine = this.Manager.MriEngine;
+            WeakReference<AuditItemViewModel> item = new WeakReference<AuditItemViewModel>(this);
+            EventHandler handler = null;
+            handler = (sender, e) =>
+            {
+                AuditItemViewModel target;
+                if (item.TryGetTarget(out target))
+                    target.Engine_CalculatingFinished(sender, e);
+                else
+                    engine.CalculatingFinished -= handler;
+            };
+            engine.CalculatingFinished += handler;
             base.InitializeViewModel();
         }
         #endregion
