@@ -14,9 +14,9 @@ namespace BelbeVia.UI.ViewModel
   public class TagAndCommentAuditItemViewModel : AuditItemViewModelBase
   {
     /// <summary>
-    /// The finalizer only runs once nothing references this object, but the static-looking
-    /// TagManager.Manager subscription keeps it reachable, so unsubscribing here cannot release it
-    /// on its own.
+    /// The finalizer only runs once nothing references this object. The TagManager.Manager
+    /// handler holds it weakly, so it does not keep the object reachable; that handler removes
+    /// itself once the object is collected, and the removal below finds none to remove.
     /// </summary>
     ~TagAndCommentAuditItemViewModel()
     {
@@ -35,8 +35,19 @@ namespace BelbeVia.UI.ViewModel
       this.AuditType = auditType;
       this.Name = "Tags and Comments";
 
-      // This handler keeps the instance alive for as long as TagManager.Manager lives.
-      TagManager.Manager.TagOverrideUpdated += new EventHandler(Manager_TagOverrideUpdated);
+      // The handler holds the instance weakly, so the long-lived TagManager.Manager does not keep a
+      // discarded instance alive; once it is collected the handler removes itself.
+      WeakReference<TagAndCommentAuditItemViewModel> item = new WeakReference<TagAndCommentAuditItemViewModel>(this);
+      EventHandler handler = null;
+      handler = (sender, e) =>
+      {
+        TagAndCommentAuditItemViewModel target;
+        if (item.TryGetTarget(out target))
+          target.Manager_TagOverrideUpdated(sender, e);
+        else
+          TagManager.Manager.TagOverrideUpdated -= handler;
+      };
+      TagManager.Manager.TagOverrideUpdated += handler;
     }
 
     private void Manager_TagOverrideUpdated(object sender, System.EventArgs e)
