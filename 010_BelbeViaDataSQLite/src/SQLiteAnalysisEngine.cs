@@ -1267,6 +1267,9 @@ namespace BelbeVia.Data.SQLite
             catch (Exception ex)
             {
                 Database.RollBackTransaction();
+                log.ErrorFormat("Error Encountered in Analysis Engine Progress: CreateDeviceTree: {0}", ex.Message);
+                log.Error(ex.StackTrace);
+                throw;
             }
 
             OnAnalysisCompleted(AnalysisType.DeviceTree);

@@ -222,6 +222,16 @@ namespace Security.Tests.Engines
         }
 
         [Fact]
+        public void DeviceTreeThatFailsIsReportedAndNotMarkedCompleted()
+        {
+            Execute("INSERT INTO Drivers (ID, DriverName, Constituents) VALUES (1, 'evil.sys', NULL);");
+            SQLiteAnalysisEngine engine = CreateAnalysisEngine();
+
+            Assert.Throws<InvalidCastException>(() => engine.CreateDeviceTree());
+            Assert.False(engine.IsAnalysisCompleted(AnalysisType.DeviceTree));
+        }
+
+        [Fact]
         public void IocReportsOfASessionAreKeptInTheSession()
         {
             var report = new IOCFinderReport() { Title = "First", Created = new DateTime(2026, 1, 2), IocDirectoryLocation = @"C:\iocs" };
