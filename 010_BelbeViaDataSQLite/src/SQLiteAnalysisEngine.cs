@@ -1418,7 +1418,7 @@ namespace BelbeVia.Data.SQLite
 
                     if (hasChildren)
                     {
-                        RecurseProcesses(processes, process, depth + 1);
+                        RecurseProcesses(processes, process, depth + 1, new HashSet<long>());
                     }
                 }
             }
@@ -1448,9 +1448,10 @@ namespace BelbeVia.Data.SQLite
 
         /// <summary>
         /// Children are matched by PID alone, so when two rows share a PID, each of them also lists
-        /// the other's children.
+        /// the other's children. A row already on the path above (a reused PID that makes a row its
+        /// own descendant) is not written again, so such a loop ends.
         /// </summary>
-        private void RecurseProcesses(List<ProcessTreeItem> processes, ProcessTreeItem parent, long depth)
+        private void RecurseProcesses(List<ProcessTreeItem> processes, ProcessTreeItem parent, long depth, HashSet<long> ancestors)
         {
             if (processes == null || parent == null)
             {
@@ -1459,13 +1460,18 @@ namespace BelbeVia.Data.SQLite
 
             foreach (ProcessTreeItem process in processes.Where(process => process.ParentPID == parent.PID))
             {
+                if (!ancestors.Add(process.ID))
+                {
+                    continue;
+                }
                 bool hasChildren = processes.Count(proc => proc.ParentPID == process.PID) > 0;
                 Database.InsertProcessTree(depth, hasChildren, process.ID);
 
                 if (hasChildren)
                 {
-                    RecurseProcesses(processes, process, depth + 1);
+                    RecurseProcesses(processes, process, depth + 1, ancestors);
                 }
+                ancestors.Remove(process.ID);
             }
         }
         #endregion

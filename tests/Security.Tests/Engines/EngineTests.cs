@@ -232,6 +232,23 @@ namespace Security.Tests.Engines
         }
 
         [Fact]
+        public void ProcessTreeWithAReusedPidInItsOwnLineIsBuiltOnce()
+        {
+            // PID 10 is reused by a grandchild of the first process 10
+            var db = (SQLiteDatabase)database;
+            db.BeginTransaction();
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 10, parentPid: 4, name: "a.exe");
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 20, parentPid: 10, name: "b.exe");
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 10, parentPid: 20, name: "c.exe");
+            db.CommitTransaction();
+
+            CreateAnalysisEngine().CreateProcessTree();
+
+            Assert.Equal("a.exe:0 b.exe:1 c.exe:2", database.ExecuteScalar(
+                "SELECT group_concat(p.ProcessName || ':' || t.Depth, ' ') FROM (SELECT * FROM ProcessTree ORDER BY ID) t JOIN Processes p ON p.ID = t.ProcessID"));
+        }
+
+        [Fact]
         public void IocReportsOfASessionAreKeptInTheSession()
         {
             var report = new IOCFinderReport() { Title = "First", Created = new DateTime(2026, 1, 2), IocDirectoryLocation = @"C:\iocs" };
