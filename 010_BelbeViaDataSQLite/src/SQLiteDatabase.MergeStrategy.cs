@@ -769,9 +769,9 @@ namespace BelbeVia.Data.SQLite
             {
                 // step 1, calculate MD5 hash from input
                 MD5 md5 = System.Security.Cryptography.MD5.Create();
-                // ASCII encoding turns every non-ASCII character into '?', so keys that differ
-                // only in such characters hash the same.
-                byte[] inputBytes = System.Text.Encoding.ASCII.GetBytes(input);
+                // UTF-8 keeps every character, so keys that differ only in non-ASCII characters
+                // hash apart; an ASCII-only key gives the same bytes as before.
+                byte[] inputBytes = System.Text.Encoding.UTF8.GetBytes(input);
                 byte[] hash = md5.ComputeHash(inputBytes);
 
                 // step 2, convert byte array to hex string

@@ -141,6 +141,20 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void ItemsDifferingOnlyInNonAsciiLetters_AreNotDuplicates()
+        {
+            using (var db = NewDatabase())
+            {
+                db.Open(location, true);
+                db.BeginTransaction();
+                db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 4, name: "café.exe", path: @"C:\Windows");
+                db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 4, name: "cafè.exe", path: @"C:\Windows");
+                db.CommitTransaction();
+                Assert.Equal(0L, db.ExecuteScalar("SELECT COUNT(*) FROM ItemSummaries WHERE IsDuplicate"));
+            }
+        }
+
+        [Fact]
         public void Probe_TellsASessionFromAnotherFile()
         {
             CreateFilledSession().Close();
