@@ -416,15 +416,21 @@ namespace ElleRia.Utils {
             // Set first so the ProxyRun loop, on the worker thread, stops at its next check.
             Cancelled = true;
 
-            //Try to kill both processes (may not be able to kill parent process if it is elevated)...
-            OnInputReceived(String.Format("Cancelling... Attempting to kill processes {0} and {1}", Pid, RunningProcess.Id));
-            // Pid is only known after the companion has sent its PID line. GetProcessById throws
-            // ArgumentException if that process has already exited.
-            if (Pid != null)
-                Process.GetProcessById((int)Pid).Kill();
+            // No process runs before a run starts or after it has finished (RunningProcess is null,
+            // and Pid names a process that has already exited): there is nothing to kill then.
+            Process process = RunningProcess;
+            if (process != null)
+            {
+                //Try to kill both processes (may not be able to kill parent process if it is elevated)...
+                OnInputReceived(String.Format("Cancelling... Attempting to kill processes {0} and {1}", Pid, process.Id));
+                // Pid is only known after the companion has sent its PID line. GetProcessById throws
+                // ArgumentException if that process has already exited.
+                if (Pid != null)
+                    Process.GetProcessById((int)Pid).Kill();
 
-            RunningProcess.Kill();
-            OnInputReceived("Cancelling... Proxy Processes Killed");
+                process.Kill();
+                OnInputReceived("Cancelling... Proxy Processes Killed");
+            }
         }
         #endregion
 

@@ -245,6 +245,17 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void Cancel_AfterARunHasFinishedDoesNotThrow()
+        {
+            string script = InDir("hello.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = script, Arguments = "done" };
+            util.ProxyRun();
+            Assert.Null(Record.Exception(() => util.Cancel()));
+        }
+
+        [Fact]
         public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
