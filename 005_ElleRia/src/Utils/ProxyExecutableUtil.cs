@@ -23,6 +23,7 @@ namespace ElleRia.Utils {
         /// </summary>
         public const UInt32 FILE_FLAG_FIRST_PIPE_INSTANCE = 0x00080000;
         public const UInt32 FILE_FLAG_WRITE_THROUGH = 0x80000000;
+        public const UInt32 FILE_FLAG_OVERLAPPED = 0x40000000;
 
         public const UInt32 PIPE_ACCESS_OUTBOUND = 0x00000002;
         public const UInt32 PIPE_ACCESS_DUPLEX = 0x00000003;
@@ -187,7 +188,8 @@ namespace ElleRia.Utils {
             // FILE_FLAG_FIRST_PIPE_INSTANCE makes this call fail if any process already holds a
             // pipe of this name, so the pipe is never joined to a pre-existing one. One instance
             // allows a single client, and the 1024-byte inbound buffer suits a read-only server.
-            hNamedPipe = CreateNamedPipe(fullPipeName, PIPE_ACCESS_DUPLEX | FILE_FLAG_FIRST_PIPE_INSTANCE, PIPE_WAIT, 1, 0, 1024, NMPWAIT_WAIT_FOREVER, pSa);
+            // FILE_FLAG_OVERLAPPED lets ProxyRun wait for the client with BeginWaitForConnection.
+            hNamedPipe = CreateNamedPipe(fullPipeName, PIPE_ACCESS_DUPLEX | FILE_FLAG_FIRST_PIPE_INSTANCE | FILE_FLAG_OVERLAPPED, PIPE_WAIT, 1, 0, 1024, NMPWAIT_WAIT_FOREVER, pSa);
 
             // Failure returns INVALID_HANDLE_VALUE (-1). The last error is read right away, before
             // other calls can overwrite it.
@@ -202,8 +204,9 @@ namespace ElleRia.Utils {
 
             // ownsHandle is true, so disposing the stream closes the pipe handle.
             SafePipeHandle handle = new SafePipeHandle(hNamedPipe, true);
-            // isConnected is false, so the stream waits for a client through WaitForConnection.
-            pipeStream = new NamedPipeServerStream(direction, false, false, handle);
+            // isAsync is true as the handle is overlapped; isConnected is false, so the stream
+            // waits for a client through BeginWaitForConnection.
+            pipeStream = new NamedPipeServerStream(direction, true, false, handle);
             return pipeStream;
         }
         #endregion
@@ -534,8 +537,19 @@ namespace ElleRia.Utils {
                 RunningProcess = proxyProcess;
                 proxyProcess.Start();
 
-                // Blocks with no time-out until the companion opens the pipe.
-                stream.WaitForConnection();
+                // Waits until the companion opens the pipe. A companion that exits without opening it
+                // (it failed or crashed) ends the wait, after one more wait for a connection made just
+                // before its exit; the run then finishes with its exit code.
+                IAsyncResult connection = stream.BeginWaitForConnection(null, null);
+                bool exited = false;
+                while (!connection.AsyncWaitHandle.WaitOne(Settings.Default.ProcessWaitTicks) && !exited)
+                {
+                    exited = proxyProcess.HasExited;
+                }
+                if (connection.IsCompleted)
+                {
+                    stream.EndWaitForConnection(connection);
+                }
   
                 while (!proxyProcess.HasExited)
                 {
@@ -565,8 +579,9 @@ namespace ElleRia.Utils {
                 if (!Cancelled)
                 {
                     // The companion can exit with its last lines still in the pipe: they are read to the
-                    // end of the stream (the writing end closed) before the run reports finished.
-                    for (string line = InputStream.ReadLine(); line != null; line = InputStream.ReadLine())
+                    // end of the stream (the writing end closed) before the run reports finished. A
+                    // companion that never opened the pipe left nothing to read.
+                    for (string line = stream.IsConnected ? InputStream.ReadLine() : null; line != null; line = InputStream.ReadLine())
                     {
                         OnInputReceived(line);
                     }

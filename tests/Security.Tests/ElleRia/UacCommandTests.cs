@@ -256,6 +256,18 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void BeginProxyRun_FinishesWhenTheProxyExitsWithoutOpeningThePipe()
+        {
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = InDir("missing.sh"), Arguments = "" };
+            int finished = 0;
+            util.ProxyRunFinished += (s, e) => Interlocked.Increment(ref finished);
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished == 1, 30000));
+            Assert.Null(util.Exception);
+            Assert.Equal(1, util.ExitCode);
+        }
+
+        [Fact]
         public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");
