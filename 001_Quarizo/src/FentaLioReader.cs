@@ -108,6 +108,11 @@ namespace Quarizo
         static Dictionary<string, Type[]> defaultLegacyTypesByContainer;
         static Dictionary<ItemSchema, Type[]> defaultTypesByItemSchema;
 
+        /// <summary>
+        /// Item list serializers by their item types' names, root type first.
+        /// </summary>
+        static Dictionary<string, XmlSerializer> serializersByItemTypes = new Dictionary<string, XmlSerializer>();
+
         protected static void InitTypeMaps()
         {
             try
@@ -535,7 +540,18 @@ namespace Quarizo
 
             // The first type is the root type. All types are also passed as extra types, so any of
             // them can appear.
-            XmlSerializer xs = new XmlSerializer(DetectedItemTypes[0], DetectedItemTypes);
+            // This constructor is not cached by the framework and each one loads a new assembly,
+            // so one serializer is kept per set of item types.
+            string key = String.Join(";", Array.ConvertAll(DetectedItemTypes, t => t.AssemblyQualifiedName));
+            XmlSerializer xs;
+            lock (serializersByItemTypes)
+            {
+                if (!serializersByItemTypes.TryGetValue(key, out xs))
+                {
+                    xs = new XmlSerializer(DetectedItemTypes[0], DetectedItemTypes);
+                    serializersByItemTypes[key] = xs;
+                }
+            }
             // Steps into the container so that Read starts at the first item rather than at the
             // container itself.
             reader.Read();

@@ -48,6 +48,22 @@ namespace Security.Tests.Quarizo
             Assert.Equal("c:\\x.exe", value.TextValues.Single());
         }
 
+        /// <summary>Reading a list of the same type again, as for each file of an audit, loads no further assembly.</summary>
+        [Fact]
+        public void ReadItemList_SameTypeAgain_LoadsNoNewAssembly()
+        {
+            const string xml = "<itemList itemSchemaLocation='http://schemas.quarizo.com/2013/11/mir.w32processes'>" +
+                "<ProcessItem uid='1'><pid>4</pid><name>System</name></ProcessItem></itemList>";
+            FentaLioReader reader;
+            Read(xml, out reader);
+            int loaded = AppDomain.CurrentDomain.GetAssemblies().Length;
+
+            Read(xml, out reader);
+            Read(xml, out reader);
+
+            Assert.Equal(loaded, AppDomain.CurrentDomain.GetAssemblies().Length);
+        }
+
         /// <summary>A schema location no format names is refused with the reader's error.</summary>
         [Fact]
         public void DetectSchema_UnknownSchemaLocation_IsRefused()
