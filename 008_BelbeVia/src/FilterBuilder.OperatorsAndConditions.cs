@@ -13,8 +13,8 @@ namespace BelbeVia
 
     /// <summary>
     /// Each StringValue is a clause template where {value} is replaced by the operand. Like
-    /// patterns use SQL wildcards: StartsWith "like {value}_%" also needs at least one more
-    /// character, so "abc" alone does not match start "abc".
+    /// patterns use SQL wildcards: StartsWith "like {value}%" matches "abc" and anything
+    /// that begins with it.
     /// </summary>
     public enum FilterOperator
     {
@@ -32,16 +32,16 @@ namespace BelbeVia
         LessThanOrEqual,
         [StringValue(">= {value}")]
         GreaterThanOrEqual,
-        [StringValue("like {value}_%")]
+        [StringValue("like {value}%")]
         [Description("starts with")]
         StartsWith,
-        [StringValue("not like {value}_%")]
+        [StringValue("not like {value}%")]
         [Description("does not start with")]
         DoesNotStartWith,
-        [StringValue("like %_{value}")]
+        [StringValue("like %{value}")]
         [Description("ends with")]
         EndsWith,
-        [StringValue("not like %_{value}")]
+        [StringValue("not like %{value}")]
         [Description("does not end with")]
         DoesNotEndWith,
         [StringValue("like %{value}%")]

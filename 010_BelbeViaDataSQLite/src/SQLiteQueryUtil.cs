@@ -492,7 +492,7 @@ namespace BelbeVia.Data.SQLite
 
                     // The whole wildcard pattern in the operator text becomes the parameter name,
                     // since the wildcards are already inside the bound value.
-                    whereValue = operatorString.Replace("%{value}%", paramName).Replace("{value}_%", paramName).Replace("%_{value}", paramName).Replace(@"{value}\\%",paramName).Trim();
+                    whereValue = operatorString.Replace("%{value}%", paramName).Replace("{value}%", paramName).Replace("%{value}", paramName).Replace(@"{value}\\%",paramName).Trim();
 
                     whereValue = whereValue.Replace("{value}", paramName).Trim();
                     

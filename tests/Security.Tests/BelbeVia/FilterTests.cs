@@ -15,7 +15,7 @@ namespace Security.Tests.BelbeVia
             Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.Equal));
             Assert.Equal("= {value}", EnumUtils.GetEnumStringValue(FilterOperator.Equal));
             Assert.Equal("like %{value}%", EnumUtils.GetEnumStringValue(FilterOperator.Like));
-            Assert.Equal("not like {value}_%", EnumUtils.GetEnumStringValue(FilterOperator.DoesNotStartWith));
+            Assert.Equal("not like {value}%", EnumUtils.GetEnumStringValue(FilterOperator.DoesNotStartWith));
             Assert.Equal("between {value}", EnumUtils.GetEnumStringValue(FilterOperator.Between));
             Assert.Equal("is not null", EnumUtils.GetEnumStringValue(FilterOperator.NotNull));
             Assert.Equal("AND", EnumUtils.GetEnumStringValue(FilterCondition.AND));

@@ -211,6 +211,23 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void StartsWithFilter_ThroughBothQueryBuilders_MatchesAValueEqualToTheOperand()
+        {
+            using (var db = CreateFilledSession())
+            {
+                var builder = new SQLiteFactory().GetQueryBuilder();
+                builder.DefaultCountQuery = "SELECT COUNT(*) FROM Processes %WHERE CLAUSE%";
+                QueryParameter[] parameters;
+                var count = builder.BuildCountQuery(new FilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.StartsWith, FilterValue = "evil.exe" }, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(count, parameters));
+
+                var filter = new SimpleFilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.StartsWith, FilterValue = "evil.exe" };
+                count = new SQLiteQueryUtil().BuildCountQuery("SELECT COUNT(*) FROM Processes %WHERE CLAUSE%", filter, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(count, parameters));
+            }
+        }
+
+        [Fact]
         public void SavedSession_ReopensWithoutUpgrade_AndKeepsAddingRows()
         {
             CreateFilledSession().Close();
