@@ -1627,8 +1627,17 @@ namespace BelbeVia.Data.SQLite
 
             UpdateProgress("Calculating MRI Scores", true);
             Database.BeginTransaction();
-            MRIEngine.CalculateMalwareRatingIndex(refresh);
-            Database.CommitTransaction();
+            try
+            {
+                MRIEngine.CalculateMalwareRatingIndex(refresh);
+                Database.CommitTransaction();
+            }
+            catch
+            {
+                // a failed calculation is rolled back, so the earlier scores stay as they were
+                Database.RollBackTransaction();
+                throw;
+            }
 
             OnAnalysisCompleted(AnalysisType.MRIScoring);
             // Both MRI analyses are marked complete by one run, while the checks below judge each

@@ -140,6 +140,17 @@ namespace Security.Tests.Engines
         }
 
         [Fact]
+        public void MalwareRatingIndexThatFailsKeepsTheEarlierScores()
+        {
+            SQLiteAnalysisEngine engine = CreateEngineWithTwoProcesses();
+            engine.CalculateMalwareRatingIndex(false);
+            engine.MRIConfiguration.Rules.Add(new IgnoredSectionRule() { IgnoredSection = @"C:\Program Files (x86)\*", IsRegex = true });
+
+            Assert.Throws<ArgumentException>(() => engine.CalculateMalwareRatingIndex(true));
+            Assert.Equal(35, Score(2));
+        }
+
+        [Fact]
         public void MalwareRatingIndexRulesAndOptionsEachAddTheirHit()
         {
             Execute(@"INSERT INTO Processes (ID, PID, ParentPID, Path, ProcessName) VALUES
