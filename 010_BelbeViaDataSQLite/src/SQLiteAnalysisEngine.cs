@@ -1267,6 +1267,9 @@ namespace BelbeVia.Data.SQLite
             catch (Exception ex)
             {
                 Database.RollBackTransaction();
+                log.ErrorFormat("Error Encountered in Analysis Engine Progress: CreateDeviceTree: {0}", ex.Message);
+                log.Error(ex.StackTrace);
+                throw;
             }
 
             OnAnalysisCompleted(AnalysisType.DeviceTree);
@@ -1415,7 +1418,7 @@ namespace BelbeVia.Data.SQLite
 
                     if (hasChildren)
                     {
-                        RecurseProcesses(processes, process, depth + 1);
+                        RecurseProcesses(processes, process, depth + 1, new HashSet<long>());
                     }
                 }
             }
@@ -1445,9 +1448,10 @@ namespace BelbeVia.Data.SQLite
 
         /// <summary>
         /// Children are matched by PID alone, so when two rows share a PID, each of them also lists
-        /// the other's children.
+        /// the other's children. A row already on the path above (a reused PID that makes a row its
+        /// own descendant) is not written again, so such a loop ends.
         /// </summary>
-        private void RecurseProcesses(List<ProcessTreeItem> processes, ProcessTreeItem parent, long depth)
+        private void RecurseProcesses(List<ProcessTreeItem> processes, ProcessTreeItem parent, long depth, HashSet<long> ancestors)
         {
             if (processes == null || parent == null)
             {
@@ -1456,13 +1460,18 @@ namespace BelbeVia.Data.SQLite
 
             foreach (ProcessTreeItem process in processes.Where(process => process.ParentPID == parent.PID))
             {
+                if (!ancestors.Add(process.ID))
+                {
+                    continue;
+                }
                 bool hasChildren = processes.Count(proc => proc.ParentPID == process.PID) > 0;
                 Database.InsertProcessTree(depth, hasChildren, process.ID);
 
                 if (hasChildren)
                 {
-                    RecurseProcesses(processes, process, depth + 1);
+                    RecurseProcesses(processes, process, depth + 1, ancestors);
                 }
+                ancestors.Remove(process.ID);
             }
         }
         #endregion
@@ -1618,8 +1627,17 @@ namespace BelbeVia.Data.SQLite
 
             UpdateProgress("Calculating MRI Scores", true);
             Database.BeginTransaction();
-            MRIEngine.CalculateMalwareRatingIndex(refresh);
-            Database.CommitTransaction();
+            try
+            {
+                MRIEngine.CalculateMalwareRatingIndex(refresh);
+                Database.CommitTransaction();
+            }
+            catch
+            {
+                // a failed calculation is rolled back, so the earlier scores stay as they were
+                Database.RollBackTransaction();
+                throw;
+            }
 
             OnAnalysisCompleted(AnalysisType.MRIScoring);
             // Both MRI analyses are marked complete by one run, while the checks below judge each

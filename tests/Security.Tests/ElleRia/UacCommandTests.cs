@@ -245,6 +245,29 @@ namespace Security.Tests.ElleRia
         }
 
         [Fact]
+        public void Cancel_AfterARunHasFinishedDoesNotThrow()
+        {
+            string script = InDir("hello.sh");
+            File.WriteAllText(script, "#!/bin/sh\necho hello $1\n");
+            Process.Start("chmod", "+x " + script).WaitForExit();
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = script, Arguments = "done" };
+            util.ProxyRun();
+            Assert.Null(Record.Exception(() => util.Cancel()));
+        }
+
+        [Fact]
+        public void BeginProxyRun_FinishesWhenTheProxyExitsWithoutOpeningThePipe()
+        {
+            ProxyExecutableUtil util = new ProxyExecutableUtil() { ProxyExecutableUtilLocation = typeof(Program).Assembly.Location, Filename = InDir("missing.sh"), Arguments = "" };
+            int finished = 0;
+            util.ProxyRunFinished += (s, e) => Interlocked.Increment(ref finished);
+            util.BeginProxyRun();
+            Assert.True(SpinWait.SpinUntil(() => finished == 1, 30000));
+            Assert.Null(util.Exception);
+            Assert.Equal(1, util.ExitCode);
+        }
+
+        [Fact]
         public void ProxyExecutable_RelaysThePidAndTheProgramOutputToProxyExecutableUtil()
         {
             string script = InDir("hello.sh");

@@ -140,6 +140,17 @@ namespace Security.Tests.Engines
         }
 
         [Fact]
+        public void MalwareRatingIndexThatFailsKeepsTheEarlierScores()
+        {
+            SQLiteAnalysisEngine engine = CreateEngineWithTwoProcesses();
+            engine.CalculateMalwareRatingIndex(false);
+            engine.MRIConfiguration.Rules.Add(new IgnoredSectionRule() { IgnoredSection = @"C:\Program Files (x86)\*", IsRegex = true });
+
+            Assert.Throws<ArgumentException>(() => engine.CalculateMalwareRatingIndex(true));
+            Assert.Equal(35, Score(2));
+        }
+
+        [Fact]
         public void MalwareRatingIndexRulesAndOptionsEachAddTheirHit()
         {
             Execute(@"INSERT INTO Processes (ID, PID, ParentPID, Path, ProcessName) VALUES
@@ -219,6 +230,33 @@ namespace Security.Tests.Engines
             reopened.ResetToDefaults();
             reopened.SaveConfiguration();
             Assert.Equal(defaults, MalwareRatingIndexRulesConfiguration.OpenMalwareRatingIndexConfiguration(path).Rules.Count);
+        }
+
+        [Fact]
+        public void DeviceTreeThatFailsIsReportedAndNotMarkedCompleted()
+        {
+            Execute("INSERT INTO Drivers (ID, DriverName, Constituents) VALUES (1, 'evil.sys', NULL);");
+            SQLiteAnalysisEngine engine = CreateAnalysisEngine();
+
+            Assert.Throws<InvalidCastException>(() => engine.CreateDeviceTree());
+            Assert.False(engine.IsAnalysisCompleted(AnalysisType.DeviceTree));
+        }
+
+        [Fact]
+        public void ProcessTreeWithAReusedPidInItsOwnLineIsBuiltOnce()
+        {
+            // PID 10 is reused by a grandchild of the first process 10
+            var db = (SQLiteDatabase)database;
+            db.BeginTransaction();
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 10, parentPid: 4, name: "a.exe");
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 20, parentPid: 10, name: "b.exe");
+            db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 10, parentPid: 20, name: "c.exe");
+            db.CommitTransaction();
+
+            CreateAnalysisEngine().CreateProcessTree();
+
+            Assert.Equal("a.exe:0 b.exe:1 c.exe:2", database.ExecuteScalar(
+                "SELECT group_concat(p.ProcessName || ':' || t.Depth, ' ') FROM (SELECT * FROM ProcessTree ORDER BY ID) t JOIN Processes p ON p.ID = t.ProcessID"));
         }
 
         [Fact]

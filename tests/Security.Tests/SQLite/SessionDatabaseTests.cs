@@ -141,6 +141,20 @@ namespace Security.Tests.SQLite
         }
 
         [Fact]
+        public void ItemsDifferingOnlyInNonAsciiLetters_AreNotDuplicates()
+        {
+            using (var db = NewDatabase())
+            {
+                db.Open(location, true);
+                db.BeginTransaction();
+                db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 4, name: "café.exe", path: @"C:\Windows");
+                db.InsertProcess(new SQLiteDatabase.ItemSummary { AuditType = AuditType.Processes }, pid: 4, name: "cafè.exe", path: @"C:\Windows");
+                db.CommitTransaction();
+                Assert.Equal(0L, db.ExecuteScalar("SELECT COUNT(*) FROM ItemSummaries WHERE IsDuplicate"));
+            }
+        }
+
+        [Fact]
         public void Probe_TellsASessionFromAnotherFile()
         {
             CreateFilledSession().Close();
@@ -192,6 +206,23 @@ namespace Security.Tests.SQLite
                 builder.DefaultCountQuery = "SELECT COUNT(*) FROM Processes %WHERE CLAUSE%";
                 QueryParameter[] parameters;
                 var count = builder.BuildCountQuery(new FilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.Regex, FilterValue = @"^ev.l\.exe$" }, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(count, parameters));
+            }
+        }
+
+        [Fact]
+        public void StartsWithFilter_ThroughBothQueryBuilders_MatchesAValueEqualToTheOperand()
+        {
+            using (var db = CreateFilledSession())
+            {
+                var builder = new SQLiteFactory().GetQueryBuilder();
+                builder.DefaultCountQuery = "SELECT COUNT(*) FROM Processes %WHERE CLAUSE%";
+                QueryParameter[] parameters;
+                var count = builder.BuildCountQuery(new FilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.StartsWith, FilterValue = "evil.exe" }, out parameters);
+                Assert.Equal(1L, db.ExecuteScalar(count, parameters));
+
+                var filter = new SimpleFilterSpec { FilterField = "ProcessName", FilterOperator = FilterOperator.StartsWith, FilterValue = "evil.exe" };
+                count = new SQLiteQueryUtil().BuildCountQuery("SELECT COUNT(*) FROM Processes %WHERE CLAUSE%", filter, out parameters);
                 Assert.Equal(1L, db.ExecuteScalar(count, parameters));
             }
         }
